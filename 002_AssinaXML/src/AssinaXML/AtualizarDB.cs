@@ -26,6 +26,7 @@ using Microsoft.Win32;
 using PdfSharp.Drawing;
 using PdfSharp.Pdf;
 using ThoughtWorks.QRCode.Codec;
+using DFW = DarumaFramework_SAT;
 
 
 
@@ -1914,7 +1915,7 @@ namespace AssinaXML
 			DataSet dataSet = new DataSet();
 			try
 			{
-				dataSet = Program.pegaDataset("NF2", sqlstring);
+				dataSet = Form1.pegaDataset("NF2", sqlstring);
 				if (dataSet.Tables[0].Rows.Count > 0)
 				{
 					porta = dataSet.Tables[0].Rows[0]["z6"].ToString();
@@ -3246,7 +3247,9 @@ namespace AssinaXML
 				pdfPage.Width = 350.0;
 				pdfPage.Height = pb.Height;
 				XGraphics xGraphics = XGraphics.FromPdfPage(pdfPage);
-				xGraphics.DrawImage(bitmap, 0.0, 0.0);
+				MemoryStream imagem = new MemoryStream();
+				bitmap.Save(imagem, System.Drawing.Imaging.ImageFormat.Png);
+				xGraphics.DrawImage(XImage.FromStream(imagem), 0.0, 0.0);
 				string text13 = Program.DEFAULTNEWPATH + inumeronf + ".pdf";
 				// text7 holds inumeronf before it was zero-padded, so the attached XML name uses
 				// the same unpadded number as the saved "_autorizado.xml".

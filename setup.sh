@@ -1,0 +1,75 @@
+#!/bin/bash
+# Installs and starts what AssinaXML and its tests need on this machine (idempotent):
+# Mono and Xvfb, MariaDB with the schema and the ODBC DSN JALLENIA, the time-zone alias, the
+# local CA and the server certificate for every https host the program names (pointed at
+# 127.0.0.1), the stand-in server, and the run folder the program works in.
+set -e
+ROOT="$(cd "$(dirname "$0")" && pwd)"
+RUN="${ASSINAXML_RUN:-$ROOT/run}"
+SSL="$ROOT/run/ssl"
+
+PACKAGES="mono-complete xvfb xauth openssl mariadb-server odbc-mariadb unixodbc"
+missing=""
+for p in $PACKAGES; do dpkg -s "$p" >/dev/null 2>&1 || missing="$missing $p"; done
+if [ -n "$missing" ]; then
+  apt-get update -qq
+  DEBIAN_FRONTEND=noninteractive apt-get install -y -qq $missing >/dev/null
+fi
+
+# Time zone the program asks for by its Windows name.
+ln -sf /usr/share/zoneinfo/America/Cuiaba "/usr/share/zoneinfo/Central Brazilian Standard Time"
+
+# Database: MariaDB with lower-case table names (the code writes NF and nf), reached by ODBC.
+if ! mysqladmin ping >/dev/null 2>&1; then
+  mkdir -p /run/mysqld && chown mysql:mysql /run/mysqld
+  [ -d /var/lib/mysql/mysql ] || mysql_install_db --user=mysql >/dev/null
+  (mariadbd --user=mysql --lower-case-table-names=1 >/tmp/assinaxml-mariadb.log 2>&1 &)
+  for i in $(seq 1 60); do mysqladmin ping >/dev/null 2>&1 && break; sleep 1; done
+fi
+mysql -e "CREATE DATABASE IF NOT EXISTS jallenia; CREATE USER IF NOT EXISTS 'jallenia'@'localhost' IDENTIFIED BY 'jallenia'; GRANT ALL ON jallenia.* TO 'jallenia'@'localhost';"
+mysql jallenia < "$ROOT/002_AssinaXML/schemas/schema.sql"
+DRIVER="$(find /usr/lib -name libmaodbc.so | head -1)"
+cat > /etc/odbcinst.ini <<INI
+[MariaDB]
+Driver=$DRIVER
+INI
+cat > /etc/odbc.ini <<INI
+[JALLENIA]
+Driver=MariaDB
+Server=localhost
+Socket=/run/mysqld/mysqld.sock
+Database=jallenia
+User=jallenia
+Password=jallenia
+INI
+
+# Certificates: a local CA trusted by Mono and a server certificate for every https host in
+# the sources (fixed IP addresses left out); each host points at this machine.
+mkdir -p "$SSL"
+HOSTS="$(grep -rhoE 'https://[A-Za-z][A-Za-z0-9.-]*' "$ROOT/002_AssinaXML/src" | sed 's#https://##' | sort -u)"
+if [ ! -f "$SSL/ca.pem" ]; then
+  openssl req -x509 -newkey rsa:2048 -nodes -days 3650 -subj "/CN=AssinaXML CA local" -keyout "$SSL/ca.key" -out "$SSL/ca.pem" 2>/dev/null
+fi
+SAN="$(echo $HOSTS | sed 's/\([^ ]*\)/DNS:\1/g; s/ /,/g'),DNS:localhost,IP:127.0.0.1"
+if [ ! -f "$SSL/san.txt" ] || [ "$(cat "$SSL/san.txt")" != "$SAN" ]; then
+  openssl req -newkey rsa:2048 -nodes -subj "/CN=localhost" -keyout "$SSL/server.key" -out "$SSL/server.csr" 2>/dev/null
+  printf "subjectAltName=%s\nextendedKeyUsage=serverAuth\n" "$SAN" > "$SSL/ext.cnf"
+  openssl x509 -req -in "$SSL/server.csr" -CA "$SSL/ca.pem" -CAkey "$SSL/ca.key" -CAcreateserial -days 825 -extfile "$SSL/ext.cnf" -out "$SSL/server.pem" 2>/dev/null
+  echo "$SAN" > "$SSL/san.txt"
+fi
+cert-sync --quiet --user "$SSL/ca.pem" >/dev/null
+for h in $HOSTS; do grep -qE "^127\.0\.0\.1\s+$h\$" /etc/hosts || echo "127.0.0.1 $h" >> /etc/hosts; done
+
+# The run folder: the program's Windows paths are plain file names there.
+mkdir -p "$RUN/C:\\Dordavio Smartoffice\\DLL\\"
+cp "$ROOT/002_AssinaXML/schemas/PL_009g/nfe_v4.00.xsd" "$RUN/c:\\dordavio smartoffice\\PL_009g\\nfe_v4.00.xsd"
+
+# The program, its device stand-ins and the stand-in server.
+cd "$ROOT"
+dotnet build -nologo -v q AssinaXML.csproj >/dev/null
+dotnet build -nologo -v q stubs/server/Server.csproj -o run/server >/dev/null
+if [ -f run/server.pid ]; then kill "$(cat run/server.pid)" 2>/dev/null || true; sleep 1; fi
+mkdir -p run/downloads
+nohup dotnet run/server/Server.dll --cert "$SSL/server.pem" --key "$SSL/server.key" --dir run/downloads >run/server.log 2>&1 &
+echo $! > run/server.pid
+for i in $(seq 1 30); do curl -sk https://127.0.0.1/ -o /dev/null && break; sleep 1; done
