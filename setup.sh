@@ -64,12 +64,14 @@ for h in $HOSTS; do grep -qE "^127\.0\.0\.1\s+$h\$" /etc/hosts || echo "127.0.0.
 mkdir -p "$RUN/C:\\Dordavio Smartoffice\\DLL\\"
 cp "$ROOT/002_AssinaXML/schemas/PL_009g/nfe_v4.00.xsd" "$RUN/c:\\dordavio smartoffice\\PL_009g\\nfe_v4.00.xsd"
 
-# The program, its device stand-ins and the stand-in server.
+# The program, its device stand-ins and the stand-in server (started unless one answers;
+# stop it with `kill $(cat run/server.pid)` to run a changed one).
 cd "$ROOT"
 dotnet build -nologo -v q AssinaXML.csproj >/dev/null
-dotnet build -nologo -v q stubs/server/Server.csproj -o run/server >/dev/null
-if [ -f run/server.pid ]; then kill "$(cat run/server.pid)" 2>/dev/null || true; sleep 1; fi
-mkdir -p run/downloads
-nohup dotnet run/server/Server.dll --cert "$SSL/server.pem" --key "$SSL/server.key" --dir run/downloads >run/server.log 2>&1 &
-echo $! > run/server.pid
-for i in $(seq 1 30); do curl -sk https://127.0.0.1/ -o /dev/null && break; sleep 1; done
+if ! curl -sk https://127.0.0.1/ -o /dev/null; then
+  dotnet build -nologo -v q stubs/server/Server.csproj -o run/server >/dev/null
+  mkdir -p run/downloads
+  nohup dotnet run/server/Server.dll --cert "$SSL/server.pem" --key "$SSL/server.key" --dir "$ROOT/run/downloads" >run/server.log 2>&1 &
+  echo $! > run/server.pid
+  for i in $(seq 1 30); do curl -sk https://127.0.0.1/ -o /dev/null && break; sleep 1; done
+fi
