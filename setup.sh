@@ -6,7 +6,7 @@
 set -e
 ROOT="$(cd "$(dirname "$0")" && pwd)"
 RUN="${ASSINAXML_RUN:-$ROOT/run}"
-SSL="$ROOT/run/ssl"
+SSL=/var/lib/assinaxml/ssl
 
 PACKAGES="mono-complete xvfb xauth openssl mariadb-server odbc-mariadb unixodbc"
 missing=""
