@@ -63,6 +63,8 @@ for h in $HOSTS; do grep -qE "^127\.0\.0\.1\s+$h\$" /etc/hosts || echo "127.0.0.
 # The run folder: the program's Windows paths are plain file names there.
 mkdir -p "$RUN/C:\\Dordavio Smartoffice\\DLL\\"
 cp "$ROOT/002_AssinaXML/schemas/PL_009g/nfe_v4.00.xsd" "$RUN/c:\\dordavio smartoffice\\PL_009g\\nfe_v4.00.xsd"
+# The log is written as c:\Dordavio Smartoffice\0logs.txt and read back under another case.
+ln -sfn "c:\\Dordavio Smartoffice\\0logs.txt" "$RUN/C:\\Dordavio smartoffice\\0logs.txt"
 
 # The program, its device stand-ins and the stand-in server (started unless one answers;
 # stop it with `kill $(cat run/server.pid)` to run a changed one).
