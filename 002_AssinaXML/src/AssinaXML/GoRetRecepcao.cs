@@ -74,8 +74,7 @@ namespace AssinaXML
 
             ca.versaoDados = "2.00";
 
-            // Stays empty when the environment or state is not listed.
-            ws.Url = "";
+            // Stays unset when the environment or state is not listed.
             if (Program.AMBIENTENFE == 2)
             {
                 if (Program.UFGLOBAL == "31")
