@@ -5,6 +5,8 @@ using System.Security.Cryptography.X509Certificates;
 using System.Threading;
 using System.Windows.Forms;
 
+[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
+
 namespace AssinaXML.Tests
 {
     /// <summary>
