@@ -841,6 +841,7 @@ public class Form1 : Form
       errorreturned += "Nota fiscal número " + listaNfePosRetorno[0].InnerText + " carregada...";
       ADDLOG(errorreturned);
       this.progressBar1.Increment(35);
+      this.NUMERONOTAOBROVO = numerodanota;
 
       XmlDocument xmlDoc23 = new XmlDocument() { PreserveWhitespace = true };
       xmlDoc23.LoadXml(msg);
