@@ -109,6 +109,10 @@ namespace Jalmevia.WebServiceCaller
     /// </summary>
     private static void p_Sign(X509Certificate2 certificate, XmlDocument document, XmlNode parent)
     {
+      foreach (XmlNode newChild in parent.ChildNodes)
+      {
+        p_Sign(certificate, document, newChild);
+      }
       XmlElement xmlElement = null;
       foreach (XmlNode xmlNode in parent.ChildNodes)
       {
@@ -125,17 +129,12 @@ namespace Jalmevia.WebServiceCaller
             };
             Reference reference = new Reference("#" + xmlAttribute.Value);
             signedXml.AddReference(reference);
-            // The signature is computed here, before any descendants are signed and their
-            // signatures appended.
+            // Descendants are signed first, so this signature covers their signatures.
             signedXml.ComputeSignature();
             xmlElement = signedXml.GetXml();
             break;
           }
         }
-      }
-      foreach (XmlNode newChild in parent.ChildNodes)
-      {
-        p_Sign(certificate, document, newChild);
       }
       // The signature is appended after recursion, so the new Signature element is never walked.
       if (xmlElement != null)
