@@ -8,7 +8,7 @@ ROOT="$(cd "$(dirname "$0")" && pwd)"
 RUN="${ASSINAXML_RUN:-$ROOT/run}"
 SSL=/var/lib/assinaxml/ssl
 
-PACKAGES="mono-complete xvfb xauth openssl mariadb-server odbc-mariadb unixodbc"
+PACKAGES="mono-complete xvfb xauth openssl curl mariadb-server odbc-mariadb unixodbc"
 missing=""
 for p in $PACKAGES; do dpkg -s "$p" >/dev/null 2>&1 || missing="$missing $p"; done
 if [ -n "$missing" ]; then

@@ -4,4 +4,4 @@ set -e
 cd "$(dirname "$0")"
 export ASSINAXML_RUN="$PWD/run/testes"
 ./setup.sh
-LANG=pt_BR.UTF-8 xvfb-run -a dotnet test tests/AssinaXML.Tests
+DOTNET_CLI_UI_LANGUAGE=en LANG=pt_BR.UTF-8 xvfb-run -a dotnet test tests/AssinaXML.Tests
