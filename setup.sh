@@ -8,7 +8,7 @@ ROOT="$(cd "$(dirname "$0")" && pwd)"
 RUN="${ASSINAXML_RUN:-$ROOT/run}"
 SSL=/var/lib/assinaxml/ssl
 
-PACKAGES="mono-complete xvfb xauth openssl mariadb-server odbc-mariadb unixodbc"
+PACKAGES="mono-complete xvfb xauth openssl mariadb-server odbc-mariadb unixodbc cups printer-driver-cups-pdf python3-aiosmtpd poppler-utils"
 missing=""
 for p in $PACKAGES; do dpkg -s "$p" >/dev/null 2>&1 || missing="$missing $p"; done
 if [ -n "$missing" ]; then
@@ -77,3 +77,30 @@ if ! curl -sk https://127.0.0.1/ -o /dev/null; then
   echo $! > run/server.pid
   for i in $(seq 1 30); do curl -sk https://127.0.0.1/ -o /dev/null && break; sleep 1; done
 fi
+
+# ---- impressao: CUPS-PDF print queues and the local SMTP server (begin) ----
+# The Windows printers of AtualizarDB print through CUPS to printer-driver-cups-pdf: "PDF" is the
+# default queue ("Impressora Local Padrão"), "COZINHA" and "BAR" are the production printers
+# (PRINTERPRODUCAO / PRINTERPRODUCAO2) chosen by name. Each queue writes its PDFs, named
+# <job title>-job_<id>.pdf, into its own folder /var/spool/cups-pdf/<queue>/. The receipt e-mail
+# goes to aiosmtpd on 127.0.0.1:2525, which keeps each message as a file in the Maildir
+# /var/mail/assinaxml/new/. cupsd is started by hand (policy-rc.d blocks services here).
+PDFOUT=/var/spool/cups-pdf
+MAILBOX=/var/mail/assinaxml
+if ! lpstat -r 2>/dev/null | grep -q "is running"; then
+  mkdir -p /run/cups
+  /usr/sbin/cupsd
+  for i in $(seq 1 30); do lpstat -r 2>/dev/null | grep -q "is running" && break; sleep 1; done
+fi
+for q in PDF COZINHA BAR; do
+  mkdir -p "$PDFOUT/$q" && chmod 1777 "$PDFOUT/$q"
+  printf "Out %s\nAnonDirName %s\nLabel 2\nTitlePref 1\n" "$PDFOUT/$q" "$PDFOUT/$q" > "/etc/cups/cups-pdf-$q.conf"
+  lpstat -p "$q" >/dev/null 2>&1 || lpadmin -p "$q" -E -v "cups-pdf:/$q" -m lsb/usr/cups-pdf/CUPS-PDF_opt.ppd -o TitlePref=1 2>/dev/null
+done
+[ "$(lpstat -d 2>/dev/null | sed 's/.*: //')" = "PDF" ] || lpadmin -d PDF
+mkdir -p "$MAILBOX/tmp" "$MAILBOX/new" "$MAILBOX/cur"
+if ! (exec 3<>/dev/tcp/127.0.0.1/2525) 2>/dev/null; then
+  nohup setsid /usr/bin/python3 -m aiosmtpd -n -l 127.0.0.1:2525 -c aiosmtpd.handlers.Mailbox "$MAILBOX" >/tmp/assinaxml-smtp.log 2>&1 &
+  for i in $(seq 1 20); do (exec 3<>/dev/tcp/127.0.0.1/2525) 2>/dev/null && break; sleep 0.5; done
+fi
+# ---- impressao: CUPS-PDF print queues and the local SMTP server (end) ----

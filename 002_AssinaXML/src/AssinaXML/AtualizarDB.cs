@@ -1671,6 +1671,7 @@ namespace AssinaXML
 				printDialog.Document = printDocument;
 				PrinterSettings printerSettings = new PrinterSettings();
 				printDialog.PrinterSettings.PrinterName = printerSettings.PrinterName;
+				pb.Image = new Bitmap(pb.Width, pb.Height);
 				printDocument.Print();
 				StreamWriter streamWriter2 = new StreamWriter("c:\\dordavio smartoffice\\impressao\\" + inumeronf + ".txt");
 				streamWriter2.WriteLine(DANFETEXTOLIMPO);
@@ -2233,6 +2234,7 @@ namespace AssinaXML
 			if (fabricante == "Elgin")
 			{
 				TesteI9.EscPos escPos = new TesteI9.EscPos();
+				impressora = fabricante;
 				string text2 = "\r\nESTE E UM TESTE\r\nDE IMPRESSRAO\r\nVINDA DO PRINTER ROUTER\r\n\r\n\r\n\r\n";
 				escPos.SelectJustification(impressora, 1);
 				escPos.printText(impressora, text2);
@@ -3239,7 +3241,7 @@ namespace AssinaXML
 			if (!string.IsNullOrEmpty(Program.EMAILMANDARPARA))
 			{
 				// The PDF is built from the preview picture box image, not from the printed page.
-				// pb.Image must have been set by desenhar first, otherwise new Bitmap throws.
+				// On the Windows-printer path desenhar leaves that image blank.
 				Bitmap bitmap = new Bitmap(pb.Image);
 				PdfDocument pdfDocument = new PdfDocument();
 				PdfPage pdfPage = pdfDocument.AddPage();
@@ -3443,6 +3445,7 @@ namespace AssinaXML
 				streamWriter.Close();
 				return;
 			}
+			createdanfe();
 			string text2 = "";
 			DateTime now = DateTime.Now;
 			string text3 = now.ToString("dd");
@@ -3506,7 +3509,6 @@ namespace AssinaXML
 			string text6 = "p=";
 			text6 += text2;
 			Program.QRCODEURL = text6;
-			createdanfe();
 			loaddadosempresa();
 			// The receipt text starts with a header line "50;<number>". IMPRIMIRAGORANEGA starts
 			// its loops at line 1, so this header is never sent to the printer.
