@@ -296,7 +296,6 @@ namespace AssinaXML.Tests
         static List<string> Abrir(params string[] campos)
         {
             var textos = new List<string>();
-            var vistos = new List<Form>();
             Form form = Program.CriarJanela(new[] { "AtualizarDB" }.Concat(campos).ToArray());
             Assert.NotNull(form);
             const BindingFlags campo = BindingFlags.NonPublic | BindingFlags.Instance;
@@ -307,12 +306,6 @@ namespace AssinaXML.Tests
                 {
                     foreach (Form aberto in Application.OpenForms.Cast<Form>().Where(f => f != form && f.Visible).ToList())
                     {
-                        // A box answered before its own loop runs ends the window's loop too.
-                        if (!vistos.Contains(aberto))
-                        {
-                            vistos.Add(aberto);
-                            return;
-                        }
                         if (aberto.GetType().Name == "MessageBoxForm")
                         {
                             textos.Add((string)aberto.GetType().GetField("msgbox_text", campo).GetValue(aberto));
