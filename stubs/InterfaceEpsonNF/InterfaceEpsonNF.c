@@ -1,152 +1,17 @@
 /* Stand-in for InterfaceEpsonNF.dll (Epson non-fiscal printer library): IniciaPorta accepts the
- * port names USB, COM1..COM9, LPT1..LPT3 and Ethernet ones (ETHERNET..., ETH..., TCP... or an IPv4
- * address), anything else fails with 0. While the port is open, what the printer would receive is
+ * port names port_ok accepts (../comum/impressora.h), anything else fails with 0. While the port is open, what the printer would receive is
  * appended to epson_impressao.txt in the current working directory: FormataTX text after a
  * "[FMT letra=.. it=.. sub=.. exp=.. neg=..]" tag, AcionaGuilhotina as "[CORTE total]" (mode 1)
  * or "[CORTE parcial]" (mode 0), ConfiguraCodigoBarras as "[CODBARRAS altura=.. largura=.. pos=..
  * fonte=.. margem=..]", ImprimeCodigoQRCODE as "[QRCODE data]", each of these three on a line of
- * its own, and ComandoTX bytes as tokens: "[ESC m]" (cut), "[GS k ... data=...]" (barcode/QR),
- * other commands and control bytes in hex such as "[1B 70 00 32 C8]". Strings arrive as UTF-8
- * (Mono marshalling); ComandoTX counts characters, each character up to U+00FF standing for one
- * byte; Mono ends a string at its first NUL character, so the characters after it never arrive and
- * are noted as "[LOST n]". Every function returns 1 on success and 0 when the port is closed, an
+ * its own, and ComandoTX's tam characters as the header's tokens ("[ESC m]" for a cut,
+ * "[1B 70 00 32 C8]", "[LOST n]", ...). Every function returns 1 on success and 0 when the port is closed, an
  * argument is invalid or the output file can't be written. */
-#include <stdio.h>
-#include <stdlib.h>
-#include <string.h>
-#include <strings.h>
+#include "../comum/impressora.h"
 
 #define OUT_FILE "epson_impressao.txt"
 
 static int port_open;
-
-static int port_ok(const char *p)
-{
-    int a, b, c, d, k = 0;
-    if (!p || !*p)
-        return 0;
-    if (!strcasecmp(p, "USB"))
-        return 1;
-    if (!strncasecmp(p, "COM", 3) && p[3] >= '1' && p[3] <= '9' && !p[4])
-        return 1;
-    if (!strncasecmp(p, "LPT", 3) && p[3] >= '1' && p[3] <= '3' && !p[4])
-        return 1;
-    if (!strncasecmp(p, "ETH", 3) || !strncasecmp(p, "TCP", 3))
-        return 1;
-    return sscanf(p, "%d.%d.%d.%d%n", &a, &b, &c, &d, &k) == 4 && (!p[k] || p[k] == ':') &&
-           a >= 0 && a < 256 && b >= 0 && b < 256 && c >= 0 && c < 256 && d >= 0 && d < 256;
-}
-
-/* Decodes up to n characters of UTF-8 into code points and returns how many were stored. Mono ends
- * the marshalled string at the first NUL character, so a NUL byte ends the buffer: it is kept as
- * code point 0 and *lost gets the count of characters after it that never arrived. */
-static size_t decode(const char *s, int n, unsigned *cp, int *lost)
-{
-    const unsigned char *u = (const unsigned char *)s;
-    size_t k = 0;
-    int i = 0;
-    *lost = 0;
-    while (i < n) {
-        unsigned c = *u;
-        if (!c) {
-            cp[k++] = 0;
-            *lost = n - i - 1;
-            break;
-        }
-        if (c >= 0xC2 && c <= 0xDF && (u[1] & 0xC0) == 0x80) {
-            c = ((c & 0x1F) << 6) | (u[1] & 0x3F), u += 2;
-        } else if (c >= 0xE0 && c <= 0xEF && (u[1] & 0xC0) == 0x80 && (u[2] & 0xC0) == 0x80) {
-            c = ((c & 0x0F) << 12) | ((u[1] & 0x3F) << 6) | (u[2] & 0x3F), u += 3;
-        } else if (c >= 0xF0 && c <= 0xF4 && (u[1] & 0xC0) == 0x80 && (u[2] & 0xC0) == 0x80 &&
-                   (u[3] & 0xC0) == 0x80) {
-            c = ((c & 0x07) << 18) | ((u[1] & 0x3F) << 12) | ((u[2] & 0x3F) << 6) | (u[3] & 0x3F);
-            u += 4, i++;
-        } else {
-            u++;
-        }
-        cp[k++] = c;
-        i++;
-    }
-    return k;
-}
-
-static void put_cp(FILE *f, unsigned c)
-{
-    if (c < 0x80)
-        fputc((int)c, f);
-    else if (c < 0x800)
-        fputc(0xC0 | (c >> 6), f), fputc(0x80 | (c & 0x3F), f);
-    else if (c < 0x10000)
-        fputc(0xE0 | (c >> 12), f), fputc(0x80 | ((c >> 6) & 0x3F), f), fputc(0x80 | (c & 0x3F), f);
-    else
-        fputc(0xF0 | (c >> 18), f), fputc(0x80 | ((c >> 12) & 0x3F), f),
-            fputc(0x80 | ((c >> 6) & 0x3F), f), fputc(0x80 | (c & 0x3F), f);
-}
-
-static void put_hex(FILE *f, const char *name, const unsigned *c, size_t n)
-{
-    size_t j;
-    fprintf(f, "[%s", name);
-    for (j = 0; j < n; j++)
-        fprintf(f, name[0] ? " %02X" : (j ? " %02X" : "%02X"), c[j]);
-    fputc(']', f);
-}
-
-static void put_data(FILE *f, const unsigned *c, size_t n)
-{
-    size_t j;
-    fputs("data=", f);
-    for (j = 0; j < n; j++)
-        put_cp(f, c[j]);
-    fputs("]\n", f);
-}
-
-/* Writes n code points of printer commands as readable tokens. */
-static void put_tokens(FILE *f, const unsigned *c, size_t n)
-{
-    size_t i = 0, k, len;
-    while (i < n) {
-        unsigned b = c[i], x = i + 1 < n ? c[i + 1] : 0x100;
-        if (b == 0x1B && (x == 'm' || x == 'i' || x == 'w')) {
-            fprintf(f, "[ESC %c]\n", (char)x), i += 2;
-        } else if (b == 0x1D && x == 'k' && i + 2 < n && c[i + 2] == 'Q' && i + 8 < n) {
-            len = c[i + 7] + 256 * c[i + 8];
-            k = i + 9 + len > n ? n - i - 9 : len;
-            fprintf(f, "[GS k QR %02X %02X %02X %02X len=%u ", c[i + 3], c[i + 4], c[i + 5],
-                    c[i + 6], (unsigned)len);
-            put_data(f, c + i + 9, k), i += 9 + k;
-        } else if (b == 0x1D && x == 'k' && i + 2 < n) {
-            size_t st = i + 3;
-            if (c[i + 2] <= 6)
-                for (k = st; k < n && c[k]; k++);
-            else
-                st = i + 4, k = st + (i + 3 < n ? c[i + 3] : 0);
-            if (k > n)
-                k = n;
-            fprintf(f, "[GS k %02X ", c[i + 2]);
-            put_data(f, c + st, k - st), i = k < n && c[i + 2] <= 6 ? k + 1 : k;
-        } else if (b == 0x1D && x == 'V' && i + 2 < n) {
-            k = c[i + 2] >= 65 && i + 3 < n ? 2 : 1;
-            put_hex(f, "GS V", c + i + 2, k), fputc('\n', f), i += 2 + k;
-        } else if (b == 0x1B || b == 0x1D) {
-            const char *one = b == 0x1B ? "a d E - ! J G M t 3 v U { R r e W S" : "! B h w H f a b I r";
-            k = 1;
-            if (x < 0x80 && x > ' ' && strchr(one, (int)x))
-                k = 3;
-            else if (b == 0x1B && x == 'p')
-                k = 5;
-            else if (x < 0x100)
-                k = 2;
-            if (i + k > n)
-                k = n - i;
-            put_hex(f, "", c + i, k), i += k;
-        } else if (b < 0x20 && b != '\r' && b != '\n' && b != '\t') {
-            put_hex(f, "", c + i, 1), i++;
-        } else {
-            put_cp(f, b), i++;
-        }
-    }
-}
 
 static FILE *out(void)
 {
@@ -167,19 +32,8 @@ int FechaPorta(void)
 
 int ComandoTX(const char *cmd, int tam)
 {
-    unsigned *cp;
-    FILE *f;
-    size_t n;
     int lost;
-    if (!cmd || tam < 0 || !port_open || !(cp = malloc(sizeof *cp * (tam + 1))))
-        return 0;
-    n = decode(cmd, tam, cp, &lost);
-    if ((f = out()) != NULL)
-        put_tokens(f, cp, n);
-    if (f && lost)
-        fprintf(f, "[LOST %d]\n", lost);
-    free(cp);
-    return f && fclose(f) == 0;
+    return cmd && tam >= 0 && port_open && append_tokens(OUT_FILE, cmd, tam, &lost) == 1;
 }
 
 int FormataTX(const char *texto, int letra, int italico, int sublinhado, int expandido, int enfatizado)

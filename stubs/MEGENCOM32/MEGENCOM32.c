@@ -1,149 +1,17 @@
 /* Stand-in for MEGENCOM32.dll (Diebold printer communication library): MEGENCOM32_AbrirDispositivo
- * accepts the port names USB, COM1..COM9, LPT1..LPT3 and Ethernet ones (ETHERNET..., ETH..., TCP...
- * or an IPv4 address) and returns 0; an empty or unknown port returns 1 and a write to a port that
- * is not open returns 2. MEGENCOM32_EscrevernoDispositivo appends the lNumBytes characters to
- * diebold_impressao.txt in the current working directory (text as is, commands as tokens such as
- * "[ESC m]" for a cut, "[GS k ... data=...]" for a barcode/QR, "[1B 61 01]" in hex otherwise),
- * stores the count in *lBytesEscritos and returns 0. Strings arrive as UTF-8 (Mono marshalling);
- * the count is in characters, each character up to U+00FF standing for one byte; Mono ends a string
- * at its first NUL character, so the characters after it never arrive, are noted as "[LOST n]" and
- * left out of *lBytesEscritos. The baud rate, parity and framing arguments are ignored. */
-#include <stdio.h>
-#include <stdlib.h>
-#include <string.h>
-#include <strings.h>
+ * accepts the port names port_ok accepts (../comum/impressora.h) and returns 0; an empty or unknown
+ * port returns 1 and a write to a port that is not open returns 2.
+ * MEGENCOM32_EscrevernoDispositivo appends the lNumBytes characters to diebold_impressao.txt in the
+ * current working directory as the header's tokens (text as is, "[ESC m]" for a cut, "[1B 61 01]",
+ * ...), stores the count in *lBytesEscritos and returns 0 (3 for a bad buffer or no memory, 4 when
+ * the file can't be written); the characters Mono never passed on (after a NUL) are noted as
+ * "[LOST n]" and left out of *lBytesEscritos. The baud rate, parity and framing arguments are
+ * ignored. */
+#include "../comum/impressora.h"
 
 #define OUT_FILE "diebold_impressao.txt"
 
 static char open_port[64];
-
-static int port_ok(const char *p)
-{
-    int a, b, c, d, k = 0;
-    if (!p || !*p)
-        return 0;
-    if (!strcasecmp(p, "USB"))
-        return 1;
-    if (!strncasecmp(p, "COM", 3) && p[3] >= '1' && p[3] <= '9' && !p[4])
-        return 1;
-    if (!strncasecmp(p, "LPT", 3) && p[3] >= '1' && p[3] <= '3' && !p[4])
-        return 1;
-    if (!strncasecmp(p, "ETH", 3) || !strncasecmp(p, "TCP", 3))
-        return 1;
-    return sscanf(p, "%d.%d.%d.%d%n", &a, &b, &c, &d, &k) == 4 && (!p[k] || p[k] == ':') &&
-           a >= 0 && a < 256 && b >= 0 && b < 256 && c >= 0 && c < 256 && d >= 0 && d < 256;
-}
-
-/* Decodes up to n characters of UTF-8 into code points and returns how many were stored. Mono ends
- * the marshalled string at the first NUL character, so a NUL byte ends the buffer: it is kept as
- * code point 0 and *lost gets the count of characters after it that never arrived. */
-static size_t decode(const char *s, int n, unsigned *cp, int *lost)
-{
-    const unsigned char *u = (const unsigned char *)s;
-    size_t k = 0;
-    int i = 0;
-    *lost = 0;
-    while (i < n) {
-        unsigned c = *u;
-        if (!c) {
-            cp[k++] = 0;
-            *lost = n - i - 1;
-            break;
-        }
-        if (c >= 0xC2 && c <= 0xDF && (u[1] & 0xC0) == 0x80) {
-            c = ((c & 0x1F) << 6) | (u[1] & 0x3F), u += 2;
-        } else if (c >= 0xE0 && c <= 0xEF && (u[1] & 0xC0) == 0x80 && (u[2] & 0xC0) == 0x80) {
-            c = ((c & 0x0F) << 12) | ((u[1] & 0x3F) << 6) | (u[2] & 0x3F), u += 3;
-        } else if (c >= 0xF0 && c <= 0xF4 && (u[1] & 0xC0) == 0x80 && (u[2] & 0xC0) == 0x80 &&
-                   (u[3] & 0xC0) == 0x80) {
-            c = ((c & 0x07) << 18) | ((u[1] & 0x3F) << 12) | ((u[2] & 0x3F) << 6) | (u[3] & 0x3F);
-            u += 4, i++;
-        } else {
-            u++;
-        }
-        cp[k++] = c;
-        i++;
-    }
-    return k;
-}
-
-static void put_cp(FILE *f, unsigned c)
-{
-    if (c < 0x80)
-        fputc((int)c, f);
-    else if (c < 0x800)
-        fputc(0xC0 | (c >> 6), f), fputc(0x80 | (c & 0x3F), f);
-    else if (c < 0x10000)
-        fputc(0xE0 | (c >> 12), f), fputc(0x80 | ((c >> 6) & 0x3F), f), fputc(0x80 | (c & 0x3F), f);
-    else
-        fputc(0xF0 | (c >> 18), f), fputc(0x80 | ((c >> 12) & 0x3F), f),
-            fputc(0x80 | ((c >> 6) & 0x3F), f), fputc(0x80 | (c & 0x3F), f);
-}
-
-static void put_hex(FILE *f, const char *name, const unsigned *c, size_t n)
-{
-    size_t j;
-    fprintf(f, "[%s", name);
-    for (j = 0; j < n; j++)
-        fprintf(f, name[0] ? " %02X" : (j ? " %02X" : "%02X"), c[j]);
-    fputc(']', f);
-}
-
-static void put_data(FILE *f, const unsigned *c, size_t n)
-{
-    size_t j;
-    fputs("data=", f);
-    for (j = 0; j < n; j++)
-        put_cp(f, c[j]);
-    fputs("]\n", f);
-}
-
-/* Writes n code points of printer commands as readable tokens. */
-static void put_tokens(FILE *f, const unsigned *c, size_t n)
-{
-    size_t i = 0, k, len;
-    while (i < n) {
-        unsigned b = c[i], x = i + 1 < n ? c[i + 1] : 0x100;
-        if (b == 0x1B && (x == 'm' || x == 'i' || x == 'w')) {
-            fprintf(f, "[ESC %c]\n", (char)x), i += 2;
-        } else if (b == 0x1D && x == 'k' && i + 2 < n && c[i + 2] == 'Q' && i + 8 < n) {
-            len = c[i + 7] + 256 * c[i + 8];
-            k = i + 9 + len > n ? n - i - 9 : len;
-            fprintf(f, "[GS k QR %02X %02X %02X %02X len=%u ", c[i + 3], c[i + 4], c[i + 5],
-                    c[i + 6], (unsigned)len);
-            put_data(f, c + i + 9, k), i += 9 + k;
-        } else if (b == 0x1D && x == 'k' && i + 2 < n) {
-            size_t st = i + 3;
-            if (c[i + 2] <= 6)
-                for (k = st; k < n && c[k]; k++);
-            else
-                st = i + 4, k = st + (i + 3 < n ? c[i + 3] : 0);
-            if (k > n)
-                k = n;
-            fprintf(f, "[GS k %02X ", c[i + 2]);
-            put_data(f, c + st, k - st), i = k < n && c[i + 2] <= 6 ? k + 1 : k;
-        } else if (b == 0x1D && x == 'V' && i + 2 < n) {
-            k = c[i + 2] >= 65 && i + 3 < n ? 2 : 1;
-            put_hex(f, "GS V", c + i + 2, k), fputc('\n', f), i += 2 + k;
-        } else if (b == 0x1B || b == 0x1D) {
-            const char *one = b == 0x1B ? "a d E - ! J G M t 3 v U { R r e W S" : "! B h w H f a b I r";
-            k = 1;
-            if (x < 0x80 && x > ' ' && strchr(one, (int)x))
-                k = 3;
-            else if (b == 0x1B && x == 'p')
-                k = 5;
-            else if (x < 0x100)
-                k = 2;
-            if (i + k > n)
-                k = n - i;
-            put_hex(f, "", c + i, k), i += k;
-        } else if (b < 0x20 && b != '\r' && b != '\n' && b != '\t') {
-            put_hex(f, "", c + i, 1), i++;
-        } else {
-            put_cp(f, b), i++;
-        }
-    }
-}
 
 int MEGENCOM32_AbrirDispositivo(const char *sPort, int lBaudrate, int bParidade, int lNumBits,
                                 int lNumStopbits, int lCtrlFluxo)
@@ -166,23 +34,14 @@ int MEGENCOM32_FecharDispositivo(const char *sPort)
 int MEGENCOM32_EscrevernoDispositivo(const char *sPort, const char *sBuffer, int lNumBytes,
                                      int *lBytesEscritos)
 {
-    unsigned *cp;
-    FILE *f;
-    size_t n;
-    int lost;
+    int lost, r;
     if (lBytesEscritos)
         *lBytesEscritos = 0;
     if (!*open_port || !sPort || strcasecmp(sPort, open_port))
         return 2;
-    if (!sBuffer || lNumBytes < 0 || !(cp = malloc(sizeof *cp * (lNumBytes + 1))))
+    if (!sBuffer || lNumBytes < 0 || (r = append_tokens(OUT_FILE, sBuffer, lNumBytes, &lost)) < 0)
         return 3;
-    n = decode(sBuffer, lNumBytes, cp, &lost);
-    if ((f = fopen(OUT_FILE, "ab")) != NULL)
-        put_tokens(f, cp, n);
-    if (f && lost)
-        fprintf(f, "[LOST %d]\n", lost);
-    free(cp);
-    if (!f || fclose(f) != 0)
+    if (!r)
         return 4;
     if (lBytesEscritos)
         *lBytesEscritos = lNumBytes - lost;
