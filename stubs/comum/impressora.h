@@ -118,6 +118,8 @@ static void put_tokens(FILE *f, const unsigned *c, size_t n)
                 st = i + 4, k = st + (i + 3 < n ? c[i + 3] : 0);
             if (k > n)
                 k = n;
+            if (st > k)
+                st = k;
             fprintf(f, "[GS k %02X ", c[i + 2]);
             put_data(f, c + st, k - st), i = k < n && c[i + 2] <= 6 ? k + 1 : k;
         } else if (b == 0x1D && x == 'V' && i + 2 < n) {
