@@ -191,13 +191,11 @@ namespace AssinaXML.Tests
 
         /// <summary>
         /// Runs Form1 on the default NFC-e path with the program's own start in a child process,
-        /// as the user runs it, and returns its exit code. The send runs on a worker thread that
-        /// ends the run itself: TCHAU calls Environment.Exit, which the test host would not
-        /// survive, and a refusal disposes the form from that thread, which under Mono can leave
-        /// the modal loop waiting for its window forever; once pronto holds, such a run is given
-        /// 10 s and then stopped (the result is then null).
+        /// as the user runs it, and returns its exit code: the send runs on a worker thread that
+        /// ends the run itself, and TCHAU calls Environment.Exit, which the test host would not
+        /// survive.
         /// </summary>
-        static int? Form1(string nota, Func<bool> pronto, params string[] campos)
+        static int Form1(string nota, params string[] campos)
         {
             string args = "\"" + typeof(Program).Assembly.Location + "\" Form1 MODONFE=3 ENVIARMODE=255 UFGLOBAL=35 AMBIENTENFE=2 \"GLOBALNAME=" + nota + "\" " + string.Join(" ", campos);
             ProcessStartInfo info = new ProcessStartInfo("mono", args);
@@ -207,22 +205,12 @@ namespace AssinaXML.Tests
             using (Process programa = Process.Start(info))
             {
                 programa.StandardInput.Close();
-                DateTime limite = DateTime.Now.AddSeconds(90);
-                while (!programa.WaitForExit(200) && DateTime.Now < limite)
+                if (!programa.WaitForExit(90000))
                 {
-                    if (pronto != null && pronto())
-                    {
-                        limite = DateTime.Now.AddSeconds(10);
-                        pronto = null;
-                    }
+                    programa.Kill();
                 }
-                if (programa.HasExited)
-                {
-                    return programa.ExitCode;
-                }
-                programa.Kill();
                 programa.WaitForExit();
-                return null;
+                return programa.ExitCode;
             }
         }
 
@@ -235,7 +223,7 @@ namespace AssinaXML.Tests
             string recibo = "c:\\dordavio smartoffice\\impressao\\000006100.txt";
             File.Delete(recibo);
 
-            Assert.Equal(255, Form1(nota, null, "globaltoken=TOKENTESTE", "globaltokenid=000001")); // TCHAU: Environment.Exit(-1)
+            Assert.Equal(255, Form1(nota, "globaltoken=TOKENTESTE", "globaltokenid=000001")); // TCHAU: Environment.Exit(-1)
 
             string[] nf = Linha(6100, "j8", "nfe1", "nfe2", "nfe3", "nfe4", "nfe5", "nfe7protocolo", "xml", "contingencia");
             Assert.Equal("Processada", nf[0]);
@@ -266,8 +254,7 @@ namespace AssinaXML.Tests
             NovaNota(6101, "Em Digitação");
             string[] antes = FilaAtual();
 
-            int? saida = Form1(nota, () => File.Exists(StatusForm1) && FilaAtual().Length > antes.Length);
-            Assert.True(saida == null || saida == 0);
+            Assert.Equal(0, Form1(nota));
 
             Assert.Equal("ERRO:297;Rejeicao: Assinatura difere do calculado", File.ReadAllText(StatusForm1).Trim());
             Assert.Equal("Em Digitação", Linha(6101, "j8")[0]);

@@ -66,7 +66,21 @@ namespace AssinaXML
                 Console.Error.WriteLine("Uso: AssinaXML.exe <Janela> [CAMPO=valor ...]");
                 return 1;
             }
+            // A window that disposes itself from a worker thread leaves Mono's modal loop
+            // waiting for the window to unmap; once it has been disposed for 3 s the run is over.
+            bool aberta = true;
+            int vezes = 0;
+            System.Threading.Timer vigia = new System.Threading.Timer(delegate
+            {
+                vezes = form.IsDisposed ? vezes + 1 : 0;
+                if (aberta && vezes >= 3)
+                {
+                    Environment.Exit(ENVIOUSUCESSO);
+                }
+            }, null, 1000, 1000);
             form.ShowDialog();
+            aberta = false;
+            vigia.Dispose();
             // Form1 leaves the authorisation reply for AtualizarDB.GETINFO, which is opened
             // for the same note, as TCHAU opens it for printing.
             if (JAFOIAUTORIZADO == 255 && form is Form1)
