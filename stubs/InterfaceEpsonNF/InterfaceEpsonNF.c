@@ -4,8 +4,8 @@
  * "[FMT letra=.. it=.. sub=.. exp=.. neg=..]" tag, AcionaGuilhotina as "[CORTE total]" (mode 1)
  * or "[CORTE parcial]" (mode 0), ConfiguraCodigoBarras as "[CODBARRAS altura=.. largura=.. pos=..
  * fonte=.. margem=..]", ImprimeCodigoQRCODE as "[QRCODE data]", each of these three on a line of
- * its own, and ComandoTX's tam characters as the header's tokens ("[ESC m]" for a cut,
- * "[1B 70 00 32 C8]", "[LOST n]", ...). Every function returns 1 on success and 0 when the port is closed, an
+ * its own, and ComandoTX's tam raw bytes (NULs included) as the header's tokens ("[ESC m]" for a
+ * cut, "[1B 70 00 32 C8]", ...). Every function returns 1 on success and 0 when the port is closed, an
  * argument is invalid or the output file can't be written. */
 #include "../comum/impressora.h"
 
@@ -32,8 +32,7 @@ int FechaPorta(void)
 
 int ComandoTX(const char *cmd, int tam)
 {
-    int lost;
-    return cmd && tam >= 0 && port_open && append_tokens(OUT_FILE, cmd, tam, &lost) == 1;
+    return cmd && tam >= 0 && port_open && append_bytes(OUT_FILE, cmd, tam) == 1;
 }
 
 int FormataTX(const char *texto, int letra, int italico, int sublinhado, int expandido, int enfatizado)

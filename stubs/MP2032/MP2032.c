@@ -2,9 +2,9 @@
  * names port_ok accepts (../comum/impressora.h), anything else fails with 0. While the port is
  * open, what the printer would receive is appended to bematech_impressao.txt in the current working
  * directory: BematechTX text as is, FormataTX text after a "[FMT letra=.. it=.. sub=.. exp=..
- * neg=..]" tag, and ComandoTX's tam characters as the header's tokens ("[ESC m]" for a cut,
- * "[1B 61 01]", "[LOST n]", ...). Every function returns 1 on success and 0 when the port is closed
- * or the output file can't be written. */
+ * neg=..]" tag, and ComandoTX's tam raw bytes (NULs included) as the header's tokens ("[ESC m]"
+ * for a cut, "[1B 61 01]", "[GS k QR .. len=N data=...]", ...). Every function returns 1 on
+ * success and 0 when the port is closed or the output file can't be written. */
 #include "../comum/impressora.h"
 
 #define OUT_FILE "bematech_impressao.txt"
@@ -39,8 +39,7 @@ int BematechTX(const char *texto)
 
 int ComandoTX(const char *cmd, int tam)
 {
-    int lost;
-    return cmd && tam >= 0 && port_open && append_tokens(OUT_FILE, cmd, tam, &lost) == 1;
+    return cmd && tam >= 0 && port_open && append_bytes(OUT_FILE, cmd, tam) == 1;
 }
 
 int FormataTX(const char *texto, int letra, int italico, int sublinhado, int expandido, int enfatizado)

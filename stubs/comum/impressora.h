@@ -5,8 +5,10 @@
  * is in characters, each character up to U+00FF standing for one byte; put_tokens, the writer of
  * printer commands as readable tokens: text as is, "[ESC m]" (cut), "[GS k QR .. len=N data=...]"
  * (QR code), "[GS k 49 data=...]" (barcode), other commands and control bytes in hex such as
- * "[1B 61 01]", cut and barcode tokens ending the line; and append_tokens, which appends a command
- * string that way to an output file, noting as "[LOST n]" the characters Mono never passed on. */
+ * "[1B 61 01]", cut and barcode tokens ending the line; append_bytes, which appends n raw command
+ * bytes that way to an output file (ComandoTX, whose strings the program passes one byte a
+ * character, NULs included); and append_tokens, which does the same for a UTF-8 string Mono
+ * marshalled, noting as "[LOST n]" the characters after a NUL that Mono never passed on. */
 #ifndef IMPRESSORA_H
 #define IMPRESSORA_H
 
@@ -145,10 +147,30 @@ static void put_tokens(FILE *f, const unsigned *c, size_t n)
     }
 }
 
+/* Appends the n bytes at s to the file named file as tokens (put_tokens), each byte one code point
+ * and a NUL byte data like any other. Returns 1 when written, 0 when the file can't be written and
+ * -1 when memory runs out (nothing written then). Each stand-in uses one of append_bytes and
+ * append_tokens, hence their unused attribute. */
+__attribute__((unused)) static int append_bytes(const char *file, const char *s, int n)
+{
+    const unsigned char *u = (const unsigned char *)s;
+    unsigned *cp;
+    FILE *f;
+    int i;
+    if (!(cp = malloc(sizeof *cp * (n + 1))))
+        return -1;
+    for (i = 0; i < n; i++)
+        cp[i] = u[i];
+    if ((f = fopen(file, "ab")) != NULL)
+        put_tokens(f, cp, (size_t)n);
+    free(cp);
+    return f && fclose(f) == 0;
+}
+
 /* Appends n characters of the UTF-8 string s to the file named file as tokens (put_tokens), then
  * "[LOST n]" when Mono's NUL cut the string; *lost gets that count. Returns 1 when written, 0 when
  * the file can't be written and -1 when memory runs out (nothing written then). */
-static int append_tokens(const char *file, const char *s, int n, int *lost)
+__attribute__((unused)) static int append_tokens(const char *file, const char *s, int n, int *lost)
 {
     unsigned *cp;
     FILE *f;

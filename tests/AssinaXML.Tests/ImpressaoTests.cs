@@ -224,8 +224,7 @@ namespace AssinaXML.Tests
 
             Reg("PRINTER=Bematech", "PORTAIMPRESSORA=Bematech_USB");
             Assert.Equal("[FMT letra=2 it=0 sub=0 exp=0 neg=1]NEGRITO\r\n[FMT letra=2 it=0 sub=0 exp=1 neg=0]GRANDE\r\n[FMT letra=2 it=0 sub=0 exp=1 neg=1]AMBOS\r\n[FMT letra=2 it=0 sub=0 exp=0 neg=0]TEXTO\r\n"
-                // Mono cuts a marshalled string at its first NUL: the QR length's high byte.
-                + "[1B 61 01][GS k QR 03 08 08 01 len=8 data=]\n[LOST 8]\n[ESC m]\n[1B 76 8C]",
+                + "[1B 61 01][GS k QR 03 08 08 01 len=8 data=p=QR7004]\n[ESC m]\n[1B 76 8C]",
                 Novo("bematech_impressao.txt", () => Abrir("TESTARIMPRESSORA=333", nome)));
 
             Reg("PRINTER=Daruma");
@@ -240,7 +239,7 @@ namespace AssinaXML.Tests
 
             Reg("PRINTER=Epson", "PORTAIMPRESSORA=USB");
             Assert.Equal("[FMT letra=3 it=0 sub=0 exp=0 neg=1]NEGRITO\r\n[FMT letra=3 it=0 sub=0 exp=1 neg=0]GRANDE\r\n[FMT letra=3 it=0 sub=0 exp=1 neg=1]AMBOS\r\n[FMT letra=3 it=0 sub=0 exp=0 neg=0]TEXTO\r\n"
-                + "[CODBARRAS altura=650 largura=650 pos=2 fonte=1 margem=0]\n[QRCODE p=QR7004]\n[CORTE total]\n[1B 70 00][LOST 2]\n"
+                + "[CODBARRAS altura=650 largura=650 pos=2 fonte=1 margem=0]\n[QRCODE p=QR7004]\n[CORTE total]\n[1B 70 00 32 C8]"
                 + "[FMT letra=3 it=0 sub=0 exp=0 neg=0]\r\n[FMT letra=3 it=0 sub=0 exp=0 neg=0]\r\n\r\n[FMT letra=3 it=0 sub=0 exp=0 neg=0]\r\n\r\n",
                 Novo("epson_impressao.txt", () => Abrir("TESTARIMPRESSORA=333", nome)));
 

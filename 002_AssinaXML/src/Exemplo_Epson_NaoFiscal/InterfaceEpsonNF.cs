@@ -14,8 +14,9 @@ namespace Exemplo_Epson_NaoFiscal
         [DllImport("InterfaceEpsonNF.dll")]
         public static extern int FechaPorta();
 
+        /// <summary>Sends iTamanho command bytes, one a character (NULs too: ComandoBytes).</summary>
         [DllImport("InterfaceEpsonNF.dll")]
-        public static extern int ComandoTX(string pszComando, int iTamanho);
+        public static extern int ComandoTX([MarshalAs(UnmanagedType.CustomMarshaler, MarshalTypeRef = typeof(Exemplo_MP2032_NãoFiscal.ComandoBytes))] string pszComando, int iTamanho);
 
         /// <summary>
         /// Prints text with the attributes given: type of letter, italic, underlined, double

@@ -17,8 +17,9 @@ namespace Exemplo_MP2032_NãoFiscal
         [DllImport("MP2032.dll")]
         public static extern int BematechTX(string BufTrans);
 
+        /// <summary>Sends TamBufTrans command bytes, one a character (NULs too: ComandoBytes).</summary>
         [DllImport("MP2032.dll")]
-        public static extern int ComandoTX(string BufTrans, int TamBufTrans);
+        public static extern int ComandoTX([MarshalAs(UnmanagedType.CustomMarshaler, MarshalTypeRef = typeof(ComandoBytes))] string BufTrans, int TamBufTrans);
 
         /// <summary>
         /// Prints text with the attributes given: type of letter (1 small, 2 normal, 3 elite),
