@@ -1,3 +1,4 @@
+using System;
 using System.IO;
 using System.Security.Cryptography.X509Certificates;
 using Xunit;
@@ -15,19 +16,36 @@ namespace AssinaXML.Tests
             File.WriteAllBytes(pfx + ".cer", cert.Export(X509ContentType.Cert));
             Ambiente.Executar("certmgr", "-importKey -c -p 1234 My \"" + pfx + "\"", Ambiente.Pasta);
             Ambiente.Executar("certmgr", "-add -c My \"" + pfx + ".cer\"", Ambiente.Pasta);
-            X509Store store = new X509Store(StoreName.My, StoreLocation.CurrentUser);
+            // Mono keeps the store it has read for the life of the domain, as a program run
+            // reads it once: the search runs in a new domain, as in a new run.
+            AppDomainSetup setup = new AppDomainSetup();
+            setup.ApplicationBase = Path.GetDirectoryName(typeof(CertificadoTests).Assembly.Location);
+            AppDomain dominio = AppDomain.CreateDomain("certificado", null, setup);
             try
             {
-                X509Certificate2 achado = new Certificado().BuscaNome("loja-teste");
-                Assert.Equal(cert.Thumbprint, achado.Thumbprint);
-                Assert.True(achado.HasPrivateKey);
-                Assert.Null(new Certificado().BuscaNome("nenhum-certificado-assim"));
+                dominio.DoCallBack(Buscar);
+                Assert.Equal(cert.Thumbprint + " True", dominio.GetData("loja-teste"));
+                Assert.Equal("", dominio.GetData("nenhum-certificado-assim"));
             }
             finally
             {
-                store.Open(OpenFlags.ReadWrite);
-                store.Remove(cert);
-                store.Close();
+                AppDomain.Unload(dominio);
+            }
+        }
+
+        static void Buscar()
+        {
+            foreach (string nome in new[] { "loja-teste", "nenhum-certificado-assim" })
+            {
+                X509Certificate2 achado = new Certificado().BuscaNome(nome);
+                AppDomain.CurrentDomain.SetData(nome, achado == null ? "" : achado.Thumbprint + " " + achado.HasPrivateKey);
+                if (achado != null)
+                {
+                    X509Store store = new X509Store(StoreName.My, StoreLocation.CurrentUser);
+                    store.Open(OpenFlags.ReadWrite);
+                    store.Remove(achado);
+                    store.Close();
+                }
             }
         }
     }
