@@ -8,7 +8,7 @@ ROOT="$(cd "$(dirname "$0")" && pwd)"
 RUN="${ASSINAXML_RUN:-$ROOT/run}"
 SSL=/var/lib/assinaxml/ssl
 
-PACKAGES="mono-complete xvfb xauth openssl curl mariadb-server odbc-mariadb unixodbc cups printer-driver-cups-pdf python3-aiosmtpd poppler-utils"
+PACKAGES="mono-complete xvfb xauth openssl curl fonts-liberation mariadb-server odbc-mariadb unixodbc cups printer-driver-cups-pdf python3-aiosmtpd poppler-utils"
 missing=""
 for p in $PACKAGES; do dpkg -s "$p" >/dev/null 2>&1 || missing="$missing $p"; done
 if [ -n "$missing" ]; then
@@ -18,6 +18,16 @@ fi
 
 # Time zone the program asks for by its Windows name.
 ln -sf /usr/share/zoneinfo/America/Cuiaba "/usr/share/zoneinfo/Central Brazilian Standard Time"
+
+# The windows' font, Microsoft Sans Serif, is drawn with a font of near width (so the SAT
+# window's menu bar holds its menus).
+cat > /etc/fonts/conf.d/30-microsoft-sans-serif.conf <<XML
+<?xml version="1.0"?>
+<!DOCTYPE fontconfig SYSTEM "fonts.dtd">
+<fontconfig>
+  <match target="pattern"><test name="family"><string>Microsoft Sans Serif</string></test><edit name="family" mode="prepend" binding="strong"><string>Liberation Sans Narrow</string></edit></match>
+</fontconfig>
+XML
 
 # Database: MariaDB with lower-case table names (the code writes NF and nf), reached by ODBC.
 if ! mysqladmin ping >/dev/null 2>&1; then
