@@ -21,5 +21,9 @@ namespace AssinaXML.NFS
     [WebServiceBinding(Name = "WSNFSeV1001Soap", Namespace = "http://www.e-governeapps2.com.br/")]
     public class WSNFSeV1001 : SoapHttpClientProtocol
     {
+        public WSNFSeV1001()
+        {
+            Url = "https://isscuritiba.curitiba.pr.gov.br/Iss.NfseWebService/Nfsews.asmx";
+        }
     }
 }
