@@ -80,9 +80,9 @@ ln -sfn "c:\\Dordavio Smartoffice\\0logs.txt" "$RUN/C:\\Dordavio smartoffice\\0l
 # stop it with `kill $(cat run/server.pid)` to run a changed one).
 cd "$ROOT"
 dotnet build -nologo -v q AssinaXML.csproj >/dev/null
+mkdir -p run/downloads
 if ! curl -sk https://127.0.0.1/ -o /dev/null; then
   dotnet build -nologo -v q stubs/server/Server.csproj -o run/server >/dev/null
-  mkdir -p run/downloads
   nohup dotnet run/server/Server.dll --cert "$SSL/server.pem" --key "$SSL/server.key" --dir "$ROOT/run/downloads" >run/server.log 2>&1 &
   echo $! > run/server.pid
   for i in $(seq 1 30); do curl -sk https://127.0.0.1/ -o /dev/null && break; sleep 1; done
