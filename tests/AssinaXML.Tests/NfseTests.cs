@@ -165,7 +165,7 @@ namespace AssinaXML.Tests
         [Fact]
         public void GodownloadBaixaAAtualizacao()
         {
-            string servida = Path.Combine(PastaDownloads(), "a.zip");
+            string servida = Path.Combine(Directory.CreateDirectory(PastaDownloads()).FullName, "a.zip");
             byte[] conteudo = new byte[200000];
             new Random().NextBytes(conteudo);
             File.WriteAllBytes(servida, conteudo);
