@@ -15,11 +15,11 @@ namespace ExemploDarumaFramework_SAT_CSharp
         private System.ComponentModel.IContainer components = null;
 
         private System.Windows.Forms.Label lblCPF;
-        private System.Windows.Forms.TextBox txtCPF;
+        protected System.Windows.Forms.TextBox txtCPF;
         private System.Windows.Forms.Label lblNome;
-        private System.Windows.Forms.TextBox txtNome;
+        protected System.Windows.Forms.TextBox txtNome;
         private System.Windows.Forms.Label lblEndereco;
-        private System.Windows.Forms.TextBox txtEndereco;
+        protected System.Windows.Forms.TextBox txtEndereco;
         private System.Windows.Forms.Button btnEnviar;
         private System.Windows.Forms.Button btnFechar;
 
@@ -122,8 +122,17 @@ namespace ExemploDarumaFramework_SAT_CSharp
 
         private void btnEnviar_Click(object sender, EventArgs e)
         {
-            int iRetorno = Declaracoes.aCFAbrir_SAT_Daruma(txtCPF.Text, txtNome.Text, txtEndereco.Text);
+            int iRetorno = Chamar();
             MessageBox.Show(Declaracoes.TrataRetorno(iRetorno), "Daruma DLL Framework");
+        }
+
+        /// <summary>
+        /// Makes the library call with the values of the boxes; the forms derived from this one
+        /// make their own call with the same values.
+        /// </summary>
+        protected virtual int Chamar()
+        {
+            return Declaracoes.aCFAbrir_SAT_Daruma(txtCPF.Text, txtNome.Text, txtEndereco.Text);
         }
 
         private void btnFechar_Click(object sender, EventArgs e)

@@ -15,9 +15,9 @@ namespace ExemploDarumaFramework_SAT_CSharp
         private System.ComponentModel.IContainer components = null;
 
         private System.Windows.Forms.Label lblFormaPgto;
-        private System.Windows.Forms.TextBox txtFormaPgto;
+        protected System.Windows.Forms.TextBox txtFormaPgto;
         private System.Windows.Forms.Label lblValor;
-        private System.Windows.Forms.TextBox txtValor;
+        protected System.Windows.Forms.TextBox txtValor;
         private System.Windows.Forms.Button btnEnviar;
         private System.Windows.Forms.Button btnFechar;
 
@@ -105,8 +105,17 @@ namespace ExemploDarumaFramework_SAT_CSharp
 
         private void btnEnviar_Click(object sender, EventArgs e)
         {
-            int iRetorno = Declaracoes.aCFEfetuarPagamento_SAT_Daruma(txtFormaPgto.Text, txtValor.Text);
+            int iRetorno = Chamar();
             MessageBox.Show(Declaracoes.TrataRetorno(iRetorno), "Daruma DLL Framework");
+        }
+
+        /// <summary>
+        /// Makes the library call with the values of the boxes; the forms derived from this one
+        /// make their own call with the same values.
+        /// </summary>
+        protected virtual int Chamar()
+        {
+            return Declaracoes.aCFEfetuarPagamento_SAT_Daruma(txtFormaPgto.Text, txtValor.Text);
         }
 
         private void btnFechar_Click(object sender, EventArgs e)

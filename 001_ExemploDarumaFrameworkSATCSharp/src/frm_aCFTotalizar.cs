@@ -15,9 +15,9 @@ namespace ExemploDarumaFramework_SAT_CSharp
         private System.ComponentModel.IContainer components = null;
 
         private System.Windows.Forms.Label lblTipoDescAcresc;
-        private System.Windows.Forms.TextBox txtTipoDescAcresc;
+        protected System.Windows.Forms.TextBox txtTipoDescAcresc;
         private System.Windows.Forms.Label lblValorDescAcresc;
-        private System.Windows.Forms.TextBox txtValorDescAcresc;
+        protected System.Windows.Forms.TextBox txtValorDescAcresc;
         private System.Windows.Forms.Button btnEnviar;
         private System.Windows.Forms.Button btnFechar;
 
@@ -105,8 +105,17 @@ namespace ExemploDarumaFramework_SAT_CSharp
 
         private void btnEnviar_Click(object sender, EventArgs e)
         {
-            int iRetorno = Declaracoes.aCFTotalizar_SAT_Daruma(txtTipoDescAcresc.Text, txtValorDescAcresc.Text);
+            int iRetorno = Chamar();
             MessageBox.Show(Declaracoes.TrataRetorno(iRetorno), "Daruma DLL Framework");
+        }
+
+        /// <summary>
+        /// Makes the library call with the values of the boxes; the forms derived from this one
+        /// make their own call with the same values.
+        /// </summary>
+        protected virtual int Chamar()
+        {
+            return Declaracoes.aCFTotalizar_SAT_Daruma(txtTipoDescAcresc.Text, txtValorDescAcresc.Text);
         }
 
         private void btnFechar_Click(object sender, EventArgs e)

@@ -15,21 +15,21 @@ namespace ExemploDarumaFramework_SAT_CSharp
         private System.ComponentModel.IContainer components = null;
 
         private System.Windows.Forms.Label lblAliquota;
-        private System.Windows.Forms.TextBox txtAliquota;
+        protected System.Windows.Forms.TextBox txtAliquota;
         private System.Windows.Forms.Label lblQuantidade;
-        private System.Windows.Forms.TextBox txtQuantidade;
+        protected System.Windows.Forms.TextBox txtQuantidade;
         private System.Windows.Forms.Label lblPrecoUnitario;
-        private System.Windows.Forms.TextBox txtPrecoUnitario;
+        protected System.Windows.Forms.TextBox txtPrecoUnitario;
         private System.Windows.Forms.Label lblTipoDescAcresc;
-        private System.Windows.Forms.TextBox txtTipoDescAcresc;
+        protected System.Windows.Forms.TextBox txtTipoDescAcresc;
         private System.Windows.Forms.Label lblValorDescAcresc;
-        private System.Windows.Forms.TextBox txtValorDescAcresc;
+        protected System.Windows.Forms.TextBox txtValorDescAcresc;
         private System.Windows.Forms.Label lblCodigoItem;
-        private System.Windows.Forms.TextBox txtCodigoItem;
+        protected System.Windows.Forms.TextBox txtCodigoItem;
         private System.Windows.Forms.Label lblUnidadeMedida;
-        private System.Windows.Forms.TextBox txtUnidadeMedida;
+        protected System.Windows.Forms.TextBox txtUnidadeMedida;
         private System.Windows.Forms.Label lblDescricaoItem;
-        private System.Windows.Forms.TextBox txtDescricaoItem;
+        protected System.Windows.Forms.TextBox txtDescricaoItem;
         private System.Windows.Forms.Button btnEnviar;
         private System.Windows.Forms.Button btnFechar;
 
@@ -207,8 +207,17 @@ namespace ExemploDarumaFramework_SAT_CSharp
 
         private void btnEnviar_Click(object sender, EventArgs e)
         {
-            int iRetorno = Declaracoes.aCFVender_SAT_Daruma(txtAliquota.Text, txtQuantidade.Text, txtPrecoUnitario.Text, txtTipoDescAcresc.Text, txtValorDescAcresc.Text, txtCodigoItem.Text, txtUnidadeMedida.Text, txtDescricaoItem.Text);
+            int iRetorno = Chamar();
             MessageBox.Show(Declaracoes.TrataRetorno(iRetorno), "Daruma DLL Framework");
+        }
+
+        /// <summary>
+        /// Makes the library call with the values of the boxes; the forms derived from this one
+        /// make their own call with the same values.
+        /// </summary>
+        protected virtual int Chamar()
+        {
+            return Declaracoes.aCFVender_SAT_Daruma(txtAliquota.Text, txtQuantidade.Text, txtPrecoUnitario.Text, txtTipoDescAcresc.Text, txtValorDescAcresc.Text, txtCodigoItem.Text, txtUnidadeMedida.Text, txtDescricaoItem.Text);
         }
 
         private void btnFechar_Click(object sender, EventArgs e)

@@ -15,7 +15,7 @@ namespace ExemploDarumaFramework_SAT_CSharp
         private System.ComponentModel.IContainer components = null;
 
         private System.Windows.Forms.Label lblIndice;
-        private System.Windows.Forms.TextBox txtIndice;
+        protected System.Windows.Forms.TextBox txtIndice;
         private System.Windows.Forms.Button btnEnviar;
         private System.Windows.Forms.Button btnFechar;
 
@@ -93,9 +93,18 @@ namespace ExemploDarumaFramework_SAT_CSharp
         private void btnEnviar_Click(object sender, EventArgs e)
         {
             StringBuilder strRetorno = new StringBuilder(256);
-            int iRetorno = Declaracoes.rConsultaStatusEspecifico_SAT_Daruma(txtIndice.Text, strRetorno);
+            int iRetorno = Chamar(strRetorno);
             MessageBox.Show(Declaracoes.TrataRetorno(iRetorno), "Daruma DLL Framework");
             MessageBox.Show(strRetorno.ToString(), "Daruma DLL Framework");
+        }
+
+        /// <summary>
+        /// Makes the library call with the values of the boxes; the forms derived from this one
+        /// make their own call with the same values.
+        /// </summary>
+        protected virtual int Chamar(StringBuilder strRetorno)
+        {
+            return Declaracoes.rConsultaStatusEspecifico_SAT_Daruma(txtIndice.Text, strRetorno);
         }
 
         private void btnFechar_Click(object sender, EventArgs e)

@@ -15,7 +15,7 @@ namespace ExemploDarumaFramework_SAT_CSharp
         private System.ComponentModel.IContainer components = null;
 
         private System.Windows.Forms.Label lblMensagem;
-        private System.Windows.Forms.TextBox txtMensagem;
+        protected System.Windows.Forms.TextBox txtMensagem;
         private System.Windows.Forms.Button btnEnviar;
         private System.Windows.Forms.Button btnFechar;
 
@@ -88,8 +88,17 @@ namespace ExemploDarumaFramework_SAT_CSharp
 
         private void btnEnviar_Click(object sender, EventArgs e)
         {
-            int iRetorno = Declaracoes.tCFEncerrar_SAT_Daruma(txtMensagem.Text);
+            int iRetorno = Chamar();
             MessageBox.Show(Declaracoes.TrataRetorno(iRetorno), "Daruma DLL Framework");
+        }
+
+        /// <summary>
+        /// Makes the library call with the values of the boxes; the forms derived from this one
+        /// make their own call with the same values.
+        /// </summary>
+        protected virtual int Chamar()
+        {
+            return Declaracoes.tCFEncerrar_SAT_Daruma(txtMensagem.Text);
         }
 
         private void btnFechar_Click(object sender, EventArgs e)

@@ -1,100 +1,22 @@
-using System;
-using System.ComponentModel;
-using System.Drawing;
-using System.Text;
-using System.Windows.Forms;
 using DarumaFramework_SAT;
 
 namespace ExemploDarumaFramework_SAT_CSharp
 {
     /// <summary>
     /// Form of the method tCFeEncerrar_SAT_Daruma: closes the paid CF-e with a message.
+    /// It has the boxes of frm_tCFEncerrar and makes its own call.
     /// </summary>
-    public class frm_tCFeEncerrar : Form
+    public class frm_tCFeEncerrar : frm_tCFEncerrar
     {
-        private System.ComponentModel.IContainer components = null;
-
-        private System.Windows.Forms.Label lblMensagem;
-        private System.Windows.Forms.TextBox txtMensagem;
-        private System.Windows.Forms.Button btnEnviar;
-        private System.Windows.Forms.Button btnFechar;
-
         public frm_tCFeEncerrar()
         {
-            InitializeComponent();
-        }
-
-        protected override void Dispose(bool disposing)
-        {
-            if (disposing && (components != null))
-            {
-                components.Dispose();
-            }
-            base.Dispose(disposing);
-        }
-
-        private void InitializeComponent()
-        {
-            this.lblMensagem = new System.Windows.Forms.Label();
-            this.txtMensagem = new System.Windows.Forms.TextBox();
-            this.btnEnviar = new System.Windows.Forms.Button();
-            this.btnFechar = new System.Windows.Forms.Button();
-            this.SuspendLayout();
-            // lblMensagem
-            this.lblMensagem.AutoSize = true;
-            this.lblMensagem.Location = new System.Drawing.Point(12, 15);
-            this.lblMensagem.Name = "lblMensagem";
-            this.lblMensagem.Text = "Mensagem:";
-            // txtMensagem
-            this.txtMensagem.Location = new System.Drawing.Point(130, 12);
-            this.txtMensagem.Name = "txtMensagem";
-            this.txtMensagem.Size = new System.Drawing.Size(238, 20);
-            this.txtMensagem.TabIndex = 0;
-            this.txtMensagem.Text = "Obrigado, volte sempre!";
-            // btnEnviar
-            this.btnEnviar.Location = new System.Drawing.Point(158, 48);
-            this.btnEnviar.Name = "btnEnviar";
-            this.btnEnviar.Size = new System.Drawing.Size(100, 28);
-            this.btnEnviar.TabIndex = 1;
-            this.btnEnviar.Text = "Enviar";
-            this.btnEnviar.UseVisualStyleBackColor = true;
-            this.btnEnviar.Click += new System.EventHandler(this.btnEnviar_Click);
-            // btnFechar
-            this.btnFechar.Location = new System.Drawing.Point(268, 48);
-            this.btnFechar.Name = "btnFechar";
-            this.btnFechar.Size = new System.Drawing.Size(100, 28);
-            this.btnFechar.TabIndex = 2;
-            this.btnFechar.Text = "Fechar";
-            this.btnFechar.UseVisualStyleBackColor = true;
-            this.btnFechar.Click += new System.EventHandler(this.btnFechar_Click);
-            // frm_tCFeEncerrar
-            this.AcceptButton = this.btnEnviar;
-            this.AutoScaleDimensions = new System.Drawing.SizeF(6F, 13F);
-            this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
-            this.CancelButton = this.btnFechar;
-            this.ClientSize = new System.Drawing.Size(380, 88);
-            this.Controls.Add(this.lblMensagem);
-            this.Controls.Add(this.txtMensagem);
-            this.Controls.Add(this.btnEnviar);
-            this.Controls.Add(this.btnFechar);
-            this.FormBorderStyle = System.Windows.Forms.FormBorderStyle.FixedSingle;
-            this.MaximizeBox = false;
             this.Name = "frm_tCFeEncerrar";
-            this.StartPosition = System.Windows.Forms.FormStartPosition.CenterScreen;
             this.Text = "Método tCFeEncerrar_SAT_Daruma";
-            this.ResumeLayout(false);
-            this.PerformLayout();
         }
 
-        private void btnEnviar_Click(object sender, EventArgs e)
+        protected override int Chamar()
         {
-            int iRetorno = Declaracoes.tCFeEncerrar_SAT_Daruma(txtMensagem.Text);
-            MessageBox.Show(Declaracoes.TrataRetorno(iRetorno), "Daruma DLL Framework");
-        }
-
-        private void btnFechar_Click(object sender, EventArgs e)
-        {
-            this.Close();
+            return Declaracoes.tCFeEncerrar_SAT_Daruma(txtMensagem.Text);
         }
     }
 }
