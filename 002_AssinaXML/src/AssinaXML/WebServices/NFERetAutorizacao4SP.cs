@@ -1,24 +1,10 @@
-using System.Web.Services;
-using System.Web.Services.Description;
-using System.Web.Services.Protocols;
-using System.Xml;
-using System.Xml.Serialization;
-
 namespace AssinaXML.NFERetAutorizacao4SP
 {
     /// <summary>
-    /// Client of the state tax service NFeRetAutorizacao4 as São Paulo serves it (document/literal, the request and the reply
-    /// carried as XML in nfeDadosMsg and nfeResultMsg).
+    /// Client of the state tax service NFeRetAutorizacao4 as São Paulo serves it: the same
+    /// calls as AssinaXML.NFeRetAutorizacao4.NFeRetAutorizacao4.
     /// </summary>
-    [WebServiceBinding(Name = "NFeRetAutorizacao4Soap12", Namespace = "http://www.portalfiscal.inf.br/nfe/wsdl/NFeRetAutorizacao4")]
-    public class NFeRetAutorizacao4 : SoapHttpClientProtocol
+    public class NFeRetAutorizacao4 : AssinaXML.NFeRetAutorizacao4.NFeRetAutorizacao4
     {
-        [SoapDocumentMethod("http://www.portalfiscal.inf.br/nfe/wsdl/NFeRetAutorizacao4/nfeRetAutorizacaoLote", Use = SoapBindingUse.Literal, ParameterStyle = SoapParameterStyle.Bare)]
-        [return: XmlElement("nfeResultMsg", Namespace = "http://www.portalfiscal.inf.br/nfe/wsdl/NFeRetAutorizacao4")]
-        public XmlNode nfeRetAutorizacaoLote([XmlElement(Namespace = "http://www.portalfiscal.inf.br/nfe/wsdl/NFeRetAutorizacao4")] XmlNode nfeDadosMsg)
-        {
-            object[] results = Invoke("nfeRetAutorizacaoLote", new object[] { nfeDadosMsg });
-            return (XmlNode)results[0];
-        }
     }
 }
