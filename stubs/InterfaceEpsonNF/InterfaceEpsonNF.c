@@ -1,11 +1,12 @@
 /* Stand-in for InterfaceEpsonNF.dll (Epson non-fiscal printer library): IniciaPorta accepts the
- * port names port_ok accepts (../comum/impressora.h), anything else fails with 0. While the port is open, what the printer would receive is
- * appended to epson_impressao.txt in the current working directory: FormataTX text after a
- * "[FMT letra=.. it=.. sub=.. exp=.. neg=..]" tag, AcionaGuilhotina as "[CORTE total]" (mode 1)
- * or "[CORTE parcial]" (mode 0), ConfiguraCodigoBarras as "[CODBARRAS altura=.. largura=.. pos=..
- * fonte=.. margem=..]", ImprimeCodigoQRCODE as "[QRCODE data]", each of these three on a line of
- * its own, and ComandoTX's tam raw bytes (NULs included) as the header's tokens ("[ESC m]" for a
- * cut, "[1B 70 00 32 C8]", ...). Every function returns 1 on success and 0 when the port is closed, an
+ * port names port_ok accepts (../comum/impressora.h), anything else fails with 0. While the port
+ * is open, what the printer would receive is appended to epson_impressao.txt in the current
+ * working directory: FormataTX text after a "[FMT letra=.. it=.. sub=.. exp=.. neg=..]" tag,
+ * AcionaGuilhotina as "[CORTE total]" (mode 1) or "[CORTE parcial]" (mode 0),
+ * ConfiguraCodigoBarras as "[CODBARRAS altura=.. largura=.. pos=.. fonte=.. margem=..]",
+ * ImprimeCodigoQRCODE as "[QRCODE data]", each of these three on a line of its own, and
+ * ComandoTX's tam raw bytes (NULs included) as the header's tokens ("[ESC m]" for a cut,
+ * "[1B 70 00 32 C8]", ...). Every function returns 1 on success and 0 when the port is closed, an
  * argument is invalid or the output file can't be written. */
 #include "../comum/impressora.h"
 
@@ -20,7 +21,7 @@ static FILE *out(void)
 
 int IniciaPorta(const char *porta)
 {
-    port_open = port_ok(porta) && strcasecmp(porta, "NAOEXISTE") != 0;
+    port_open = port_ok(porta);
     return port_open;
 }
 

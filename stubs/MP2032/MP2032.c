@@ -18,7 +18,7 @@ static FILE *out(void)
 
 int IniciaPorta(const char *porta)
 {
-    port_open = port_ok(porta) && strcasecmp(porta, "NAOEXISTE") != 0;
+    port_open = port_ok(porta);
     return port_open;
 }
 
