@@ -1,8 +1,9 @@
 #!/bin/bash
 # Installs and starts what AssinaXML and its tests need on this machine (idempotent):
 # Mono and Xvfb, MariaDB with the schema and the ODBC DSN JALLENIA, the time-zone alias, the
-# local CA and the server certificate for every https host the program names (pointed at
-# 127.0.0.1), the stand-in server, and the run folder the program works in.
+# font alias, the local CA and the server certificate for every https host the program names
+# (pointed at 127.0.0.1), the run folder the program works in, the stand-in server, the CUPS-PDF
+# print queues and the SMTP server.
 set -e
 ROOT="$(cd "$(dirname "$0")" && pwd)"
 RUN="${ASSINAXML_RUN:-$ROOT/run}"
@@ -88,7 +89,7 @@ if ! curl -sk https://127.0.0.1/ -o /dev/null; then
   for i in $(seq 1 30); do curl -sk https://127.0.0.1/ -o /dev/null && break; sleep 1; done
 fi
 
-# ---- impressao: CUPS-PDF print queues and the local SMTP server (begin) ----
+# CUPS-PDF print queues and the local SMTP server.
 # The Windows printers of AtualizarDB print through CUPS to printer-driver-cups-pdf: "PDF" is the
 # default queue ("Impressora Local Padrão"), "COZINHA" and "BAR" are the production printers
 # (PRINTERPRODUCAO / PRINTERPRODUCAO2) chosen by name. Each queue writes its PDFs, named
@@ -113,4 +114,3 @@ if ! (exec 3<>/dev/tcp/127.0.0.1/2525) 2>/dev/null; then
   nohup setsid /usr/bin/python3 -m aiosmtpd -n -l 127.0.0.1:2525 -c aiosmtpd.handlers.Mailbox "$MAILBOX" >/tmp/assinaxml-smtp.log 2>&1 &
   for i in $(seq 1 20); do (exec 3<>/dev/tcp/127.0.0.1/2525) 2>/dev/null && break; sleep 0.5; done
 fi
-# ---- impressao: CUPS-PDF print queues and the local SMTP server (end) ----
