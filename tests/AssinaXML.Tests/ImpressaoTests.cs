@@ -58,10 +58,10 @@ namespace AssinaXML.Tests
         {
             string chave = Nota(7000, "");
             Reg("PRINTER=Bematech", "GAVETA=1", "SENHAATUAL=42");
-            Assert.Empty(Abrir("VESPA=255", "GLOBALNAME=7000", "globaltoken=" + Token, "globaltokenid=000001"));
+            Assert.Empty(Abrir("VESPA=255", "GLOBALNAME=7000", "globaltoken=" + Token, "globaltokenid=000101"));
 
             string[] empresa = Empresa();
-            string payload = chave + "|2|2|1";
+            string payload = chave + "|2|2|101";
             string[] l = Linhas("c:\\dordavio smartoffice\\impressao\\000007000.txt");
             Assert.Equal(new[] { "50;7000", empresa[0], "CNPJ: " + empresa[1] + " IE:" + empresa[2] }, l.Take(3));
             Assert.Equal(new[]
@@ -90,7 +90,7 @@ namespace AssinaXML.Tests
 
         /// <summary>
         /// The QR payload: a contingency note adds the day, the total in dot notation and the
-        /// digest value in hex before the id (zeros removed from the id), and gets the second,
+        /// digest value in hex before the id (leading zeros removed), and gets the second,
         /// establishment copy; with no token nothing is printed and the status file says why.
         /// </summary>
         [Fact]
@@ -102,7 +102,7 @@ namespace AssinaXML.Tests
             File.Delete(arquivo);
             Abrir("VESPA=255", "GLOBALNAME=7001", "globaltoken=" + Token, "globaltokenid=000010");
             string hex = string.Concat(DigVal.Select(c => ((int)c).ToString("x")));
-            string payload = chave + "|2|2|" + DateTime.Now.ToString("dd") + "|25.50|" + hex + "|1";
+            string payload = chave + "|2|2|" + DateTime.Now.ToString("dd") + "|25.50|" + hex + "|10";
             string[] l = Linhas(arquivo);
             Assert.Equal(2, l.Count(x => x == "<qrcode>p=" + payload + "|" + Sha1(payload + Token) + "</qrcode>"));
             Assert.Equal(new[] { "              <b>Via Consumidor</b>", "           <b>Via Estabelecimento</b>" }, l.Where(x => x.Contains("<b>Via ")));
@@ -255,8 +255,7 @@ namespace AssinaXML.Tests
         /// <summary>
         /// The production ticket on the PRINTERPRODUCAO / PRINTERPRODUCAO2 queue, or on PRINTER
         /// with DIRECTPRINTER=255; "Desativado" prints nothing. A line over 48 characters is
-        /// printed in pieces of 48, each piece over 25 on two rows split at 24 with its last
-        /// character dropped.
+        /// printed in pieces of 48, each piece over 25 on two rows split at 24, all of it.
         /// </summary>
         [Fact]
         public void TicketDeProducao()
@@ -264,7 +263,7 @@ namespace AssinaXML.Tests
             string arquivo = "producao_7005.txt";
             string longa = "2 X PIZZA CALABRESA GRANDE COM BORDA RECHEADA DE CATUPIRY E OREGANO, SEM CEBOLA, BEM PASSADA E QUENTE!";
             File.WriteAllText(arquivo, longa + "\r\n");
-            string[] linhas = { "2 X PIZZA CALABRESA GRAN", "DE COM BORDA RECHEADA D", " CATUPIRY E OREGANO, SEM", " CEBOLA, BEM PASSADA E", "UENTE!" };
+            string[] linhas = { "2 X PIZZA CALABRESA GRAN", "DE COM BORDA RECHEADA DE", " CATUPIRY E OREGANO, SEM", " CEBOLA, BEM PASSADA E Q", "UENTE!" };
             Reg("PRINTERPRODUCAO=COZINHA", "PRINTERPRODUCAO2=BAR", "PRINTER=" + Local);
             string[] campos = { "TESTARIMPRESSORA=333", "GLOBALNAME=" + arquivo };
 

@@ -2925,9 +2925,8 @@ namespace AssinaXML
 							if (num4 > 25)
 							{
 								string s = text5.Substring(0, 24);
-								// Drops the last character of the piece. On a piece of exactly 24
-								// characters, the length becomes -1 and Substring throws.
-								string text6 = text5.Substring(24, text5.Length - 24 - 1);
+								// The second row holds the rest of the piece.
+								string text6 = text5.Substring(24, text5.Length - 24);
 								e.Graphics.DrawString(s, font, Brushes.Black, new RectangleF(0f, num2, 445f, 30f));
 								if (text2 == "1")
 								{
@@ -3450,9 +3449,9 @@ namespace AssinaXML
 			DateTime now = DateTime.Now;
 			string text3 = now.ToString("dd");
 			string text4 = Program.globaltokenid;
-			// Every zero is removed, not only leading ones: "000001" becomes "1" and "000010" also
-			// becomes "1". An id made only of zeros becomes empty and falls back to "1".
-			text4 = text4.Replace("0", "");
+			// Leading zeros are removed: "000001" becomes "1" and "000010" becomes "10". An id
+			// made only of zeros becomes empty and falls back to "1".
+			text4 = text4.TrimStart('0');
 			if (string.IsNullOrEmpty(text4))
 			{
 				text4 = "1";
