@@ -166,23 +166,33 @@ namespace AssinaXML.Tests
         public void GodownloadBaixaAAtualizacao()
         {
             string servida = Path.Combine(Directory.CreateDirectory(PastaDownloads()).FullName, "a.zip");
-            byte[] conteudo = new byte[200000];
+            byte[] conteudo = new byte[300000];
             new Random().NextBytes(conteudo);
             File.WriteAllBytes(servida, conteudo);
             // The code deletes "C:\Dordavio Smartoffice\atualizar.exe" and writes the lower-case
             // name, another file under Mono, so a copy left there would stop the move.
             string atualizar = Arquivo("C:\\dordavio smartoffice\\atualizar.exe");
             File.Delete(atualizar);
+            List<int> barra = new List<int>();
+            criada = form =>
+            {
+                ProgressBar progresso = (ProgressBar)form.GetType().GetField("progressBar1", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form);
+                progresso.Invalidated += delegate { barra.Add(progresso.Value); };
+            };
             try
             {
                 Assert.Empty(Abrir(DialogResult.OK, "godownload"));
             }
             finally
             {
+                criada = delegate { };
                 File.Delete(servida);
             }
             Assert.Equal(conteudo, File.ReadAllBytes(atualizar));
             Assert.False(File.Exists(Arquivo("C:\\Dordavio Smartoffice\\a.zip")));
+            // The bar fills as the file arrives (the server sends its length), not only at the end.
+            Assert.Contains(barra, v => v > 0 && v < 100);
+            Assert.Equal(100, barra.Last());
         }
 
         [Fact]
@@ -196,6 +206,9 @@ namespace AssinaXML.Tests
         }
 
         // ---------- helpers ----------
+
+        /// <summary>Called by Abrir with the window it made, before it is shown.</summary>
+        static Action<Form> criada = delegate { };
 
         /// <summary>
         /// Sets the certificate registry values both NFS-e paths read, opens the window with the
@@ -214,6 +227,7 @@ namespace AssinaXML.Tests
                 k.Close();
             }
             Form form = Program.CriarJanela(new[] { janela }.Concat(Curitiba).Concat(campos).ToArray());
+            criada(form);
             List<string> textos = new List<string>();
             BindingFlags campo = BindingFlags.NonPublic | BindingFlags.Instance;
             DateTime limite = DateTime.Now.AddSeconds(30);
