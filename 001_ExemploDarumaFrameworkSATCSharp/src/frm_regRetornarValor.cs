@@ -87,12 +87,12 @@ namespace ExemploDarumaFramework_SAT_CSharp
         }
 
         /// <summary>
-        /// The library writes its answer into the 256-character buffer; the return code and the
+        /// The library writes its answer into the 1000-character buffer; the return code and the
         /// buffer are shown in two boxes, the buffer even when the code signals failure.
         /// </summary>
         private void btnEnviar_Click(object sender, EventArgs e)
         {
-            StringBuilder strValor = new StringBuilder(256);
+            StringBuilder strValor = new StringBuilder(1000);
             int iRetorno = Declaracoes.regRetornarValor_SAT_Daruma(txtChave.Text, strValor);
             MessageBox.Show(Declaracoes.TrataRetorno(iRetorno), "Daruma DLL Framework");
             MessageBox.Show(strValor.ToString(), "Daruma DLL Framework");

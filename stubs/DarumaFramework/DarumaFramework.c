@@ -30,6 +30,7 @@
 #define TAM_SAIDA 256     /* generic caller buffers: at most 255 chars + NUL */
 #define TAM_VERSAO 10
 #define TAM_STATUS 2000
+#define TAM_VALOR 1000    /* regRetornarValor's buffer: a setting of up to 999 chars + NUL */
 #define TAM_CAMINHO 700
 #define MAX_REG 64
 #define MAX_ITENS 500
@@ -551,7 +552,7 @@ int regRetornarValor_SAT_Daruma(const char *pszChave, char *pszValor)
     if (vazio(pszChave) || !pszValor) return RET_PARAM;
     v = reg_ler(pszChave);
     if (!v) { pszValor[0] = '\0'; return RET_CHAVE; }
-    copiar(pszValor, TAM_SAIDA, v);
+    copiar(pszValor, TAM_VALOR, v);
     return RET_OK;
 }
 

@@ -126,6 +126,10 @@ namespace AssinaXML.Tests
                 Assert.Equal(Ok, Clicar(Menu(sat, "Usar valores default para teste"), DialogResult.Yes)[1]);
                 Assert.Equal(new[] { Ok, "11111111111111" }, Enviar(sat, "regRetornarValor"));
                 Assert.Equal(new[] { Ok, "12345678" }, Enviar(sat, "regRetornarValor", "txtChave=CONFIGURACAO\\codigoDeAtivacao"));
+                string signAC = "11111111111112222222222222211111111111111222222222222221111111111111122222222222222111111111111112222222222222211111111111111"
+                    + "2222222222222211111111111111222222222222221111111111111122222222222222111111111111112222222222222211111111111"
+                    + "11122222222222222111111111111112222222222222211111111111111222222222222221111111111111122222222222222111111111";
+                Assert.Equal(new[] { Ok, signAC }, Enviar(sat, "regRetornarValor", "txtChave=IDENTIFICACAO_CFE\\signAC"));
                 Assert.Equal(new[] { Ok }, Enviar(sat, "tCFeAssociarAssinatura"));
 
                 Assert.Equal("PORTA: USB VELOCIDADE: 115200\n", Novo("dual_impressao.txt", () => Assert.Equal(new[] { Ok }, Clicar(Menu(sat, "eBuscarPortaVelocidade_DUAL")))));
