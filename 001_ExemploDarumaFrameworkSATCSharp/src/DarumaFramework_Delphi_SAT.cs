@@ -666,10 +666,11 @@ namespace ExemploDarumaFramework_SAT_CSharp
                 iResposta = Declaracoes.regAlterarValor_SAT_Daruma("PROD\\indRegra", "A");
                 iResposta = Declaracoes.regAlterarValor_SAT_Daruma("PROD\\CFOP", "5102");
                 iResposta = Declaracoes.regAlterarValor_SAT_Daruma("IMPOSTO\\ICMS\\ICMS00\\Orig", "0");
-                // The cnpjEmit value is the same literal written to EMIT\CNPJ above. The whole
+                // The cnpjEmit value is the same literal written to EMIT\CNPJ above, and cnpjIdent
+                // the one written to IDENTIFICACAO_CFE\CNPJ. The whole
                 // argument is a plain concatenated fragment of three elements, with no enclosing
                 // root element.
-                iResposta = Declaracoes.tCFeAssociarAssinatura_SAT_Daruma("<cnpjEmit>11111111111111</cnpjEmit><cnpjIdent>11111111111111</cnpjIdent><signAC>" + strAssinaturaAC + "</signAC>");
+                iResposta = Declaracoes.tCFeAssociarAssinatura_SAT_Daruma("<cnpjEmit>11111111111111</cnpjEmit><cnpjIdent>22222222222222</cnpjIdent><signAC>" + strAssinaturaAC + "</signAC>");
                 MessageBox.Show(Declaracoes.TrataRetorno(iResposta), "Daruma DLL Framework");
             }
             else

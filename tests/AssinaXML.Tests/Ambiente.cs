@@ -68,6 +68,22 @@ namespace AssinaXML.Tests
         }
 
         /// <summary>
+        /// The lines (time, method, host and path, answer) that the stand-in server, started by
+        /// setup.sh with its log in run/server.log, wrote while acao ran.
+        /// </summary>
+        public static string[] Pedidos(Action acao)
+        {
+            string log = Path.Combine(Pasta, "..", "server.log");
+            long inicio = new FileInfo(log).Length;
+            acao();
+            using (FileStream arquivo = new FileStream(log, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
+            {
+                arquivo.Seek(inicio, SeekOrigin.Begin);
+                return new StreamReader(arquivo).ReadToEnd().Split(new[] { '\n' }, StringSplitOptions.RemoveEmptyEntries);
+            }
+        }
+
+        /// <summary>
         /// Shows the form modally as the start does, while a timer answers each message box
         /// with Enter and closes the form once fim says it is done (or after the time limit).
         /// </summary>

@@ -34,6 +34,9 @@ namespace AssinaXML.Tests
             Program.CNPJGLOBAL = "";
             Program.DEFAULTNEWPATH = "C:\\Repositorio NFE\\";
             Program.TEMCONEXAO = 0;
+            Program.MODOOBROVOOBLADOR = 0;
+            Program.UFGLOBALSTRING = "SP";
+            Program.DEFAULTDSN = "DSN=JALLENIA;";
         }
 
         static void Certificado(string pfx)
@@ -176,24 +179,38 @@ namespace AssinaXML.Tests
             return t.Contains("STATUS:") || t.Contains("VENCIDO") || t.Contains("NAO FOI POSSIVEL") || t.Contains("Exception");
         }
 
-        [Fact]
-        public void GoStatusShowsTheServiceStatusOfSpAndFlagsEmpresa()
+        [Theory]
+        [InlineData("35", "2", "https://homologacao.nfe.fazenda.sp.gov.br/ws/nfestatusservico4.asmx", "SP")]
+        // Pernambuco's NF-e (model 0) test service, not its production one.
+        [InlineData("26", "0", "https://nfehomolog.sefaz.pe.gov.br/nfe-service/services/NFeStatusServico4", "PE")]
+        public void GoStatusShowsTheServiceStatusOfTheStateAndFlagsEmpresa(string uf, string modo, string url, string sigla)
         {
             List<string> caixas = null;
-            string g7 = EmpresaG7(() => { caixas = Abrir(Pfx, StatusTerminou, "GoStatus", "UFGLOBAL=35", "AMBIENTENFE=2", "MODONFE=2"); return null; });
+            string g7 = EmpresaG7(() => { caixas = Abrir(Pfx, StatusTerminou, "GoStatus", "UFGLOBAL=" + uf, "AMBIENTENFE=2", "MODONFE=" + modo); return null; });
             Assert.Empty(caixas);
-            Assert.Contains("https://homologacao.nfe.fazenda.sp.gov.br/ws/nfestatusservico4.asmx", Texto);
-            Assert.EndsWith("STATUS:Serviço em Operacao no estado SP", Texto);
+            Assert.Contains("\r\n" + url, Texto);
+            Assert.EndsWith("STATUS:Serviço em Operacao no estado " + sigla, Texto);
             Assert.Equal("1", g7);
         }
 
         [Theory]
-        [InlineData(-5, "CERTIFICADO VENCIDO", "0")]
-        [InlineData(5, "STATUS:Serviço em Operacao no estado SP CERTIFICADO VAI VENCER EM BREVE! ATENCAO !!!!!", "1")]
-        public void GoStatusRefusesAnExpiredCertificateAndWarnsWithinTenDays(int dias, string fim, string g7Esperado)
+        [InlineData(-5, "CERTIFICADO VENCIDO", "0", "pt-BR")]
+        // The expiry date is read in the machine's culture, whatever its layout.
+        [InlineData(5, "STATUS:Serviço em Operacao no estado SP CERTIFICADO VAI VENCER EM BREVE! ATENCAO !!!!!", "1", "en-US")]
+        public void GoStatusRefusesAnExpiredCertificateAndWarnsWithinTenDays(int dias, string fim, string g7Esperado, string cultura)
         {
             string pfx = Ambiente.CriarPfx("status" + dias, dias);
-            string g7 = EmpresaG7(() => { Abrir(pfx, StatusTerminou, "GoStatus", "UFGLOBAL=35", "AMBIENTENFE=2", "MODONFE=2"); return null; });
+            System.Globalization.CultureInfo antes = System.Threading.Thread.CurrentThread.CurrentCulture;
+            System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo(cultura);
+            string g7;
+            try
+            {
+                g7 = EmpresaG7(() => { Abrir(pfx, StatusTerminou, "GoStatus", "UFGLOBAL=35", "AMBIENTENFE=2", "MODONFE=2"); return null; });
+            }
+            finally
+            {
+                System.Threading.Thread.CurrentThread.CurrentCulture = antes;
+            }
             Assert.EndsWith(fim, Texto);
             // The expired certificate replaces the whole text before the URL is chosen: no request.
             Assert.Equal(dias < 0, Texto == fim);
@@ -209,11 +226,18 @@ namespace AssinaXML.Tests
             XmlDocument ret = Autorizar(chave, "1", out nfe);
             Assert.Equal("100", ret.GetElementsByTagName("cStat")[1].InnerText);
             Nota("4110", chave, "");
-            List<string> caixas = Abrir(Pfx, f => false, "GoProtocolo", "UFGLOBAL=35", "AMBIENTENFE=2", "CHAVEDEACCESSO=" + chave);
+            List<string> caixas = null;
+            string[] pedidos = Ambiente.Pedidos(() => caixas = Abrir(Pfx, f => false, "GoProtocolo", "UFGLOBAL=35", "AMBIENTENFE=2", "CHAVEDEACCESSO=" + chave));
             Assert.Equal(2, caixas.Count);
             Assert.Contains("<chNFe>" + chave + "</chNFe>", caixas[0]);
             Assert.Equal("Protocolo recuperado, pode prosseguir para o cancelamento da nota!", caixas[1]);
             Assert.Equal(Tag(ret, "nProt"), Sql("SELECT nfe7protocolo FROM NF WHERE a1='4110'"));
+            Assert.Contains(" POST homologacao.nfe.fazenda.sp.gov.br/ws/nfeconsultaprotocolo4.asmx -> 200", Assert.Single(pedidos));
+
+            // The protocol cannot be stored: the database's error is shown.
+            caixas = Abrir(Pfx, f => false, "GoProtocolo", "UFGLOBAL=35", "AMBIENTENFE=2", "CHAVEDEACCESSO=" + chave, "DEFAULTDSN=DSN=NENHUM;");
+            Assert.Equal(3, caixas.Count);
+            Assert.StartsWith("Error:", caixas[1]);
         }
 
         [Fact]
@@ -245,35 +269,56 @@ namespace AssinaXML.Tests
             Assert.Equal(new[] { "Status:100", "Motivo:Autorizado o uso da NF-e" }, linhas.Skip(7));
         }
 
+        [Fact]
+        public void GoRetRecepcaoShowsTheStatusOfAReceiptThePeTestServiceDoesNotKnow()
+        {
+            List<string> caixas = null;
+            string[] pedidos = Ambiente.Pedidos(() => caixas = Abrir(Pfx, f => true, "GoRetRecepcao", "UFGLOBAL=26", "AMBIENTENFE=2", "MODONFE=0", "RECIBONUMERO=261000000000001"));
+            Assert.Empty(caixas);
+            Assert.Contains(" POST nfehomolog.sefaz.pe.gov.br/nfe-service/services/NFeRetAutorizacao4 -> 200", Assert.Single(pedidos));
+            string[] linhas = Texto.Split(new[] { "\r\n" }, StringSplitOptions.None);
+            Assert.Equal(new[] { "Chave de Acesso:", "Status:106", "Resposta:Rejeicao: Recibo nao encontrado", "UF:26" }, linhas.Take(4));
+            Assert.Equal(new[] { "Número do Protocolo:", "Status:", "Motivo:" }, linhas.Skip(6).Take(3));
+        }
+
         // ---------- GoCancelar (NF-e event) ----------
 
-        static List<string> Cancelar(string numero)
+        static List<string> Cancelar(string numero, string uf = "SP")
         {
             File.Delete(Status);
-            return Abrir(Pfx, f => false, "GoCancelar", "UFGLOBAL=35", "AMBIENTENFE=2", "MODONFE=2", "GLOBALNUMBERNF=" + numero, "CNPJGLOBAL=12.345.678/0001-90");
+            return Abrir(Pfx, f => false, "GoCancelar", "UFGLOBAL=35", "AMBIENTENFE=2", "MODONFE=2", "GLOBALNUMBERNF=" + numero, "CNPJGLOBAL=12.345.678/0001-90", "UFGLOBALSTRING=" + uf);
         }
 
-        static void Autorizado(string numero, string nfe)
+        /// <summary>Writes the authorised nfeProc of the note into the month's folder (meses from this month).</summary>
+        static void Autorizado(string numero, string nfe, int meses = 0)
         {
-            File.Delete(Repositorio(numero, "_cancelado.xml"));
-            File.WriteAllText(Repositorio(numero, "_autorizado.xml"), "<?xml version=\"1.0\" encoding=\"utf-8\"?><nfeProc xmlns=\"http://www.portalfiscal.inf.br/nfe\" versao=\"4.00\">" + nfe + "<protNFe versao=\"4.00\"><infProt /></protNFe></nfeProc>");
+            string arquivo = Repositorio(numero, "_autorizado.xml").Replace(DateTime.Now.ToString("MM-yyyy"), DateTime.Now.AddMonths(meses).ToString("MM-yyyy"));
+            File.Delete(Repositorio(numero, "_autorizado.xml"));
+            File.Delete(arquivo.Replace("_autorizado", "_cancelado"));
+            File.WriteAllText(arquivo, "<?xml version=\"1.0\" encoding=\"utf-8\"?><nfeProc xmlns=\"http://www.portalfiscal.inf.br/nfe\" versao=\"4.00\">" + nfe + "<protNFe versao=\"4.00\"><infProt /></protNFe></nfeProc>");
         }
 
-        [Fact]
-        public void GoCancelarCancelsAnAuthorisedNoteBySignedEvent()
+        [Theory]
+        [InlineData("4120", 0, "SP")]
+        // The authorised XML found in last month's folder; Ceará is on Brasília's time (-03:00).
+        [InlineData("4123", -1, "CE")]
+        public void GoCancelarCancelsAnAuthorisedNoteBySignedEvent(string numero, int meses, string uf)
         {
-            string chave = Chave("4120"), nfe;
+            string chave = Chave(numero), nfe;
             XmlDocument ret = Autorizar(chave, "1", out nfe);
-            Nota("4120", chave, Tag(ret, "nProt"));
-            Autorizado("4120", nfe);
-            List<string> caixas = Cancelar("4120");
+            Nota(numero, chave, Tag(ret, "nProt"));
+            Autorizado(numero, nfe, meses);
+            string logs = "c:\\Dordavio Smartoffice\\0logs.txt";
+            int inicio = File.ReadAllText(logs).Length;
+            List<string> caixas = Cancelar(numero, uf);
+            Assert.Contains("-03:00</dhEvento>", File.ReadAllText(logs).Substring(inicio));
             Assert.Equal(new[] { "Lote de Evento Processado 135 Evento registrado e vinculado a NF-e" }, caixas);
-            Assert.Equal("Cancelada", Sql("SELECT j8 FROM NF WHERE a1='4120'"));
-            Assert.Equal("128", Sql("SELECT nfe4 FROM NF WHERE a1='4120'"));
-            string protEvento = Sql("SELECT nfe7protocolo FROM NF WHERE a1='4120'");
+            Assert.Equal("Cancelada", Sql("SELECT j8 FROM NF WHERE a1=?", numero));
+            Assert.Equal("128", Sql("SELECT nfe4 FROM NF WHERE a1=?", numero));
+            string protEvento = Sql("SELECT nfe7protocolo FROM NF WHERE a1=?", numero);
             Assert.NotEqual(Tag(ret, "nProt"), protEvento);
             XmlDocument cancelado = new XmlDocument();
-            cancelado.Load(Repositorio("4120", "_cancelado.xml"));
+            cancelado.Load(Repositorio(numero, "_cancelado.xml").Replace(DateTime.Now.ToString("MM-yyyy"), DateTime.Now.AddMonths(meses).ToString("MM-yyyy")));
             Assert.Equal(chave, Tag(cancelado, "chNFe"));
             Assert.Equal(protEvento, Tag(cancelado, "nProt"));
             Assert.Equal(Tag(ret, "digVal"), Tag(cancelado, "digVal"));
@@ -306,6 +351,15 @@ namespace AssinaXML.Tests
             Assert.Empty(caixas);
             Assert.Equal("O arquivo referente a nota autorizada nao foi encontrado no repositorio! Caminho:C:\\Repositorio NFE\\Aceitas\\4122_autorizado.xml", File.ReadAllText(Status).Trim());
             Assert.Equal("Processada", Sql("SELECT j8 FROM NF WHERE a1='4122'"));
+
+            // The file is there but the note is not in NF: the read's error is written, nothing is
+            // sent and the window closes itself.
+            Sql("DELETE FROM NF WHERE a1='4124'");
+            Autorizado("4124", "<NFe><infNFe /></NFe>");
+            string[] pedidos = Ambiente.Pedidos(() => caixas = Cancelar("4124"));
+            Assert.Empty(caixas);
+            Assert.StartsWith("Error:", File.ReadAllText(Status));
+            Assert.Empty(pedidos);
         }
     }
 }

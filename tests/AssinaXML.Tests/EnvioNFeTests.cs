@@ -93,13 +93,14 @@ namespace AssinaXML.Tests
         /// <summary>
         /// Writes an NFe 4.00 numbered nNF, signed on infNFe, as "C:\Repositorio NFE\nNF_assinado.xml"
         /// (the name AtualizarDB copies to Aceitas); a new random cNF keeps the key new for the
-        /// server. Returns the file name and the access key.
+        /// server; the key holds "999" only when com999 asks for it. Returns the file name and the
+        /// access key.
         /// </summary>
-        string NotaAssinada(string nNF, out string chave, string alterar = null)
+        string NotaAssinada(string nNF, out string chave, string alterar = null, bool com999 = false)
         {
             do
             {
-                string cNF = new string(Enumerable.Range(0, 8).Select(i => (char)('1' + Sorteio.Next(8))).ToArray());
+                string cNF = (com999 ? "999" : "") + new string(Enumerable.Range(0, com999 ? 5 : 8).Select(i => (char)('1' + Sorteio.Next(8))).ToArray());
                 chave = "35" + DateTime.Now.ToString("yyMM") + "12345678000195" + "55" + "001" + nNF.PadLeft(9, '0') + "1" + cNF;
                 int soma = 0;
                 for (int i = chave.Length - 1, peso = 2; i >= 0; i--, peso = peso == 9 ? 2 : peso + 1)
@@ -108,7 +109,7 @@ namespace AssinaXML.Tests
                 }
                 chave += soma % 11 < 2 ? "0" : (11 - soma % 11).ToString();
             }
-            while (chave.Contains("999"));
+            while (chave.Contains("999") != com999);
             string xml = "<NFe xmlns=\"http://www.portalfiscal.inf.br/nfe\"><infNFe Id=\"NFe" + chave + "\" versao=\"4.00\"><ide><cUF>35</cUF><cNF>" + chave.Substring(35, 8)
                 + "</cNF><natOp>VENDA</natOp><mod>55</mod><serie>1</serie><nNF>" + nNF + "</nNF><dhEmi>" + DateTime.Now.ToString("yyyy-MM-ddTHH:mm:ss") + "-03:00</dhEmi><tpNF>1</tpNF><tpAmb>2</tpAmb></ide>"
                 + "<emit><CNPJ>12345678000195</CNPJ><xNome>EMPRESA TESTE</xNome></emit><total><ICMSTot><vNF>10.00</vNF></ICMSTot></total></infNFe></NFe>";
@@ -179,7 +180,8 @@ namespace AssinaXML.Tests
         public void Form1SendsTheNoteThenTheStartRecordsTheAuthorisationAndWritesTheNfeProc()
         {
             Inserir("4200", "Em Digitação", 3);
-            string arquivo = NotaAssinada("4200", out string chave);
+            // The digits 999 in the key are no service failure.
+            string arquivo = NotaAssinada("4200", out string chave, com999: true);
 
             int saida = Vigiar(new List<string>(), 60, () => Program.Main(new[] { "Form1", "FORCARNFE55=255", "ENVIARMODE=255", "GLOBALNAME=" + arquivo, "UFGLOBAL=35", "AMBIENTENFE=2", "MODONFE=3" }));
 
@@ -298,6 +300,13 @@ namespace AssinaXML.Tests
                 new[] { desconhecido["j8"], desconhecido["nfe4"], desconhecido["nfe5"], desconhecido["nfe6"], desconhecido["nfe7protocolo"] });
             Assert.Single(caixas);
             Assert.False(File.Exists(AutorizadoXml("4206")));
+
+            // A database that cannot be reached: the error is written and the window still ends.
+            File.Delete("c:\\dordavio smartoffice\\assinaxml.txt");
+            Form semBanco = Program.CriarJanela(new[] { "AtualizarDB", "GLOBALNAME=4206", "MODONFE=0", "DEFAULTDSN=DSN=NENHUM;" });
+            Vigiar(caixas, 40, () => { semBanco.ShowDialog(); return 0; });
+            Assert.True(semBanco.IsDisposed);
+            Assert.StartsWith("Error:", File.ReadAllText("c:\\dordavio smartoffice\\assinaxml.txt"));
         }
     }
 }

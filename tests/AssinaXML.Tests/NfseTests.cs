@@ -8,6 +8,7 @@ using System.Reflection;
 using System.Security.Cryptography.X509Certificates;
 using System.Security.Cryptography.Xml;
 using System.Text;
+using System.Text.RegularExpressions;
 using System.Threading;
 using System.Windows.Forms;
 using System.Xml;
@@ -37,8 +38,14 @@ namespace AssinaXML.Tests
         {
             string lote = Lote(6200, true, "<?xml version=\"1.0\"?>");
             Linha("6200", "Validada", "");
+            Form janela = null;
+            criada = f => janela = f;
             List<string> caixas = Abrir(DialogResult.Yes, "EnviarNFS", "GLOBALNAME=" + lote, "ONUMERODANOTA=6200", "HIDEMODE=255");
+            criada = delegate { };
             Assert.Empty(caixas);
+            // The window closes by its result, with the closing line written once.
+            Assert.False(janela.IsDisposed);
+            Assert.Single(Regex.Matches(janela.Controls["textBox1"].Text, "Fechando janela"));
             Dictionary<string, string> nfs = Ler("6200");
             Assert.Equal("Enviada", nfs["j8"]);
             Assert.Equal("Aguardando Prefeitura", nfs["nfe4"]);
@@ -75,13 +82,16 @@ namespace AssinaXML.Tests
             Assert.Contains("<Correcao>", nfs["xml"]);
 
             // The caller builds the envelope only over an exact <?xml version="1.0"?> declaration;
-            // any other makes the call fail before sending, which goes to ERRO_LOG.
+            // any other makes the call fail before sending, which goes to ERRO_LOG and, as a
+            // refusal, to the note.
             string log = Arquivo("C:\\\\DordaVio Smartoffice\\\\ERRO_LOG.txt");
             File.Delete(log);
             Linha("6203", "Validada", "");
             Abrir(DialogResult.Yes, "EnviarNFS", "GLOBALNAME=" + Lote(6203, true, "<?xml version=\"1.0\" encoding=\"utf-8\"?>"), "ONUMERODANOTA=6203", "HIDEMODE=255");
             Assert.StartsWith("ERRO AO USAR O WEBSERVICE NFS: ", File.ReadAllText(log));
-            Assert.Equal("Validada", Ler("6203")["j8"]);
+            nfs = Ler("6203");
+            Assert.Equal(new[] { "Processada", "Recusada" }, new[] { nfs["j8"], nfs["nfe4"] });
+            Assert.StartsWith("ERRO AO USAR O WEBSERVICE NFS: ", nfs["xml"]);
         }
 
         [Fact]
@@ -113,6 +123,11 @@ namespace AssinaXML.Tests
             Linha("6221", "Enviada", Desconhecido);
             Abrir(DialogResult.OK, "GoCancelar", "MODELONFS=255", "GLOBALNUMBERNF=6220");
             Abrir(DialogResult.OK, "GoCancelar", "MODELONFS=255", "GLOBALNUMBERNF=6221");
+            // No batch for the note: the read's error is written and nothing is sent.
+            Sql("DELETE FROM NFS WHERE a1=?", "6222");
+            File.Delete(Arquivo("c:\\dordavio smartoffice\\assinaxml.txt"));
+            Assert.Empty(Ambiente.Pedidos(() => Abrir(DialogResult.OK, "GoCancelar", "MODELONFS=255", "GLOBALNUMBERNF=6222")));
+            Assert.StartsWith("Error:", File.ReadAllText(Arquivo("c:\\dordavio smartoffice\\assinaxml.txt")));
 
             Dictionary<string, string> nfs = Ler("6220");
             Assert.Equal(new[] { "Cancelada", "101" }, new[] { nfs["j8"], nfs["nfe4"] });

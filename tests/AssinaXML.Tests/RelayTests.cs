@@ -3,6 +3,8 @@ using System.Data.Odbc;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Collections.Generic;
+using System.Threading;
 using System.Net;
 using System.Security.Cryptography.X509Certificates;
 using System.Text;
@@ -191,9 +193,8 @@ namespace AssinaXML.Tests
 
         /// <summary>
         /// Runs Form1 on the default NFC-e path with the program's own start in a child process,
-        /// as the user runs it, and returns its exit code: the send runs on a worker thread that
-        /// ends the run itself, and TCHAU calls Environment.Exit, which the test host would not
-        /// survive.
+        /// as the user runs it, and returns its exit code: TCHAU calls Environment.Exit, which
+        /// the test host would not survive.
         /// </summary>
         static int Form1(string nota, params string[] campos)
         {
@@ -268,6 +269,20 @@ namespace AssinaXML.Tests
             Assert.StartsWith("UPDATE LOGSERROS set ", sql);
             Assert.Contains("funcao='EMISSAO DE NOTA FISCAL NFCE'", sql);
             Assert.Contains("outros2='ERRO:297;Rejeicao: Assinatura difere do calculado'", sql);
+
+            // The send runs on a worker thread; the window's text, closing and disposal happen on
+            // the window's own thread.
+            Form janela = Program.CriarJanela(new[] { "Form1", "MODONFE=3", "ENVIARMODE=255", "UFGLOBAL=35", "AMBIENTENFE=2", "GLOBALNAME=" + nota });
+            List<int> threads = new List<int>();
+            EventHandler anotar = delegate { threads.Add(Thread.CurrentThread.ManagedThreadId); };
+            janela.Controls["textBox1"].TextChanged += anotar;
+            janela.FormClosing += delegate { anotar(null, null); };
+            janela.Disposed += anotar;
+            Ambiente.Mostrar(janela, () => false, 40);
+            Assert.True(janela.IsDisposed);
+            Assert.Contains("ERRO:297", File.ReadAllText(StatusForm1));
+            Assert.True(threads.Count > 2);
+            Assert.All(threads, t => Assert.Equal(Thread.CurrentThread.ManagedThreadId, t));
         }
 
         // ---------- AtualizarDB: poll through the relay ----------

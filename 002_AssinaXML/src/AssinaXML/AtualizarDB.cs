@@ -336,6 +336,8 @@ namespace AssinaXML
 						}
 						// Returns after the first note that got an answer, so in the poll-all mode
 						// at most one note with a receipt is processed per run.
+						odbcDataReader.Close();
+						odbcConnection.Close();
 						return;
 					}
 					// Reached only for notes without a receipt. The marker below is written again
@@ -360,8 +362,9 @@ namespace AssinaXML
 				odbcCommand.Dispose();
 				odbcConnection.Close();
 			}
-			catch (OleDbException ex)
+			catch (OdbcException ex)
 			{
+				odbcConnection.Close();
 				string text6 = "Error:" + ex.Errors[0].Message;
 				addlogs(text6);
 				StreamWriter streamWriter3 = new StreamWriter("c:\\dordavio smartoffice\\assinaxml.txt");
@@ -993,7 +996,7 @@ namespace AssinaXML
 				odbcCommand.Dispose();
 				odbcConnection.Close();
 			}
-			catch (OleDbException ex)
+			catch (OdbcException ex)
 			{
 				string text2 = "Error:" + ex.Errors[0].Message;
 				StreamWriter streamWriter2 = new StreamWriter("c:\\dordavio smartoffice\\assinaxml.txt");
@@ -1069,7 +1072,7 @@ namespace AssinaXML
 				odbcCommand.Dispose();
 				odbcConnection.Close();
 			}
-			catch (OleDbException ex)
+			catch (OdbcException ex)
 			{
 				string text2 = "Error:" + ex.Errors[0].Message;
 				StreamWriter streamWriter2 = new StreamWriter("c:\\dordavio smartoffice\\assinaxml.txt");
@@ -1139,7 +1142,7 @@ namespace AssinaXML
 				odbcCommand.Dispose();
 				odbcConnection.Close();
 			}
-			catch (OleDbException ex)
+			catch (OdbcException ex)
 			{
 				string text3 = "Error:" + ex.Errors[0].Message;
 				StreamWriter streamWriter2 = new StreamWriter("c:\\dordavio smartoffice\\assinaxml.txt");
@@ -1277,7 +1280,7 @@ namespace AssinaXML
 				odbcCommand.Dispose();
 				odbcConnection.Close();
 			}
-			catch (OleDbException ex)
+			catch (OdbcException ex)
 			{
 				string text13 = "Error:" + ex.Errors[0].Message;
 				StreamWriter streamWriter3 = new StreamWriter("c:\\dordavio smartoffice\\assinaxml.txt");
@@ -1389,7 +1392,7 @@ namespace AssinaXML
 				{
 					// The digest value is read as the first digVal after protNFe. If the XML has
 					// no protNFe, ReadToFollowing runs to the end and ReadElementContentAsString
-					// throws. Only OleDbException is caught below, so that error propagates.
+					// throws. Only OdbcException is caught below, so that error propagates.
 					using (XmlReader xmlReader = XmlReader.Create(new StringReader(xml)))
 					{
 						xmlReader.ReadToFollowing("protNFe");
@@ -1409,7 +1412,7 @@ namespace AssinaXML
 					}
 				}
 			}
-			catch (OleDbException ex)
+			catch (OdbcException ex)
 			{
 				string text6 = "Error:" + ex.Errors[0].Message;
 				StreamWriter streamWriter2 = new StreamWriter("c:\\dordavio smartoffice\\assinaxml.txt");
@@ -1486,14 +1489,16 @@ namespace AssinaXML
 					contingencia = odbcDataReader["Contingencia"].ToString();
 					DESMEMBRARPAGAMENTOS();
 				}
-				// Runs even when no row was found. An empty idhEmi then makes DateTime.Parse
-				// throw.
-				idhEmi = converterdata(idhEmi);
+				// Skipped when no row was found, as DateTime.Parse throws on an empty idhEmi.
+				if (!string.IsNullOrEmpty(idhEmi))
+				{
+					idhEmi = converterdata(idhEmi);
+				}
 				odbcDataReader.Close();
 				odbcCommand.Dispose();
 				odbcConnection.Close();
 			}
-			catch (OleDbException ex)
+			catch (OdbcException ex)
 			{
 				string text = "Error:" + ex.Errors[0].Message;
 				StreamWriter streamWriter2 = new StreamWriter("c:\\dordavio smartoffice\\assinaxml.txt");
@@ -1592,7 +1597,7 @@ namespace AssinaXML
 				odbcCommand.Dispose();
 				odbcConnection.Close();
 			}
-			catch (OleDbException ex)
+			catch (OdbcException ex)
 			{
 				string text3 = "Error:" + ex.Errors[0].Message;
 				StreamWriter streamWriter2 = new StreamWriter("c:\\dordavio smartoffice\\assinaxml.txt");
@@ -1928,7 +1933,7 @@ namespace AssinaXML
 				}
 				odbcConnection.Close();
 			}
-			catch (OleDbException ex)
+			catch (OdbcException ex)
 			{
 				MessageBox.Show("Error:" + ex.Errors[0].Message);
 			}
@@ -2100,7 +2105,7 @@ namespace AssinaXML
 				lasty += 15;
 				return lasty;
 			}
-			catch (OleDbException ex)
+			catch (OdbcException ex)
 			{
 				string text9 = "Error:" + ex.Errors[0].Message;
 				StreamWriter streamWriter2 = new StreamWriter("c:\\dordavio smartoffice\\assinaxml.txt");
@@ -2164,7 +2169,7 @@ namespace AssinaXML
 				odbcConnection.Close();
 				return result;
 			}
-			catch (OleDbException ex)
+			catch (OdbcException ex)
 			{
 				string text = "Error:" + ex.Errors[0].Message;
 				StreamWriter streamWriter2 = new StreamWriter("c:\\dordavio smartoffice\\assinaxml.txt");
@@ -2825,7 +2830,7 @@ namespace AssinaXML
 			// overridden to 0. It also sets the single-row mode for each line.
 			if (File.Exists(Program.GLOBALNAME))
 			{
-				string text3 = new StreamReader(Program.GLOBALNAME).ReadToEnd();
+				string text3 = File.ReadAllText(Program.GLOBALNAME);
 				if (text3.Contains("DANFE"))
 				{
 					text2 = "0";
@@ -2887,6 +2892,7 @@ namespace AssinaXML
 				{
 					Image image = Image.FromFile(LOGOTIPOPATH);
 					e.Graphics.DrawImage(image, 70, num2, 100, 100);
+					image.Dispose();
 					num2 = 100;
 				}
 				int num3 = 0;
@@ -3319,6 +3325,8 @@ namespace AssinaXML
 					streamWriter2.WriteLine(ex);
 					streamWriter2.Close();
 				}
+				mailMessage.Dispose();
+				smtpClient.Dispose();
 			}
 		}
 

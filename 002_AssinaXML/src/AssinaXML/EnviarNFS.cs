@@ -90,7 +90,6 @@ namespace AssinaXML
 		    {
 		        PostMessage((IntPtr)hwn, 6661, 0, 0);
 		    }        
-		    this.Dispose();
 		}
          public String FAZDATA(String DATAENVIO)
          {
@@ -155,6 +154,7 @@ namespace AssinaXML
 		    string cert2 = (string)chave.GetValue("CER2");
 		    string certpath = (string)chave.GetValue("CERPATH");
 		    string certpass = (string)chave.GetValue("CERPASS");
+		    chave.Close();
 		    X509Certificate2 x509soft = new X509Certificate2();
             // CER2 = "1" loads the certificate from a file using the stored path and password; any
             // other value, including a missing key, searches by name instead.
@@ -206,7 +206,7 @@ namespace AssinaXML
 		        StreamWriter newT = new StreamWriter("C:\\\\DordaVio Smartoffice\\\\ERRO_LOG.txt");
 				newT.WriteLine(falha);
 				newT.Close();  
-		        return;
+		        xmlretorno = falha;
 		    }
 						
 			DateTime dt = DateTime.Now;		           
@@ -268,12 +268,10 @@ namespace AssinaXML
 			} 
 			catch(OdbcException aE) 
 			{
+					myConn.Close();
 					MessageBox.Show("Error:" + aE.Errors[0].Message); 
 			}		
-		    // FINALIZARPROCESSO disposes the form before the log line and timer2 below run.
 		    FINALIZARPROCESSO();
-		    ADDLOG("Fechando janela em 2 segundos...");
-		    timer2.Enabled=true;
 		}		
 		 
 		/// <summary>

@@ -114,7 +114,7 @@ public class Form1 : Form
       posicao = DATAENVIO.IndexOf(":");
       string min = DATAENVIO.Substring(0, posicao);
       DATAENVIO = DATAENVIO.Substring(posicao + 1, DATAENVIO.Length - posicao - 1);
-      string seg = DATAENVIO;
+      string seg = DATAENVIO.Substring(0, 2);
       return dia + "/" + mes + "/" + ano + " " + hora + ":" + min + ":" + seg;
    }
    public void ENVIAAGORA()
@@ -267,6 +267,9 @@ public class Form1 : Form
          System.IO.StreamWriter arquivo4 = new System.IO.StreamWriter(@"c:\dordavio smartoffice\assinaxml.txt");
          arquivo4.WriteLine(errorMessages2);
          arquivo4.Close();
+         this.ADDLOG(errorMessages2);
+         this.timer2.Enabled = true;
+         return;
       }
       if (statusnota == "Em Digitação")
       {
@@ -302,7 +305,8 @@ public class Form1 : Form
    public void CUPOMFISCAL2019()
    {
       this.ADDLOG("Aguarde enviando nota, este procedimento pode levar até 30 segundos...");
-      System.Threading.Thread newThread = new System.Threading.Thread(() => this.CUPOMFISCAL2019b2());
+      // The send touches the window throughout, so the thread hands it to the window's thread.
+      System.Threading.Thread newThread = new System.Threading.Thread(() => this.Invoke(new Action(this.CUPOMFISCAL2019b2)));
       newThread.Start();
    }
 
@@ -677,6 +681,7 @@ public class Form1 : Form
          }
          catch (OdbcException e)
          {
+            conection2.Close();
             string errorMessages2 = "Error:" + e.Errors[0].Message;
             addlogs(errorMessages2);
             System.IO.StreamWriter arquivo4 = new System.IO.StreamWriter(@"c:\DordaVio Smartoffice\assinaxml.txt");
@@ -976,7 +981,7 @@ public class Form1 : Form
       addlogs("RECEBI DE RETORNO!2");
 
       string sefazwsdigest = retornoreceita;
-      if (sefazwsdigest.IndexOf("999") != -1 || sefazwsdigest.IndexOf("Paralisado") != -1 || sefazwsdigest.IndexOf("underlying connection was closed") != -1 || sefazwsdigest.IndexOf("ERRO AO USAR O WEBSERVICE") != -1 || sefazwsdigest.IndexOf("UndeclaredThrowableException") != -1 || sefazwsdigest.IndexOf("Unable to connect to the remote server") != -1)
+      if (sefazwsdigest.IndexOf("<cStat>999</cStat>") != -1 || sefazwsdigest.IndexOf("Paralisado") != -1 || sefazwsdigest.IndexOf("underlying connection was closed") != -1 || sefazwsdigest.IndexOf("ERRO AO USAR O WEBSERVICE") != -1 || sefazwsdigest.IndexOf("UndeclaredThrowableException") != -1 || sefazwsdigest.IndexOf("Unable to connect to the remote server") != -1)
       {
          addlogs("RECEBI DE RETORNO3!");
          Program.TEMCONEXAO = -1;
@@ -1091,6 +1096,7 @@ public class Form1 : Form
          }
          catch (OdbcException e)
          {
+            conection2.Close();
             string errorMessages2 = "Error:" + e.Errors[0].Message;
             addlogs(errorMessages2);
             System.IO.StreamWriter arquivo4 = new System.IO.StreamWriter(@"c:\DordaVio Smartoffice\assinaxml.txt");
@@ -1182,6 +1188,18 @@ public class Form1 : Form
          addlogs("SUCESSO");
          string sql = Program.DEFAULTDSN;
          string query = "UPDATE NF SET nfe1=?,nfe2=?,nfe3=?,j8='Enviada' WHERE a1=?";
+         if (Program.FORCARNFE55 == 255)
+         {
+            query += (" and TipoNFE=" + Program.MODONFE.ToString() + " ");
+         }
+         if (Program.TIPOTRATAMENTO == 0)
+         {
+            query += " and a3='Entrada'";
+         }
+         if (Program.TIPOTRATAMENTO == 1)
+         {
+            query += " and a3='Saida'";
+         }
 
          OdbcConnection conection3 = new OdbcConnection("" + sql);
          query = query.Replace("TipoNFE=2", "TipoNFE=0");
@@ -1200,6 +1218,7 @@ public class Form1 : Form
          }
          catch (OdbcException e)
          {
+            conection3.Close();
             string errorMessages2 = "Error:" + e.Errors[0].Message;
             addlogs(errorMessages2);
             System.IO.StreamWriter arquivo4 = new System.IO.StreamWriter(@"c:\DordaVio Smartoffice\assinaxml.txt");

@@ -91,6 +91,7 @@ namespace AssinaXML
             }
             catch (OdbcException ex)
             {
+                connection.Close();
                 string errorMessages = "Error:" +
                     ex.Errors[0].Message;
                 StreamWriter sr;
@@ -140,16 +141,19 @@ namespace AssinaXML
                 cmd.Dispose();
                 connection.Close();
             }
-            catch (OdbcException ex)
+            catch (Exception ex)
             {
+                connection.Close();
                 string errorMessages = "Error:" +
-                    ex.Errors[0].Message;
+                    ex.Message;
                 StreamWriter sr;
                 sr = new StreamWriter("c:\\dordavio smartoffice\\assinaxml.txt");
                 //escreve a linha
                 sr.WriteLine(errorMessages);
                 //Fecha o arquivo texto
                 sr.Close();
+                timer2.Enabled = true;
+                return;
             }
 
             RegistryKey PegaRegistro = Microsoft.Win32.Registry.CurrentUser.CreateSubKey("Software\\DordaVio\\DordaVio DoctorFood");
@@ -284,6 +288,7 @@ namespace AssinaXML
             }
             catch (OdbcException ex)
             {
+                connection.Close();
                 string errorMessages = "Error:" +
                     ex.Errors[0].Message;
                 StreamWriter sr;
@@ -427,16 +432,19 @@ namespace AssinaXML
                 cmd.Dispose();
                 connection.Close();
             }
-            catch (OdbcException ex)
+            catch (Exception ex)
             {
+                connection.Close();
                 string errorMessages = "Error:" +
-                    ex.Errors[0].Message;
+                    ex.Message;
                 StreamWriter sr;
                 sr = new StreamWriter("c:\\dordavio smartoffice\\assinaxml.txt");
                 //escreve a linha
                 sr.WriteLine(errorMessages);
                 //Fecha o arquivo texto
                 sr.Close();
+                timer2.Enabled = true;
+                return;
             }
             RegistryKey PegaRegistro = Microsoft.Win32.Registry.CurrentUser.CreateSubKey("Software\\DordaVio\\DordaVio DoctorFood");
             string cer1 = (string)PegaRegistro.GetValue("CER1");
@@ -504,7 +512,7 @@ namespace AssinaXML
                 retorno = retorno + "<dhEvento>" + wdatanota + "-03:00</dhEvento>";
 
 
-                    if (campoUF == "RO" || campoUF == "AM" || campoUF == "RR" || campoUF == "AP" || campoUF == "PA" || campoUF == "MA" || campoUF == "TO" || campoUF == "CE" || campoUF == "PI" || campoUF == "PE" || campoUF == "BA" || campoUF == "RN" || campoUF == "PB" || campoUF == "AL" || campoUF == "SE" || campoUF == "MT")
+                    if (campoUF == "RO" || campoUF == "AM" || campoUF == "RR" || campoUF == "MT")
                         retorno = retorno.Replace("-03:00", "-04:00");
 
                     if (campoUF == "AC")
@@ -865,7 +873,7 @@ namespace AssinaXML
                 this.label1.Text = "Nota cancelada!";
                 addlogs("nota cancelada");
 
-                string nfpatham = Program.DEFAULTNEWPATH + "Aceitas\\" + Program.DATAFOLDER + Program.GLOBALNUMBERNF + "_autorizado.xml";
+                string nfpatham = path2;
 
                 gerarxmlcancelamento(nfpatham, Program.AMBIENTENFE.ToString(), nfe4id, dhRegEvento, nprotocolo, "", st, erro, verAplic);
 
@@ -963,6 +971,7 @@ namespace AssinaXML
             }
             catch (OdbcException ex)
             {
+                connection.Close();
                 aa = "ERRO:" + ex.Errors[0].Message;
             }
             return aa;

@@ -66,8 +66,9 @@ namespace AssinaXML
                 cmd.Dispose();
                 cnado.Close();
             }
-            catch (System.Data.OleDb.OleDbException ex)
+            catch (System.Data.Odbc.OdbcException ex)
             {
+                cnado.Close();
                 MessageBox.Show("Error:" + ex.Errors[0].Message);
 
             }
@@ -223,7 +224,7 @@ namespace AssinaXML
 
                 if ((Program.MODONFE == 0) && (Program.UFGLOBAL == "26"))
                 {
-                    urlgo = "https://nfe.sefaz.pe.gov.br/nfe-service/services/NFeConsultaProtocolo4";
+                    urlgo = "https://nfehomolog.sefaz.pe.gov.br/nfe-service/services/NFeConsultaProtocolo4";
                 }
 
 
@@ -313,7 +314,6 @@ namespace AssinaXML
 
 
             }
-            urlgo = "https://nfe.sefaz.am.gov.br/services2/services/NfeConsulta4";
             // These ServicePointManager settings are process-wide and must be set before the
             // client opens its connection.
             ServicePointManager.Expect100Continue = true;

@@ -34,6 +34,7 @@ namespace AssinaXML
             String cert2 = (String)key.GetValue("CER2");
             String certpath = (String)key.GetValue("CERPATH");
             String certpass = (String)key.GetValue("CERPASS");
+            key.Close();
 
             if (Program.MODOOBROVOOBLADOR == 255)
             {
@@ -122,7 +123,7 @@ namespace AssinaXML
                 // that state.
                 if ((Program.MODONFE == 0) && (Program.UFGLOBAL == "26"))
                 {
-                    ws.Url = "https://nfe.sefaz.pe.gov.br/nfe-service/services/NFeRetAutorizacao4";
+                    ws.Url = "https://nfehomolog.sefaz.pe.gov.br/nfe-service/services/NFeRetAutorizacao4";
                 }
 
             }
@@ -222,26 +223,27 @@ namespace AssinaXML
                 nProt = dt.GetElementsByTagName("nProt");
 
                 // The response repeats cStat and xMotivo: index 0 is the batch-level status and
-                // index 1 is the invoice-level status inside the protocol, in document order. If
-                // any element is absent, the indexer returns null and the InnerText read throws.
+                // index 1 is the invoice-level status inside the protocol, in document order. An
+                // absent element (a batch still in process or rejected has no protocol) is shown
+                // empty.
                 String tresp;
-                tresp = "Chave de Acesso:" + chNFe[0].InnerText + "\r\n";
+                tresp = "Chave de Acesso:" + chNFe[0]?.InnerText + "\r\n";
 
-                tresp = tresp + "Status:" + cStat[0].InnerText + "\r\n";
+                tresp = tresp + "Status:" + cStat[0]?.InnerText + "\r\n";
 
-                tresp = tresp + "Resposta:" + xMotivo[0].InnerText + "\r\n";
+                tresp = tresp + "Resposta:" + xMotivo[0]?.InnerText + "\r\n";
 
-                tresp = tresp + "UF:" + cUF[0].InnerText + "\r\n";
+                tresp = tresp + "UF:" + cUF[0]?.InnerText + "\r\n";
 
-                tresp = tresp + "Data Recebimento:" + dhRecbto[0].InnerText + "\r\n";
+                tresp = tresp + "Data Recebimento:" + dhRecbto[0]?.InnerText + "\r\n";
 
-                tresp = tresp + "Digest Value NF-E processada:" + digVal[0].InnerText + "\r\n";
+                tresp = tresp + "Digest Value NF-E processada:" + digVal[0]?.InnerText + "\r\n";
 
-                tresp = tresp + "Número do Protocolo:" + nProt[0].InnerText + "\r\n";
+                tresp = tresp + "Número do Protocolo:" + nProt[0]?.InnerText + "\r\n";
 
-                tresp = tresp + "Status:" + cStat[1].InnerText + "\r\n";
+                tresp = tresp + "Status:" + cStat[1]?.InnerText + "\r\n";
 
-                tresp = tresp + "Motivo:" + xMotivo[1].InnerText + "\r\n";
+                tresp = tresp + "Motivo:" + xMotivo[1]?.InnerText + "\r\n";
 
                 textBox1.Text = tresp+"";
             

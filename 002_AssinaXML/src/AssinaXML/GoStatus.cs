@@ -76,6 +76,7 @@ namespace AssinaXML
 			}
 			catch(OdbcException e)
 			{
+				MyConnection.Close();
 				string message = "Error:" + e.Errors[0].Message;
 				StreamWriter stringtowrite = new StreamWriter("c:\\dordavio smartoffice\\assinaxml.txt");
 				stringtowrite.WriteLine(message);
@@ -96,6 +97,7 @@ namespace AssinaXML
             string flagcert2 = (string)myKey.GetValue("CER2");
             string certpath = (string)myKey.GetValue("CERPATH");
             string certpass = (string)myKey.GetValue("CERPASS");
+            myKey.Close();
             if (!File.Exists(certpath))
             {
                 MessageBox.Show("CERTIFICADO NAO ENCONTRADO  !" + certpath);
@@ -146,10 +148,9 @@ namespace AssinaXML
                 dt = DateTime.Parse(validade);
                 DateTime clocal1;
                 DateTime clocal2;
-                // GetExpirationDateString formats with the current culture. This exact pattern
-                // only matches when that culture writes day/month/year with 24-hour time; any
-                // other layout throws FormatException.
-                clocal1 = DateTime.ParseExact(validade, "dd/MM/yyyy HH:mm:ss", CultureInfo.InvariantCulture);
+                // GetExpirationDateString formats with the current culture, which Parse above
+                // reads back whatever its layout.
+                clocal1 = dt;
                 clocal2 = DateTime.Now;
                 DateTime cdata;
                 // Warning window of 10 days. With an expiry of 20/05 10:00, the warning applies
@@ -230,7 +231,7 @@ namespace AssinaXML
                 if (Program.UFGLOBAL == "26")
                     url = "https://nfce-homologacao.svrs.rs.gov.br/ws/NfeStatusServico/NfeStatusServico4.asmx";
                 if ((Program.MODONFE == 0) && (Program.UFGLOBAL == "26"))
-                    url = @"	https://nfe.sefaz.pe.gov.br/nfe-service/services/NFeStatusServico4";
+                    url = @"https://nfehomolog.sefaz.pe.gov.br/nfe-service/services/NFeStatusServico4";
                 if ((Program.MODONFE == 3) && (Program.UFGLOBAL == "41"))//NFCe++
                     url = "https://homologacao.nfce.sefa.pr.gov.br/nfce/NFeStatusServico4?wsdl";
                 if (Program.UFGLOBAL == "29")
@@ -271,7 +272,7 @@ namespace AssinaXML
                         url = @"https://nfce.svrs.rs.gov.br/ws/NfeStatusServico/NfeStatusServico4.asmx";
                 }
                 if ((Program.MODONFE == 0) && (Program.UFGLOBAL == "26"))
-                    url = @"	https://nfe.sefaz.pe.gov.br/nfe-service/services/NFeStatusServico4";
+                    url = @"https://nfe.sefaz.pe.gov.br/nfe-service/services/NFeStatusServico4";
                 if (Program.UFGLOBAL == "29")
                     url = "https://nfe.sefaz.ba.gov.br/webservices/NFeStatusServico4/NFeStatusServico4.asmx";
             }

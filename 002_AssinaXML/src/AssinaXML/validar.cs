@@ -80,6 +80,7 @@ namespace AssinaXML
             myReader.ValidationEventHandler +=
             new ValidationEventHandler(reader_ValidationEventHandler);
             while (myReader.Read()) ;
+            myReader.Close();
             GOADD("Fim de validação");
             Console.ReadLine();
             if (ERROS == 0)
@@ -108,6 +109,7 @@ namespace AssinaXML
             myReader.ValidationEventHandler +=
             new ValidationEventHandler(reader_ValidationEventHandler);
             while (myReader.Read()) ;
+            myReader.Close();
             Console.ReadLine();
             if (ERROS == 0)
             {
@@ -221,6 +223,7 @@ namespace AssinaXML
 
             string matriznf = (string)sk1391_queimados.GetValue("SVWEB");
             string caixadavenda = (string)sk1391_queimados.GetValue("CAIXAUSER");
+            sk1391_queimados.Close();
             string dadostecinicos = xmlcupom;
             // montar sql direto proibido, utilizar servidor
             string sql = "";
