@@ -309,7 +309,7 @@ namespace AssinaXML.Tests
             Nota(numero, chave, Tag(ret, "nProt"));
             Autorizado(numero, nfe, meses);
             string logs = "c:\\Dordavio Smartoffice\\0logs.txt";
-            int inicio = File.ReadAllText(logs).Length;
+            int inicio = File.Exists(logs) ? File.ReadAllText(logs).Length : 0;
             List<string> caixas = Cancelar(numero, uf);
             Assert.Contains("-03:00</dhEvento>", File.ReadAllText(logs).Substring(inicio));
             Assert.Equal(new[] { "Lote de Evento Processado 135 Evento registrado e vinculado a NF-e" }, caixas);
