@@ -150,9 +150,10 @@ namespace AssinaXML.Tests
             return doc.GetElementsByTagName(nome)[0].InnerText;
         }
 
-        static string Repositorio(string numero, string sufixo)
+        /// <summary>The note's file in the month's folder of Aceitas (meses from this month).</summary>
+        static string Repositorio(string numero, string sufixo, int meses = 0)
         {
-            return "C:\\Repositorio NFE\\Aceitas\\" + Program.DATAFOLDER + numero + sufixo;
+            return ("C:\\Repositorio NFE\\Aceitas\\" + Program.DATAFOLDER + numero + sufixo).Replace(DateTime.Now.ToString("MM-yyyy"), DateTime.Now.AddMonths(meses).ToString("MM-yyyy"));
         }
 
         // ---------- GoStatus ----------
@@ -292,10 +293,9 @@ namespace AssinaXML.Tests
         /// <summary>Writes the authorised nfeProc of the note into the month's folder (meses from this month).</summary>
         static void Autorizado(string numero, string nfe, int meses = 0)
         {
-            string arquivo = Repositorio(numero, "_autorizado.xml").Replace(DateTime.Now.ToString("MM-yyyy"), DateTime.Now.AddMonths(meses).ToString("MM-yyyy"));
             File.Delete(Repositorio(numero, "_autorizado.xml"));
-            File.Delete(arquivo.Replace("_autorizado", "_cancelado"));
-            File.WriteAllText(arquivo, "<?xml version=\"1.0\" encoding=\"utf-8\"?><nfeProc xmlns=\"http://www.portalfiscal.inf.br/nfe\" versao=\"4.00\">" + nfe + "<protNFe versao=\"4.00\"><infProt /></protNFe></nfeProc>");
+            File.Delete(Repositorio(numero, "_cancelado.xml", meses));
+            File.WriteAllText(Repositorio(numero, "_autorizado.xml", meses), "<?xml version=\"1.0\" encoding=\"utf-8\"?><nfeProc xmlns=\"http://www.portalfiscal.inf.br/nfe\" versao=\"4.00\">" + nfe + "<protNFe versao=\"4.00\"><infProt /></protNFe></nfeProc>");
         }
 
         [Theory]
@@ -318,7 +318,7 @@ namespace AssinaXML.Tests
             string protEvento = Sql("SELECT nfe7protocolo FROM NF WHERE a1=?", numero);
             Assert.NotEqual(Tag(ret, "nProt"), protEvento);
             XmlDocument cancelado = new XmlDocument();
-            cancelado.Load(Repositorio(numero, "_cancelado.xml").Replace(DateTime.Now.ToString("MM-yyyy"), DateTime.Now.AddMonths(meses).ToString("MM-yyyy")));
+            cancelado.Load(Repositorio(numero, "_cancelado.xml", meses));
             Assert.Equal(chave, Tag(cancelado, "chNFe"));
             Assert.Equal(protEvento, Tag(cancelado, "nProt"));
             Assert.Equal(Tag(ret, "digVal"), Tag(cancelado, "digVal"));
@@ -342,7 +342,7 @@ namespace AssinaXML.Tests
         {
             Nota("4122", Chave("4122"), "135260000000001");
             foreach (string s in new[] { Repositorio("4122", "_autorizado.xml"), "C:\\Repositorio NFE\\Aceitas\\4122_autorizado.xml",
-                Repositorio("4122", "_autorizado.xml").Replace(DateTime.Now.ToString("MM-yyyy"), DateTime.Now.AddMonths(-1).ToString("MM-yyyy")) })
+                Repositorio("4122", "_autorizado.xml", -1) })
             {
                 File.Delete(s);
             }
