@@ -38,7 +38,7 @@ if ! mysqladmin ping >/dev/null 2>&1; then
   for i in $(seq 1 60); do mysqladmin ping >/dev/null 2>&1 && break; sleep 1; done
 fi
 mysql -e "CREATE DATABASE IF NOT EXISTS jallenia; CREATE USER IF NOT EXISTS 'jallenia'@'localhost' IDENTIFIED BY 'jallenia'; GRANT ALL ON jallenia.* TO 'jallenia'@'localhost';"
-mysql jallenia < "$ROOT/002_AssinaXML/schemas/schema.sql"
+mysql jallenia < "$ROOT/schemas/schema.sql"
 DRIVER="$(find /usr/lib -name libmaodbc.so | head -1)"
 cat > /etc/odbcinst.ini <<INI
 [MariaDB]
@@ -57,7 +57,7 @@ INI
 # Certificates: a local CA trusted by Mono and a server certificate for every https host in
 # the sources (fixed IP addresses left out); each host points at this machine.
 mkdir -p "$SSL"
-HOSTS="$(grep -rhoE 'https://[A-Za-z][A-Za-z0-9.-]*' "$ROOT/002_AssinaXML/src" | sed 's#https://##' | sort -u)"
+HOSTS="$(grep -rhoE 'https://[A-Za-z][A-Za-z0-9.-]*' "$ROOT/src" | sed 's#https://##' | sort -u)"
 if [ ! -f "$SSL/ca.pem" ]; then
   openssl req -x509 -newkey rsa:2048 -nodes -days 3650 -subj "/CN=AssinaXML CA local" -keyout "$SSL/ca.key" -out "$SSL/ca.pem" 2>/dev/null
 fi
@@ -73,7 +73,7 @@ for h in $HOSTS; do grep -qE "^127\.0\.0\.1\s+$h\$" /etc/hosts || echo "127.0.0.
 
 # The run folder: the program's Windows paths are plain file names there.
 mkdir -p "$RUN/C:\\Dordavio Smartoffice\\DLL\\"
-cp "$ROOT/002_AssinaXML/schemas/PL_009g/nfe_v4.00.xsd" "$RUN/c:\\dordavio smartoffice\\PL_009g\\nfe_v4.00.xsd"
+cp "$ROOT/schemas/PL_009g/nfe_v4.00.xsd" "$RUN/c:\\dordavio smartoffice\\PL_009g\\nfe_v4.00.xsd"
 # The log is written as c:\Dordavio Smartoffice\0logs.txt and read back under another case.
 ln -sfn "c:\\Dordavio Smartoffice\\0logs.txt" "$RUN/C:\\Dordavio smartoffice\\0logs.txt"
 

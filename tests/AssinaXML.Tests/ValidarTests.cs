@@ -48,7 +48,7 @@ namespace AssinaXML.Tests
             string pasta = Ambiente.Pasta; // the run folder becomes the working folder
             if (!File.Exists(Esquema))
             {
-                File.Copy(Path.Combine(Repo(), "002_AssinaXML", "schemas", "PL_009g", "nfe_v4.00.xsd"), Esquema);
+                File.Copy(Path.Combine(Repo(), "schemas", "PL_009g", "nfe_v4.00.xsd"), Esquema);
             }
             // Validar leaves the note open, so each run gets a file of its own.
             string nota = Path.Combine("notas-validar", Guid.NewGuid().ToString("N") + ".xml");
