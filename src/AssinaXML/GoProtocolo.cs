@@ -151,7 +151,7 @@ namespace AssinaXML
             XmlDocument docX = new XmlDocument();
             docX.PreserveWhitespace = true;
             docX.LoadXml(xml);
-            XmlNode solicitacao = (XmlNode)docX.DocumentElement;
+            XmlNode solicitacao = docX.DocumentElement;
 
             // The endpoint depends on environment (tpAmb 2 homologation, 1 production) and the
             // state code. Later ifs overwrite earlier ones, so the model-3 and model-0 checks must

@@ -66,7 +66,7 @@ namespace AssinaXML
             XmlDocument docX = new XmlDocument();
             docX.PreserveWhitespace = true;
             docX.LoadXml(xml);
-            XmlNode solicitacao = (XmlNode)docX.DocumentElement;
+            XmlNode solicitacao = docX.DocumentElement;
 
             AssinaXML.RetRecepcao2.nfeCabecMsg ca = new AssinaXML.RetRecepcao2.nfeCabecMsg();
             AssinaXML.RetRecepcao2.NfeRetRecepcao2 ws = new AssinaXML.RetRecepcao2.NfeRetRecepcao2();
@@ -245,7 +245,7 @@ namespace AssinaXML
 
                 tresp = tresp + "Motivo:" + xMotivo[1]?.InnerText + "\r\n";
 
-                textBox1.Text = tresp+"";
+                textBox1.Text = tresp;
             
         }
 
