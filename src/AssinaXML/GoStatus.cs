@@ -198,7 +198,7 @@ namespace AssinaXML
             XmlDocument docx = new XmlDocument();
             docx.PreserveWhitespace = true;
             docx.LoadXml(xml);
-            XmlNode assinado = docx.DocumentElement;
+            XmlNode solicitacao = docx.DocumentElement;
             string url;
             url = "";
             // The checks are not exclusive, and a later match overwrites an earlier one. For state
@@ -294,7 +294,6 @@ namespace AssinaXML
             // process accepts a server certificate only when there are no policy errors.
             System.Net.ServicePointManager.ServerCertificateValidationCallback =
                     new RemoteCertificateValidationCallback(
-                        (RemoteCertificateValidationCallback)
                         delegate (object s, X509Certificate certificate, System.Security.Cryptography.X509Certificates.X509Chain chain, SslPolicyErrors sslPolicyErrors) { return sslPolicyErrors == SslPolicyErrors.None; });
 
             string xmlret = "";
@@ -308,7 +307,7 @@ namespace AssinaXML
             try
             {
                 // The unsigned root element is sent as the message body.
-                xmlret = consulta.nfeStatusServicoNF(assinado).OuterXml;
+                xmlret = consulta.nfeStatusServicoNF(solicitacao).OuterXml;
             }
             catch (System.Web.Services.Protocols.SoapException ex)
             {
@@ -433,9 +432,9 @@ namespace AssinaXML
                 // Adds the cedilla for display only; the raw reply text is not changed.
                 strretornoX1 = strretornoX1.Replace("Servico", "Serviço");
 
-                Font arialFont25 = new Font("Times New Roman", 16, FontStyle.Bold);
+                Font fonteStatus = new Font("Times New Roman", 16, FontStyle.Bold);
                 textBox1.ForeColor = Color.Aqua;
-                textBox1.Font = arialFont25;
+                textBox1.Font = fonteStatus;
 
                 textBox1.Text += "STATUS:" + strretornoX1 + " no estado " + strretornoX2;
                 // Relabel the close button once the status is confirmed. It still returns Cancel.
