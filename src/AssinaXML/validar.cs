@@ -32,7 +32,6 @@ namespace AssinaXML
             if (Program.VALIDARSAT == 255)
             {
 
-                string filename = Program.GLOBALNAME;
                 DialogResult = System.Windows.Forms.DialogResult.OK;
                 return;
             }
@@ -191,10 +190,10 @@ namespace AssinaXML
         public void GOLOGERROR(string xmlcupom, string outros2)
         {
             DateTime mydate = DateTime.Now;
-            string teste222 = mydate.ToString("yyyy-MM-dd HH:mm:ss").ToString();
-            RegistryKey sk1391_queimados = Registry.CurrentUser.CreateSubKey(@"Software\Microsoft");
-            string computador = (string)sk1391_queimados.GetValue("COMPUTERNAME"); // nome do computador
-            string uuid = (string)sk1391_queimados.GetValue("guiddavenda"); // uuid do computador
+            string datahoraprocessamento = mydate.ToString("yyyy-MM-dd HH:mm:ss").ToString();
+            RegistryKey chave = Registry.CurrentUser.CreateSubKey(@"Software\Microsoft");
+            string computador = (string)chave.GetValue("COMPUTERNAME"); // nome do computador
+            string uuid = (string)chave.GetValue("guiddavenda"); // uuid do computador
             string serie = "";
             string caminhotemp = "C:\\Dordavio smartoffice\\serie.txt";
             if (File.Exists(caminhotemp))
@@ -221,9 +220,9 @@ namespace AssinaXML
             outros2 = outros2.Replace("\\", "");
             outros2 = outros2.Replace("\0", "");
 
-            string matriznf = (string)sk1391_queimados.GetValue("SVWEB");
-            string caixadavenda = (string)sk1391_queimados.GetValue("CAIXAUSER");
-            sk1391_queimados.Close();
+            string matriznf = (string)chave.GetValue("SVWEB");
+            string caixadavenda = (string)chave.GetValue("CAIXAUSER");
+            chave.Close();
             string dadostecinicos = xmlcupom;
             // montar sql direto proibido, utilizar servidor
             string sql = "";
@@ -231,7 +230,7 @@ namespace AssinaXML
             // outros2 instead have quotes, backslashes and NULs stripped above, so every value
             // stays inside its single-quoted SQL literal.
             sql = string.Format("INSERT INTO LOGSERROS (matriz,canal,funcao,dadostecnicos,uuid,outros2,datahoraprocessamento,caixa,serienota,tipo,usuario)  VALUES('{0}','{1}','{2}','{3}','{4}','{5}','{6}','{7}','{8}','{9}','{10}')",
-                            ESCAPASQL(matriznf), canalofvendas, funcao, errotemp, ESCAPASQL(uuid), outros2, teste222, ESCAPASQL(computador), ESCAPASQL(serie), tipo, ESCAPASQL(caixadavenda));
+                            ESCAPASQL(matriznf), canalofvendas, funcao, errotemp, ESCAPASQL(uuid), outros2, datahoraprocessamento, ESCAPASQL(computador), ESCAPASQL(serie), tipo, ESCAPASQL(caixadavenda));
 
             // The log INSERT travels base64-encoded inside a second INSERT into SINCRONIZACAO, so
             // its quotes cannot break the outer statement; the server is expected to decode and
