@@ -15,7 +15,7 @@ using Xunit;
 namespace AssinaXML.Tests
 {
     /// <summary>
-    /// AtualizarDB's printing jobs (issue 7), started as Program starts them: the NFC-e receipt
+    /// AtualizarDB's printing, started as Program starts them: the NFC-e receipt
     /// as text and on the Windows printer (CUPS-PDF queue, drawer, e-mail), the printer test per
     /// brand and the printing of a tagged file or a production ticket. The printers are the
     /// device stand-ins (their output files in the run folder), the CUPS-PDF queues PDF (default),
@@ -51,7 +51,7 @@ namespace AssinaXML.Tests
             Directory.SetCurrentDirectory(Ambiente.Pasta);
         }
 
-        // ---------- 1. NFC-e receipt as text ----------
+        // ---------- NFC-e receipt as text ----------
 
         [Fact]
         public void ReciboNfceEmTexto()
@@ -140,7 +140,7 @@ namespace AssinaXML.Tests
             Assert.Contains("Incidentes (Lei Federal 12.741/2012)            ", l);
         }
 
-        // ---------- 2. NFC-e receipt on the Windows printer, drawer and e-mail ----------
+        // ---------- NFC-e receipt on the Windows printer, drawer and e-mail ----------
 
         [Fact]
         public void ReciboNaImpressoraLocalComGavetaEEmail()
@@ -170,7 +170,7 @@ namespace AssinaXML.Tests
             Assert.StartsWith("%PDF", File.ReadAllText("C:\\Repositorio NFE\\000007003.pdf"));
         }
 
-        // ---------- 3. printer test per brand ----------
+        // ---------- printer test per brand ----------
 
         [Fact]
         public void TesteDeImpressoraPorMarca()
@@ -212,7 +212,7 @@ namespace AssinaXML.Tests
             Assert.Equal("Este e um teste\nde impressao", Executar("pdftotext", pdf + " -").Trim());
         }
 
-        // ---------- 4. printing a file, production ticket ----------
+        // ---------- printing a file, production ticket ----------
 
         /// <summary>The tags of a receipt file turned into each printer's commands.</summary>
         [Fact]
