@@ -3,7 +3,7 @@ using System.Runtime.InteropServices;
 
 namespace Exemplo_MFE
 {
-    class Declaracao_Func_MEF
+    class Declaracao_Func_MFE
     {
         
         /// <summary>
