@@ -458,7 +458,7 @@ public class Form1 : Form
       request.AddParameter("digest", digestvalue);
       request.AddParameter("cnpj", Program.CNPJGLOBAL);
       request.AddParameter("nfnumber", numerodanota);
-      request.AddParameter("ambiente", Program.AMBIENTENFE.ToString() ?? "");
+      request.AddParameter("ambiente", Program.AMBIENTENFE.ToString());
       request.AddParameter("metodo", digestvalue);
       request.AddParameter("chavenfe", chaveacesso);
       request.AddParameter("protocolo", "");
@@ -471,7 +471,7 @@ public class Form1 : Form
       request.AddParameter("guiddavenda", filenamesvwebid);
       request.AddParameter("uf", estadoid);
       request.AddParameter("qrcode", qrcodestringassinada);
-      request.AddParameter("contingenciaassistida", contingenciaassistida.ToString() ?? "");
+      request.AddParameter("contingenciaassistida", contingenciaassistida.ToString());
       string responseencoded = System.Text.Encoding.UTF8.GetString(System.Text.Encoding.Default.GetBytes(mensagemcaixa));
 
       request.AddParameter("xml", responseencoded);
@@ -819,11 +819,11 @@ public class Form1 : Form
       string msg = "";
       msg += "<?xml version=\"1.0\" encoding=\"utf-8\"?>";
       msg = msg + "<enviNFe xmlns=\"http://www.portalfiscal.inf.br/nfe\" versao=\"" + text5 + "\">";
-      msg = msg + "<idLote>" + ((Int64)num).ToString("000000000000000") + "</idLote>";
+      msg = msg + "<idLote>" + num.ToString("000000000000000") + "</idLote>";
       msg += "<indSinc>1</indSinc>";
       msg += str;
       msg += "</enviNFe>";
-      string param1 = ((Int64)num).ToString("000000000000000");
+      string param1 = num.ToString("000000000000000");
       addlogs(msg);
       X509Certificate2 x509Certificate2;
       if (passv == "1")

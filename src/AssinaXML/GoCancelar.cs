@@ -108,12 +108,12 @@ namespace AssinaXML
             janela = (IntPtr)FindWindow("DoctorFood", null);
             if (janela != (IntPtr)0)
             {
-                PostMessage((IntPtr)janela, 661, 0, 0);
+                PostMessage(janela, 661, 0, 0);
             }
             janela = (IntPtr)FindWindow("DordavioFoodVendas", null);
             if (janela != (IntPtr)0)
             {
-                PostMessage((IntPtr)janela, 661, 0, 0);
+                PostMessage(janela, 661, 0, 0);
             }
             timer2.Enabled = false;
             this.Dispose();
@@ -989,7 +989,7 @@ namespace AssinaXML
             string nprotocolo = this.LOADSQL1ITEM("select nfe7protocolo from nf where a1=" + nfnumber);
             string nchavenfe = this.LOADSQL1ITEM("select nfe6 from nf where a1=" + nfnumber);
 
-            string ambiente = Program.AMBIENTENFE.ToString() ?? "";
+            string ambiente = Program.AMBIENTENFE.ToString();
             string metodo = "CANCELAR";
             string UFGLOBAL = Program.UFGLOBAL;
             ADDLOG("iniciando cancelamento nuvem... "+nfnumber);
