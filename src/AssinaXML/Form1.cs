@@ -801,29 +801,29 @@ public class Form1 : Form
       }
       XmlDocument xmlDoc25 = new XmlDocument();
       xmlDoc25.Load(Program.GLOBALNAME);
-      string text5 = "2.00";
-      text5 = "4.00";
-      int num = 1;
-      string text6 = newpath + "trynfelote2015.xml";
-      if (System.IO.File.Exists(text6))
+      string versao = "2.00";
+      versao = "4.00";
+      int lote = 1;
+      string arquivolote = newpath + "trynfelote2015.xml";
+      if (System.IO.File.Exists(arquivolote))
       {
-         System.IO.File.Delete(text6);
+         System.IO.File.Delete(arquivolote);
       }
-      num = 1;
+      lote = 1;
 
-      string outerXml2 = xmlDoc25.OuterXml;
-      int num2 = outerXml2.IndexOf("<NFe");
-      int num3 = outerXml2.Length - num2;
-      string str = outerXml2.Substring(num2, num3);
+      string xmlnota = xmlDoc25.OuterXml;
+      int inicioNFe = xmlnota.IndexOf("<NFe");
+      int tamanhoNFe = xmlnota.Length - inicioNFe;
+      string nfe = xmlnota.Substring(inicioNFe, tamanhoNFe);
 
       string msg = "";
       msg += "<?xml version=\"1.0\" encoding=\"utf-8\"?>";
-      msg = msg + "<enviNFe xmlns=\"http://www.portalfiscal.inf.br/nfe\" versao=\"" + text5 + "\">";
-      msg = msg + "<idLote>" + num.ToString("000000000000000") + "</idLote>";
+      msg = msg + "<enviNFe xmlns=\"http://www.portalfiscal.inf.br/nfe\" versao=\"" + versao + "\">";
+      msg = msg + "<idLote>" + lote.ToString("000000000000000") + "</idLote>";
       msg += "<indSinc>1</indSinc>";
-      msg += str;
+      msg += nfe;
       msg += "</enviNFe>";
-      string param1 = num.ToString("000000000000000");
+      string param1 = lote.ToString("000000000000000");
       addlogs(msg);
       X509Certificate2 x509Certificate2;
       if (passv == "1")
@@ -1020,8 +1020,8 @@ public class Form1 : Form
       addlogs("PASSO X2");
       XmlNodeList versionapp = doc444.GetElementsByTagName("verAplic");
       XmlNodeList uf = doc444.GetElementsByTagName("cUF");
-      XmlNodeList notanumero = doc444.GetElementsByTagName("dhRecbto");
-      XmlNodeList protocolo = doc444.GetElementsByTagName("nRec");
+      XmlNodeList dhrecebimento = doc444.GetElementsByTagName("dhRecbto");
+      XmlNodeList recibo = doc444.GetElementsByTagName("nRec");
       XmlNodeList statusx = doc444.GetElementsByTagName("cStat"); //consRetSitNFe/protNFe/infProt/cStat taginfProtStatus
       XmlNodeList motivo = doc444.GetElementsByTagName("xMotivo"); //consRetSitNFe/protNFe/infProt/xMotivo taginfProtMotivo
       addlogs("PASSO X3");
@@ -1060,10 +1060,10 @@ public class Form1 : Form
       if (retornoreceita.ToString().Contains("Autorizado"))
       {
          addlogs("SIM AUTORIZOU OBROVO");
-         XmlNodeList protocoloasddas = doc444.GetElementsByTagName("nProt");
+         XmlNodeList nprot = doc444.GetElementsByTagName("nProt");
 
-         string hoorareceita = notanumero[0].InnerText;
-         string protocolo22 = protocoloasddas[0].InnerText;
+         string hoorareceita = dhrecebimento[0].InnerText;
+         string protocolo22 = nprot[0].InnerText;
          string sql = Program.DEFAULTDSN;
          string query = "UPDATE NF SET nfe1=?,nfe2=?,nfe3=?,j8='Enviada' WHERE a1=?";
          if (Program.FORCARNFE55 == 255)
@@ -1153,8 +1153,8 @@ public class Form1 : Form
          errorreturned = errorreturned + "Status:" + statusx[0].InnerText + "\r\n";
          errorreturned = errorreturned + "Resposta:" + motivo[0].InnerText + "\r\n";
          errorreturned = errorreturned + "UF:" + uf[0].InnerText + "\r\n";
-         errorreturned = errorreturned + "Data Recebimento:" + notanumero[0].InnerText + "\r\n";
-         errorreturned = errorreturned + "Recibo Número:" + protocolo[0].InnerText + "\r\n";
+         errorreturned = errorreturned + "Data Recebimento:" + dhrecebimento[0].InnerText + "\r\n";
+         errorreturned = errorreturned + "Recibo Número:" + recibo[0].InnerText + "\r\n";
       }
       catch (Exception)
       {
@@ -1178,8 +1178,8 @@ public class Form1 : Form
       }
       addlogs("PASSOU");
       this.textBox1.Text = errorreturned;
-      string hora = notanumero[0].InnerText;
-      string nota = protocolo[0].InnerText;
+      string hora = dhrecebimento[0].InnerText;
+      string nota = recibo[0].InnerText;
       hora = hora.Replace("T", " ");
       hora = this.FAZDATA(hora);
       if (statusx[0].InnerText == "103")
