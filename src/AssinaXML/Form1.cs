@@ -647,7 +647,7 @@ public class Form1 : Form
          }
          ADDLOG("SUCESSO!");
          addlogs("SUCESSO");
-         string sql = Program.DEFAULTDSN;
+         string dsn = Program.DEFAULTDSN;
          string query = "UPDATE NF SET contingencia='0',nfe1=?,nfe2=?,nfe3=?,nfe4=?,nfe5=?,j8='Processada',nfe7protocolo=? WHERE a1=?";
          if (Program.FORCARNFE55 == 255)
          {
@@ -661,7 +661,7 @@ public class Form1 : Form
          {
             query += " and a3='Saida'";
          }
-         OdbcConnection conection2 = new OdbcConnection("" + sql);
+         OdbcConnection conection2 = new OdbcConnection("" + dsn);
          query = query.Replace("TipoNFE=2", "TipoNFE=0");
          try
          {
@@ -1064,7 +1064,7 @@ public class Form1 : Form
 
          string hoorareceita = dhrecebimento[0].InnerText;
          string protocolo22 = nprot[0].InnerText;
-         string sql = Program.DEFAULTDSN;
+         string dsn = Program.DEFAULTDSN;
          string query = "UPDATE NF SET nfe1=?,nfe2=?,nfe3=?,j8='Enviada' WHERE a1=?";
          if (Program.FORCARNFE55 == 255)
          {
@@ -1080,7 +1080,7 @@ public class Form1 : Form
          }
          query = query.Replace("TipoNFE=2", "TipoNFE=0");
 
-         OdbcConnection conection2 = new OdbcConnection("" + sql);
+         OdbcConnection conection2 = new OdbcConnection("" + dsn);
          try
          {
             conection2.Open();
@@ -1186,7 +1186,7 @@ public class Form1 : Form
       {
          this.ADDLOG("SUCESSO!");
          addlogs("SUCESSO");
-         string sql = Program.DEFAULTDSN;
+         string dsn = Program.DEFAULTDSN;
          string query = "UPDATE NF SET nfe1=?,nfe2=?,nfe3=?,j8='Enviada' WHERE a1=?";
          if (Program.FORCARNFE55 == 255)
          {
@@ -1201,7 +1201,7 @@ public class Form1 : Form
             query += " and a3='Saida'";
          }
 
-         OdbcConnection conection3 = new OdbcConnection("" + sql);
+         OdbcConnection conection3 = new OdbcConnection("" + dsn);
          query = query.Replace("TipoNFE=2", "TipoNFE=0");
          try
          {
