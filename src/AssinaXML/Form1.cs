@@ -141,8 +141,8 @@ public class Form1 : Form
          Program.QRCODEMODEPRINT = 255;
          Program.GLOBALNAME = this.NUMERONOTAOBROVO;
          Program.VESPA = 255;
-         AtualizarDB tDb4QrCodeAfter2013SX = new AtualizarDB();
-         tDb4QrCodeAfter2013SX.ShowDialog();
+         AtualizarDB impressao = new AtualizarDB();
+         impressao.ShowDialog();
          this.ADDLOG("Fechando janela, Imprimindo (OK)...");
       }
       this.timer2.Enabled = false;
@@ -158,8 +158,8 @@ public class Form1 : Form
          Program.QRCODEMODEPRINT = 255;
          Program.GLOBALNAME = this.NUMERONOTAOBROVO;
          Program.VESPA = 255;
-         AtualizarDB tDb4QrCodeAfter2013SX = new AtualizarDB();
-         tDb4QrCodeAfter2013SX.ShowDialog();
+         AtualizarDB impressao = new AtualizarDB();
+         impressao.ShowDialog();
       }
       this.timer2.Enabled = false;
       this.DialogResult = DialogResult.OK;
