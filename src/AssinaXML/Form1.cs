@@ -71,8 +71,7 @@ public class Form1 : Form
       {
          using (System.IO.StreamWriter file = System.IO.File.AppendText(@"c:\Dordavio Smartoffice\0logs.txt"))
          {
-            string logs = ole;
-            file.WriteLine(logs);
+            file.WriteLine(ole);
          }
       }
       catch (Exception)
@@ -763,8 +762,7 @@ public class Form1 : Form
       SQL2CORRIGIR = string.Format("UPDATE LOGSERROS set matriz='{0}',canal='{1}',funcao='{2}',dadostecnicos='{3}',outros2='{4}',datahoraprocessamento='{5}',caixa='{6}',serienota='{7}',tipo='{8}',usuario='{9}' where uuid='{10}'", matrizcampo, CADAPLICACAO, CADSISTEMA, CACAMPO, outros2, APUM, CAIXAUSER, serienota, NUMEROTABELA, caixacampo, UUIDSOFTWARE);
 
 
-      string textbasta = SQL2CORRIGIR;
-      var textencode = System.Convert.ToBase64String(System.Text.Encoding.UTF8.GetBytes(textbasta));
+      var textencode = System.Convert.ToBase64String(System.Text.Encoding.UTF8.GetBytes(SQL2CORRIGIR));
       string sqlinserir = string.Format("INSERT INTO SINCRONIZACAO (SQL,outrainfo) VALUES('{0}','{1}')", textencode, "");
       DOASYNCFILE(sqlinserir);
    }
