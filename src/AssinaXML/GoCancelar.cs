@@ -899,40 +899,40 @@ namespace AssinaXML
 
         public void gerarxmlcancelamento(string path, string tpAmb, string chNFe, string dhRecbto, string nProt, string digVal, string cStat, string xmotivo, string verAplic)
         {
-            string connectionstring = "";
+            string xmlnota = "";
             using (var sr = new StreamReader(path))
             {
-                connectionstring = sr.ReadToEnd();
+                xmlnota = sr.ReadToEnd();
             }
-            string connectionstring2 = connectionstring;
-            int start = connectionstring2.IndexOf("</DigestValue>");
+            string digest = xmlnota;
+            int start = digest.IndexOf("</DigestValue>");
             if (start != (-1))
             {
-                connectionstring2 = connectionstring2.Substring(0, start);
-                start = connectionstring2.IndexOf("<DigestValue>");
-                connectionstring2 = connectionstring2.Substring(start, connectionstring2.Length - start);
-                connectionstring2 = connectionstring2.Replace("<DigestValue>", "");
-                digVal = connectionstring2;
+                digest = digest.Substring(0, start);
+                start = digest.IndexOf("<DigestValue>");
+                digest = digest.Substring(start, digest.Length - start);
+                digest = digest.Replace("<DigestValue>", "");
+                digVal = digest;
             }
 
-            int start1 = connectionstring.IndexOf("</NFe>");
-            connectionstring = connectionstring.Substring(0, start1);
+            int start1 = xmlnota.IndexOf("</NFe>");
+            xmlnota = xmlnota.Substring(0, start1);
 
-            connectionstring = connectionstring + "</NFe>";
-            connectionstring = connectionstring + "<protNFe versao=\"4.00\"><infProt>";
+            xmlnota = xmlnota + "</NFe>";
+            xmlnota = xmlnota + "<protNFe versao=\"4.00\"><infProt>";
 
-            connectionstring = connectionstring + "<tpAmb>" + tpAmb + "</tpAmb>";
-            connectionstring = connectionstring + "<verAplic>" + verAplic + "</verAplic>";
-            connectionstring = connectionstring + "<chNFe>" + chNFe + "</chNFe>";
-           connectionstring = connectionstring + "<dhRecbto>" + dhRecbto + "</dhRecbto>";
-            connectionstring = connectionstring + "<nProt>" + nProt + "</nProt>";
-           connectionstring = connectionstring + "<digVal>"+digVal+"</digVal>";
-            connectionstring = connectionstring + "<cStat>" + cStat + "</cStat>";
-            connectionstring = connectionstring + "<xMotivo>" + xmotivo + "</xMotivo>";
+            xmlnota = xmlnota + "<tpAmb>" + tpAmb + "</tpAmb>";
+            xmlnota = xmlnota + "<verAplic>" + verAplic + "</verAplic>";
+            xmlnota = xmlnota + "<chNFe>" + chNFe + "</chNFe>";
+           xmlnota = xmlnota + "<dhRecbto>" + dhRecbto + "</dhRecbto>";
+            xmlnota = xmlnota + "<nProt>" + nProt + "</nProt>";
+           xmlnota = xmlnota + "<digVal>"+digVal+"</digVal>";
+            xmlnota = xmlnota + "<cStat>" + cStat + "</cStat>";
+            xmlnota = xmlnota + "<xMotivo>" + xmotivo + "</xMotivo>";
 
 
 
-            connectionstring = connectionstring + "</infProt></protNFe></nfeProc>";
+            xmlnota = xmlnota + "</infProt></protNFe></nfeProc>";
 
             path = path.Replace("_autorizado", "_cancelado");
             path = path.Replace("_AUTORIZADO", "_cancelado");
@@ -940,7 +940,7 @@ namespace AssinaXML
             StreamWriter sr2;
             sr2 = new StreamWriter(path);
             //escreve a linha
-            sr2.WriteLine(connectionstring);
+            sr2.WriteLine(xmlnota);
             //Fecha o arquivo texto
             sr2.Close();
         }
