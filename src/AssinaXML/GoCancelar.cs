@@ -873,9 +873,7 @@ namespace AssinaXML
                 this.label1.Text = "Nota cancelada!";
                 addlogs("nota cancelada");
 
-                string nfpatham = path2;
-
-                gerarxmlcancelamento(nfpatham, Program.AMBIENTENFE.ToString(), nfe4id, dhRegEvento, nprotocolo, "", st, erro, verAplic);
+                gerarxmlcancelamento(path2, Program.AMBIENTENFE.ToString(), nfe4id, dhRegEvento, nprotocolo, "", st, erro, verAplic);
 
                 addlogs("FIM DO CANCELAMENTO");
                 timer2.Enabled = true;
