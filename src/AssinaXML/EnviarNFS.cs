@@ -185,8 +185,7 @@ namespace AssinaXML
         	{
         	    webnfs = "https://isscuritiba.curitiba.pr.gov.br/Iss.NfseWebService/Nfsews.asmx";
 			}
-            var x509certificate2 = x509soft;
-            serv.ClientCertificates.Add(x509certificate2);
+            serv.ClientCertificates.Add(x509soft);
             string xmlretorno = "";
             int sVal = 0;
             // Curitiba gets 0 and any other municipality 255 as the last argument of the web
@@ -211,7 +210,7 @@ namespace AssinaXML
 						
 			DateTime dt = DateTime.Now;		           
 			string avlr_codigo = Program.ONUMERODANOTA;
-			string nfe6 = "Processada";
+			string situacao = "Processada";
 			string nfe2 = dt.ToString("dd/MM/yyyy HH:mm:ss");
 			string nfe4 = "Recusada";
 			string nfe3 = "Erro visualize XML para conferencia";
@@ -230,7 +229,7 @@ namespace AssinaXML
 				// Assumes the Protocolo element sits under the first RecepcionarLoteRpsResult
 				// element; if that element is absent the indexer yields null and this line throws.
 				nfe3 = retxml.GetElementsByTagName("RecepcionarLoteRpsResult")[0]["Protocolo"].InnerText; //protocolo
-				nfe6 = "Enviada";
+				situacao = "Enviada";
 			}
 			this.progressBar1.Increment(100);
 		    string DSN=Program.DEFAULTDSN;
@@ -258,7 +257,7 @@ namespace AssinaXML
 			    myCmd.Parameters.AddWithValue("nfe1", nfe1);
 			    myCmd.Parameters.AddWithValue("nfe2", nfe2);
 			    myCmd.Parameters.AddWithValue("xml", xml);
-			    myCmd.Parameters.AddWithValue("j8", nfe6);
+			    myCmd.Parameters.AddWithValue("j8", situacao);
 			    // A null invoice number is sent as DBNull, so "a1 = NULL" matches no row and
 			    // nothing is updated.
 			    myCmd.Parameters.AddWithValue("a1", (object)avlr_codigo ?? DBNull.Value);
