@@ -58,8 +58,7 @@ namespace AssinaXML
 			}
 			if (e.Error != null)
 			{
-				string arg = e.Error.Message.ToString();
-				MessageBox.Show("ERRO AO TENTAR BAIXAR A ATUALIZACAO:\r\n" + arg);
+				MessageBox.Show("ERRO AO TENTAR BAIXAR A ATUALIZACAO:\r\n" + e.Error.Message);
 				return;
 			}
 			FileInfo fileInfo = new FileInfo("C:\\Dordavio Smartoffice\\a.zip");
