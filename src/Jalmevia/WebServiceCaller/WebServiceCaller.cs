@@ -72,18 +72,17 @@ namespace Jalmevia.WebServiceCaller
         requestAvailability.Proxy = proxy;
       }
 
-      using (Stream stream = requestAvailability.GetRequestStream())
+      using (Stream requestStream = requestAvailability.GetRequestStream())
       {
-        stream.Write(bytes, 0, bytes.Length);
+        requestStream.Write(bytes, 0, bytes.Length);
 
         using (WebResponse response = requestAvailability.GetResponse())
         {
-          using (Stream stream2 = response.GetResponseStream())
+          using (Stream responseStream = response.GetResponseStream())
           {
-            using (StreamReader streamReader = new StreamReader(stream2))
+            using (StreamReader streamReader = new StreamReader(responseStream))
             {
-              string res = streamReader.ReadToEnd();
-              return res;
+              return streamReader.ReadToEnd();
             }
           }
         }
@@ -109,9 +108,9 @@ namespace Jalmevia.WebServiceCaller
     /// </summary>
     private static void p_Sign(X509Certificate2 certificate, XmlDocument document, XmlNode parent)
     {
-      foreach (XmlNode newChild in parent.ChildNodes)
+      foreach (XmlNode child in parent.ChildNodes)
       {
-        p_Sign(certificate, document, newChild);
+        p_Sign(certificate, document, child);
       }
       XmlElement xmlElement = null;
       foreach (XmlNode xmlNode in parent.ChildNodes)
