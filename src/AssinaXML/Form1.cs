@@ -71,8 +71,7 @@ public class Form1 : Form
       {
          using (System.IO.StreamWriter file = System.IO.File.AppendText(@"c:\Dordavio Smartoffice\0logs.txt"))
          {
-            string logs = ole;
-            file.WriteLine(logs);
+            file.WriteLine(ole);
          }
       }
       catch (Exception)
@@ -141,8 +140,8 @@ public class Form1 : Form
          Program.QRCODEMODEPRINT = 255;
          Program.GLOBALNAME = this.NUMERONOTAOBROVO;
          Program.VESPA = 255;
-         AtualizarDB tDb4QrCodeAfter2013SX = new AtualizarDB();
-         tDb4QrCodeAfter2013SX.ShowDialog();
+         AtualizarDB impressao = new AtualizarDB();
+         impressao.ShowDialog();
          this.ADDLOG("Fechando janela, Imprimindo (OK)...");
       }
       this.timer2.Enabled = false;
@@ -158,8 +157,8 @@ public class Form1 : Form
          Program.QRCODEMODEPRINT = 255;
          Program.GLOBALNAME = this.NUMERONOTAOBROVO;
          Program.VESPA = 255;
-         AtualizarDB tDb4QrCodeAfter2013SX = new AtualizarDB();
-         tDb4QrCodeAfter2013SX.ShowDialog();
+         AtualizarDB impressao = new AtualizarDB();
+         impressao.ShowDialog();
       }
       this.timer2.Enabled = false;
       this.DialogResult = DialogResult.OK;
@@ -458,7 +457,7 @@ public class Form1 : Form
       request.AddParameter("digest", digestvalue);
       request.AddParameter("cnpj", Program.CNPJGLOBAL);
       request.AddParameter("nfnumber", numerodanota);
-      request.AddParameter("ambiente", Program.AMBIENTENFE.ToString() ?? "");
+      request.AddParameter("ambiente", Program.AMBIENTENFE.ToString());
       request.AddParameter("metodo", digestvalue);
       request.AddParameter("chavenfe", chaveacesso);
       request.AddParameter("protocolo", "");
@@ -471,7 +470,7 @@ public class Form1 : Form
       request.AddParameter("guiddavenda", filenamesvwebid);
       request.AddParameter("uf", estadoid);
       request.AddParameter("qrcode", qrcodestringassinada);
-      request.AddParameter("contingenciaassistida", contingenciaassistida.ToString() ?? "");
+      request.AddParameter("contingenciaassistida", contingenciaassistida.ToString());
       string responseencoded = System.Text.Encoding.UTF8.GetString(System.Text.Encoding.Default.GetBytes(mensagemcaixa));
 
       request.AddParameter("xml", responseencoded);
@@ -647,7 +646,7 @@ public class Form1 : Form
          }
          ADDLOG("SUCESSO!");
          addlogs("SUCESSO");
-         string sql = Program.DEFAULTDSN;
+         string dsn = Program.DEFAULTDSN;
          string query = "UPDATE NF SET contingencia='0',nfe1=?,nfe2=?,nfe3=?,nfe4=?,nfe5=?,j8='Processada',nfe7protocolo=? WHERE a1=?";
          if (Program.FORCARNFE55 == 255)
          {
@@ -661,7 +660,7 @@ public class Form1 : Form
          {
             query += " and a3='Saida'";
          }
-         OdbcConnection conection2 = new OdbcConnection("" + sql);
+         OdbcConnection conection2 = new OdbcConnection("" + dsn);
          query = query.Replace("TipoNFE=2", "TipoNFE=0");
          try
          {
@@ -763,8 +762,7 @@ public class Form1 : Form
       SQL2CORRIGIR = string.Format("UPDATE LOGSERROS set matriz='{0}',canal='{1}',funcao='{2}',dadostecnicos='{3}',outros2='{4}',datahoraprocessamento='{5}',caixa='{6}',serienota='{7}',tipo='{8}',usuario='{9}' where uuid='{10}'", matrizcampo, CADAPLICACAO, CADSISTEMA, CACAMPO, outros2, APUM, CAIXAUSER, serienota, NUMEROTABELA, caixacampo, UUIDSOFTWARE);
 
 
-      string textbasta = SQL2CORRIGIR;
-      var textencode = System.Convert.ToBase64String(System.Text.Encoding.UTF8.GetBytes(textbasta));
+      var textencode = System.Convert.ToBase64String(System.Text.Encoding.UTF8.GetBytes(SQL2CORRIGIR));
       string sqlinserir = string.Format("INSERT INTO SINCRONIZACAO (SQL,outrainfo) VALUES('{0}','{1}')", textencode, "");
       DOASYNCFILE(sqlinserir);
    }
@@ -801,29 +799,29 @@ public class Form1 : Form
       }
       XmlDocument xmlDoc25 = new XmlDocument();
       xmlDoc25.Load(Program.GLOBALNAME);
-      string text5 = "2.00";
-      text5 = "4.00";
-      int num = 1;
-      string text6 = newpath + "trynfelote2015.xml";
-      if (System.IO.File.Exists(text6))
+      string versao = "2.00";
+      versao = "4.00";
+      int lote = 1;
+      string arquivolote = newpath + "trynfelote2015.xml";
+      if (System.IO.File.Exists(arquivolote))
       {
-         System.IO.File.Delete(text6);
+         System.IO.File.Delete(arquivolote);
       }
-      num = 1;
+      lote = 1;
 
-      string outerXml2 = xmlDoc25.OuterXml;
-      int num2 = outerXml2.IndexOf("<NFe");
-      int num3 = outerXml2.Length - num2;
-      string str = outerXml2.Substring(num2, num3);
+      string xmlnota = xmlDoc25.OuterXml;
+      int inicioNFe = xmlnota.IndexOf("<NFe");
+      int tamanhoNFe = xmlnota.Length - inicioNFe;
+      string nfe = xmlnota.Substring(inicioNFe, tamanhoNFe);
 
       string msg = "";
       msg += "<?xml version=\"1.0\" encoding=\"utf-8\"?>";
-      msg = msg + "<enviNFe xmlns=\"http://www.portalfiscal.inf.br/nfe\" versao=\"" + text5 + "\">";
-      msg = msg + "<idLote>" + ((Int64)num).ToString("000000000000000") + "</idLote>";
+      msg = msg + "<enviNFe xmlns=\"http://www.portalfiscal.inf.br/nfe\" versao=\"" + versao + "\">";
+      msg = msg + "<idLote>" + lote.ToString("000000000000000") + "</idLote>";
       msg += "<indSinc>1</indSinc>";
-      msg += str;
+      msg += nfe;
       msg += "</enviNFe>";
-      string param1 = ((Int64)num).ToString("000000000000000");
+      string param1 = lote.ToString("000000000000000");
       addlogs(msg);
       X509Certificate2 x509Certificate2;
       if (passv == "1")
@@ -1020,8 +1018,8 @@ public class Form1 : Form
       addlogs("PASSO X2");
       XmlNodeList versionapp = doc444.GetElementsByTagName("verAplic");
       XmlNodeList uf = doc444.GetElementsByTagName("cUF");
-      XmlNodeList notanumero = doc444.GetElementsByTagName("dhRecbto");
-      XmlNodeList protocolo = doc444.GetElementsByTagName("nRec");
+      XmlNodeList dhrecebimento = doc444.GetElementsByTagName("dhRecbto");
+      XmlNodeList recibo = doc444.GetElementsByTagName("nRec");
       XmlNodeList statusx = doc444.GetElementsByTagName("cStat"); //consRetSitNFe/protNFe/infProt/cStat taginfProtStatus
       XmlNodeList motivo = doc444.GetElementsByTagName("xMotivo"); //consRetSitNFe/protNFe/infProt/xMotivo taginfProtMotivo
       addlogs("PASSO X3");
@@ -1060,11 +1058,11 @@ public class Form1 : Form
       if (retornoreceita.ToString().Contains("Autorizado"))
       {
          addlogs("SIM AUTORIZOU OBROVO");
-         XmlNodeList protocoloasddas = doc444.GetElementsByTagName("nProt");
+         XmlNodeList nprot = doc444.GetElementsByTagName("nProt");
 
-         string hoorareceita = notanumero[0].InnerText;
-         string protocolo22 = protocoloasddas[0].InnerText;
-         string sql = Program.DEFAULTDSN;
+         string hoorareceita = dhrecebimento[0].InnerText;
+         string protocolo22 = nprot[0].InnerText;
+         string dsn = Program.DEFAULTDSN;
          string query = "UPDATE NF SET nfe1=?,nfe2=?,nfe3=?,j8='Enviada' WHERE a1=?";
          if (Program.FORCARNFE55 == 255)
          {
@@ -1080,7 +1078,7 @@ public class Form1 : Form
          }
          query = query.Replace("TipoNFE=2", "TipoNFE=0");
 
-         OdbcConnection conection2 = new OdbcConnection("" + sql);
+         OdbcConnection conection2 = new OdbcConnection("" + dsn);
          try
          {
             conection2.Open();
@@ -1153,8 +1151,8 @@ public class Form1 : Form
          errorreturned = errorreturned + "Status:" + statusx[0].InnerText + "\r\n";
          errorreturned = errorreturned + "Resposta:" + motivo[0].InnerText + "\r\n";
          errorreturned = errorreturned + "UF:" + uf[0].InnerText + "\r\n";
-         errorreturned = errorreturned + "Data Recebimento:" + notanumero[0].InnerText + "\r\n";
-         errorreturned = errorreturned + "Recibo Número:" + protocolo[0].InnerText + "\r\n";
+         errorreturned = errorreturned + "Data Recebimento:" + dhrecebimento[0].InnerText + "\r\n";
+         errorreturned = errorreturned + "Recibo Número:" + recibo[0].InnerText + "\r\n";
       }
       catch (Exception)
       {
@@ -1178,15 +1176,15 @@ public class Form1 : Form
       }
       addlogs("PASSOU");
       this.textBox1.Text = errorreturned;
-      string hora = notanumero[0].InnerText;
-      string nota = protocolo[0].InnerText;
+      string hora = dhrecebimento[0].InnerText;
+      string nota = recibo[0].InnerText;
       hora = hora.Replace("T", " ");
       hora = this.FAZDATA(hora);
       if (statusx[0].InnerText == "103")
       {
          this.ADDLOG("SUCESSO!");
          addlogs("SUCESSO");
-         string sql = Program.DEFAULTDSN;
+         string dsn = Program.DEFAULTDSN;
          string query = "UPDATE NF SET nfe1=?,nfe2=?,nfe3=?,j8='Enviada' WHERE a1=?";
          if (Program.FORCARNFE55 == 255)
          {
@@ -1201,7 +1199,7 @@ public class Form1 : Form
             query += " and a3='Saida'";
          }
 
-         OdbcConnection conection3 = new OdbcConnection("" + sql);
+         OdbcConnection conection3 = new OdbcConnection("" + dsn);
          query = query.Replace("TipoNFE=2", "TipoNFE=0");
          try
          {
