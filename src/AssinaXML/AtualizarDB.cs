@@ -180,44 +180,44 @@ namespace AssinaXML
 		public void GOICEMAN()
 		{
 			addlogs("GOICEMAN 2020");
-			string bk = Program.DEFAULTDSN;
-			string text = "";
+			string dsn = Program.DEFAULTDSN;
+			string sql = "";
 			// Selects the note named in Program.GLOBALNAME. With an empty name, it selects every
 			// note still marked 'Enviada' or with status 104. MODONFE 0 or 2 switches the type
 			// filter from 3 to 0 by text replacement, so the clause text must stay exactly
 			// "TipoNFE=3".
-			text = "SELECT * FROM NF where a1=? and TipoNFE=3";
+			sql = "SELECT * FROM NF where a1=? and TipoNFE=3";
 			if (Program.TIPOTRATAMENTO == 0)
 			{
-				text += " and a3='Entrada'";
+				sql += " and a3='Entrada'";
 			}
 			if (Program.TIPOTRATAMENTO == 1)
 			{
-				text += " and a3='Saida'";
+				sql += " and a3='Saida'";
 			}
 			if (Program.GLOBALNAME == "")
 			{
-				text = "SELECT * FROM NF where (j8='Enviada' OR nfe4='104') and TipoNFE=3";
+				sql = "SELECT * FROM NF where (j8='Enviada' OR nfe4='104') and TipoNFE=3";
 				if (Program.TIPOTRATAMENTO == 0)
 				{
-					text += " and a3='Entrada'";
+					sql += " and a3='Entrada'";
 				}
 				if (Program.TIPOTRATAMENTO == 1)
 				{
-					text += " and a3='Saida'";
+					sql += " and a3='Saida'";
 				}
 			}
 			if (Program.MODONFE == 2 || Program.MODONFE == 0)
 			{
-				text = text.Replace("TipoNFE=3", "TipoNFE=0");
+				sql = sql.Replace("TipoNFE=3", "TipoNFE=0");
 			}
-			addlogs(text);
-			OdbcConnection odbcConnection = new OdbcConnection(bk);
+			addlogs(sql);
+			OdbcConnection odbcConnection = new OdbcConnection(dsn);
 			try
 			{
 				odbcConnection.Open();
 				OdbcCommand odbcCommand = odbcConnection.CreateCommand();
-				odbcCommand.CommandText = text;
+				odbcCommand.CommandText = sql;
 				if (Program.GLOBALNAME != "")
 				{
 					// The parameter is added only when the query has a '?', meaning only when a
@@ -238,11 +238,11 @@ namespace AssinaXML
 					odbcCommand.Dispose();
 					odbcConnection.Close();
 					Program.TIPOTRATAMENTO = 0;
-					text = text.Replace("'Saida'", "'Entrada'");
-					addlogs(text);
+					sql = sql.Replace("'Saida'", "'Entrada'");
+					addlogs(sql);
 					odbcConnection.Open();
 					odbcCommand = odbcConnection.CreateCommand();
-					odbcCommand.CommandText = text;
+					odbcCommand.CommandText = sql;
 					if (Program.GLOBALNAME != "")
 					{
 						odbcCommand.Parameters.AddWithValue("a1", Program.GLOBALNAME ?? "");
@@ -251,53 +251,53 @@ namespace AssinaXML
 				}
 				while (odbcDataReader.Read())
 				{
-					string text2 = odbcDataReader.GetString(1);
-					string text3 = "";
+					string numeroNota = odbcDataReader.GetString(1);
+					string recibo = "";
 					// Column 141 of NF is read as the receipt number, so this depends on the
 					// table's column order from SELECT *.
 					if (!odbcDataReader.IsDBNull(141))
 					{
-						text3 = odbcDataReader.GetString(141).ToString();
+						recibo = odbcDataReader.GetString(141).ToString();
 					}
-					ADDLOG("Requisitando informação sobre nota [" + text2 + "] Recibo Número:[" + text3 + "]");
-					addlogs("Requisitando informação sobre nota [" + text2 + "] Recibo Número:[" + text3 + "]");
-					text3 = text3.Trim();
+					ADDLOG("Requisitando informação sobre nota [" + numeroNota + "] Recibo Número:[" + recibo + "]");
+					addlogs("Requisitando informação sobre nota [" + numeroNota + "] Recibo Número:[" + recibo + "]");
+					recibo = recibo.Trim();
 					// A note without a receipt is put back to 'Enviada' with a marker in xml, so
 					// the next poll picks it up again.
-					if (string.IsNullOrEmpty(text3))
+					if (string.IsNullOrEmpty(recibo))
 					{
-						ADDLOG("NOTA [" + text2 + "] SEM RECIBO!!");
-						addlogs("NOTA [" + text2 + "] SEM RECIBO!!");
-						string b = "UPDATE NF SET a25='0',j8='Enviada',xml='NOTA SEM RECIBO' where a1=?";
+						ADDLOG("NOTA [" + numeroNota + "] SEM RECIBO!!");
+						addlogs("NOTA [" + numeroNota + "] SEM RECIBO!!");
+						string sqlSemRecibo = "UPDATE NF SET a25='0',j8='Enviada',xml='NOTA SEM RECIBO' where a1=?";
 						if (Program.TIPOTRATAMENTO == 0)
 						{
-							b += " and a3='Entrada'";
+							sqlSemRecibo += " and a3='Entrada'";
 						}
 						if (Program.TIPOTRATAMENTO == 1)
 						{
-							b += " and a3='Saida'";
+							sqlSemRecibo += " and a3='Saida'";
 						}
-						b = b.Replace("TipoNFE=2", "TipoNFE=0");
-						UPDATEXMLSYNC(b, text2);
+						sqlSemRecibo = sqlSemRecibo.Replace("TipoNFE=2", "TipoNFE=0");
+						UPDATEXMLSYNC(sqlSemRecibo, numeroNota);
 					}
 					else
 					{
-						string text4 = GETINFO(text3, text2);
-						addlogs("GETINFORESPOSTA:" + text4);
-						if (text4.IndexOf("Autorizado o uso") != -1)
+						string resposta = GETINFO(recibo, numeroNota);
+						addlogs("GETINFORESPOSTA:" + resposta);
+						if (resposta.IndexOf("Autorizado o uso") != -1)
 						{
-							text4 = text4.Replace("ERRO:", "");
+							resposta = resposta.Replace("ERRO:", "");
 						}
 						// In the poll-all mode the answer text is blanked, so "ERRO" never stops
 						// the loop and the answer is not shown.
 						if (Program.GLOBALNAME == "")
 						{
-							text4 = "";
+							resposta = "";
 						}
 						// Only the exact "ERRO" return means the web service call failed. By then
 						// GETINFO has already disposed the form, so everything is closed and the
 						// method returns.
-						if (text4 == "ERRO")
+						if (resposta == "ERRO")
 						{
 							odbcDataReader.Close();
 							odbcCommand.Dispose();
@@ -309,17 +309,17 @@ namespace AssinaXML
 							return;
 						}
 						StreamWriter streamWriter = new StreamWriter("c:\\dordavio smartoffice\\assinaxml.txt");
-						streamWriter.WriteLine(text4);
+						streamWriter.WriteLine(resposta);
 						streamWriter.Close();
 						// An authorised NFC-e prints at once, or after a yes/no prompt when the
 						// PERGUNTAI setting is "1". The timers are stopped first so the form is
 						// not disposed while printing.
-						if (Program.MODONFE == 3 && text4.IndexOf("Autorizado") >= 0)
+						if (Program.MODONFE == 3 && resposta.IndexOf("Autorizado") >= 0)
 						{
-							string text5 = (string)Registry.CurrentUser.CreateSubKey("Software\\Microsoft").GetValue("PERGUNTAI");
+							string perguntarImpressao = (string)Registry.CurrentUser.CreateSubKey("Software\\Microsoft").GetValue("PERGUNTAI");
 							timer1.Enabled = false;
 							timer2.Enabled = false;
-							if (text5 == "1")
+							if (perguntarImpressao == "1")
 							{
 								if (MessageBox.Show(new Form
 								{
@@ -346,17 +346,17 @@ namespace AssinaXML
 					streamWriter2.WriteLine("VERIFIQUE VALIDACAO(1)");
 					streamWriter2.Close();
 					addlogs("VERIFIQUE VALIDACAO(2)");
-					string b2 = "UPDATE NF SET a25='0',j8='Enviada',xml='NOTA SEM RECIBO' where a1=?";
+					string sqlSemReciboNovamente = "UPDATE NF SET a25='0',j8='Enviada',xml='NOTA SEM RECIBO' where a1=?";
 					if (Program.TIPOTRATAMENTO == 0)
 					{
-						b2 += " and a3='Entrada'";
+						sqlSemReciboNovamente += " and a3='Entrada'";
 					}
 					if (Program.TIPOTRATAMENTO == 1)
 					{
-						b2 += " and a3='Saida'";
+						sqlSemReciboNovamente += " and a3='Saida'";
 					}
-					b2 = b2.Replace("TipoNFE=2", "TipoNFE=0");
-					UPDATEXMLSYNC(b2, text2);
+					sqlSemReciboNovamente = sqlSemReciboNovamente.Replace("TipoNFE=2", "TipoNFE=0");
+					UPDATEXMLSYNC(sqlSemReciboNovamente, numeroNota);
 				}
 				odbcDataReader.Close();
 				odbcCommand.Dispose();
@@ -365,18 +365,18 @@ namespace AssinaXML
 			catch (OdbcException ex)
 			{
 				odbcConnection.Close();
-				string text6 = "Error:" + ex.Errors[0].Message;
-				addlogs(text6);
+				string erro = "Error:" + ex.Errors[0].Message;
+				addlogs(erro);
 				StreamWriter streamWriter3 = new StreamWriter("c:\\dordavio smartoffice\\assinaxml.txt");
-				streamWriter3.WriteLine(text6);
+				streamWriter3.WriteLine(erro);
 				streamWriter3.Close();
 			}
 			// Posts message 661 to the window of class "JalleNia", if one is open, after every
 			// run.
-			int num = FindWindow("JalleNia", null);
-			if (num != 0)
+			int janela = FindWindow("JalleNia", null);
+			if (janela != 0)
 			{
-				PostMessage((IntPtr)num, 661, 0, 0);
+				PostMessage((IntPtr)janela, 661, 0, 0);
 			}
 			ADDLOG("Processo completo, aguarde...");
 			// timer2 then disposes the form on its first tick.
