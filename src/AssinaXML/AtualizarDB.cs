@@ -514,21 +514,21 @@ namespace AssinaXML
 			}
 			addlogs("GETINFO:" + NUMERONF);
 			RegistryKey registryKey = Registry.CurrentUser.CreateSubKey("Software\\DordaVio\\DordaVio JalleNia");
-			string text = (string)registryKey.GetValue("CER1");
-			string text2 = (string)registryKey.GetValue("CER2");
-			string text3 = (string)registryKey.GetValue("CERPATH");
-			string text4 = (string)registryKey.GetValue("CERPASS");
+			string cer1 = (string)registryKey.GetValue("CER1");
+			string modoCertificado = (string)registryKey.GetValue("CER2");
+			string caminhoCertificado = (string)registryKey.GetValue("CERPATH");
+			string senhaCertificado = (string)registryKey.GetValue("CERPASS");
 			if (Program.MODOOBROVOOBLADOR == 255)
 			{
-				Program.GETCERT(ref text, ref text2, ref text3, ref text4);
+				Program.GETCERT(ref cer1, ref modoCertificado, ref caminhoCertificado, ref senhaCertificado);
 			}
-			addlogs("GET INFO CERTIFICADO MODO:" + text2);
+			addlogs("GET INFO CERTIFICADO MODO:" + modoCertificado);
 			X509Certificate2 x509Certificate;
 			// "1" loads the certificate from a PFX file with its password into the machine key
 			// store. Anything else takes it from the certificate store through Certificado.
-			if (text2 == "1")
+			if (modoCertificado == "1")
 			{
-				x509Certificate = new X509Certificate2(text3, text4, X509KeyStorageFlags.MachineKeySet);
+				x509Certificate = new X509Certificate2(caminhoCertificado, senhaCertificado, X509KeyStorageFlags.MachineKeySet);
 			}
 			else
 			{
@@ -536,18 +536,18 @@ namespace AssinaXML
 				Certificado certificado = new Certificado();
 				x509Certificate = certificado.BuscaNome("");
 			}
-			string arg = "";
-			arg += "<consReciNFe xmlns=\"http://www.portalfiscal.inf.br/nfe\" versao=\"4.00\">";
-			arg = arg + "<tpAmb>" + Program.AMBIENTENFE + "</tpAmb>";
-			arg = arg + "<nRec>" + RECIBONUMERO + "</nRec>";
-			arg += "</consReciNFe>";
+			string consulta = "";
+			consulta += "<consReciNFe xmlns=\"http://www.portalfiscal.inf.br/nfe\" versao=\"4.00\">";
+			consulta = consulta + "<tpAmb>" + Program.AMBIENTENFE + "</tpAmb>";
+			consulta = consulta + "<nRec>" + RECIBONUMERO + "</nRec>";
+			consulta += "</consReciNFe>";
 			XmlDocument xmlDocument = new XmlDocument
 			{
 				PreserveWhitespace = true
 			};
-			xmlDocument.LoadXml(arg);
+			xmlDocument.LoadXml(consulta);
 			XmlNode xmlNode = xmlDocument.DocumentElement;
-			addlogs(string.Concat(arg));
+			addlogs(string.Concat(consulta));
 			AssinaXML.NFeRetAutorizacao4.NFeRetAutorizacao4 nFeRetAutorizacao = new AssinaXML.NFeRetAutorizacao4.NFeRetAutorizacao4();
 			AssinaXML.NFERetAutorizacao4SP.NFeRetAutorizacao4 nFeRetAutorizacao2 = new AssinaXML.NFERetAutorizacao4SP.NFeRetAutorizacao4();
 			string url = "";
@@ -696,18 +696,18 @@ namespace AssinaXML
 				nFeRetAutorizacao2.ClientCertificates.Add(x509Certificate);
 				nFeRetAutorizacao2.SoapVersion = System.Web.Services.Protocols.SoapProtocolVersion.Soap12;
 			}
-			string text5;
+			string retorno;
 			try
 			{
-				text5 = ((!(Program.UFGLOBAL == "35")) ? nFeRetAutorizacao.nfeRetAutorizacaoLote(xmlNode).OuterXml : nFeRetAutorizacao2.nfeRetAutorizacaoLote(xmlNode).OuterXml);
+				retorno = ((!(Program.UFGLOBAL == "35")) ? nFeRetAutorizacao.nfeRetAutorizacaoLote(xmlNode).OuterXml : nFeRetAutorizacao2.nfeRetAutorizacaoLote(xmlNode).OuterXml);
 			}
 			catch (Exception ex)
 			{
-				string text6 = "ERRO AO USAR O WEBSERVICE: " + ex.Message;
-				addlogs(text6);
-				MessageBox.Show(text6);
+				string erro = "ERRO AO USAR O WEBSERVICE: " + ex.Message;
+				addlogs(erro);
+				MessageBox.Show(erro);
 				StreamWriter streamWriter = new StreamWriter("c:\\dordavio smartoffice\\assinaxml.txt");
-				streamWriter.WriteLine(text6);
+				streamWriter.WriteLine(erro);
 				streamWriter.Close();
 				Close();
 				Dispose();
@@ -719,94 +719,94 @@ namespace AssinaXML
 			{
 				addlogs("ATENCAO_OBROVO_INSTRUCAO_NOVA");
 				Program.JAFOIAUTORIZADO = 0;
-				text5 = Program.JAFOIAUTORIZADOXML;
+				retorno = Program.JAFOIAUTORIZADOXML;
 			}
 			addlogs("RETORNOUx1:");
-			addlogs(text5);
-			string text7 = text5;
-			addlogs("tls contem algo00:" + text7);
-			string result = "";
+			addlogs(retorno);
+			string retornoXml = retorno;
+			addlogs("tls contem algo00:" + retornoXml);
+			string vazio = "";
 			int num = 0;
 			// Single quotes are turned into '|' only in the copy written to xmlsync and later used
 			// for the file. The parse below still reads the original reply.
-			text7 = text7.Replace("'", "|");
-			string result2 = "";
-			string empty = "";
+			retornoXml = retornoXml.Replace("'", "|");
+			string status = "";
+			string motivo = "";
 			try
 			{
 				XmlDocument xmlDocument2 = new XmlDocument
 				{
 					XmlResolver = null
 				};
-				xmlDocument2.LoadXml(text5);
-				XmlNodeList elementsByTagName = xmlDocument2.GetElementsByTagName("chNFe");
-				XmlNodeList elementsByTagName2 = xmlDocument2.GetElementsByTagName("cStat");
-				XmlNodeList elementsByTagName3 = xmlDocument2.GetElementsByTagName("xMotivo");
-				XmlNodeList elementsByTagName4 = xmlDocument2.GetElementsByTagName("nProt");
+				xmlDocument2.LoadXml(retorno);
+				XmlNodeList chNFe = xmlDocument2.GetElementsByTagName("chNFe");
+				XmlNodeList cStat = xmlDocument2.GetElementsByTagName("cStat");
+				XmlNodeList xMotivo = xmlDocument2.GetElementsByTagName("xMotivo");
+				XmlNodeList nProt = xmlDocument2.GetElementsByTagName("nProt");
 				// Index 0 of cStat/xMotivo is taken as the batch result and index 1 as the note's
 				// own result. When the note result is present it is added to the text, and an
 				// authorised note forces the status to "100".
-				if (elementsByTagName2 != null && elementsByTagName2.Count > 0)
+				if (cStat != null && cStat.Count > 0)
 				{
-					result2 = elementsByTagName2[0].InnerText;
+					status = cStat[0].InnerText;
 				}
-				if (elementsByTagName3 != null && elementsByTagName3.Count > 0)
+				if (xMotivo != null && xMotivo.Count > 0)
 				{
-					empty = elementsByTagName3[0].InnerText;
+					motivo = xMotivo[0].InnerText;
 				}
-				string text8 = "";
-				if (elementsByTagName2 != null && elementsByTagName2.Count > 1)
+				string statusNota = "";
+				if (cStat != null && cStat.Count > 1)
 				{
-					text8 = elementsByTagName2[1].InnerText;
+					statusNota = cStat[1].InnerText;
 				}
-				string text9 = "";
-				if (elementsByTagName3 != null && elementsByTagName3.Count > 1)
+				string motivoNota = "";
+				if (xMotivo != null && xMotivo.Count > 1)
 				{
-					text9 = elementsByTagName3[1].InnerText;
+					motivoNota = xMotivo[1].InnerText;
 				}
-				addlogs("stat2:" + text8);
-				addlogs("xMotivo:" + text9);
-				if (text8 != "")
+				addlogs("stat2:" + statusNota);
+				addlogs("xMotivo:" + motivoNota);
+				if (statusNota != "")
 				{
-					empty = empty + " " + text8 + " " + text9;
-					if (text9 == "Autorizado o uso da NF-e")
+					motivo = motivo + " " + statusNota + " " + motivoNota;
+					if (motivoNota == "Autorizado o uso da NF-e")
 					{
-						empty = text9;
-						text8 = "100";
-						result2 = "100";
+						motivo = motivoNota;
+						statusNota = "100";
+						status = "100";
 					}
 				}
-				addlogs("motivor12:" + empty);
-				string b = "UPDATE NF SET contingencia='0',nfe4=?, nfe5=?, xmlsync=? where a1=?";
+				addlogs("motivor12:" + motivo);
+				string sql = "UPDATE NF SET contingencia='0',nfe4=?, nfe5=?, xmlsync=? where a1=?";
 				if (Program.FORCARNFE55 == 255)
 				{
-					b = b + " and TipoNFE=" + Program.MODONFE + " ";
+					sql = sql + " and TipoNFE=" + Program.MODONFE + " ";
 				}
 				if (Program.TIPOTRATAMENTO == 0)
 				{
-					b += " and a3='Entrada'";
+					sql += " and a3='Entrada'";
 				}
 				if (Program.TIPOTRATAMENTO == 1)
 				{
-					b += " and a3='Saida'";
+					sql += " and a3='Saida'";
 				}
-				b = b.Replace("TipoNFE=2", "TipoNFE=0");
-				addlogs(b);
-				UPDATEXMLSYNC(b, result2, empty, text7, NUMERONF);
+				sql = sql.Replace("TipoNFE=2", "TipoNFE=0");
+				addlogs(sql);
+				UPDATEXMLSYNC(sql, status, motivo, retornoXml, NUMERONF);
 				addlogs("Voltou UPDATETEXMLSYNC");
-				if (text7.Contains("Autorizado o uso da NF-e"))
+				if (retornoXml.Contains("Autorizado o uso da NF-e"))
 				{
 					addlogs("SIM CONTEM AUTORIZADO USO NFE");
-					result2 = "100";
-					text7 = text7.Replace("ERRO:", "");
+					status = "100";
+					retornoXml = retornoXml.Replace("ERRO:", "");
 				}
 				else
 				{
-					addlogs("tls contem algo:" + text7);
+					addlogs("tls contem algo:" + retornoXml);
 					// Any of these fragments anywhere in the reply is treated as a transient
 					// failure, and the method returns before ATUALIZAR. The check for "999"
 					// matches the digits anywhere, including inside keys, protocols or dates.
-					if (text7.IndexOf("999") != -1 || text7.IndexOf("Paralisado") != -1 || text7.IndexOf("underlying connection was closed") != -1 || text7.IndexOf("ERRO AO USAR O WEBSERVICE") != -1 || text7.IndexOf("UndeclaredThrowableException") != -1 || text7.IndexOf("Unable to connect to the remote server") != -1)
+					if (retornoXml.IndexOf("999") != -1 || retornoXml.IndexOf("Paralisado") != -1 || retornoXml.IndexOf("underlying connection was closed") != -1 || retornoXml.IndexOf("ERRO AO USAR O WEBSERVICE") != -1 || retornoXml.IndexOf("UndeclaredThrowableException") != -1 || retornoXml.IndexOf("Unable to connect to the remote server") != -1)
 					{
 						StreamWriter streamWriter2 = new StreamWriter("c:\\Dordavio Smartoffice\\assinaxml.txt");
 						streamWriter2.WriteLine("ERRO 999 NAO CATALOGADO1");
@@ -816,26 +816,26 @@ namespace AssinaXML
 					}
 				}
 				addlogs("try obrovo");
-				string text10 = empty;
-				if (result2 != "")
+				string text10 = motivo;
+				if (status != "")
 				{
-					addlogs("stat:[" + result2 + "]");
+					addlogs("stat:[" + status + "]");
 					// 103 and 105 mean the batch is still being processed. The method returns
 					// before any cStat[1] access, so the database keeps the status saved above and
 					// the note stays eligible for the next poll.
-					if (result2 == "103" || result2 == "105")
+					if (status == "103" || status == "105")
 					{
 						addlogs("achou 105 bye bye");
 						StreamWriter streamWriter3 = new StreamWriter("c:\\Dordavio Smartoffice\\assinaxml.txt");
 						streamWriter3.WriteLine("LOTE EM PROCESSAMENTO");
 						streamWriter3.Close();
-						MessageBox.Show(result2 + " -> " + text10);
+						MessageBox.Show(status + " -> " + text10);
 						return "LOTE EM PROCESSAMENTO";
 					}
 					// From here a second cStat is required. A reply with only one throws, and the
 					// catch below marks the note "Processada".
-					addlogs("cStat[1].InnerText.ToString():" + elementsByTagName2[1].InnerText.ToString());
-					if (elementsByTagName2[1].InnerText.ToString() == "999")
+					addlogs("cStat[1].InnerText.ToString():" + cStat[1].InnerText.ToString());
+					if (cStat[1].InnerText.ToString() == "999")
 					{
 						StreamWriter streamWriter4 = new StreamWriter("c:\\Dordavio Smartoffice\\assinaxml.txt");
 						streamWriter4.WriteLine("ERRO 999 NAO CATALOGADO31");
@@ -843,7 +843,7 @@ namespace AssinaXML
 						addlogs("ERRO 999 NAO CATALOGAD4");
 						return "ERRO 999 NAO CATALOGADO5";
 					}
-					if (elementsByTagName2[1].InnerText.ToString() == "108")
+					if (cStat[1].InnerText.ToString() == "108")
 					{
 						StreamWriter streamWriter5 = new StreamWriter("c:\\Dordavio Smartoffice\\assinaxml.txt");
 						streamWriter5.WriteLine("SERVICO PARALISADO");
@@ -851,69 +851,69 @@ namespace AssinaXML
 						addlogs("SERVICO PARALISADO");
 						return "SERVICO PARALISADO";
 					}
-					if (elementsByTagName2[1].InnerText.ToString() == "204")
+					if (cStat[1].InnerText.ToString() == "204")
 					{
 						StreamWriter streamWriter6 = new StreamWriter("c:\\Dordavio Smartoffice\\assinaxml.txt");
 						streamWriter6.WriteLine("Duplicidade de NF-e  204");
 						streamWriter6.Close();
 						return "Duplicidade de NF-e  204";
 					}
-					string text11 = "";
+					string protocolo = "";
 					// The access key is read from the first chNFe and the protocol from the first
 					// nProt. A missing element throws into the catch.
-					string text12 = elementsByTagName[0].InnerText.ToString();
-					if (result2 == "100")
+					string chave = chNFe[0].InnerText.ToString();
+					if (status == "100")
 					{
-						text11 = elementsByTagName4[0].InnerText.ToString();
+						protocolo = nProt[0].InnerText.ToString();
 					}
 					addlogs("VE");
-					ATUALIZAR(NUMERONF, result2, empty, text11, text12);
-					if (result2 == "100")
+					ATUALIZAR(NUMERONF, status, motivo, protocolo, chave);
+					if (status == "100")
 					{
 						addlogs("STATI=100");
-						string text13 = Program.DEFAULTNEWPATH + "Aceitas\\" + Program.DATAFOLDER + NUMERONF + "_assinado.xml";
-						string text14 = Program.DEFAULTNEWPATH + NUMERONF + "_assinado.xml";
-						if (File.Exists(text14))
+						string caminhoAceitas = Program.DEFAULTNEWPATH + "Aceitas\\" + Program.DATAFOLDER + NUMERONF + "_assinado.xml";
+						string caminhoAssinado = Program.DEFAULTNEWPATH + NUMERONF + "_assinado.xml";
+						if (File.Exists(caminhoAssinado))
 						{
 							addlogs("Fileexists?=true");
 							// The copy in Aceitas is replaced each time, so a repeated query
 							// rewrites both the signed and the authorised files.
-							if (File.Exists(text13))
+							if (File.Exists(caminhoAceitas))
 							{
-								File.Delete(text13);
+								File.Delete(caminhoAceitas);
 							}
-							File.Copy(text14, text13);
-							StreamReader streamReader = new StreamReader(text13);
-							string text15 = streamReader.ReadToEnd();
+							File.Copy(caminhoAssinado, caminhoAceitas);
+							StreamReader streamReader = new StreamReader(caminhoAceitas);
+							string conteudoXml = streamReader.ReadToEnd();
 							streamReader.Close();
 							// Opening the nfeProc wrapper depends on the signed file starting with
 							// exactly this declaration, in this case and spacing. Otherwise no
 							// wrapper is opened but one is still closed.
-							text15 = text15.Replace("<?xml version=\"1.0\" encoding=\"UTF-8\"?>", "<?xml version=\"1.0\" encoding=\"utf-8\" ?><nfeProc xmlns=\"http://www.portalfiscal.inf.br/nfe\" versao=\"4.00\">");
+							conteudoXml = conteudoXml.Replace("<?xml version=\"1.0\" encoding=\"UTF-8\"?>", "<?xml version=\"1.0\" encoding=\"utf-8\" ?><nfeProc xmlns=\"http://www.portalfiscal.inf.br/nfe\" versao=\"4.00\">");
 							// Keeps the part of the reply after "</cUF>" (6 characters), drops the
 							// "</dhRecbto>" prefix (11 characters), and appends the rest to the
 							// signed note so that one nfeProc document results. If "</cUF>" is
 							// missing, the index is -1 and Right keeps the whole reply after its
 							// first 5 characters.
-							int num2 = text7.IndexOf("</cUF>");
-							text7 = Right(text7, text7.Length - num2 - 6);
-							text7 = text7.Replace("xmlns=\"http://www.portalfiscal.inf.br/nfe\"", "");
-							text7 = text7.Replace("</retConsReciNFe>", "</nfeProc>");
-							int num3 = text7.IndexOf("</dhRecbto>");
-							if (num3 != -1)
+							int posicaoCUF = retornoXml.IndexOf("</cUF>");
+							retornoXml = Right(retornoXml, retornoXml.Length - posicaoCUF - 6);
+							retornoXml = retornoXml.Replace("xmlns=\"http://www.portalfiscal.inf.br/nfe\"", "");
+							retornoXml = retornoXml.Replace("</retConsReciNFe>", "</nfeProc>");
+							int posicaoDhRecbto = retornoXml.IndexOf("</dhRecbto>");
+							if (posicaoDhRecbto != -1)
 							{
-								text7 = Right(text7, text7.Length - num3 - 11);
+								retornoXml = Right(retornoXml, retornoXml.Length - posicaoDhRecbto - 11);
 							}
-							text15 += text7;
+							conteudoXml += retornoXml;
 							// The signed file is expected to end with a retEnviNFe close tag.
 							// Replacing it here turns it into the nfeProc close.
-							text15 = text15.Replace("</retEnviNFe>", "</nfeProc>");
-							StreamWriter streamWriter2 = new StreamWriter(text13.Replace("_assinado", "_autorizado"));
-							streamWriter2.WriteLine(text15);
+							conteudoXml = conteudoXml.Replace("</retEnviNFe>", "</nfeProc>");
+							StreamWriter streamWriter2 = new StreamWriter(caminhoAceitas.Replace("_assinado", "_autorizado"));
+							streamWriter2.WriteLine(conteudoXml);
 							streamWriter2.Close();
 							Program.ENVIOUSUCESSO = 333;
 							StreamWriter streamWriter3 = new StreamWriter("c:\\Dordavio Smartoffice\\assinaxml.txt");
-							streamWriter3.WriteLine(result);
+							streamWriter3.WriteLine(vazio);
 							streamWriter3.Close();
 							addlogs("ENVIOUSUCEO=333");
 						}
@@ -921,34 +921,34 @@ namespace AssinaXML
 					else
 					{
 						StreamWriter streamWriter2 = new StreamWriter("c:\\dordavio smartoffice\\assinaxml.txt");
-						streamWriter2.WriteLine(result);
+						streamWriter2.WriteLine(vazio);
 						streamWriter2.Close();
-						addlogs(result);
-						return "ERRO:" + empty;
+						addlogs(vazio);
+						return "ERRO:" + motivo;
 					}
 				}
-				addlogs("BYE:" + empty);
-				return empty;
+				addlogs("BYE:" + motivo);
+				return motivo;
 			}
 			catch (Exception ex2)
 			{
 				addlogs(ex2.Message);
 				MessageBox.Show(ex2.Message);
-				string nfestatus = result2;
-				string nfemotivo = empty;
+				string nfestatus = status;
+				string nfemotivo = motivo;
 				ATUALIZAR2(NUMERONF, nfestatus, nfemotivo);
 				textBox1.Text = "ERRO!  TENTE NOVAMENTE 2\r\n";
-				textBox1.Text += text5;
+				textBox1.Text += retorno;
 				// num is always 0 in this method, so the waiting message is never shown.
 				if (num == 255)
 				{
 					textBox1.Text = "Aguardando liberação da receita, tente sincronizar em 1 minuto...";
 				}
-				string text16 = "ERRO: " + ex2.Message;
+				string erro = "ERRO: " + ex2.Message;
 				StreamWriter streamWriter3 = new StreamWriter("c:\\dordavio smartoffice\\assinaxml.txt");
-				streamWriter3.WriteLine(text16);
+				streamWriter3.WriteLine(erro);
 				streamWriter3.Close();
-				return text16;
+				return erro;
 			}
 		}
 
@@ -3535,14 +3535,14 @@ namespace AssinaXML
 		{
 			addlogs("GETINFO2019:" + NUMERONF);
 			RegistryKey registryKey = Registry.CurrentUser.CreateSubKey("Software\\DordaVio\\DordaVio JalleNia");
-			string text = (string)registryKey.GetValue("CER2");
-			string text2 = (string)registryKey.GetValue("CERPATH");
-			string text3 = (string)registryKey.GetValue("CERPASS");
-			addlogs("GET INFO CERTIFICADO MODO:" + text);
+			string modoCertificado = (string)registryKey.GetValue("CER2");
+			string caminhoCertificado = (string)registryKey.GetValue("CERPATH");
+			string senhaCertificado = (string)registryKey.GetValue("CERPASS");
+			addlogs("GET INFO CERTIFICADO MODO:" + modoCertificado);
 			X509Certificate2 x509Certificate;
-			if (text == "1")
+			if (modoCertificado == "1")
 			{
-				x509Certificate = new X509Certificate2(text2, text3, X509KeyStorageFlags.MachineKeySet);
+				x509Certificate = new X509Certificate2(caminhoCertificado, senhaCertificado, X509KeyStorageFlags.MachineKeySet);
 			}
 			else
 			{
@@ -3550,17 +3550,17 @@ namespace AssinaXML
 				Certificado certificado = new Certificado();
 				x509Certificate = certificado.BuscaNome("");
 			}
-			string arg = "";
-			arg += "<consReciNFe xmlns=\"http://www.portalfiscal.inf.br/nfe\" versao=\"4.00\">";
-			arg = arg + "<tpAmb>" + Program.AMBIENTENFE + "</tpAmb>";
-			arg = arg + "<nRec>" + RECIBONUMERO + "</nRec>";
-			arg += "</consReciNFe>";
+			string consulta = "";
+			consulta += "<consReciNFe xmlns=\"http://www.portalfiscal.inf.br/nfe\" versao=\"4.00\">";
+			consulta = consulta + "<tpAmb>" + Program.AMBIENTENFE + "</tpAmb>";
+			consulta = consulta + "<nRec>" + RECIBONUMERO + "</nRec>";
+			consulta += "</consReciNFe>";
 			XmlDocument xmlDocument = new XmlDocument
 			{
 				PreserveWhitespace = true
 			};
-			xmlDocument.LoadXml(arg);
-			addlogs(string.Concat(arg));
+			xmlDocument.LoadXml(consulta);
+			addlogs(string.Concat(consulta));
 			AssinaXML.NFeRetAutorizacao4.NFeRetAutorizacao4 nFeRetAutorizacao = new AssinaXML.NFeRetAutorizacao4.NFeRetAutorizacao4();
 			AssinaXML.NFERetAutorizacao4SP.NFeRetAutorizacao4 nFeRetAutorizacao2 = new AssinaXML.NFERetAutorizacao4SP.NFeRetAutorizacao4();
 			string url = "";
@@ -3698,26 +3698,26 @@ namespace AssinaXML
 				nFeRetAutorizacao2.ClientCertificates.Add(x509Certificate);
 				nFeRetAutorizacao2.SoapVersion = System.Web.Services.Protocols.SoapProtocolVersion.Soap12;
 			}
-			string text4 = "https://www.raldara.example/smartofficeapi/sendnfe41.aspx";
-			ADDLOG(text4);
-			string text5 = xmlDocument.OuterXml;
-			text5 = Convert.ToBase64String(Encoding.UTF8.GetBytes(text5));
-			addlogs(text5);
-			string text6 = "";
+			string urlRelay = "https://www.raldara.example/smartofficeapi/sendnfe41.aspx";
+			ADDLOG(urlRelay);
+			string xmlBase64 = xmlDocument.OuterXml;
+			xmlBase64 = Convert.ToBase64String(Encoding.UTF8.GetBytes(xmlBase64));
+			addlogs(xmlBase64);
+			string retorno = "";
 			try
 			{
 				// The query XML is sent Base64-encoded as a form field, together with the
 				// certificate password. The log line masks the password.
-				string text7 = "xml=" + text5;
-				text7 = text7 + "&cnpj=" + Program.CNPJGLOBAL;
-				text7 += "&metodo=CONSULTAR";
-				text7 = text7 + "&nfnumber=" + NUMERONF;
-				text7 = text7 + "&senhapfx2=" + text3;
-				text7 = text7 + "&ambiente=" + Program.AMBIENTENFE;
-				text7 = text7 + "&recibo=" + RECIBONUMERO;
-				addlogs(text7.Replace("&senhapfx2=" + text3, "&senhapfx2=***"));
-				byte[] bytes = Encoding.UTF8.GetBytes(text7);
-				HttpWebRequest httpWebRequest = WebRequest.CreateHttp(text4);
+				string formulario = "xml=" + xmlBase64;
+				formulario = formulario + "&cnpj=" + Program.CNPJGLOBAL;
+				formulario += "&metodo=CONSULTAR";
+				formulario = formulario + "&nfnumber=" + NUMERONF;
+				formulario = formulario + "&senhapfx2=" + senhaCertificado;
+				formulario = formulario + "&ambiente=" + Program.AMBIENTENFE;
+				formulario = formulario + "&recibo=" + RECIBONUMERO;
+				addlogs(formulario.Replace("&senhapfx2=" + senhaCertificado, "&senhapfx2=***"));
+				byte[] bytes = Encoding.UTF8.GetBytes(formulario);
+				HttpWebRequest httpWebRequest = WebRequest.CreateHttp(urlRelay);
 				httpWebRequest.Method = "POST";
 				httpWebRequest.ContentType = "application/x-www-form-urlencoded";
 				httpWebRequest.ContentLength = bytes.Length;
@@ -3730,46 +3730,46 @@ namespace AssinaXML
 				using (WebResponse webResponse = httpWebRequest.GetResponse())
 				{
 					Stream responseStream = webResponse.GetResponseStream();
-					text6 = new StreamReader(responseStream).ReadToEnd().ToString();
+					retorno = new StreamReader(responseStream).ReadToEnd().ToString();
 					responseStream.Close();
 					webResponse.Close();
 				}
 			}
 			catch (Exception ex2)
 			{
-				string text8 = "ERRO AO USAR O WEBSERVICE: " + ex2.Message;
-				addlogs(text8);
-				MessageBox.Show(text8);
+				string erro = "ERRO AO USAR O WEBSERVICE: " + ex2.Message;
+				addlogs(erro);
+				MessageBox.Show(erro);
 				StreamWriter streamWriter = new StreamWriter("c:\\dordavio smartoffice\\assinaxml.txt");
-				streamWriter.WriteLine(text8);
+				streamWriter.WriteLine(erro);
 				streamWriter.Close();
 				Close();
 				Dispose();
 				return "ERRO";
 			}
 			addlogs("RETORNOUx1:");
-			addlogs(text6);
+			addlogs(retorno);
 			// These two checks catch error text and HTML pages in the reply, which would otherwise
 			// fail in the Base64 decode below.
-			if (text6.IndexOf("de objeto") != -1)
+			if (retorno.IndexOf("de objeto") != -1)
 			{
-				string text9 = "ERRO AO USAR O WEBSERVICE: " + text6;
-				addlogs(text9);
-				MessageBox.Show(text9);
+				string erro = "ERRO AO USAR O WEBSERVICE: " + retorno;
+				addlogs(erro);
+				MessageBox.Show(erro);
 				StreamWriter streamWriter2 = new StreamWriter("c:\\dordavio smartoffice\\assinaxml.txt");
-				streamWriter2.WriteLine(text9);
+				streamWriter2.WriteLine(erro);
 				streamWriter2.Close();
 				Close();
 				Dispose();
 				return "ERRO";
 			}
-			if (text6.IndexOf("DOCTYPE") != -1)
+			if (retorno.IndexOf("DOCTYPE") != -1)
 			{
-				string text10 = "ERRO AO USAR O WEBSERVICE2: " + text6;
-				addlogs(text10);
-				MessageBox.Show(text10);
+				string erro = "ERRO AO USAR O WEBSERVICE2: " + retorno;
+				addlogs(erro);
+				MessageBox.Show(erro);
 				StreamWriter streamWriter3 = new StreamWriter("c:\\dordavio smartoffice\\assinaxml.txt");
-				streamWriter3.WriteLine(text10);
+				streamWriter3.WriteLine(erro);
 				streamWriter3.Close();
 				Close();
 				Dispose();
@@ -3777,79 +3777,79 @@ namespace AssinaXML
 			}
 			// A successful reply is Base64 of the UTF-8 XML. Anything else throws here, outside
 			// the try, and propagates to the caller.
-			byte[] inArray = Convert.FromBase64String(text6);
-			text6 = Encoding.UTF8.GetString(inArray);
-			string text11 = text6;
-			addlogs("tls contem algo00:" + text11);
-			string result = "";
+			byte[] inArray = Convert.FromBase64String(retorno);
+			retorno = Encoding.UTF8.GetString(inArray);
+			string retornoXml = retorno;
+			addlogs("tls contem algo00:" + retornoXml);
+			string vazio = "";
 			int num = 0;
-			text11 = text11.Replace("'", "|");
-			string result2 = "";
-			string empty = "";
+			retornoXml = retornoXml.Replace("'", "|");
+			string status = "";
+			string motivo = "";
 			try
 			{
 				XmlDocument xmlDocument2 = new XmlDocument
 				{
 					XmlResolver = null
 				};
-				xmlDocument2.LoadXml(text6);
-				XmlNodeList elementsByTagName = xmlDocument2.GetElementsByTagName("chNFe");
-				XmlNodeList elementsByTagName2 = xmlDocument2.GetElementsByTagName("cStat");
-				XmlNodeList elementsByTagName3 = xmlDocument2.GetElementsByTagName("xMotivo");
-				XmlNodeList elementsByTagName4 = xmlDocument2.GetElementsByTagName("nProt");
-				if (elementsByTagName2 != null && elementsByTagName2.Count > 0)
+				xmlDocument2.LoadXml(retorno);
+				XmlNodeList chNFe = xmlDocument2.GetElementsByTagName("chNFe");
+				XmlNodeList cStat = xmlDocument2.GetElementsByTagName("cStat");
+				XmlNodeList xMotivo = xmlDocument2.GetElementsByTagName("xMotivo");
+				XmlNodeList nProt = xmlDocument2.GetElementsByTagName("nProt");
+				if (cStat != null && cStat.Count > 0)
 				{
-					result2 = elementsByTagName2[0].InnerText;
+					status = cStat[0].InnerText;
 				}
-				if (elementsByTagName3 != null && elementsByTagName3.Count > 0)
+				if (xMotivo != null && xMotivo.Count > 0)
 				{
-					empty = elementsByTagName3[0].InnerText;
+					motivo = xMotivo[0].InnerText;
 				}
-				string text12 = "";
-				if (elementsByTagName2 != null && elementsByTagName2.Count > 1)
+				string statusNota = "";
+				if (cStat != null && cStat.Count > 1)
 				{
-					text12 = elementsByTagName2[1].InnerText;
+					statusNota = cStat[1].InnerText;
 				}
-				string text13 = "";
-				if (elementsByTagName3 != null && elementsByTagName3.Count > 1)
+				string motivoNota = "";
+				if (xMotivo != null && xMotivo.Count > 1)
 				{
-					text13 = elementsByTagName3[1].InnerText;
+					motivoNota = xMotivo[1].InnerText;
 				}
-				if (text12 != "")
+				if (statusNota != "")
 				{
-					empty = empty + " " + text12 + " " + text13;
-					if (text13 == "Autorizado o uso da NF-e")
+					motivo = motivo + " " + statusNota + " " + motivoNota;
+					if (motivoNota == "Autorizado o uso da NF-e")
 					{
-						empty = text13;
-						text12 = "100";
-						result2 = "100";
+						motivo = motivoNota;
+						statusNota = "100";
+						status = "100";
 					}
 				}
-				addlogs("motivor12:" + empty);
+				addlogs("motivor12:" + motivo);
 				// Unlike GETINFO, this update has no TipoNFE filter even when FORCARNFE55 is set.
-				string b = "UPDATE NF SET contingencia='0',nfe4=?, nfe5=?, xmlsync=? where a1=?";
+				string sql = "UPDATE NF SET contingencia='0',nfe4=?, nfe5=?, xmlsync=? where a1=?";
 				if (Program.TIPOTRATAMENTO == 0)
 				{
-					b += " and a3='Entrada'";
+					sql += " and a3='Entrada'";
 				}
 				if (Program.TIPOTRATAMENTO == 1)
 				{
-					b += " and a3='Saida'";
+					sql += " and a3='Saida'";
 				}
-				b = b.Replace("TipoNFE=2", "TipoNFE=0");
-				addlogs(b);
-				UPDATEXMLSYNC(b, result2, empty, text11, NUMERONF);
+				sql = sql.Replace("TipoNFE=2", "TipoNFE=0");
+				addlogs(sql);
+				UPDATEXMLSYNC(sql, status, motivo, retornoXml, NUMERONF);
 				addlogs("Voltou UPDATETEXMLSYNC");
-				if (text11.Contains("Autorizado o uso da NF-e"))
+				if (retornoXml.Contains("Autorizado o uso da NF-e"))
 				{
 					addlogs("SIM CONTEM AUTORIZADO USO NFE");
-					result2 = "100";
-					text11 = text11.Replace("ERRO:", "");
+					status = "100";
+					retornoXml = retornoXml.Replace("ERRO:", "");
 				}
 				else
 				{
-					addlogs("tls contem algo:" + text11);
-					if (text11.IndexOf("999") != -1 || text11.IndexOf("Paralisado") != -1 || text11.IndexOf("underlying connection was closed") != -1 || text11.IndexOf("ERRO AO USAR O WEBSERVICE") != -1 || text11.IndexOf("UndeclaredThrowableException") != -1 || text11.IndexOf("Unable to connect to the remote server") != -1)
+					addlogs("tls contem algo:" + retornoXml);
+					if (retornoXml.IndexOf("999") != -1 || retornoXml.IndexOf("Paralisado") != -1 || retornoXml.IndexOf("underlying connection was closed") != -1 || retornoXml.IndexOf("ERRO AO USAR O WEBSERVICE") != -1 || retornoXml.IndexOf("UndeclaredThrowableException") != -1 || retornoXml.IndexOf("Unable to connect to the remote server") != -1)
 					{
 						StreamWriter streamWriter4 = new StreamWriter("c:\\Dordavio Smartoffice\\assinaxml.txt");
 						streamWriter4.WriteLine("ERRO 999 NAO CATALOGADO1");
@@ -3859,21 +3859,21 @@ namespace AssinaXML
 					}
 				}
 				addlogs("try obrovo");
-				string text14 = empty;
-				if (result2 != "")
+				string text14 = motivo;
+				if (status != "")
 				{
-					addlogs("stat:[" + result2 + "]");
-					if (result2 == "103" || result2 == "105")
+					addlogs("stat:[" + status + "]");
+					if (status == "103" || status == "105")
 					{
 						addlogs("achou 105 bye bye");
 						StreamWriter streamWriter5 = new StreamWriter("c:\\Dordavio Smartoffice\\assinaxml.txt");
 						streamWriter5.WriteLine("LOTE EM PROCESSAMENTO");
 						streamWriter5.Close();
-						MessageBox.Show(result2 + " -> " + text14);
+						MessageBox.Show(status + " -> " + text14);
 						return "LOTE EM PROCESSAMENTO";
 					}
-					addlogs("cStat[1].InnerText.ToString():" + elementsByTagName2[1].InnerText.ToString());
-					if (elementsByTagName2[1].InnerText.ToString() == "999")
+					addlogs("cStat[1].InnerText.ToString():" + cStat[1].InnerText.ToString());
+					if (cStat[1].InnerText.ToString() == "999")
 					{
 						StreamWriter streamWriter6 = new StreamWriter("c:\\Dordavio Smartoffice\\assinaxml.txt");
 						streamWriter6.WriteLine("ERRO 999 NAO CATALOGADO31");
@@ -3881,7 +3881,7 @@ namespace AssinaXML
 						addlogs("ERRO 999 NAO CATALOGAD4");
 						return "ERRO 999 NAO CATALOGADO5";
 					}
-					if (elementsByTagName2[1].InnerText.ToString() == "108")
+					if (cStat[1].InnerText.ToString() == "108")
 					{
 						StreamWriter streamWriter7 = new StreamWriter("c:\\Dordavio Smartoffice\\assinaxml.txt");
 						streamWriter7.WriteLine("SERVICO PARALISADO");
@@ -3889,55 +3889,55 @@ namespace AssinaXML
 						addlogs("SERVICO PARALISADO");
 						return "SERVICO PARALISADO";
 					}
-					if (elementsByTagName2[1].InnerText.ToString() == "204")
+					if (cStat[1].InnerText.ToString() == "204")
 					{
 						StreamWriter streamWriter8 = new StreamWriter("c:\\Dordavio Smartoffice\\assinaxml.txt");
 						streamWriter8.WriteLine("Duplicidade de NF-e  204");
 						streamWriter8.Close();
 						return "Duplicidade de NF-e  204";
 					}
-					string text15 = "";
-					string text16 = elementsByTagName[0].InnerText.ToString();
-					if (result2 == "100")
+					string protocolo = "";
+					string chave = chNFe[0].InnerText.ToString();
+					if (status == "100")
 					{
-						text15 = elementsByTagName4[0].InnerText.ToString();
+						protocolo = nProt[0].InnerText.ToString();
 					}
 					addlogs("VE");
-					ATUALIZAR(NUMERONF, result2, empty, text15, text16);
-					if (result2 == "100")
+					ATUALIZAR(NUMERONF, status, motivo, protocolo, chave);
+					if (status == "100")
 					{
 						addlogs("STATI=100");
-						string text17 = Program.DEFAULTNEWPATH + "Aceitas\\" + Program.DATAFOLDER + NUMERONF + "_assinado.xml";
-						string text18 = Program.DEFAULTNEWPATH + NUMERONF + "_assinado.xml";
-						if (File.Exists(text18))
+						string caminhoAceitas = Program.DEFAULTNEWPATH + "Aceitas\\" + Program.DATAFOLDER + NUMERONF + "_assinado.xml";
+						string caminhoAssinado = Program.DEFAULTNEWPATH + NUMERONF + "_assinado.xml";
+						if (File.Exists(caminhoAssinado))
 						{
 							addlogs("Fileexists?=true");
-							if (File.Exists(text17))
+							if (File.Exists(caminhoAceitas))
 							{
-								File.Delete(text17);
+								File.Delete(caminhoAceitas);
 							}
-							File.Copy(text18, text17);
-							StreamReader streamReader = new StreamReader(text17);
-							string text19 = streamReader.ReadToEnd();
+							File.Copy(caminhoAssinado, caminhoAceitas);
+							StreamReader streamReader = new StreamReader(caminhoAceitas);
+							string conteudoXml = streamReader.ReadToEnd();
 							streamReader.Close();
-							text19 = text19.Replace("<?xml version=\"1.0\" encoding=\"UTF-8\"?>", "<?xml version=\"1.0\" encoding=\"utf-8\" ?><nfeProc xmlns=\"http://www.portalfiscal.inf.br/nfe\" versao=\"4.00\">");
-							int num2 = text11.IndexOf("</cUF>");
-							text11 = Right(text11, text11.Length - num2 - 6);
-							text11 = text11.Replace("xmlns=\"http://www.portalfiscal.inf.br/nfe\"", "");
-							text11 = text11.Replace("</retConsReciNFe>", "</nfeProc>");
-							int num3 = text11.IndexOf("</dhRecbto>");
-							if (num3 != -1)
+							conteudoXml = conteudoXml.Replace("<?xml version=\"1.0\" encoding=\"UTF-8\"?>", "<?xml version=\"1.0\" encoding=\"utf-8\" ?><nfeProc xmlns=\"http://www.portalfiscal.inf.br/nfe\" versao=\"4.00\">");
+							int posicaoCUF = retornoXml.IndexOf("</cUF>");
+							retornoXml = Right(retornoXml, retornoXml.Length - posicaoCUF - 6);
+							retornoXml = retornoXml.Replace("xmlns=\"http://www.portalfiscal.inf.br/nfe\"", "");
+							retornoXml = retornoXml.Replace("</retConsReciNFe>", "</nfeProc>");
+							int posicaoDhRecbto = retornoXml.IndexOf("</dhRecbto>");
+							if (posicaoDhRecbto != -1)
 							{
-								text11 = Right(text11, text11.Length - num3 - 11);
+								retornoXml = Right(retornoXml, retornoXml.Length - posicaoDhRecbto - 11);
 							}
-							text19 += text11;
-							text19 = text19.Replace("</retEnviNFe>", "</nfeProc>");
-							StreamWriter streamWriter2 = new StreamWriter(text17.Replace("_assinado", "_autorizado"));
-							streamWriter2.WriteLine(text19);
+							conteudoXml += retornoXml;
+							conteudoXml = conteudoXml.Replace("</retEnviNFe>", "</nfeProc>");
+							StreamWriter streamWriter2 = new StreamWriter(caminhoAceitas.Replace("_assinado", "_autorizado"));
+							streamWriter2.WriteLine(conteudoXml);
 							streamWriter2.Close();
 							Program.ENVIOUSUCESSO = 333;
 							StreamWriter streamWriter3 = new StreamWriter("c:\\Dordavio Smartoffice\\assinaxml.txt");
-							streamWriter3.WriteLine(result);
+							streamWriter3.WriteLine(vazio);
 							streamWriter3.Close();
 							addlogs("ENVIOUSUCEO=333");
 						}
@@ -3945,33 +3945,33 @@ namespace AssinaXML
 					else
 					{
 						StreamWriter streamWriter2 = new StreamWriter("c:\\dordavio smartoffice\\assinaxml.txt");
-						streamWriter2.WriteLine(result);
+						streamWriter2.WriteLine(vazio);
 						streamWriter2.Close();
-						addlogs(result);
-						return "ERRO:" + empty;
+						addlogs(vazio);
+						return "ERRO:" + motivo;
 					}
 				}
-				addlogs("BYE:" + empty);
-				return empty;
+				addlogs("BYE:" + motivo);
+				return motivo;
 			}
 			catch (Exception ex3)
 			{
 				addlogs(ex3.Message);
 				MessageBox.Show(ex3.Message);
-				string nfestatus = result2;
-				string nfemotivo = empty;
+				string nfestatus = status;
+				string nfemotivo = motivo;
 				ATUALIZAR2(NUMERONF, nfestatus, nfemotivo);
 				textBox1.Text = "ERRO!  TENTE NOVAMENTE 2\r\n";
-				textBox1.Text += text6;
+				textBox1.Text += retorno;
 				if (num == 255)
 				{
 					textBox1.Text = "Aguardando liberação da receita, tente sincronizar em 1 minuto...";
 				}
-				string text20 = "ERRO: " + ex3.Message;
+				string erro = "ERRO: " + ex3.Message;
 				StreamWriter streamWriter4 = new StreamWriter("c:\\dordavio smartoffice\\assinaxml.txt");
-				streamWriter4.WriteLine(text20);
+				streamWriter4.WriteLine(erro);
 				streamWriter4.Close();
-				return text20;
+				return erro;
 			}
 		}
 
