@@ -966,7 +966,7 @@ namespace AssinaXML
 		/// </summary>
 		public void ATUALIZAR2(string nfenumero, string status, string motivo)
 		{
-			string dSN = Program.DEFAULTDSN;
+			string dsn = Program.DEFAULTDSN;
 			if (motivo.IndexOf("Duplicidade de NF-e") != -1)
 			{
 				StreamWriter streamWriter = new StreamWriter("c:\\dordavio smartoffice\\assinaxml.txt");
@@ -974,21 +974,21 @@ namespace AssinaXML
 				streamWriter.Close();
 				return;
 			}
-			string text = "UPDATE NF SET nfe4=?,nfe5=?,j8='Processada'  where a1=?";
+			string sql = "UPDATE NF SET nfe4=?,nfe5=?,j8='Processada'  where a1=?";
 			if (Program.TIPOTRATAMENTO == 0)
 			{
-				text += " and a3='Entrada'";
+				sql += " and a3='Entrada'";
 			}
 			if (Program.TIPOTRATAMENTO == 1)
 			{
-				text += " and a3='Saida'";
+				sql += " and a3='Saida'";
 			}
-			OdbcConnection odbcConnection = new OdbcConnection(dSN);
+			OdbcConnection odbcConnection = new OdbcConnection(dsn);
 			try
 			{
 				odbcConnection.Open();
 				OdbcCommand odbcCommand = odbcConnection.CreateCommand();
-				odbcCommand.CommandText = text;
+				odbcCommand.CommandText = sql;
 				odbcCommand.Parameters.AddWithValue("nfe4", status ?? "");
 				odbcCommand.Parameters.AddWithValue("nfe5", motivo ?? "");
 				odbcCommand.Parameters.AddWithValue("a1", nfenumero ?? "");
@@ -998,15 +998,15 @@ namespace AssinaXML
 			}
 			catch (OdbcException ex)
 			{
-				string text2 = "Error:" + ex.Errors[0].Message;
+				string erro = "Error:" + ex.Errors[0].Message;
 				StreamWriter streamWriter2 = new StreamWriter("c:\\dordavio smartoffice\\assinaxml.txt");
-				streamWriter2.WriteLine(text2);
+				streamWriter2.WriteLine(erro);
 				streamWriter2.Close();
 			}
-			int num = FindWindow("JalleNia", null);
-			if (num != 0)
+			int janela = FindWindow("JalleNia", null);
+			if (janela != 0)
 			{
-				PostMessage((IntPtr)num, 661, 0, 0);
+				PostMessage((IntPtr)janela, 661, 0, 0);
 			}
 		}
 
@@ -1021,10 +1021,10 @@ namespace AssinaXML
 		/// </summary>
 		public void UPDATEXMLSYNC(string sqlstring, params string[] valores)
 		{
-			string text = Program.DEFAULTDSN;
-			addlogs("UPDATEXMLSYNC:" + text);
+			string dsn = Program.DEFAULTDSN;
+			addlogs("UPDATEXMLSYNC:" + dsn);
 			addlogs("UPDATEXMLSYNC:" + sqlstring);
-			OdbcConnection odbcConnection = new OdbcConnection(text);
+			OdbcConnection odbcConnection = new OdbcConnection(dsn);
 			try
 			{
 				odbcConnection.Open();
@@ -1040,12 +1040,12 @@ namespace AssinaXML
 			}
 			catch (OdbcException ex)
 			{
-				string text2 = "ERRO UPDATEXML SYNC:" + ex.Errors[0].Message;
-				MessageBox.Show(text2);
+				string erro = "ERRO UPDATEXML SYNC:" + ex.Errors[0].Message;
+				MessageBox.Show(erro);
 				StreamWriter streamWriter = new StreamWriter("c:\\dordavio smartoffice\\assinaxml.txt");
-				streamWriter.WriteLine(text2);
+				streamWriter.WriteLine(erro);
 				streamWriter.Close();
-				addlogs("UUPDATEXML:" + text2);
+				addlogs("UUPDATEXML:" + erro);
 			}
 		}
 
@@ -1055,14 +1055,14 @@ namespace AssinaXML
 		/// </summary>
 		public void ATUALIZAR(string nfenumero, string status, string motivo, string nprot, string chave)
 		{
-			string dSN = Program.DEFAULTDSN;
-			string text = "UPDATE NF SET nfe4=?,nfe5=?,j8='Processada',nfe7protocolo=?,nfe6=? where a1=?";
-			OdbcConnection odbcConnection = new OdbcConnection(dSN);
+			string dsn = Program.DEFAULTDSN;
+			string sql = "UPDATE NF SET nfe4=?,nfe5=?,j8='Processada',nfe7protocolo=?,nfe6=? where a1=?";
+			OdbcConnection odbcConnection = new OdbcConnection(dsn);
 			try
 			{
 				odbcConnection.Open();
 				OdbcCommand odbcCommand = odbcConnection.CreateCommand();
-				odbcCommand.CommandText = text;
+				odbcCommand.CommandText = sql;
 				odbcCommand.Parameters.AddWithValue("nfe4", status ?? "");
 				odbcCommand.Parameters.AddWithValue("nfe5", motivo ?? "");
 				odbcCommand.Parameters.AddWithValue("nfe7protocolo", nprot ?? "");
@@ -1074,9 +1074,9 @@ namespace AssinaXML
 			}
 			catch (OdbcException ex)
 			{
-				string text2 = "Error:" + ex.Errors[0].Message;
+				string erro = "Error:" + ex.Errors[0].Message;
 				StreamWriter streamWriter2 = new StreamWriter("c:\\dordavio smartoffice\\assinaxml.txt");
-				streamWriter2.WriteLine(text2);
+				streamWriter2.WriteLine(erro);
 				streamWriter2.Close();
 			}
 		}
@@ -1105,9 +1105,9 @@ namespace AssinaXML
 
 		public void GOICEMANNFS()
 		{
-			string dSN = Program.DEFAULTDSN;
+			string dsn = Program.DEFAULTDSN;
 			string cmdText = "SELECT * FROM NFS where j8='Enviada' OR nfe4='104'";
-			OdbcConnection odbcConnection = new OdbcConnection(dSN);
+			OdbcConnection odbcConnection = new OdbcConnection(dsn);
 			try
 			{
 				odbcConnection.Open();
@@ -1116,19 +1116,19 @@ namespace AssinaXML
 				OdbcDataReader odbcDataReader = odbcCommand.ExecuteReader();
 				while (odbcDataReader.Read())
 				{
-					string text = odbcDataReader.GetString(1);
-					string text2 = "";
+					string numeroNota = odbcDataReader.GetString(1);
+					string recibo = "";
 					if (!odbcDataReader.IsDBNull(141))
 					{
-						text2 = odbcDataReader.GetString(141).ToString();
+						recibo = odbcDataReader.GetString(141).ToString();
 					}
-					ADDLOG("Requisitando informação sobre nota [" + text + "] Recibo Número:{" + text2 + "}");
-					if (text2 == "")
+					ADDLOG("Requisitando informação sobre nota [" + numeroNota + "] Recibo Número:{" + recibo + "}");
+					if (recibo == "")
 					{
-						ADDLOG("NOTA [" + text + "] SEM RECIBO!!");
+						ADDLOG("NOTA [" + numeroNota + "] SEM RECIBO!!");
 						addlogs("NOTA SEM RECIBO(2)");
 					}
-					else if (GETINFONFS(text2, text) == "ERRO")
+					else if (GETINFONFS(recibo, numeroNota) == "ERRO")
 					{
 						odbcDataReader.Close();
 						odbcCommand.Dispose();
@@ -1144,15 +1144,15 @@ namespace AssinaXML
 			}
 			catch (OdbcException ex)
 			{
-				string text3 = "Error:" + ex.Errors[0].Message;
+				string erro = "Error:" + ex.Errors[0].Message;
 				StreamWriter streamWriter2 = new StreamWriter("c:\\dordavio smartoffice\\assinaxml.txt");
-				streamWriter2.WriteLine(text3);
+				streamWriter2.WriteLine(erro);
 				streamWriter2.Close();
 			}
-			int num = FindWindow("JalleNia", null);
-			if (num != 0)
+			int janela = FindWindow("JalleNia", null);
+			if (janela != 0)
 			{
-				PostMessage((IntPtr)num, 661, 0, 0);
+				PostMessage((IntPtr)janela, 661, 0, 0);
 			}
 			ADDLOG("Processo completo, aguarde...");
 			timer2.Enabled = true;
@@ -1449,9 +1449,9 @@ namespace AssinaXML
 		/// </summary>
 		public void createdanfe()
 		{
-			string dSN = Program.DEFAULTDSN;
+			string dsn = Program.DEFAULTDSN;
 			string cmdText = "SELECT * FROM NF where a1=? and TipoNFE=3";
-			OdbcConnection odbcConnection = new OdbcConnection(dSN);
+			OdbcConnection odbcConnection = new OdbcConnection(dsn);
 			try
 			{
 				odbcConnection.Open();
@@ -1500,9 +1500,9 @@ namespace AssinaXML
 			}
 			catch (OdbcException ex)
 			{
-				string text = "Error:" + ex.Errors[0].Message;
+				string erro = "Error:" + ex.Errors[0].Message;
 				StreamWriter streamWriter2 = new StreamWriter("c:\\dordavio smartoffice\\assinaxml.txt");
-				streamWriter2.WriteLine(text);
+				streamWriter2.WriteLine(erro);
 				streamWriter2.Close();
 			}
 		}
@@ -1559,24 +1559,24 @@ namespace AssinaXML
 		/// </summary>
 		public void loaddadosempresa()
 		{
-			string text = Program.DEFAULTDSN;
-			if (text == "")
+			string dsn = Program.DEFAULTDSN;
+			if (dsn == "")
 			{
-				text = "DSN=JALLENIA;";
+				dsn = "DSN=JALLENIA;";
 			}
 			if (Program.MODOSQLSERVER == 255)
 			{
-				string pWD = "sa";
-				string pWD2 = "<SQL_PASSWORD>";
-				text = "DSN=JALLENIA;uid=" + pWD + ";pwd=" + pWD2 + ";";
+				string usuario = "sa";
+				string senha = "<SQL_PASSWORD>";
+				dsn = "DSN=JALLENIA;uid=" + usuario + ";pwd=" + senha + ";";
 			}
-			string text2 = "SELECT * FROM empresa";
-			OdbcConnection odbcConnection = new OdbcConnection(text);
+			string sql = "SELECT * FROM empresa";
+			OdbcConnection odbcConnection = new OdbcConnection(dsn);
 			try
 			{
 				odbcConnection.Open();
 				OdbcCommand odbcCommand = odbcConnection.CreateCommand();
-				odbcCommand.CommandText = text2;
+				odbcCommand.CommandText = sql;
 				OdbcDataReader odbcDataReader = odbcCommand.ExecuteReader();
 				while (odbcDataReader.Read())
 				{
@@ -1599,9 +1599,9 @@ namespace AssinaXML
 			}
 			catch (OdbcException ex)
 			{
-				string text3 = "Error:" + ex.Errors[0].Message;
+				string erro = "Error:" + ex.Errors[0].Message;
 				StreamWriter streamWriter2 = new StreamWriter("c:\\dordavio smartoffice\\assinaxml.txt");
-				streamWriter2.WriteLine(text3);
+				streamWriter2.WriteLine(erro);
 				streamWriter2.Close();
 			}
 		}
@@ -1915,9 +1915,9 @@ namespace AssinaXML
 
 		private static void LOADSMTPSERVER()
 		{
-			string dSN = Program.DEFAULTDSN;
+			string dsn = Program.DEFAULTDSN;
 			string sqlstring = "SELECT * FROM NF2";
-			OdbcConnection odbcConnection = new OdbcConnection(dSN);
+			OdbcConnection odbcConnection = new OdbcConnection(dsn);
 			DataSet dataSet = new DataSet();
 			try
 			{
@@ -2147,9 +2147,9 @@ namespace AssinaXML
 		public string LOADGIVAL()
 		{
 			string result = "";
-			string dSN = Program.DEFAULTDSN;
+			string dsn = Program.DEFAULTDSN;
 			string cmdText = "SELECT j7 FROM NF where a1=? and TipoNFE=3";
-			OdbcConnection odbcConnection = new OdbcConnection(dSN);
+			OdbcConnection odbcConnection = new OdbcConnection(dsn);
 			try
 			{
 				odbcConnection.Open();
@@ -2171,9 +2171,9 @@ namespace AssinaXML
 			}
 			catch (OdbcException ex)
 			{
-				string text = "Error:" + ex.Errors[0].Message;
+				string erro = "Error:" + ex.Errors[0].Message;
 				StreamWriter streamWriter2 = new StreamWriter("c:\\dordavio smartoffice\\assinaxml.txt");
-				streamWriter2.WriteLine(text);
+				streamWriter2.WriteLine(erro);
 				streamWriter2.Close();
 			}
 			return "";
