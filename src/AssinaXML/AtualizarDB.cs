@@ -1165,18 +1165,18 @@ namespace AssinaXML
 		public string GETINFONFS(string RECIBONUMERO, string NUMERONF)
 		{
 			RegistryKey registryKey = Registry.CurrentUser.CreateSubKey("Software\\DordaVio\\DordaVio JalleNia");
-			string text = (string)registryKey.GetValue("CER1");
-			string text2 = (string)registryKey.GetValue("CER2");
-			string text3 = (string)registryKey.GetValue("CERPATH");
-			string text4 = (string)registryKey.GetValue("CERPASS");
+			string cer1 = (string)registryKey.GetValue("CER1");
+			string modoCertificado = (string)registryKey.GetValue("CER2");
+			string caminhoCertificado = (string)registryKey.GetValue("CERPATH");
+			string senhaCertificado = (string)registryKey.GetValue("CERPASS");
 			if (Program.MODOOBROVOOBLADOR == 255)
 			{
-				Program.GETCERT(ref text, ref text2, ref text3, ref text4);
+				Program.GETCERT(ref cer1, ref modoCertificado, ref caminhoCertificado, ref senhaCertificado);
 			}
 			X509Certificate2 x509Certificate;
-			if (text2 == "1")
+			if (modoCertificado == "1")
 			{
-				x509Certificate = new X509Certificate2(text3, text4, X509KeyStorageFlags.MachineKeySet);
+				x509Certificate = new X509Certificate2(caminhoCertificado, senhaCertificado, X509KeyStorageFlags.MachineKeySet);
 			}
 			else
 			{
@@ -1184,64 +1184,64 @@ namespace AssinaXML
 				Certificado certificado = new Certificado();
 				x509Certificate = certificado.BuscaNome("");
 			}
-			string text5 = "<?xml version=\"1.0\"?>";
-			int num = 0;
+			string consulta = "<?xml version=\"1.0\"?>";
+			int modoTrabalhar = 0;
 			if (Program.MUNICIPIOGLOBAL == "Curitiba")
 			{
-				text5 += "<ConsultarLoteRpsEnvio xmlns=\"http://isscuritiba.curitiba.pr.gov.br/iss/nfse.xsd\" xmlns:xsi=\"http://www.w3.org/2001/XMLSchema-instance\" xsi:schemaLocation=\"http://isscuritiba.curitiba.pr.gov.br/iss/nfse.xsd\">";
+				consulta += "<ConsultarLoteRpsEnvio xmlns=\"http://isscuritiba.curitiba.pr.gov.br/iss/nfse.xsd\" xmlns:xsi=\"http://www.w3.org/2001/XMLSchema-instance\" xsi:schemaLocation=\"http://isscuritiba.curitiba.pr.gov.br/iss/nfse.xsd\">";
 			}
 			else
 			{
-				num = 255;
-				text5 += "<ConsultarLoteRpsEnvio xmlns:xsi=\"http://www.w3.org/2001/XMLSchema-instance\" xmlns:ns1=\"http://www.abrasf.org.br/ABRASF/arquivos/nfse.xsd\" xsi:schemaLocation=\"http://www.abrasf.org.br/ABRASF/arquivos/nfse.xsd nfse.xsd\">";
+				modoTrabalhar = 255;
+				consulta += "<ConsultarLoteRpsEnvio xmlns:xsi=\"http://www.w3.org/2001/XMLSchema-instance\" xmlns:ns1=\"http://www.abrasf.org.br/ABRASF/arquivos/nfse.xsd\" xsi:schemaLocation=\"http://www.abrasf.org.br/ABRASF/arquivos/nfse.xsd nfse.xsd\">";
 			}
-			text5 += "<Prestador>";
-			text5 = text5 + "<Cnpj>" + Program.CNPJGLOBAL + "</Cnpj>";
-			text5 = text5 + "<InscricaoMunicipal>" + Program.INSCRICAOMUNICIPALGLOBAL + "</InscricaoMunicipal>";
-			text5 += "</Prestador>";
-			text5 = text5 + "<Protocolo>" + RECIBONUMERO + "</Protocolo>";
-			text5 += "</ConsultarLoteRpsEnvio>";
-			string text6 = "";
+			consulta += "<Prestador>";
+			consulta = consulta + "<Cnpj>" + Program.CNPJGLOBAL + "</Cnpj>";
+			consulta = consulta + "<InscricaoMunicipal>" + Program.INSCRICAOMUNICIPALGLOBAL + "</InscricaoMunicipal>";
+			consulta += "</Prestador>";
+			consulta = consulta + "<Protocolo>" + RECIBONUMERO + "</Protocolo>";
+			consulta += "</ConsultarLoteRpsEnvio>";
+			string url = "";
 			// An endpoint is set only for state code 41. Other states call with an empty URL.
 			if (Program.AMBIENTENFE == 2 && Program.UFGLOBAL == "41")
 			{
-				text6 = "https://200.189.192.82/pilotonota_webservice/nfsews.asmx";
+				url = "https://200.189.192.82/pilotonota_webservice/nfsews.asmx";
 			}
 			if (Program.AMBIENTENFE == 1 && Program.UFGLOBAL == "41")
 			{
-				text6 = "https://isscuritiba.curitiba.pr.gov.br/Iss.NfseWebService/Nfsews.asmx";
+				url = "https://isscuritiba.curitiba.pr.gov.br/Iss.NfseWebService/Nfsews.asmx";
 			}
-			string text7 = "";
-			text7 = Jalmevia.WebServiceCaller.WebServiceCaller.Call(text6, "ConsultarLoteRps", text5, "", 0, false, "", "", "", x509Certificate, num);
-			string text8 = "Processada";
-			string text9 = "";
-			string value = text7;
+			string retorno = "";
+			retorno = Jalmevia.WebServiceCaller.WebServiceCaller.Call(url, "ConsultarLoteRps", consulta, "", 0, false, "", "", "", x509Certificate, modoTrabalhar);
+			string situacao = "Processada";
+			string status = "";
+			string value = retorno;
 			string text10 = NUMERONF;
-			if (text7.IndexOf("<Correcao>") != -1)
+			if (retorno.IndexOf("<Correcao>") != -1)
 			{
 				XmlDocument xmlDocument = new XmlDocument
 				{
 					XmlResolver = null
 				};
-				xmlDocument.LoadXml(text7);
-				text9 = "Erro visualize XML para conferencia";
+				xmlDocument.LoadXml(retorno);
+				status = "Erro visualize XML para conferencia";
 				string innerText = xmlDocument.GetElementsByTagName("MensagemRetorno")[0]["Correcao"].InnerText;
-				text8 = "Processada";
+				situacao = "Processada";
 			}
-			string text11 = "";
+			string codigoVerificacao = "";
 			// Only a reply with a verification code counts as accepted. It is saved to both
 			// repositories and written to NFS. Without one, nothing is stored and the form closes
 			// through timer2.
-			if (text7.IndexOf("<CodigoVerificacao>") != -1)
+			if (retorno.IndexOf("<CodigoVerificacao>") != -1)
 			{
-				text8 = "Processada";
-				text9 = "100";
+				situacao = "Processada";
+				status = "100";
 				XmlDocument xmlDocument2 = new XmlDocument
 				{
 					XmlResolver = null
 				};
-				xmlDocument2.LoadXml(text7);
-				text11 = xmlDocument2.GetElementsByTagName("InfNfse")[0]["CodigoVerificacao"].InnerText;
+				xmlDocument2.LoadXml(retorno);
+				codigoVerificacao = xmlDocument2.GetElementsByTagName("InfNfse")[0]["CodigoVerificacao"].InnerText;
 				StreamWriter streamWriter = File.CreateText("C:\\Repositorio NFSe\\Aceitas\\" + Program.DATAFOLDER + NUMERONF + ".xml");
 				streamWriter.Write(value);
 				streamWriter.Close();
@@ -1249,32 +1249,32 @@ namespace AssinaXML
 				streamWriter2.Write(value);
 				streamWriter2.Close();
 			}
-			string dSN = Program.DEFAULTDSN;
-			if (text11 == "")
+			string dsn = Program.DEFAULTDSN;
+			if (codigoVerificacao == "")
 			{
 				ADDLOG("Sem codigo de verificacao,Fechando janela em 2 segundos...");
 				timer2.Enabled = true;
 				return "";
 			}
-			string text12 = "UPDATE NFS SET nfe5=?,nfe4=?,xml=?,j8=? WHERE a1=?";
+			string sql = "UPDATE NFS SET nfe5=?,nfe4=?,xml=?,j8=? WHERE a1=?";
 			if (Program.TIPOTRATAMENTO == 0)
 			{
-				text12 += " and a3='Entrada'";
+				sql += " and a3='Entrada'";
 			}
 			if (Program.TIPOTRATAMENTO == 1)
 			{
-				text12 += " and a3='Saida'";
+				sql += " and a3='Saida'";
 			}
-			OdbcConnection odbcConnection = new OdbcConnection(dSN);
+			OdbcConnection odbcConnection = new OdbcConnection(dsn);
 			try
 			{
 				odbcConnection.Open();
 				OdbcCommand odbcCommand = odbcConnection.CreateCommand();
-				odbcCommand.CommandText = text12;
-				odbcCommand.Parameters.AddWithValue("nfe5", text11 ?? "");
-				odbcCommand.Parameters.AddWithValue("nfe4", text9 ?? "");
+				odbcCommand.CommandText = sql;
+				odbcCommand.Parameters.AddWithValue("nfe5", codigoVerificacao ?? "");
+				odbcCommand.Parameters.AddWithValue("nfe4", status ?? "");
 				odbcCommand.Parameters.AddWithValue("xml", value ?? "");
-				odbcCommand.Parameters.AddWithValue("j8", text8 ?? "");
+				odbcCommand.Parameters.AddWithValue("j8", situacao ?? "");
 				odbcCommand.Parameters.AddWithValue("a1", text10 ?? "");
 				odbcCommand.ExecuteReader().Close();
 				odbcCommand.Dispose();
@@ -1282,9 +1282,9 @@ namespace AssinaXML
 			}
 			catch (OdbcException ex)
 			{
-				string text13 = "Error:" + ex.Errors[0].Message;
+				string erro = "Error:" + ex.Errors[0].Message;
 				StreamWriter streamWriter3 = new StreamWriter("c:\\dordavio smartoffice\\assinaxml.txt");
-				streamWriter3.WriteLine(text13);
+				streamWriter3.WriteLine(erro);
 				streamWriter3.Close();
 			}
 			ADDLOG("Fechando janela em 2 segundos...");
