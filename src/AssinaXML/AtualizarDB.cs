@@ -1303,9 +1303,9 @@ namespace AssinaXML
 		/// </summary>
 		public void GetChaveAcesso(string numeronota, ref string chNFe, ref string cDest, ref string vNF, ref string vICMS, ref string dhEmi, ref string digVal)
 		{
-			string dSN = Program.DEFAULTDSN;
+			string dsn = Program.DEFAULTDSN;
 			string cmdText = "SELECT nfe6,a26,b12,b2,dhEmi,xmlsync FROM NF where  a1=? and TipoNFE=3";
-			OdbcConnection odbcConnection = new OdbcConnection(dSN);
+			OdbcConnection odbcConnection = new OdbcConnection(dsn);
 			string text = "";
 			try
 			{
@@ -1358,7 +1358,7 @@ namespace AssinaXML
 				// Thousands dots are removed first, so the comma becomes the only decimal mark.
 				vNF = vNF.Replace(".", "");
 				vNF = vNF.Replace(",", ".");
-				string text2 = "";
+				string hex = "";
 				// Each character of the emission date is written as its code in hex and then
 				// lowercased. For example, "2024-01" becomes "323032342d3031", which doubles the
 				// length. Characters above 0xFF give 3 or 4 hex digits and break that pairing.
@@ -1367,26 +1367,26 @@ namespace AssinaXML
 				{
 					int num = Convert.ToInt32(c);
 					string text3 = $"{num:X}";
-					text2 += text3;
+					hex += text3;
 				}
-				text2 = text2.ToLower();
-				dhEmi = text2;
+				hex = hex.ToLower();
+				dhEmi = hex;
 				string xml = text;
 				// If no synced XML is stored, the digest value falls back to column j7 of the note
 				// in Program.GLOBALNAME, not the one passed in as numeronota.
 				if (string.IsNullOrEmpty(xml))
 				{
 					digVal = LOADGIVAL();
-					text2 = "";
+					hex = "";
 					array = digVal.ToCharArray();
 					foreach (char c2 in array)
 					{
 						int num2 = Convert.ToInt32(c2);
 						string text4 = $"{num2:X}";
-						text2 += text4;
+						hex += text4;
 					}
-					text2 = text2.ToLower();
-					digVal = text2;
+					hex = hex.ToLower();
+					digVal = hex;
 				}
 				else
 				{
@@ -1399,24 +1399,24 @@ namespace AssinaXML
 						xmlReader.MoveToFirstAttribute();
 						xmlReader.ReadToFollowing("digVal");
 						digVal = xmlReader.ReadElementContentAsString();
-						text2 = "";
+						hex = "";
 						char[] array2 = digVal.ToCharArray();
 						foreach (char c3 in array2)
 						{
 							int num3 = Convert.ToInt32(c3);
 							string text5 = $"{num3:X}";
-							text2 += text5;
+							hex += text5;
 						}
-						text2 = text2.ToLower();
-						digVal = text2;
+						hex = hex.ToLower();
+						digVal = hex;
 					}
 				}
 			}
 			catch (OdbcException ex)
 			{
-				string text6 = "Error:" + ex.Errors[0].Message;
+				string erro = "Error:" + ex.Errors[0].Message;
 				StreamWriter streamWriter2 = new StreamWriter("c:\\dordavio smartoffice\\assinaxml.txt");
-				streamWriter2.WriteLine(text6);
+				streamWriter2.WriteLine(erro);
 				streamWriter2.Close();
 			}
 		}
@@ -1427,9 +1427,9 @@ namespace AssinaXML
 		/// </summary>
 		public static string generateHasg(string strAssinatura)
 		{
-			SHA1 sHA = SHA1.Create();
+			SHA1 sha1 = SHA1.Create();
 			byte[] bytes = new ASCIIEncoding().GetBytes(strAssinatura);
-			bytes = sHA.ComputeHash(bytes);
+			bytes = sha1.ComputeHash(bytes);
 			StringBuilder stringBuilder = new StringBuilder();
 			byte[] array = bytes;
 			foreach (byte b in array)
@@ -1532,22 +1532,22 @@ namespace AssinaXML
 			// "DINHEIRO;10,00;CARTAO;5,00" gives two forms. A trailing unpaired form is stored
 			// without its value and is not counted in totalformas. The arrays hold at most 20
 			// pairs; a 21st pair throws IndexOutOfRangeException.
-			string[] array = iformapagamento.Split(';');
+			string[] partes = iformapagamento.Split(';');
 			IFORMA = new string[20];
 			IVALOR = new string[20];
 			totalformas = 0;
-			int num = 0;
-			foreach (string text in array)
+			int lerValor = 0;
+			foreach (string parte in partes)
 			{
-				if (num == 0)
+				if (lerValor == 0)
 				{
-					IFORMA[totalformas] = text;
-					num = 1;
+					IFORMA[totalformas] = parte;
+					lerValor = 1;
 				}
 				else
 				{
-					num = 0;
-					IVALOR[totalformas] = text;
+					lerValor = 0;
+					IVALOR[totalformas] = parte;
 					totalformas++;
 				}
 			}
@@ -2008,7 +2008,7 @@ namespace AssinaXML
 		/// </summary>
 		public int LOADPRODUTOS(Graphics G, int lasty)
 		{
-			string dSN = Program.DEFAULTDSN;
+			string dsn = Program.DEFAULTDSN;
 			Font font = new Font("Terminal", 8f);
 			Pen pen = new Pen(Color.FromArgb(255, 0, 0, 0), 1f);
 			string cmdText = "SELECT endereco,bairro,cep,telefone,fax,cpf FROM clientes where cartao=?";
@@ -2016,7 +2016,7 @@ namespace AssinaXML
 			G.DrawString(text, font, Brushes.Black, new RectangleF(0f, lasty, 270f, 30f));
 			G.DrawLine(pen, 0, 147, 270, 147);
 			lasty += 15;
-			OdbcConnection odbcConnection = new OdbcConnection(dSN);
+			OdbcConnection odbcConnection = new OdbcConnection(dsn);
 			try
 			{
 				odbcConnection.Open();
@@ -2026,76 +2026,76 @@ namespace AssinaXML
 				OdbcDataReader odbcDataReader = odbcCommand.ExecuteReader();
 				while (odbcDataReader.Read())
 				{
-					string text2 = "";
-					string text3 = "";
-					string text4 = "";
-					string text5 = "";
-					string text6 = "";
-					string text7 = "";
+					string codigo = "";
+					string descricao = "";
+					string quantidade = "";
+					string unidade = "";
+					string valorUnitario = "";
+					string valorTotal = "";
 					if (!odbcDataReader.IsDBNull(0))
 					{
-						text2 = odbcDataReader.GetString(0).ToString();
+						codigo = odbcDataReader.GetString(0).ToString();
 					}
 					if (!odbcDataReader.IsDBNull(1))
 					{
-						text3 = odbcDataReader.GetString(1).ToString();
+						descricao = odbcDataReader.GetString(1).ToString();
 					}
 					if (!odbcDataReader.IsDBNull(2))
 					{
-						text5 = odbcDataReader.GetString(2).ToString();
+						unidade = odbcDataReader.GetString(2).ToString();
 					}
 					if (!odbcDataReader.IsDBNull(3))
 					{
-						text4 = odbcDataReader.GetString(3).ToString();
+						quantidade = odbcDataReader.GetString(3).ToString();
 					}
 					if (!odbcDataReader.IsDBNull(4))
 					{
-						text6 = odbcDataReader.GetString(4);
+						valorUnitario = odbcDataReader.GetString(4);
 					}
 					if (!odbcDataReader.IsDBNull(5))
 					{
-						text7 = odbcDataReader.GetString(5);
+						valorTotal = odbcDataReader.GetString(5);
 					}
 					// Each column is cut to its width before padding, so the row stays aligned
 					// with the header "Codigo|Descricao     |Qtde|Un| Vl Unit| Vl Total".
 					// Description is cut to 13 and padded to 14.
-					if (text2.Length > 6)
+					if (codigo.Length > 6)
 					{
-						text2 = Left(text2, 6);
+						codigo = Left(codigo, 6);
 					}
-					if (text3.Length > 13)
+					if (descricao.Length > 13)
 					{
-						text3 = Left(text3, 13);
+						descricao = Left(descricao, 13);
 					}
-					if (text5.Length > 2)
+					if (unidade.Length > 2)
 					{
-						text5 = Left(text5, 2);
+						unidade = Left(unidade, 2);
 					}
-					if (text4.Length > 4)
+					if (quantidade.Length > 4)
 					{
-						text4 = Left(text4, 4);
+						quantidade = Left(quantidade, 4);
 					}
-					if (text6.Length > 8)
+					if (valorUnitario.Length > 8)
 					{
-						text6 = Left(text6, 8);
+						valorUnitario = Left(valorUnitario, 8);
 					}
-					if (text7.Length > 9)
+					if (valorTotal.Length > 9)
 					{
-						text7 = Left(text7, 9);
+						valorTotal = Left(valorTotal, 9);
 					}
 					// "R$ " is removed after the cut to 8 and 9. A prefixed value therefore loses
 					// up to three digits to truncation before the prefix is stripped.
-					text6 = text6.Replace("R$ ", "");
-					text7 = text7.Replace("R$ ", "");
-					text2 = PREENCHER(text2, 6, 0);
-					text3 = PREENCHER(text3, 14, 0);
-					text5 = PREENCHER(text5, 2, 0);
-					text4 = PREENCHER(text4, 4, 1);
-					text6 = PREENCHER(text6, 8, 1);
-					text7 = PREENCHER(text7, 9, 1);
-					string text8 = text2 + "|" + text3 + "|" + text4 + "|" + text5 + "|" + text6 + "|" + text7;
-					addlinesprinter(text8);
-					G.DrawString(text8, font, Brushes.Black, new RectangleF(0f, lasty, 270f, 30f));
+					valorUnitario = valorUnitario.Replace("R$ ", "");
+					valorTotal = valorTotal.Replace("R$ ", "");
+					codigo = PREENCHER(codigo, 6, 0);
+					descricao = PREENCHER(descricao, 14, 0);
+					unidade = PREENCHER(unidade, 2, 0);
+					quantidade = PREENCHER(quantidade, 4, 1);
+					valorUnitario = PREENCHER(valorUnitario, 8, 1);
+					valorTotal = PREENCHER(valorTotal, 9, 1);
+					string linha = codigo + "|" + descricao + "|" + quantidade + "|" + unidade + "|" + valorUnitario + "|" + valorTotal;
+					addlinesprinter(linha);
+					G.DrawString(linha, font, Brushes.Black, new RectangleF(0f, lasty, 270f, 30f));
 					G.DrawLine(pen, 0, 147, 270, 147);
 					lasty += 15;
 				}
@@ -2107,9 +2107,9 @@ namespace AssinaXML
 			}
 			catch (OdbcException ex)
 			{
-				string text9 = "Error:" + ex.Errors[0].Message;
+				string erro = "Error:" + ex.Errors[0].Message;
 				StreamWriter streamWriter2 = new StreamWriter("c:\\dordavio smartoffice\\assinaxml.txt");
-				streamWriter2.WriteLine(text9);
+				streamWriter2.WriteLine(erro);
 				streamWriter2.Close();
 			}
 			return lasty;
@@ -2122,24 +2122,24 @@ namespace AssinaXML
 		/// </summary>
 		public string PREENCHER(string param, int length, int modo)
 		{
-			int length2 = param.Length;
-			int num = ((length <= length2) ? (length2 - length) : (length - length2));
+			int tamanhoAtual = param.Length;
+			int espacos = ((length <= tamanhoAtual) ? (tamanhoAtual - length) : (length - tamanhoAtual));
 			if (modo == 0)
 			{
-				for (int i = 0; i < num; i++)
+				for (int i = 0; i < espacos; i++)
 				{
 					param += " ";
 				}
 			}
 			else
 			{
-				string text = "";
-				for (int j = 0; j < num; j++)
+				string espacosEsquerda = "";
+				for (int j = 0; j < espacos; j++)
 				{
-					text += " ";
+					espacosEsquerda += " ";
 				}
-				text += param;
-				param = text;
+				espacosEsquerda += param;
+				param = espacosEsquerda;
 			}
 			return param;
 		}
@@ -2353,22 +2353,22 @@ namespace AssinaXML
 			{
 				return "NOTFOUND2";
 			}
-			byte[] array = null;
+			byte[] bytes = null;
 			using (FileStream fileStream = new FileStream(filePath, FileMode.Open, FileAccess.Read, FileShare.None))
 			{
-				int num = (int)fileStream.Length;
-				array = new byte[num];
-				int num2;
-				int num3 = 0;
+				int tamanho = (int)fileStream.Length;
+				bytes = new byte[tamanho];
+				int lidos;
+				int total = 0;
 				// Read may return fewer bytes than asked, so it is called until it returns 0. The
 				// offset accumulates the bytes read so far.
-				while ((num2 = fileStream.Read(array, num3, num - num3)) > 0)
+				while ((lidos = fileStream.Read(bytes, total, tamanho - total)) > 0)
 				{
-					num3 += num2;
+					total += lidos;
 				}
 				fileStream.Close();
 			}
-			return Encoding.UTF8.GetString(array);
+			return Encoding.UTF8.GetString(bytes);
 		}
 
 		/// <summary>
