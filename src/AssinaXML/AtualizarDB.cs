@@ -1725,73 +1725,73 @@ namespace AssinaXML
 			addlinesprinterc("<b>Não permite aproveitamento de credito de ICMS</b>");
 			graphics.DrawLine(pen, 0, 147, 270, 147);
 			addlinesprinter("linha");
-			int num = 153;
+			int y = 153;
 			addlinesprinter("Codigo|Descricao     |Qtde|Un| Vl Unit| Vl Total");
-			num = LOADPRODUTOS(graphics, num);
+			y = LOADPRODUTOS(graphics, y);
 			addlinesprinter("linha");
 			StringFormat stringFormat = new StringFormat(StringFormatFlags.DirectionRightToLeft);
-			graphics.DrawString("QTD. TOTAL DE ITENS", font, Brushes.Black, new RectangleF(0f, num, 445f, 30f));
+			graphics.DrawString("QTD. TOTAL DE ITENS", font, Brushes.Black, new RectangleF(0f, y, 445f, 30f));
 			addlinesprinter("QTD. TOTAL DE ITENS", iqtdetotalitens);
-			graphics.DrawString(iqtdetotalitens, font, Brushes.Black, new RectangleF(0f, num, 270f, 30f), stringFormat);
+			graphics.DrawString(iqtdetotalitens, font, Brushes.Black, new RectangleF(0f, y, 270f, 30f), stringFormat);
 			if (ivalortotaldesconto != "0,00")
 			{
-				num += 15;
-				graphics.DrawString("VALOR DESCONTO R$", font, Brushes.Black, new RectangleF(0f, num, 445f, 30f));
+				y += 15;
+				graphics.DrawString("VALOR DESCONTO R$", font, Brushes.Black, new RectangleF(0f, y, 445f, 30f));
 				addlinesprinter("VALOR DESCONTO R$", ivalortotaldesconto);
-				graphics.DrawString(ivalortotaldesconto, font, Brushes.Black, new RectangleF(0f, num, 270f, 30f), stringFormat);
+				graphics.DrawString(ivalortotaldesconto, font, Brushes.Black, new RectangleF(0f, y, 270f, 30f), stringFormat);
 			}
-			num += 15;
-			graphics.DrawString("VALOR TOTAL R$", font, Brushes.Black, new RectangleF(0f, num, 445f, 30f));
+			y += 15;
+			graphics.DrawString("VALOR TOTAL R$", font, Brushes.Black, new RectangleF(0f, y, 445f, 30f));
 			addlinesprinter("VALOR TOTAL R$", ivalortotalprodutos);
-			graphics.DrawString(ivalortotalprodutos, font, Brushes.Black, new RectangleF(0f, num, 270f, 30f), stringFormat);
-			num += 15;
-			graphics.DrawString("FORMA DE PAGAMENTO", font, Brushes.Black, new RectangleF(0f, num, 445f, 30f));
+			graphics.DrawString(ivalortotalprodutos, font, Brushes.Black, new RectangleF(0f, y, 270f, 30f), stringFormat);
+			y += 15;
+			graphics.DrawString("FORMA DE PAGAMENTO", font, Brushes.Black, new RectangleF(0f, y, 445f, 30f));
 			addlinesprinter("FORMA DE PAGAMENTO", "Valor Pago");
-			graphics.DrawString("Valor Pago", font, Brushes.Black, new RectangleF(0f, num, 270f, 30f), stringFormat);
+			graphics.DrawString("Valor Pago", font, Brushes.Black, new RectangleF(0f, y, 270f, 30f), stringFormat);
 			for (int i = 0; i < totalformas; i++)
 			{
-				num += 15;
-				graphics.DrawString(IFORMA[i], font, Brushes.Black, new RectangleF(0f, num, 445f, 30f));
-				graphics.DrawString(IVALOR[i], font, Brushes.Black, new RectangleF(0f, num, 270f, 30f), stringFormat);
+				y += 15;
+				graphics.DrawString(IFORMA[i], font, Brushes.Black, new RectangleF(0f, y, 445f, 30f));
+				graphics.DrawString(IVALOR[i], font, Brushes.Black, new RectangleF(0f, y, 270f, 30f), stringFormat);
 				addlinesprinter(IFORMA[i], IVALOR[i]);
 			}
-			num += 18;
-			graphics.DrawLine(pen, 0, num, 270, num);
+			y += 18;
+			graphics.DrawLine(pen, 0, y, 270, y);
 			addlinesprinter("linha");
-			num += 5;
-			graphics.DrawString("Inf dos Trib. Totais(Lei Federal 12.741/2012)", font3, Brushes.Black, new RectangleF(0f, num, 445f, 30f));
-			graphics.DrawString(itributos, font, Brushes.Black, new RectangleF(0f, num, 270f, 30f), stringFormat);
+			y += 5;
+			graphics.DrawString("Inf dos Trib. Totais(Lei Federal 12.741/2012)", font3, Brushes.Black, new RectangleF(0f, y, 445f, 30f));
+			graphics.DrawString(itributos, font, Brushes.Black, new RectangleF(0f, y, 270f, 30f), stringFormat);
 			addlinesprinter("Informacao dos Tributos Totais", itributos);
 			addlinesprinter("Incidentes (Lei Federal 12.741/2012)", "");
-			num += 18;
-			graphics.DrawLine(pen, 0, num, 270, num);
+			y += 18;
+			graphics.DrawLine(pen, 0, y, 270, y);
 			addlinesprinter("linha");
 			StringFormat stringFormat2 = new StringFormat();
 			stringFormat2.LineAlignment = StringAlignment.Center;
 			stringFormat2.Alignment = StringAlignment.Center;
 			if (Program.AMBIENTENFE == 2)
 			{
-				graphics.DrawString("EMITIDA EM AMBIENTE DE HOMOLOGACAO", font, Brushes.Black, new RectangleF(0f, num, 270f, 30f), stringFormat2);
-				num += 15;
+				graphics.DrawString("EMITIDA EM AMBIENTE DE HOMOLOGACAO", font, Brushes.Black, new RectangleF(0f, y, 270f, 30f), stringFormat2);
+				y += 15;
 				addlinesprinterc("EMITIDA EM AMBIENTE DE HOMOLOGACAO");
 				addlinesprinterc("SEM VALOR FISCAL");
 			}
 			if (contingencia == "1")
 			{
-				graphics.DrawString("EMITIDA EM CONTINGENCIA", font, Brushes.Black, new RectangleF(0f, num, 270f, 30f), stringFormat2);
-				num += 15;
+				graphics.DrawString("EMITIDA EM CONTINGENCIA", font, Brushes.Black, new RectangleF(0f, y, 270f, 30f), stringFormat2);
+				y += 15;
 				addlinesprinterc("EMITIDA EM CONTINGENCIA");
 			}
 			// Number and series are rewritten in place as 9 and 3 digits, for example "123"
 			// becomes "000000123". Both must be numeric, or long.Parse throws. The next call
 			// parses the padded value back without change.
-			long num2 = long.Parse(inumeronf);
-			inumeronf = $"{num2:000000000}";
-			num2 = long.Parse(iserie);
-			iserie = $"{num2:000}";
-			num += 3;
-			string text2 = "";
-			text2 = "Numero:" + inumeronf + " Serie:" + iserie + " Emissao:" + idhEmi;
+			long numero = long.Parse(inumeronf);
+			inumeronf = $"{numero:000000000}";
+			numero = long.Parse(iserie);
+			iserie = $"{numero:000}";
+			y += 3;
+			string texto = "";
+			texto = "Numero:" + inumeronf + " Serie:" + iserie + " Emissao:" + idhEmi;
 			addlinesprinterc("<b>Num:" + inumeronf + " Serie:" + iserie + "</b>");
 			addlinesprinterc("<b>Emissao:" + idhEmi + "</b>");
 			if (modo == 0)
@@ -1803,20 +1803,20 @@ namespace AssinaXML
 				addlinesprinterc("<b>Via Estabelecimento</b>");
 			}
 			addlinesprinter("   ");
-			graphics.DrawString(text2, font3, Brushes.Black, new RectangleF(0f, num, 270f, 30f), stringFormat2);
-			num += 25;
-			text2 = "Consulte pela Chave de Acesso em " + url;
-			graphics.DrawString(text2, font3, Brushes.Black, new RectangleF(0f, num, 270f, 30f), stringFormat2);
+			graphics.DrawString(texto, font3, Brushes.Black, new RectangleF(0f, y, 270f, 30f), stringFormat2);
+			y += 25;
+			texto = "Consulte pela Chave de Acesso em " + url;
+			graphics.DrawString(texto, font3, Brushes.Black, new RectangleF(0f, y, 270f, 30f), stringFormat2);
 			addlinesprinterc("Consulte pela Chave de Acesso em ");
 			string text3 = url;
 			text3 = text3.Replace("http://", "");
 			addlinesprinterc(text3);
 			addlinesprinterc(" ");
-			num += 20;
-			text2 = "CHAVE DE ACESSO";
+			y += 20;
+			texto = "CHAVE DE ACESSO";
 			addlinesprinterc("<b>CHAVE DE ACESSO</b>");
-			graphics.DrawString(text2, font2, Brushes.Black, new RectangleF(0f, num, 270f, 30f), stringFormat2);
-			num += 20;
+			graphics.DrawString(texto, font2, Brushes.Black, new RectangleF(0f, y, 270f, 30f), stringFormat2);
+			y += 20;
 			if (inNF.Length > 0)
 			{
 				// Inserting a space at 4, 9, 14 and so on, each index counting the spaces already
@@ -1834,7 +1834,7 @@ namespace AssinaXML
 				inNF = inNF.Insert(44, " ");
 				inNF = inNF.Insert(49, " ");
 			}
-			graphics.DrawString(inNF, font3, Brushes.Black, new RectangleF(0f, num, 270f, 30f), stringFormat2);
+			graphics.DrawString(inNF, font3, Brushes.Black, new RectangleF(0f, y, 270f, 30f), stringFormat2);
 			if (inNF.Length > 0)
 			{
 				string text5 = inNF;
@@ -1846,54 +1846,54 @@ namespace AssinaXML
 				addlinesprinterc(param);
 				addlinesprinterc(param2);
 			}
-			num += 26;
-			graphics.DrawLine(pen, 0, num, 270, num);
+			y += 26;
+			graphics.DrawLine(pen, 0, y, 270, y);
 			addlinesprinter("linha");
 			if (!string.IsNullOrEmpty(icpfcliente))
 			{
-				num -= 3;
-				graphics.DrawString("CONSUMIDOR", font2, Brushes.Black, new RectangleF(0f, num, 270f, 30f), stringFormat2);
+				y -= 3;
+				graphics.DrawString("CONSUMIDOR", font2, Brushes.Black, new RectangleF(0f, y, 270f, 30f), stringFormat2);
 				addlinesprinterc("<b>CONSUMIDOR</b>");
-				num += 15;
-				text2 = "CPF/CNPJ: " + icpfcliente + " " + inomecliente;
-				graphics.DrawString(text2, font3, Brushes.Black, new RectangleF(0f, num, 270f, 30f), stringFormat2);
-				addlinesprinterc(text2);
+				y += 15;
+				texto = "CPF/CNPJ: " + icpfcliente + " " + inomecliente;
+				graphics.DrawString(texto, font3, Brushes.Black, new RectangleF(0f, y, 270f, 30f), stringFormat2);
+				addlinesprinterc(texto);
 				if (!string.IsNullOrEmpty(iendereco))
 				{
-					num += 15;
-					text2 = iendereco + "," + iendereconum + " " + icidade + "/" + iestado + " " + ibairro;
-					graphics.DrawString(text2, font3, Brushes.Black, new RectangleF(0f, num, 270f, 30f), stringFormat2);
+					y += 15;
+					texto = iendereco + "," + iendereconum + " " + icidade + "/" + iestado + " " + ibairro;
+					graphics.DrawString(texto, font3, Brushes.Black, new RectangleF(0f, y, 270f, 30f), stringFormat2);
 				}
-				num += 22;
-				graphics.DrawLine(pen, 0, num, 270, num);
+				y += 22;
+				graphics.DrawLine(pen, 0, y, 270, y);
 			}
 			else
 			{
-				num -= 3;
-				graphics.DrawString("CONSUMIDOR NAO IDENTIFICADO", font2, Brushes.Black, new RectangleF(0f, num, 270f, 30f), stringFormat2);
+				y -= 3;
+				graphics.DrawString("CONSUMIDOR NAO IDENTIFICADO", font2, Brushes.Black, new RectangleF(0f, y, 270f, 30f), stringFormat2);
 				addlinesprinterc("CONSUMIDOR NAO IDENTIFICADO");
-				num += 22;
-				graphics.DrawLine(pen, 0, num, 270, num);
+				y += 22;
+				graphics.DrawLine(pen, 0, y, 270, y);
 			}
 			addlinesprinter("linha");
-			string text6 = GETNUMERO("SENHA");
-			graphics.DrawString("Consulta via leitor de QR Code", font, Brushes.Black, new RectangleF(0f, num, 270f, 20f), stringFormat2);
-			num += 22;
-			if (text6 != "")
+			string senha = GETNUMERO("SENHA");
+			graphics.DrawString("Consulta via leitor de QR Code", font, Brushes.Black, new RectangleF(0f, y, 270f, 20f), stringFormat2);
+			y += 22;
+			if (senha != "")
 			{
-				graphics.DrawString("SENHA:" + text6, font, Brushes.Black, new RectangleF(0f, num, 270f, 20f), stringFormat2);
+				graphics.DrawString("SENHA:" + senha, font, Brushes.Black, new RectangleF(0f, y, 270f, 20f), stringFormat2);
 			}
 			addlinesprinter(" ");
 			addlinesprinter("<qrcode>" + Program.QRCODEURL + "</qrcode>");
 			if (infeprotocolo.Length > 0)
 			{
-				num += 78;
-				addlinesprinterc("SENHA:" + text6 + "\r\n");
-				text2 = "Prot de Aut.:" + infeprotocolo + " " + infedataautorizacao + " SENHA:" + text6;
+				y += 78;
+				addlinesprinterc("SENHA:" + senha + "\r\n");
+				texto = "Prot de Aut.:" + infeprotocolo + " " + infedataautorizacao + " SENHA:" + senha;
 				addlinesprinter(" ");
 				addlinesprinterc("Protocolo de Autorizacao:" + infeprotocolo);
 				addlinesprinterc(infedataautorizacao + "\r\n");
-				graphics.DrawString(text2, font3, Brushes.Black, new RectangleF(0f, num, 270f, 30f), stringFormat2);
+				graphics.DrawString(texto, font3, Brushes.Black, new RectangleF(0f, y, 270f, 30f), stringFormat2);
 			}
 			button2.Visible = true;
 			button1.Focus();
@@ -2216,12 +2216,12 @@ namespace AssinaXML
 				}
 				// After the test text, this command is sent to the Bematech printer before closing
 				// the port.
-				int num = 27;
-				int num2 = 109;
-				char value = Convert.ToChar(num);
-				char value2 = Convert.ToChar(num2);
-				string text = value.ToString() + value2;
-				Exemplo_MP2032_NãoFiscal.MP2032.ComandoTX(text, text.Length);
+				int esc = 27;
+				int corteParcial = 109;
+				char value = Convert.ToChar(esc);
+				char value2 = Convert.ToChar(corteParcial);
+				string comando = value.ToString() + value2;
+				Exemplo_MP2032_NãoFiscal.MP2032.ComandoTX(comando, comando.Length);
 				Exemplo_MP2032_NãoFiscal.MP2032.FechaPorta();
 			}
 			if (fabricante == "Daruma")
@@ -2240,9 +2240,9 @@ namespace AssinaXML
 			{
 				TesteI9.EscPos escPos = new TesteI9.EscPos();
 				impressora = fabricante;
-				string text2 = "\r\nESTE E UM TESTE\r\nDE IMPRESSRAO\r\nVINDA DO PRINTER ROUTER\r\n\r\n\r\n\r\n";
+				string textoTeste = "\r\nESTE E UM TESTE\r\nDE IMPRESSRAO\r\nVINDA DO PRINTER ROUTER\r\n\r\n\r\n\r\n";
 				escPos.SelectJustification(impressora, 1);
-				escPos.printText(impressora, text2);
+				escPos.printText(impressora, textoTeste);
 				escPos.printQrcode("http://www.dordavio.example", impressora);
 				escPos.lineFeed(impressora, 3);
 				escPos.CutPaper(impressora);
@@ -2267,18 +2267,18 @@ namespace AssinaXML
 			}
 			else if (fabricante == "Diebold")
 			{
-				int num3 = 0;
+				int retorno = 0;
 				Directory.SetCurrentDirectory("C:\\Dordavio Smartoffice\\DLL\\");
-				num3 = Exemplo_DIEBOLD.Declaracao_Func_DIEBOLD.MEGENCOM32_AbrirDispositivo(porta, 0, 0, 0, 0, 0);
-				if (num3 != 0)
+				retorno = Exemplo_DIEBOLD.Declaracao_Func_DIEBOLD.MEGENCOM32_AbrirDispositivo(porta, 0, 0, 0, 0, 0);
+				if (retorno != 0)
 				{
-					MessageBox.Show("NAO CONSEGUI COMUNICAR COM DIEBOLD RETORNO:" + num3);
+					MessageBox.Show("NAO CONSEGUI COMUNICAR COM DIEBOLD RETORNO:" + retorno);
 					return;
 				}
-				int num4 = 0;
-				string msg = "\r\nESTE E UM TESTE\r\nDE IMPRESSRAO\r\nVINDA DO PRINTER ROUTER\r\n\r\n\r\n\r\n";
-				num3 = Exemplo_DIEBOLD.Declaracao_Func_DIEBOLD.MEGENCOM32_EscrevernoDispositivo(porta, msg, msg.Length, ref num4);
-				num3 = Exemplo_DIEBOLD.Declaracao_Func_DIEBOLD.MEGENCOM32_FecharDispositivo(porta);
+				int bytesEscritos = 0;
+				string textoTeste = "\r\nESTE E UM TESTE\r\nDE IMPRESSRAO\r\nVINDA DO PRINTER ROUTER\r\n\r\n\r\n\r\n";
+				retorno = Exemplo_DIEBOLD.Declaracao_Func_DIEBOLD.MEGENCOM32_EscrevernoDispositivo(porta, textoTeste, textoTeste.Length, ref bytesEscritos);
+				retorno = Exemplo_DIEBOLD.Declaracao_Func_DIEBOLD.MEGENCOM32_FecharDispositivo(porta);
 			}
 			else
 			{
@@ -2288,9 +2288,9 @@ namespace AssinaXML
 				{
 					return;
 				}
-				string text3 = "Este e um teste\r\nde impressao\r\n\r\n\r\n\r\n.";
+				string textoTeste = "Este e um teste\r\nde impressao\r\n\r\n\r\n\r\n.";
 				StreamWriter streamWriter2 = new StreamWriter("c:\\dordavio smartoffice\\impressao\\teste.txt");
-				streamWriter2.WriteLine(text3);
+				streamWriter2.WriteLine(textoTeste);
 				streamWriter2.Close();
 				// Points the page handler at the test file in production mode, so
 				// printDocument1_PrintPage prints it as plain lines. Both values stay set after
@@ -3377,18 +3377,18 @@ namespace AssinaXML
 		{
 			addlogs("DESENHAR E IMPRIMIR PRODUCAO");
 			RegistryKey registryKey = Registry.CurrentUser.CreateSubKey("Software\\Microsoft");
-			string text = (string)registryKey.GetValue("PRINTERPRODUCAO");
+			string impressora = (string)registryKey.GetValue("PRINTERPRODUCAO");
 			if (Program.DIRECTPRINTER == 255)
 			{
-				text = (string)registryKey.GetValue("PRINTER");
+				impressora = (string)registryKey.GetValue("PRINTER");
 			}
-			else if (text == "" || text == "Desativado")
+			else if (impressora == "" || impressora == "Desativado")
 			{
 				return;
 			}
-			if (text == "Não Imprimir")
+			if (impressora == "Não Imprimir")
 			{
-				text = "Impressora Local Padrão";
+				impressora = "Impressora Local Padrão";
 			}
 			PrintDocument printDocument = new PrintDocument();
 			// The later PaperSize assignment replaces this one, so the page ends up 8.5 by 600
@@ -3399,9 +3399,9 @@ namespace AssinaXML
 			printDocument.DefaultPageSettings.Landscape = false;
 			printDocument.PrintPage += printDocument1_PrintPage;
 			printDocument.DefaultPageSettings.PaperSize = new PaperSize("MyPaper", 850, 60000);
-			if (text != "Impressora Local Padrão")
+			if (impressora != "Impressora Local Padrão")
 			{
-				printDocument.PrinterSettings.PrinterName = text;
+				printDocument.PrinterSettings.PrinterName = impressora;
 			}
 			printDocument.Print();
 		}
@@ -3409,8 +3409,8 @@ namespace AssinaXML
 		public void DESENHAREIMPRIMIR2()
 		{
 			addlogs("DESENHARIMPRIMIR2");
-			string text = (string)Registry.CurrentUser.CreateSubKey("Software\\Microsoft").GetValue("PRINTERPRODUCAO2");
-			if (text == "" || text == "Desativado")
+			string impressora = (string)Registry.CurrentUser.CreateSubKey("Software\\Microsoft").GetValue("PRINTERPRODUCAO2");
+			if (impressora == "" || impressora == "Desativado")
 			{
 				return;
 			}
@@ -3419,9 +3419,9 @@ namespace AssinaXML
 			printDocument.DefaultPageSettings.PaperSize = new PaperSize("MyPaper", 850, 60000);
 			PrintDialog printDialog = new PrintDialog();
 			printDialog.Document = printDocument;
-			if (text != "Impressora Local Padrão")
+			if (impressora != "Impressora Local Padrão")
 			{
-				printDialog.PrinterSettings.PrinterName = text;
+				printDialog.PrinterSettings.PrinterName = impressora;
 			}
 			printDocument.Print();
 		}
@@ -3435,7 +3435,7 @@ namespace AssinaXML
 			string dhEmi = "";
 			string digVal = "";
 			GetChaveAcesso(Program.GLOBALNAME, ref chNFe, ref cDest, ref vNF, ref vICMS, ref dhEmi, ref digVal);
-			string text = Program.globaltoken;
+			string token = Program.globaltoken;
 			if (Program.AMBIENTENFE == 2)
 			{
 				// In the test environment the recipient is replaced with a fixed document number.
@@ -3445,7 +3445,7 @@ namespace AssinaXML
 			}
 			// With no token no QR URL can be hashed, so nothing is printed. The reason is left
 			// only in the status file.
-			if (text == "")
+			if (token == "")
 			{
 				StreamWriter streamWriter = new StreamWriter("c:\\dordavio smartoffice\\assinaxml.txt");
 				streamWriter.WriteLine("Sem token de producao!");
@@ -3453,68 +3453,68 @@ namespace AssinaXML
 				return;
 			}
 			createdanfe();
-			string text2 = "";
+			string conteudo = "";
 			DateTime now = DateTime.Now;
-			string text3 = now.ToString("dd");
-			string text4 = Program.globaltokenid;
+			string dia = now.ToString("dd");
+			string idToken = Program.globaltokenid;
 			// Leading zeros are removed: "000001" becomes "1" and "000010" becomes "10". An id
 			// made only of zeros becomes empty and falls back to "1".
-			text4 = text4.TrimStart('0');
-			if (string.IsNullOrEmpty(text4))
+			idToken = idToken.TrimStart('0');
+			if (string.IsNullOrEmpty(idToken))
 			{
-				text4 = "1";
+				idToken = "1";
 			}
 			// The contingency payload also carries the day of the month, the total and the
 			// hex-encoded digest value between the environment and the id. The online payload goes
 			// straight from environment to id.
 			if (contingencia == "1")
 			{
-				text2 += chNFe;
-				text2 += "|";
-				text2 += "2|";
+				conteudo += chNFe;
+				conteudo += "|";
+				conteudo += "2|";
 				if (Program.AMBIENTENFE == 2)
 				{
-					text2 += "2|";
+					conteudo += "2|";
 				}
 				if (Program.AMBIENTENFE == 1)
 				{
-					text2 += "1|";
+					conteudo += "1|";
 				}
-				text2 += text3;
-				text2 += "|";
-				text2 += vNF;
-				text2 += "|";
-				text2 += digVal;
-				text2 += "|";
-				text2 += text4;
-				text2 += text;
+				conteudo += dia;
+				conteudo += "|";
+				conteudo += vNF;
+				conteudo += "|";
+				conteudo += digVal;
+				conteudo += "|";
+				conteudo += idToken;
+				conteudo += token;
 			}
 			else
 			{
-				text2 += chNFe;
-				text2 += "|";
-				text2 += "2|";
+				conteudo += chNFe;
+				conteudo += "|";
+				conteudo += "2|";
 				if (Program.AMBIENTENFE == 2)
 				{
-					text2 += "2|";
+					conteudo += "2|";
 				}
 				if (Program.AMBIENTENFE == 1)
 				{
-					text2 += "1|";
+					conteudo += "1|";
 				}
-				text2 += text4;
-				text2 += text;
+				conteudo += idToken;
+				conteudo += token;
 			}
 			// The SHA-1 is taken over the payload with the token appended, then the token is
 			// stripped out, so the printed URL carries only the hash and never the token. For
 			// example, "KEY|2|1|1" + token gives "KEY|2|1|1|<40 hex uppercase>".
-			string text5 = generateHasg(text2);
-			text5 = text5.ToUpper();
-			text2 = text2.Replace(text, "");
-			text2 += "|";
-			text2 += text5;
+			string hash = generateHasg(conteudo);
+			hash = hash.ToUpper();
+			conteudo = conteudo.Replace(token, "");
+			conteudo += "|";
+			conteudo += hash;
 			string text6 = "p=";
-			text6 += text2;
+			text6 += conteudo;
 			Program.QRCODEURL = text6;
 			loaddadosempresa();
 			// The receipt text starts with a header line "50;<number>". IMPRIMIRAGORANEGA starts
@@ -3983,12 +3983,12 @@ namespace AssinaXML
 		{
 			try
 			{
-				string text = (string)Registry.CurrentUser.CreateSubKey("Software\\Microsoft").GetValue("GAVETAPRINTER");
-				if (text == "Desativado" || text == "")
+				string impressora = (string)Registry.CurrentUser.CreateSubKey("Software\\Microsoft").GetValue("GAVETAPRINTER");
+				if (impressora == "Desativado" || impressora == "")
 				{
 					return;
 				}
-				new TesteI9.EscPos().drawerKick(text);
+				new TesteI9.EscPos().drawerKick(impressora);
 			}
 			catch (Exception)
 			{
