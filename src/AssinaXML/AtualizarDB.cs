@@ -2381,43 +2381,43 @@ namespace AssinaXML
 		{
 			addlogs("IMPRIMIRAGORANEGA 1");
 			RegistryKey registryKey = Registry.CurrentUser.CreateSubKey("Software\\Microsoft");
-			string text = (string)registryKey.GetValue("PRINTER");
-			string text2 = (string)registryKey.GetValue("PORTAIMPRESSORA");
+			string fabricante = (string)registryKey.GetValue("PRINTER");
+			string portaImpressora = (string)registryKey.GetValue("PORTAIMPRESSORA");
 			addlogs("IMPRIMIRAGORANEGA 1:" + path);
 			if (!File.Exists(path))
 			{
 				return;
 			}
 			addlogs("IMPRIMIRAGORANEGA :" + path);
-			string text3 = text;
-			string text4 = text2;
-			string text5 = ReadFile(path);
-			if (text5 == "LOCKED")
+			string text3 = fabricante;
+			string text4 = portaImpressora;
+			string conteudo = ReadFile(path);
+			if (conteudo == "LOCKED")
 			{
 				MessageBox.Show("Erro arquivo TRAVADO");
 				return;
 			}
 			// Splitting on '\r' leaves the '\n' of each CRLF at the start of the next piece, which
 			// is why each piece also has '\n' removed.
-			string[] array = text5.Split('\r');
-			int num = 0;
-			string[] array2 = new string[300000];
-			string[] array3 = array;
-			foreach (string text6 in array3)
+			string[] pedacos = conteudo.Split('\r');
+			int totalLinhas = 0;
+			string[] linhas = new string[300000];
+			string[] array3 = pedacos;
+			foreach (string pedaco in array3)
 			{
-				string empty = text6;
-				empty = empty.Replace("\r", "");
-				empty = empty.Replace("\n", "");
-				array2[num] = empty;
-				num++;
+				string linha = pedaco;
+				linha = linha.Replace("\r", "");
+				linha = linha.Replace("\n", "");
+				linhas[totalLinhas] = linha;
+				totalLinhas++;
 			}
 			addlogs("IMPRIMIRAGORANEGA 3");
 			// Two blank entries are appended so the paper is fed past the last line. The loops
-			// below run to num, so these entries are printed.
-			array2[num] = "\r\n";
-			num++;
-			array2[num] = "\r\n";
-			num++;
+			// below run to totalLinhas, so these entries are printed.
+			linhas[totalLinhas] = "\r\n";
+			totalLinhas++;
+			linhas[totalLinhas] = "\r\n";
+			totalLinhas++;
 			if (string.IsNullOrEmpty(text3))
 			{
 				return;
@@ -2426,137 +2426,137 @@ namespace AssinaXML
 			addlogs(text3);
 			if (text3 == "Bematech")
 			{
-				array2[num] = "\r\n";
-				num++;
-				array2[num] = "\r\n";
-				num++;
+				linhas[totalLinhas] = "\r\n";
+				totalLinhas++;
+				linhas[totalLinhas] = "\r\n";
+				totalLinhas++;
 				text4 = text4.Replace("Bematech_", "");
-				int num2 = Exemplo_MP2032_NãoFiscal.MP2032.IniciaPorta(text4);
-				if (num2 <= 0)
+				int retorno = Exemplo_MP2032_NãoFiscal.MP2032.IniciaPorta(text4);
+				if (retorno <= 0)
 				{
 					MessageBox.Show("Erro ao abrir a porta, verifique impressora.");
 					Exemplo_MP2032_NãoFiscal.MP2032.FechaPorta();
 					return;
 				}
-				int num3 = 0;
+				int imprimiuQrCode = 0;
 				// Starts at index 1, so the first line of the file is never printed. The receipt
 				// files begin with a "50;<number>" header line.
-				for (int j = 1; j < num; j++)
+				for (int j = 1; j < totalLinhas; j++)
 				{
-					num3 = 0;
+					imprimiuQrCode = 0;
 					Refresh();
-					int num4 = 0;
-					int num5 = 0;
-					int num6 = 0;
-					int num7 = 0;
-					int num8 = 2;
-					string text7 = array2[j];
-					text7 = text7.Replace("</b>", "");
-					text7 = text7.Replace("</e>", "");
-					text7 = text7.Replace("</eb>", "");
-					text7 = text7.Replace("</qrcode>", "");
+					int italico = 0;
+					int sublinhado = 0;
+					int expandido = 0;
+					int enfatizado = 0;
+					int tipoLetra = 2;
+					string linha = linhas[j];
+					linha = linha.Replace("</b>", "");
+					linha = linha.Replace("</e>", "");
+					linha = linha.Replace("</eb>", "");
+					linha = linha.Replace("</qrcode>", "");
 					// Formatting flags are set from the opening tag, and both tags are stripped
 					// before the text goes to the printer. Closing tags were already removed
 					// above.
-					if (text7.IndexOf("<e>") != -1)
+					if (linha.IndexOf("<e>") != -1)
 					{
-						num6 = 1;
-						text7 = text7.Replace("<e>", "");
-						text7 = text7.Replace("</e>", "");
+						expandido = 1;
+						linha = linha.Replace("<e>", "");
+						linha = linha.Replace("</e>", "");
 					}
-					if (text7.IndexOf("<b>") != -1)
+					if (linha.IndexOf("<b>") != -1)
 					{
-						num7 = 1;
-						text7 = text7.Replace("<b>", "");
-						text7 = text7.Replace("</b>", "");
+						enfatizado = 1;
+						linha = linha.Replace("<b>", "");
+						linha = linha.Replace("</b>", "");
 					}
-					if (text7.IndexOf("<eb>") != -1)
+					if (linha.IndexOf("<eb>") != -1)
 					{
-						num7 = 1;
-						num6 = 1;
-						text7 = text7.Replace("<eb>", "");
-						text7 = text7.Replace("</eb>", "");
+						enfatizado = 1;
+						expandido = 1;
+						linha = linha.Replace("<eb>", "");
+						linha = linha.Replace("</eb>", "");
 					}
-					if (text7.IndexOf("<qrcode>") != -1)
+					if (linha.IndexOf("<qrcode>") != -1)
 					{
-						text7 = text7.Replace("<qrcode>", "");
-						text7 = text7.Replace("</qrcode>", "");
-						string value = text7;
+						linha = linha.Replace("<qrcode>", "");
+						linha = linha.Replace("</qrcode>", "");
+						string dadosQrCode = linha;
 						// The text is re-read as UTF-8 from its Default-codepage bytes before
 						// sending. For pure ASCII URLs this round trip leaves the text unchanged.
-						byte[] bytes = Encoding.Default.GetBytes(value);
-						value = Encoding.UTF8.GetString(bytes);
-						int num9 = 27;
+						byte[] bytes = Encoding.Default.GetBytes(dadosQrCode);
+						dadosQrCode = Encoding.UTF8.GetString(bytes);
+						int esc = 27;
 						int num10 = 97;
 						int num11 = 1;
-						int num12 = 29;
+						int gs = 29;
 						int num13 = 107;
 						int num14 = 81;
 						int num15 = 3;
 						int num16 = 8;
 						int num17 = 8;
 						int num18 = 1;
-						int num19 = 0;
-						int num20 = 0;
+						int tamanhoBaixo = 0;
+						int tamanhoAlto = 0;
 						// The QR data length is sent as two bytes, low and high. A length of 300
 						// gives 300 % 256 = 44 and 300 / 256 = 1. For 255 or less the high byte is
 						// 0, which is the same result as the general formula.
-						if (value.Length > 255)
+						if (dadosQrCode.Length > 255)
 						{
-							num19 = value.Length % 256;
-							num20 = value.Length / 256;
+							tamanhoBaixo = dadosQrCode.Length % 256;
+							tamanhoAlto = dadosQrCode.Length / 256;
 						}
 						else
 						{
-							num19 = value.Length;
-							num20 = 0;
+							tamanhoBaixo = dadosQrCode.Length;
+							tamanhoAlto = 0;
 						}
-						char value2 = Convert.ToChar(num9);
+						char value2 = Convert.ToChar(esc);
 						char value3 = Convert.ToChar(num10);
 						char value4 = Convert.ToChar(num11);
-						char value5 = Convert.ToChar(num12);
+						char value5 = Convert.ToChar(gs);
 						char value6 = Convert.ToChar(num13);
 						char value7 = Convert.ToChar(num14);
 						char value8 = Convert.ToChar(num15);
 						char value9 = Convert.ToChar(num16);
 						char value10 = Convert.ToChar(num17);
 						char value11 = Convert.ToChar(num18);
-						char value12 = Convert.ToChar(num19);
-						char value13 = Convert.ToChar(num20);
-						string cmd = value2.ToString() + value3.ToString() + value4.ToString() + value5.ToString() + value6.ToString() + value7.ToString() + value8.ToString() + value9.ToString() + value10.ToString() + value11.ToString() + value12.ToString() + value13.ToString() + value;
-						num2 = Exemplo_MP2032_NãoFiscal.MP2032.ComandoTX(cmd, cmd.Length);
+						char value12 = Convert.ToChar(tamanhoBaixo);
+						char value13 = Convert.ToChar(tamanhoAlto);
+						string cmd = value2.ToString() + value3.ToString() + value4.ToString() + value5.ToString() + value6.ToString() + value7.ToString() + value8.ToString() + value9.ToString() + value10.ToString() + value11.ToString() + value12.ToString() + value13.ToString() + dadosQrCode;
+						retorno = Exemplo_MP2032_NãoFiscal.MP2032.ComandoTX(cmd, cmd.Length);
 						// Marks the line as a QR code so it is not also printed as plain text by
 						// FormataTX.
-						num3 = 255;
+						imprimiuQrCode = 255;
 					}
-					if (text7.IndexOf("<g>") != -1)
+					if (linha.IndexOf("<g>") != -1)
 					{
-						text7 = text7.Replace("<g>", "");
-						int num21 = 27;
-						int num22 = 109;
-						char value14 = Convert.ToChar(num21);
-						char value15 = Convert.ToChar(num22);
+						linha = linha.Replace("<g>", "");
+						int esc = 27;
+						int corteParcial = 109;
+						char value14 = Convert.ToChar(esc);
+						char value15 = Convert.ToChar(corteParcial);
 						string cmd2 = value14.ToString() + value15.ToString();
-						num2 = Exemplo_MP2032_NãoFiscal.MP2032.ComandoTX(cmd2, cmd2.Length);
+						retorno = Exemplo_MP2032_NãoFiscal.MP2032.ComandoTX(cmd2, cmd2.Length);
 					}
-					else if (text7.IndexOf("<gav>") != -1)
+					else if (linha.IndexOf("<gav>") != -1)
 					{
-						text7 = text7.Replace("<gav>", "");
+						linha = linha.Replace("<gav>", "");
 						char value16 = Convert.ToChar(27);
 						char value17 = Convert.ToChar(118);
 						char value18 = Convert.ToChar(140);
 						string cmd3 = value16.ToString() + value17.ToString() + value18.ToString();
-						num2 = Exemplo_MP2032_NãoFiscal.MP2032.ComandoTX(cmd3, cmd3.Length);
+						retorno = Exemplo_MP2032_NãoFiscal.MP2032.ComandoTX(cmd3, cmd3.Length);
 						Exemplo_MP2032_NãoFiscal.MP2032.FechaPorta();
 						return;
 					}
-					else if (num3 == 0)
+					else if (imprimiuQrCode == 0)
 					{
-						num2 = Exemplo_MP2032_NãoFiscal.MP2032.FormataTX(text7 + "\r\n", num8, num4, num5, num6, num7);
+						retorno = Exemplo_MP2032_NãoFiscal.MP2032.FormataTX(linha + "\r\n", tipoLetra, italico, sublinhado, expandido, enfatizado);
 					}
 					// Any non-1 return from the printer call stops the job and closes the port.
 					// This includes the return of the QR and cut commands.
-					if (num2 != 1)
+					if (retorno != 1)
 					{
 						Exemplo_MP2032_NãoFiscal.MP2032.FechaPorta();
 						MessageBox.Show("Erro na impressão");
@@ -2567,47 +2567,47 @@ namespace AssinaXML
 			}
 			if (text3 == "Daruma")
 			{
-				string text8 = "";
-				for (int j = 1; j < num; j++)
+				string textoDaruma = "";
+				for (int j = 1; j < totalLinhas; j++)
 				{
 					Refresh();
-					string text9 = array2[j];
-					text9 = text9.Replace("<qrcode>", "<ce><qrcode><correcao>H</correcao><lmodulo>3</lmodulo>");
-					text9 = text9.Replace("</qrcode>", "</qrcode></ce>");
-					text9 = text9.Replace("\r", "");
-					text9 = text9.Replace("\n", "");
-					if (text9.IndexOf("<e>") != -1)
+					string linha = linhas[j];
+					linha = linha.Replace("<qrcode>", "<ce><qrcode><correcao>H</correcao><lmodulo>3</lmodulo>");
+					linha = linha.Replace("</qrcode>", "</qrcode></ce>");
+					linha = linha.Replace("\r", "");
+					linha = linha.Replace("\n", "");
+					if (linha.IndexOf("<e>") != -1)
 					{
-						text9 += "</e>";
+						linha += "</e>";
 					}
-					if (text9.IndexOf("<b>") != -1)
+					if (linha.IndexOf("<b>") != -1)
 					{
-						text9 += "</b>";
+						linha += "</b>";
 					}
-					if (text9.IndexOf("<eb>") != -1)
+					if (linha.IndexOf("<eb>") != -1)
 					{
-						text9 = text9.Replace("<eb>", "<b><e>");
-						text9 += "</b></e>";
+						linha = linha.Replace("<eb>", "<b><e>");
+						linha += "</b></e>";
 					}
-					if (text9.IndexOf("<g>") != -1)
+					if (linha.IndexOf("<g>") != -1)
 					{
-						text9 = text9.Replace("<g>", "<gui>");
-						text9 += "</gui>";
-						text9 = text9.Replace("<gui></gui>", "<sl>01</sl><gui></gui>");
+						linha = linha.Replace("<g>", "<gui>");
+						linha += "</gui>";
+						linha = linha.Replace("<gui></gui>", "<sl>01</sl><gui></gui>");
 					}
-					text9 += "\r\n";
-					text8 += text9;
+					linha += "\r\n";
+					textoDaruma += linha;
 				}
 				// Each Daruma line is wrapped into its tag language and the whole receipt is sent
 				// in one call. The "<cespl>50</cespl>" prefix goes ahead of everything.
-				text8 = text8.Replace("<gav>", "<g></g>");
-				string msg = "<cespl>50</cespl>" + text8;
-				// Trimming text8 after "</gui>" happens after msg has already been built, so it
-				// does not change what is printed.
-				int num23 = text8.IndexOf("</gui>");
-				if (num23 != -1)
+				textoDaruma = textoDaruma.Replace("<gav>", "<g></g>");
+				string msg = "<cespl>50</cespl>" + textoDaruma;
+				// Trimming textoDaruma after "</gui>" happens after msg has already been built, so
+				// it does not change what is printed.
+				int posicaoGui = textoDaruma.IndexOf("</gui>");
+				if (posicaoGui != -1)
 				{
-					text8 = Left(text8, num23 + 6);
+					textoDaruma = Left(textoDaruma, posicaoGui + 6);
 				}
 				DFW.Declaracoes.iRetorno = DFW.Declaracoes.iImprimirTexto_DUAL_DarumaFramework(msg, 0);
 				if (DFW.Declaracoes.iRetorno != 1)
@@ -2619,76 +2619,77 @@ namespace AssinaXML
 			if (text3 == "Elgin")
 			{
 				TesteI9.EscPos escPos = new TesteI9.EscPos();
-				int num24 = 0;
-				int num25 = 0;
-				string text10 = text;
-				for (int k = 1; k < num; k++)
+				int imprimiuQrCode = 0;
+				int imprimiuTexto = 0;
+				string text10 = fabricante;
+				for (int k = 1; k < totalLinhas; k++)
 				{
 					Refresh();
-					int num26 = 0;
-					int num27 = 0;
-					int num28 = 0;
-					string text11 = array2[k];
-					text11 = text11.Replace("</b>", "");
-					text11 = text11.Replace("</e>", "");
-					text11 = text11.Replace("</eb>", "");
-					text11 = text11.Replace("</qrcode>", "");
-					if (text11.IndexOf("<e>") != -1)
+					int sublinhado = 0;
+					int expandido = 0;
+					int enfatizado = 0;
+					string linha = linhas[k];
+					linha = linha.Replace("</b>", "");
+					linha = linha.Replace("</e>", "");
+					linha = linha.Replace("</eb>", "");
+					linha = linha.Replace("</qrcode>", "");
+					if (linha.IndexOf("<e>") != -1)
 					{
-						num27 = 1;
-						text11 = text11.Replace("<e>", "");
+						expandido = 1;
+						linha = linha.Replace("<e>", "");
 					}
-					if (text11.IndexOf("<b>") != -1)
+					if (linha.IndexOf("<b>") != -1)
 					{
-						num28 = 1;
-						text11 = text11.Replace("<b>", "");
+						enfatizado = 1;
+						linha = linha.Replace("<b>", "");
 					}
-					if (text11.IndexOf("<eb>") != -1)
+					if (linha.IndexOf("<eb>") != -1)
 					{
-						num28 = 1;
-						num27 = 1;
-						text11 = text11.Replace("<eb>", "");
+						enfatizado = 1;
+						expandido = 1;
+						linha = linha.Replace("<eb>", "");
 					}
-					if (text11.IndexOf("<qrcode>") != -1)
+					if (linha.IndexOf("<qrcode>") != -1)
 					{
-						text11 = text11.Replace("<qrcode>", "");
-						text11 = text11.Replace("</qrcode>", "");
+						linha = linha.Replace("<qrcode>", "");
+						linha = linha.Replace("</qrcode>", "");
 						escPos.SelectJustification(text10, 1);
-						escPos.printQrcode(text11, text10);
-						num24 = 255;
+						escPos.printQrcode(linha, text10);
+						imprimiuQrCode = 255;
 					}
-					if (text11.IndexOf("<g>") != -1)
+					if (linha.IndexOf("<g>") != -1)
 					{
-						text11 = text11.Replace("<g>", "");
+						linha = linha.Replace("<g>", "");
 						escPos.CutPaper(text10);
 					}
-					else if (text11.IndexOf("<gav>") != -1)
+					else if (linha.IndexOf("<gav>") != -1)
 					{
-						text11 = text11.Replace("<gav>", "");
+						linha = linha.Replace("<gav>", "");
 						escPos.drawerKick(text10);
 					}
-					else if (num24 == 0)
+					else if (imprimiuQrCode == 0)
 					{
-						if (num26 == 1)
+						if (sublinhado == 1)
 						{
 							escPos.UnderlineModeText(text10);
 						}
-						if (num27 == 1)
+						if (expandido == 1)
 						{
 							escPos.doubleHeightText(text10);
 						}
-						if (num28 == 1)
+						if (enfatizado == 1)
 						{
 							escPos.emphasizedModeText(text10);
 						}
-						escPos.printText(text10, text11 + "\r\n");
+						escPos.printText(text10, linha + "\r\n");
 						escPos.normalModeText(text10);
-						num25 = 1;
+						imprimiuTexto = 1;
 					}
-					// The QR flag is cleared on every line. If no line has printed text, num25 is
-					// still 0, so the first line without printable text ends the Elgin job early.
-					num24 = 0;
-					if (num25 != 1)
+					// The QR flag is cleared on every line. If no line has printed text,
+					// imprimiuTexto is still 0, so the first line without printable text ends the
+					// Elgin job early.
+					imprimiuQrCode = 0;
+					if (imprimiuTexto != 1)
 					{
 						return;
 					}
@@ -2698,77 +2699,77 @@ namespace AssinaXML
 			{
 				return;
 			}
-			int num29 = 0;
-			int num30 = Exemplo_Epson_NaoFiscal.InterfaceEpsonNF.IniciaPorta(text4);
-			if (num30 <= 0)
+			int imprimiuQrCodeEpson = 0;
+			int retornoEpson = Exemplo_Epson_NaoFiscal.InterfaceEpsonNF.IniciaPorta(text4);
+			if (retornoEpson <= 0)
 			{
-				MessageBox.Show("Erro ao abrir a porta, verifique impressora." + num30);
+				MessageBox.Show("Erro ao abrir a porta, verifique impressora." + retornoEpson);
 				Exemplo_Epson_NaoFiscal.InterfaceEpsonNF.FechaPorta();
 				return;
 			}
-			for (int l = 1; l < num; l++)
+			for (int l = 1; l < totalLinhas; l++)
 			{
 				Refresh();
 				Thread.Sleep(50);
-				int num31 = 0;
-				int num32 = 0;
-				int num33 = 0;
-				int num34 = 0;
-				int num35 = 3;
-				string text12 = array2[l];
-				text12 = text12.Replace("</b>", "");
-				text12 = text12.Replace("</e>", "");
-				text12 = text12.Replace("</eb>", "");
-				text12 = text12.Replace("</qrcode>", "");
-				if (text12.IndexOf("<e>") != -1)
+				int italico = 0;
+				int sublinhado = 0;
+				int expandido = 0;
+				int enfatizado = 0;
+				int tipoLetra = 3;
+				string linha = linhas[l];
+				linha = linha.Replace("</b>", "");
+				linha = linha.Replace("</e>", "");
+				linha = linha.Replace("</eb>", "");
+				linha = linha.Replace("</qrcode>", "");
+				if (linha.IndexOf("<e>") != -1)
 				{
-					num33 = 1;
-					text12 = text12.Replace("<e>", "");
+					expandido = 1;
+					linha = linha.Replace("<e>", "");
 				}
-				if (text12.IndexOf("<b>") != -1)
+				if (linha.IndexOf("<b>") != -1)
 				{
-					num34 = 1;
-					text12 = text12.Replace("<b>", "");
+					enfatizado = 1;
+					linha = linha.Replace("<b>", "");
 				}
-				if (text12.IndexOf("<eb>") != -1)
+				if (linha.IndexOf("<eb>") != -1)
 				{
-					num34 = 1;
-					num33 = 1;
-					text12 = text12.Replace("<eb>", "");
+					enfatizado = 1;
+					expandido = 1;
+					linha = linha.Replace("<eb>", "");
 				}
-				if (text12.IndexOf("<qrcode>") != -1)
+				if (linha.IndexOf("<qrcode>") != -1)
 				{
-					text12 = text12.Replace("<qrcode>", "");
-					text12 = text12.Replace("</qrcode>", "");
+					linha = linha.Replace("<qrcode>", "");
+					linha = linha.Replace("</qrcode>", "");
 					// Waits before the QR commands. Each line also sleeps 50 ms, so a long receipt
 					// prints at about 20 lines per second at most.
 					Thread.Sleep(2000);
-					num30 = Exemplo_Epson_NaoFiscal.InterfaceEpsonNF.ConfiguraCodigoBarras(650, 650, 2, 1, 0);
-					num30 = Exemplo_Epson_NaoFiscal.InterfaceEpsonNF.ImprimeCodigoQRCODE(3, 3, 1, 1, 1, text12);
-					num29 = 255;
+					retornoEpson = Exemplo_Epson_NaoFiscal.InterfaceEpsonNF.ConfiguraCodigoBarras(650, 650, 2, 1, 0);
+					retornoEpson = Exemplo_Epson_NaoFiscal.InterfaceEpsonNF.ImprimeCodigoQRCODE(3, 3, 1, 1, 1, linha);
+					imprimiuQrCodeEpson = 255;
 				}
-				if (text12.IndexOf("<g>") != -1)
+				if (linha.IndexOf("<g>") != -1)
 				{
-					text12 = text12.Replace("<g>", "");
-					num30 = Exemplo_Epson_NaoFiscal.InterfaceEpsonNF.AcionaGuilhotina(1);
+					linha = linha.Replace("<g>", "");
+					retornoEpson = Exemplo_Epson_NaoFiscal.InterfaceEpsonNF.AcionaGuilhotina(1);
 				}
-				else if (text12.IndexOf("<gav>") != -1)
+				else if (linha.IndexOf("<gav>") != -1)
 				{
-					text12 = text12.Replace("<gav>", "");
+					linha = linha.Replace("<gav>", "");
 					char value19 = Convert.ToChar(27);
 					char value20 = Convert.ToChar(112);
 					char value21 = Convert.ToChar(0);
 					char value22 = Convert.ToChar(50);
 					char value23 = Convert.ToChar(200);
 					string cmd4 = value19.ToString() + value20.ToString() + value21.ToString() + value22.ToString() + value23.ToString();
-					num30 = Exemplo_Epson_NaoFiscal.InterfaceEpsonNF.ComandoTX(cmd4, cmd4.Length);
+					retornoEpson = Exemplo_Epson_NaoFiscal.InterfaceEpsonNF.ComandoTX(cmd4, cmd4.Length);
 				}
-				else if (num29 == 0)
+				else if (imprimiuQrCodeEpson == 0)
 				{
-					num30 = Exemplo_Epson_NaoFiscal.InterfaceEpsonNF.FormataTX(text12 + "\r\n", num35, num31, num32, num33, num34);
+					retornoEpson = Exemplo_Epson_NaoFiscal.InterfaceEpsonNF.FormataTX(linha + "\r\n", tipoLetra, italico, sublinhado, expandido, enfatizado);
 				}
-				num29 = 0;
-				if (num30 != 1)
+				imprimiuQrCodeEpson = 0;
+				if (retornoEpson != 1)
 				{
 					MessageBox.Show("Erro na impressão");
 					Exemplo_Epson_NaoFiscal.InterfaceEpsonNF.FechaPorta();
