@@ -2782,93 +2782,93 @@ namespace AssinaXML
 		private void printDocument1_PrintPage(object sender, PrintPageEventArgs e)
 		{
 			addlogs("printDocument1_PrintPage");
-			int rMODO = RMODO;
-			string text = "";
+			int modo = RMODO;
+			string url = "";
 			Pen pen = new Pen(Color.FromArgb(255, 0, 0, 0), 1f);
 			if (Program.UFGLOBAL == "41")
 			{
-				text = "http://www.fazenda.pr.gov.br";
+				url = "http://www.fazenda.pr.gov.br";
 			}
 			if (Program.UFGLOBAL == "51")
 			{
-				text = "http://www.sefaz.mt.gov.br/nfce/consultanfce";
+				url = "http://www.sefaz.mt.gov.br/nfce/consultanfce";
 			}
 			if (Program.UFGLOBAL == "13")
 			{
-				text = "http://sistemas.sefaz.am.gov.br/nfceweb/formConsulta.do";
+				url = "http://sistemas.sefaz.am.gov.br/nfceweb/formConsulta.do";
 			}
 			if (Program.UFGLOBAL == "42")
 			{
-				text = "https://www.sefaz.rs.gov.br/NFE/NFE-COM.aspx";
+				url = "https://www.sefaz.rs.gov.br/NFE/NFE-COM.aspx";
 			}
 			if (Program.UFGLOBAL == "43")
 			{
-				text = "https://www.sefaz.rs.gov.br/NFCE/NFCE-COM.aspx";
+				url = "https://www.sefaz.rs.gov.br/NFCE/NFCE-COM.aspx";
 			}
 			if (Program.UFGLOBAL == "50")
 			{
-				text = "http://www.dfe.ms.gov.br/nfce/qrcode?";
+				url = "http://www.dfe.ms.gov.br/nfce/qrcode?";
 			}
 			if (Program.UFGLOBAL == "26")
 			{
-				text = "http://nfce.sefaz.pe.gov.br/nfce-web/consultarNFCe";
+				url = "http://nfce.sefaz.pe.gov.br/nfce-web/consultarNFCe";
 			}
 			if (Program.UFGLOBAL == "24")
 			{
-				text = "http://nfce.set.rn.gov.br/consultarNFCe.aspx";
+				url = "http://nfce.set.rn.gov.br/consultarNFCe.aspx";
 			}
 			if (Program.UFGLOBAL == "29")
 			{
-				text = "http://nfe.sefaz.ba.gov.br/servicos/nfce/qrcode.aspx";
+				url = "http://nfe.sefaz.ba.gov.br/servicos/nfce/qrcode.aspx";
 			}
 			Font font = null;
 			Font font2 = null;
 			Font font3 = null;
 			Font font4 = null;
-			string text2 = (string)Registry.CurrentUser.CreateSubKey("Software\\Microsoft").GetValue("FONTEGRANDE");
-			int num = 0;
+			string fonteGrande = (string)Registry.CurrentUser.CreateSubKey("Software\\Microsoft").GetValue("FONTEGRANDE");
+			int relatorio = 0;
 			// If the file names one of these document types, the large-font registry setting is
 			// overridden to 0. It also sets the single-row mode for each line.
 			if (File.Exists(Program.GLOBALNAME))
 			{
-				string text3 = File.ReadAllText(Program.GLOBALNAME);
-				if (text3.Contains("DANFE"))
+				string conteudo = File.ReadAllText(Program.GLOBALNAME);
+				if (conteudo.Contains("DANFE"))
 				{
-					text2 = "0";
-					num = 255;
+					fonteGrande = "0";
+					relatorio = 255;
 				}
-				if (text3.Contains("SAT"))
+				if (conteudo.Contains("SAT"))
 				{
-					text2 = "0";
-					num = 255;
+					fonteGrande = "0";
+					relatorio = 255;
 				}
-				if (text3.Contains("NFC-e"))
+				if (conteudo.Contains("NFC-e"))
 				{
-					text2 = "0";
-					num = 255;
+					fonteGrande = "0";
+					relatorio = 255;
 				}
-				if (text3.Contains("FECHAMENTO DE CAIXA"))
+				if (conteudo.Contains("FECHAMENTO DE CAIXA"))
 				{
-					text2 = "0";
-					num = 255;
+					fonteGrande = "0";
+					relatorio = 255;
 				}
-				if (text3.Contains("RELATORIO DE VENDAS"))
+				if (conteudo.Contains("RELATORIO DE VENDAS"))
 				{
-					text2 = "0";
-					num = 255;
+					fonteGrande = "0";
+					relatorio = 255;
 				}
-				if (text3.Contains("RELATORIO DE VENDAS"))
+				if (conteudo.Contains("RELATORIO DE VENDAS"))
 				{
-					text2 = "0";
-					num = 255;
+					fonteGrande = "0";
+					relatorio = 255;
 				}
-				if (text3.Contains("VENDA"))
+				if (conteudo.Contains("VENDA"))
 				{
-					text2 = "0";
-					num = 255;
+					fonteGrande = "0";
+					relatorio = 255;
 				}
 			}
-			if (text2 == "1")
+			if (fonteGrande == "1")
 			{
 				font = new Font("Terminal", 12f);
 				font2 = new Font("Terminal", 13f);
@@ -2888,137 +2888,137 @@ namespace AssinaXML
 			// line, with the logo on top. The receipt layout below it is not drawn.
 			if (Program.MODOMIMPRESSAOPRODUCAO == 255 || Program.MODOMIMPRESSAOPRODUCAO == 2551)
 			{
-				int num2 = 0;
+				int yProducao = 0;
 				if (File.Exists(LOGOTIPOPATH))
 				{
 					Image image = Image.FromFile(LOGOTIPOPATH);
-					e.Graphics.DrawImage(image, 70, num2, 100, 100);
+					e.Graphics.DrawImage(image, 70, yProducao, 100, 100);
 					image.Dispose();
-					num2 = 100;
+					yProducao = 100;
 				}
-				int num3 = 0;
+				int linhasImpressas = 0;
 				if (!File.Exists(Program.GLOBALNAME))
 				{
 					return;
 				}
 				StreamReader streamReader = new StreamReader(Program.GLOBALNAME);
-				string text4;
-				while ((text4 = streamReader.ReadLine()) != null)
+				string linha;
+				while ((linha = streamReader.ReadLine()) != null)
 				{
 					// Lines over 48 characters are printed in 48-character pieces. A piece judged
 					// longer than 25 is drawn on two rows, split at character 24.
-					if (text4.Length > 48)
+					if (linha.Length > 48)
 					{
-						foreach (string text5 in Split(text4, 48, false))
+						foreach (string pedaco in Split(linha, 48, false))
 						{
-							Console.WriteLine(">>" + text5 + "<<");
-							int num4 = text5.Length;
+							Console.WriteLine(">>" + pedaco + "<<");
+							int tamanho = pedaco.Length;
 							// When the file is a known report type, each line's length is set to
 							// 3. That keeps every line on one row, with no split at 24.
-							if (num == 255)
+							if (relatorio == 255)
 							{
-								num4 = 3;
+								tamanho = 3;
 							}
-							if (text5.Contains("Impressao") || text4.Contains("-----------------") || text5.Contains("MESA"))
+							if (pedaco.Contains("Impressao") || linha.Contains("-----------------") || pedaco.Contains("MESA"))
 							{
-								num4 = 10;
+								tamanho = 10;
 							}
 							// Lines containing both '/' and ':' are treated as dates or times and
 							// kept on one row.
-							if (text5.Contains("/") && text5.Contains(":"))
+							if (pedaco.Contains("/") && pedaco.Contains(":"))
 							{
-								num4 = 10;
+								tamanho = 10;
 							}
-							if (num4 > 25)
+							if (tamanho > 25)
 							{
-								string s = text5.Substring(0, 24);
+								string primeiraParte = pedaco.Substring(0, 24);
 								// The second row holds the rest of the piece.
-								string text6 = text5.Substring(24, text5.Length - 24);
-								e.Graphics.DrawString(s, font, Brushes.Black, new RectangleF(0f, num2, 445f, 30f));
-								if (text2 == "1")
+								string segundaParte = pedaco.Substring(24, pedaco.Length - 24);
+								e.Graphics.DrawString(primeiraParte, font, Brushes.Black, new RectangleF(0f, yProducao, 445f, 30f));
+								if (fonteGrande == "1")
 								{
-									num2 += 25;
+									yProducao += 25;
 								}
 								else
 								{
-									num2 += 15;
+									yProducao += 15;
 								}
-								e.Graphics.DrawString(text6, font, Brushes.Black, new RectangleF(0f, num2, 445f, 30f));
+								e.Graphics.DrawString(segundaParte, font, Brushes.Black, new RectangleF(0f, yProducao, 445f, 30f));
 							}
 							else
 							{
-								e.Graphics.DrawString(text5, font, Brushes.Black, new RectangleF(0f, num2, 445f, 30f));
+								e.Graphics.DrawString(pedaco, font, Brushes.Black, new RectangleF(0f, yProducao, 445f, 30f));
 							}
-							if (text2 == "1")
+							if (fonteGrande == "1")
 							{
-								num2 += 25;
+								yProducao += 25;
 							}
 							else
 							{
-								num2 += 15;
+								yProducao += 15;
 							}
-							Console.WriteLine(text4);
-							num3++;
+							Console.WriteLine(linha);
+							linhasImpressas++;
 						}
 					}
 					else
 					{
-						int num5 = text4.Length;
-						if (num == 255)
+						int tamanho = linha.Length;
+						if (relatorio == 255)
 						{
-							num5 = 3;
+							tamanho = 3;
 						}
-						if (text4.Contains("Impressao") || text4.Contains("-----------------") || text4.Contains("MESA"))
+						if (linha.Contains("Impressao") || linha.Contains("-----------------") || linha.Contains("MESA"))
 						{
-							num5 = 10;
-							text4 = text4.Trim();
+							tamanho = 10;
+							linha = linha.Trim();
 						}
-						if (text4.Contains("/") && text4.Contains(":"))
+						if (linha.Contains("/") && linha.Contains(":"))
 						{
-							num5 = 10;
-							text4 = text4.Trim();
+							tamanho = 10;
+							linha = linha.Trim();
 						}
-						if (num5 > 25)
+						if (tamanho > 25)
 						{
-							string s2 = text4.Substring(0, 24);
-							string s3 = text4.Substring(24, text4.Length - 24);
-							e.Graphics.DrawString(s2, font, Brushes.Black, new RectangleF(0f, num2, 445f, 30f));
-							if (text2 == "1")
+							string primeiraParte = linha.Substring(0, 24);
+							string segundaParte = linha.Substring(24, linha.Length - 24);
+							e.Graphics.DrawString(primeiraParte, font, Brushes.Black, new RectangleF(0f, yProducao, 445f, 30f));
+							if (fonteGrande == "1")
 							{
-								num2 += 25;
+								yProducao += 25;
 							}
 							else
 							{
-								num2 += 15;
+								yProducao += 15;
 							}
-							e.Graphics.DrawString(s3, font2, Brushes.Black, new RectangleF(0f, num2, 445f, 30f));
-							if (text2 == "1")
+							e.Graphics.DrawString(segundaParte, font2, Brushes.Black, new RectangleF(0f, yProducao, 445f, 30f));
+							if (fonteGrande == "1")
 							{
-								num2 += 25;
+								yProducao += 25;
 							}
 							else
 							{
-								num2 += 15;
+								yProducao += 15;
 							}
 						}
 						else
 						{
-							e.Graphics.DrawString(text4, font2, Brushes.Black, new RectangleF(0f, num2, 445f, 30f));
-							if (text2 == "1")
+							e.Graphics.DrawString(linha, font2, Brushes.Black, new RectangleF(0f, yProducao, 445f, 30f));
+							if (fonteGrande == "1")
 							{
-								num2 += 25;
+								yProducao += 25;
 							}
 							else
 							{
-								num2 += 15;
+								yProducao += 15;
 							}
 						}
-						Console.WriteLine(text4);
-						num3++;
+						Console.WriteLine(linha);
+						linhasImpressas++;
 					}
 					// A cash payment line on the printed page flags the drawer. abrirgaveta is set
 					// here but is not read by any code shown.
-					if (text4.Contains("DINHEIRO") || text4.Contains("Dinheiro") || text4.Contains("dinheiro"))
+					if (linha.Contains("DINHEIRO") || linha.Contains("Dinheiro") || linha.Contains("dinheiro"))
 					{
 						abrirgaveta = 255;
 					}
@@ -3043,12 +3043,12 @@ namespace AssinaXML
 			e.Graphics.DrawString("DANFE NFC-e-Doc. Aux da Nota Fiscal Eletronica", font3, Brushes.Black, new RectangleF(0f, 98f, 270f, 30f));
 			addlinesprinterc("<b>DANFE NFC-e - Documento Auxiliar</b>");
 			addlinesprinterc("<b>da Nota Fiscal Eletronica</b>");
-			if (rMODO == 0)
+			if (modo == 0)
 			{
 				e.Graphics.DrawString("para Consumidor Final - Via Consumidor", font3, Brushes.Black, new RectangleF(30f, 113f, 445f, 30f));
 				addlinesprinterc("<b>para Consumidor Final</b>");
 			}
-			if (rMODO == 1)
+			if (modo == 1)
 			{
 				e.Graphics.DrawString("para Consumidor Final - Via Estabelecimento", font3, Brushes.Black, new RectangleF(30f, 113f, 445f, 30f));
 				addlinesprinterc("<b>para Estabelecimento</b>");
@@ -3057,96 +3057,96 @@ namespace AssinaXML
 			addlinesprinterc("<b>Não permite aproveitamento de credito de ICMS</b>");
 			e.Graphics.DrawLine(pen, 0, 147, 270, 147);
 			addlinesprinter("linha");
-			int num6 = 153;
+			int y = 153;
 			addlinesprinter("Codigo|Descricao     |Qtde|Un| Vl Unit| Vl Total");
-			num6 = LOADPRODUTOS(e.Graphics, num6);
+			y = LOADPRODUTOS(e.Graphics, y);
 			addlinesprinter("linha");
-			e.Graphics.DrawString("QTD. TOTAL DE ITENS", font2, Brushes.Black, new RectangleF(0f, num6, 445f, 30f));
+			e.Graphics.DrawString("QTD. TOTAL DE ITENS", font2, Brushes.Black, new RectangleF(0f, y, 445f, 30f));
 			addlinesprinter("QTD. TOTAL DE ITENS", iqtdetotalitens);
-			e.Graphics.DrawString(iqtdetotalitens, font2, Brushes.Black, new RectangleF(0f, num6, 270f, 30f), stringFormat);
+			e.Graphics.DrawString(iqtdetotalitens, font2, Brushes.Black, new RectangleF(0f, y, 270f, 30f), stringFormat);
 			if (ivalortotaldesconto != "0,00")
 			{
-				num6 += 15;
-				e.Graphics.DrawString("VALOR DESCONTO R$", font2, Brushes.Black, new RectangleF(0f, num6, 445f, 30f));
+				y += 15;
+				e.Graphics.DrawString("VALOR DESCONTO R$", font2, Brushes.Black, new RectangleF(0f, y, 445f, 30f));
 				addlinesprinter("VALOR DESCONTO R$", ivalortotaldesconto);
-				e.Graphics.DrawString(ivalortotaldesconto, font2, Brushes.Black, new RectangleF(0f, num6, 270f, 30f), stringFormat);
+				e.Graphics.DrawString(ivalortotaldesconto, font2, Brushes.Black, new RectangleF(0f, y, 270f, 30f), stringFormat);
 			}
-			num6 += 15;
-			e.Graphics.DrawString("VALOR TOTAL R$", font2, Brushes.Black, new RectangleF(0f, num6, 445f, 30f));
+			y += 15;
+			e.Graphics.DrawString("VALOR TOTAL R$", font2, Brushes.Black, new RectangleF(0f, y, 445f, 30f));
 			addlinesprinter("VALOR TOTAL R$", ivalortotalprodutos);
-			e.Graphics.DrawString(ivalortotalprodutos, font2, Brushes.Black, new RectangleF(0f, num6, 270f, 30f), stringFormat);
-			num6 += 15;
-			e.Graphics.DrawString("FORMA DE PAGAMENTO", font2, Brushes.Black, new RectangleF(0f, num6, 445f, 30f));
+			e.Graphics.DrawString(ivalortotalprodutos, font2, Brushes.Black, new RectangleF(0f, y, 270f, 30f), stringFormat);
+			y += 15;
+			e.Graphics.DrawString("FORMA DE PAGAMENTO", font2, Brushes.Black, new RectangleF(0f, y, 445f, 30f));
 			addlinesprinter("FORMA DE PAGAMENTO", "Valor Pago");
-			e.Graphics.DrawString("Valor Pago", font2, Brushes.Black, new RectangleF(0f, num6, 270f, 30f), stringFormat);
+			e.Graphics.DrawString("Valor Pago", font2, Brushes.Black, new RectangleF(0f, y, 270f, 30f), stringFormat);
 			for (int j = 0; j < totalformas; j++)
 			{
-				num6 += 15;
-				e.Graphics.DrawString(IFORMA[j], font2, Brushes.Black, new RectangleF(0f, num6, 445f, 30f));
-				e.Graphics.DrawString(IVALOR[j], font2, Brushes.Black, new RectangleF(0f, num6, 270f, 30f), stringFormat);
+				y += 15;
+				e.Graphics.DrawString(IFORMA[j], font2, Brushes.Black, new RectangleF(0f, y, 445f, 30f));
+				e.Graphics.DrawString(IVALOR[j], font2, Brushes.Black, new RectangleF(0f, y, 270f, 30f), stringFormat);
 				addlinesprinter(IFORMA[j], IVALOR[j]);
 			}
-			num6 += 18;
-			e.Graphics.DrawLine(pen, 0, num6, 270, num6);
+			y += 18;
+			e.Graphics.DrawLine(pen, 0, y, 270, y);
 			addlinesprinter("linha");
-			num6 += 5;
-			e.Graphics.DrawString("Inf dos Trib. Totais(Lei Federal 12.741/2012)", font4, Brushes.Black, new RectangleF(0f, num6, 445f, 30f));
-			e.Graphics.DrawString(itributos, font2, Brushes.Black, new RectangleF(0f, num6, 270f, 30f), stringFormat);
+			y += 5;
+			e.Graphics.DrawString("Inf dos Trib. Totais(Lei Federal 12.741/2012)", font4, Brushes.Black, new RectangleF(0f, y, 445f, 30f));
+			e.Graphics.DrawString(itributos, font2, Brushes.Black, new RectangleF(0f, y, 270f, 30f), stringFormat);
 			addlinesprinter("Informacao dos Tributos Totais", itributos);
 			addlinesprinter("Incidentes (Lei Federal 12.741/2012)", "");
-			num6 += 18;
-			e.Graphics.DrawLine(pen, 0, num6, 270, num6);
+			y += 18;
+			e.Graphics.DrawLine(pen, 0, y, 270, y);
 			addlinesprinter("linha");
 			StringFormat stringFormat2 = new StringFormat();
 			stringFormat2.LineAlignment = StringAlignment.Center;
 			stringFormat2.Alignment = StringAlignment.Center;
 			if (Program.AMBIENTENFE == 2)
 			{
-				e.Graphics.DrawString("EMITIDA EM AMBIENTE DE HOMOLOGACAO", font2, Brushes.Black, new RectangleF(0f, num6, 270f, 30f), stringFormat2);
-				num6 += 15;
+				e.Graphics.DrawString("EMITIDA EM AMBIENTE DE HOMOLOGACAO", font2, Brushes.Black, new RectangleF(0f, y, 270f, 30f), stringFormat2);
+				y += 15;
 				addlinesprinterc("EMITIDA EM AMBIENTE DE HOMOLOGACAO");
 				addlinesprinterc("SEM VALOR FISCAL");
 			}
 			if (contingencia == "1")
 			{
-				e.Graphics.DrawString("EMITIDA EM CONTINGENCIA", font2, Brushes.Black, new RectangleF(0f, num6, 270f, 30f), stringFormat2);
-				num6 += 15;
+				e.Graphics.DrawString("EMITIDA EM CONTINGENCIA", font2, Brushes.Black, new RectangleF(0f, y, 270f, 30f), stringFormat2);
+				y += 15;
 				addlinesprinterc("EMITIDA EM CONTINGENCIA");
 			}
-			string text7 = inumeronf;
-			long num7 = long.Parse(inumeronf);
-			inumeronf = $"{num7:000000000}";
-			num7 = long.Parse(iserie);
-			iserie = $"{num7:000}";
-			num6 += 3;
-			string text8 = "";
-			text8 = "Numero:" + inumeronf + " Serie:" + iserie + " Emissao:" + idhEmi;
+			string numeroSemZeros = inumeronf;
+			long numero = long.Parse(inumeronf);
+			inumeronf = $"{numero:000000000}";
+			numero = long.Parse(iserie);
+			iserie = $"{numero:000}";
+			y += 3;
+			string texto = "";
+			texto = "Numero:" + inumeronf + " Serie:" + iserie + " Emissao:" + idhEmi;
 			addlinesprinterc("<b>Num:" + inumeronf + " Serie:" + iserie + "</b>");
 			addlinesprinterc("<b>Emissao:" + idhEmi + "</b>");
-			if (rMODO == 0)
+			if (modo == 0)
 			{
 				addlinesprinterc("<b>Via Consumidor</b>");
 			}
-			if (rMODO == 1)
+			if (modo == 1)
 			{
 				addlinesprinterc("<b>Via Estabelecimento</b>");
 			}
 			addlinesprinter("   ");
-			e.Graphics.DrawString(text8, font4, Brushes.Black, new RectangleF(0f, num6, 270f, 30f), stringFormat2);
-			num6 += 25;
-			text8 = "Consulte pela Chave de Acesso em " + text;
-			e.Graphics.DrawString(text8, font4, Brushes.Black, new RectangleF(0f, num6, 270f, 30f), stringFormat2);
+			e.Graphics.DrawString(texto, font4, Brushes.Black, new RectangleF(0f, y, 270f, 30f), stringFormat2);
+			y += 25;
+			texto = "Consulte pela Chave de Acesso em " + url;
+			e.Graphics.DrawString(texto, font4, Brushes.Black, new RectangleF(0f, y, 270f, 30f), stringFormat2);
 			addlinesprinterc("Consulte pela Chave de Acesso em ");
-			string text9 = text;
+			string text9 = url;
 			text9 = text9.Replace("http://", "");
 			addlinesprinterc(text9);
 			addlinesprinterc(" ");
-			num6 += 20;
-			text8 = "CHAVE DE ACESSO";
+			y += 20;
+			texto = "CHAVE DE ACESSO";
 			addlinesprinterc("<b>CHAVE DE ACESSO</b>");
-			e.Graphics.DrawString(text8, font3, Brushes.Black, new RectangleF(0f, num6, 270f, 30f), stringFormat2);
-			num6 += 20;
-			string text10 = inNF;
+			e.Graphics.DrawString(texto, font3, Brushes.Black, new RectangleF(0f, y, 270f, 30f), stringFormat2);
+			y += 20;
+			string chaveAcesso = inNF;
 			if (inNF.Length > 0)
 			{
 				inNF = inNF.Insert(4, " ");
@@ -3160,7 +3160,7 @@ namespace AssinaXML
 				inNF = inNF.Insert(44, " ");
 				inNF = inNF.Insert(49, " ");
 			}
-			e.Graphics.DrawString(inNF, font4, Brushes.Black, new RectangleF(0f, num6, 270f, 30f), stringFormat2);
+			e.Graphics.DrawString(inNF, font4, Brushes.Black, new RectangleF(0f, y, 270f, 30f), stringFormat2);
 			if (inNF.Length > 0)
 			{
 				string text11 = inNF;
@@ -3169,67 +3169,67 @@ namespace AssinaXML
 				addlinesprinterc(param);
 				addlinesprinterc(param2);
 			}
-			num6 += 26;
-			e.Graphics.DrawLine(pen, 0, num6, 270, num6);
+			y += 26;
+			e.Graphics.DrawLine(pen, 0, y, 270, y);
 			addlinesprinter("linha");
 			if (!string.IsNullOrEmpty(icpfcliente))
 			{
-				num6 -= 3;
-				e.Graphics.DrawString("CONSUMIDOR", font3, Brushes.Black, new RectangleF(0f, num6, 270f, 30f), stringFormat2);
+				y -= 3;
+				e.Graphics.DrawString("CONSUMIDOR", font3, Brushes.Black, new RectangleF(0f, y, 270f, 30f), stringFormat2);
 				addlinesprinterc("<b>CONSUMIDOR</b>");
-				num6 += 15;
-				text8 = "CPF/CNPJ: " + icpfcliente + " " + inomecliente;
-				e.Graphics.DrawString(text8, font4, Brushes.Black, new RectangleF(0f, num6, 270f, 30f), stringFormat2);
-				addlinesprinterc(text8);
+				y += 15;
+				texto = "CPF/CNPJ: " + icpfcliente + " " + inomecliente;
+				e.Graphics.DrawString(texto, font4, Brushes.Black, new RectangleF(0f, y, 270f, 30f), stringFormat2);
+				addlinesprinterc(texto);
 				if (!string.IsNullOrEmpty(iendereco))
 				{
-					num6 += 15;
-					text8 = iendereco + "," + iendereconum + " " + icidade + "/" + iestado + " " + ibairro;
-					e.Graphics.DrawString(text8, font4, Brushes.Black, new RectangleF(0f, num6, 270f, 30f), stringFormat2);
+					y += 15;
+					texto = iendereco + "," + iendereconum + " " + icidade + "/" + iestado + " " + ibairro;
+					e.Graphics.DrawString(texto, font4, Brushes.Black, new RectangleF(0f, y, 270f, 30f), stringFormat2);
 				}
-				num6 += 22;
-				e.Graphics.DrawLine(pen, 0, num6, 270, num6);
+				y += 22;
+				e.Graphics.DrawLine(pen, 0, y, 270, y);
 			}
 			else
 			{
-				num6 -= 3;
-				e.Graphics.DrawString("CONSUMIDOR NAO IDENTIFICADO", font3, Brushes.Black, new RectangleF(0f, num6, 270f, 30f), stringFormat2);
+				y -= 3;
+				e.Graphics.DrawString("CONSUMIDOR NAO IDENTIFICADO", font3, Brushes.Black, new RectangleF(0f, y, 270f, 30f), stringFormat2);
 				addlinesprinterc("CONSUMIDOR NAO IDENTIFICADO");
-				num6 += 22;
-				e.Graphics.DrawLine(pen, 0, num6, 270, num6);
+				y += 22;
+				e.Graphics.DrawLine(pen, 0, y, 270, y);
 			}
 			addlinesprinter("linha");
-			string text12 = GETNUMERO("SENHA");
-			e.Graphics.DrawString("Consulta via leitor de QR Code", font2, Brushes.Black, new RectangleF(0f, num6, 270f, 20f), stringFormat2);
-			num6 += 22;
-			if (text12 != "")
+			string senha = GETNUMERO("SENHA");
+			e.Graphics.DrawString("Consulta via leitor de QR Code", font2, Brushes.Black, new RectangleF(0f, y, 270f, 20f), stringFormat2);
+			y += 22;
+			if (senha != "")
 			{
-				e.Graphics.DrawString("SENHA CLIENTE:" + text12, font2, Brushes.Black, new RectangleF(0f, num6, 270f, 20f), stringFormat2);
+				e.Graphics.DrawString("SENHA CLIENTE:" + senha, font2, Brushes.Black, new RectangleF(0f, y, 270f, 20f), stringFormat2);
 			}
 			addlinesprinter(" ");
 			addlinesprinter("<qrcode>" + Program.QRCODEURL + "</qrcode>");
-			QRCodeEncoder qRCodeEncoder = new QRCodeEncoder();
-			qRCodeEncoder.QRCodeEncodeMode = QRCodeEncoder.ENCODE_MODE.BYTE;
-			qRCodeEncoder.QRCodeVersion = 16;
-			qRCodeEncoder.QRCodeScale = 6;
-			num6 += 22;
+			QRCodeEncoder qrCodeEncoder = new QRCodeEncoder();
+			qrCodeEncoder.QRCodeEncodeMode = QRCodeEncoder.ENCODE_MODE.BYTE;
+			qrCodeEncoder.QRCodeVersion = 16;
+			qrCodeEncoder.QRCodeScale = 6;
+			y += 22;
 			string qRCODEURL = Program.QRCODEURL;
 			// This bitmap is replaced by the encoder's output on the next line, so its size and
 			// resolution have no effect. The QR image is drawn scaled into 150x150.
-			Bitmap image2 = new Bitmap(2048, 2048);
-			image2.SetResolution(2048f, 2048f);
-			image2 = qRCodeEncoder.Encode(qRCODEURL);
-			e.Graphics.DrawImage(image2, 70, num6, 150, 150);
-			num6 += 70;
+			Bitmap qrCode = new Bitmap(2048, 2048);
+			qrCode.SetResolution(2048f, 2048f);
+			qrCode = qrCodeEncoder.Encode(qRCODEURL);
+			e.Graphics.DrawImage(qrCode, 70, y, 150, 150);
+			y += 70;
 			if (infeprotocolo.Length > 0)
 			{
-				num6 += 78;
-				text8 = "Prot de Aut.:" + infeprotocolo + " " + infedataautorizacao + " SENHA:" + text12;
+				y += 78;
+				texto = "Prot de Aut.:" + infeprotocolo + " " + infedataautorizacao + " SENHA:" + senha;
 				addlinesprinter(" ");
 				addlinesprinterc("Protocolo de Autorizacao:" + infeprotocolo);
 				addlinesprinterc(infedataautorizacao + "\r\n");
-				addlinesprinterc("SENHA:" + text12 + "\r\n");
-				e.Graphics.DrawString(text8, font4, Brushes.Black, new RectangleF(0f, num6, 270f, 30f), stringFormat2);
+				addlinesprinterc("SENHA:" + senha + "\r\n");
+				e.Graphics.DrawString(texto, font4, Brushes.Black, new RectangleF(0f, y, 270f, 30f), stringFormat2);
 			}
 			button2.Visible = true;
 			button1.Focus();
@@ -3258,37 +3258,37 @@ namespace AssinaXML
 				MemoryStream imagem = new MemoryStream();
 				bitmap.Save(imagem, System.Drawing.Imaging.ImageFormat.Png);
 				xGraphics.DrawImage(XImage.FromStream(imagem), 0.0, 0.0);
-				string text13 = Program.DEFAULTNEWPATH + inumeronf + ".pdf";
-				// text7 holds inumeronf before it was zero-padded, so the attached XML name uses
-				// the same unpadded number as the saved "_autorizado.xml".
-				string text14 = Program.DEFAULTNEWPATH + "Aceitas\\" + Program.DATAFOLDER + text7 + "_autorizado.xml";
-				pdfDocument.Save(text13);
+				string caminhoPdf = Program.DEFAULTNEWPATH + inumeronf + ".pdf";
+				// numeroSemZeros holds inumeronf before it was zero-padded, so the attached XML
+				// name uses the same unpadded number as the saved "_autorizado.xml".
+				string caminhoXml = Program.DEFAULTNEWPATH + "Aceitas\\" + Program.DATAFOLDER + numeroSemZeros + "_autorizado.xml";
+				pdfDocument.Save(caminhoPdf);
 				LOADSMTPSERVER();
-				string text15 = "";
+				string corpo = "";
 				if (!string.IsNullOrEmpty(icpfcliente))
 				{
-					text15 += inomecliente;
-					text15 += "\r\n";
+					corpo += inomecliente;
+					corpo += "\r\n";
 				}
 				else
 				{
-					text15 += "Prezado Cliente,\r\n";
+					corpo += "Prezado Cliente,\r\n";
 				}
-				text15 += "\r\n";
-				text15 = text15 + "Segue em anexo arquivo XML e o DANFE referente a NFC-e:" + text7;
-				text15 += "\r\n";
-				text15 += "\r\n";
-				text15 = text15 + "Empresa: " + empresarazao;
-				text15 += "\r\n";
-				text15 = text15 + "CNPJ: " + empresacnpj;
-				text15 += "\r\n";
-				text15 += "\r\n";
-				text15 = text15 + "Chave de Acesso: " + text10;
-				text15 += "\r\n";
-				text15 = text15 + "Protocolo de Autorização: " + infeprotocolo;
-				text15 += "\r\n";
-				text15 += "\r\n";
-				text15 += "\r\n";
+				corpo += "\r\n";
+				corpo = corpo + "Segue em anexo arquivo XML e o DANFE referente a NFC-e:" + numeroSemZeros;
+				corpo += "\r\n";
+				corpo += "\r\n";
+				corpo = corpo + "Empresa: " + empresarazao;
+				corpo += "\r\n";
+				corpo = corpo + "CNPJ: " + empresacnpj;
+				corpo += "\r\n";
+				corpo += "\r\n";
+				corpo = corpo + "Chave de Acesso: " + chaveAcesso;
+				corpo += "\r\n";
+				corpo = corpo + "Protocolo de Autorização: " + infeprotocolo;
+				corpo += "\r\n";
+				corpo += "\r\n";
+				corpo += "\r\n";
 				// port, security and authentication come from table NF2 as text. An empty or
 				// non-numeric value makes int.Parse throw before sending.
 				SmtpClient smtpClient = new SmtpClient(smtpserver, int.Parse(porta));
@@ -3302,16 +3302,16 @@ namespace AssinaXML
 					smtpClient.UseDefaultCredentials = false;
 					smtpClient.Credentials = credentials;
 				}
-				mailMessage.Subject = "Nota Fiscal NFC-E nº " + text7;
-				mailMessage.Body = text15;
-				if (File.Exists(text13))
+				mailMessage.Subject = "Nota Fiscal NFC-E nº " + numeroSemZeros;
+				mailMessage.Body = corpo;
+				if (File.Exists(caminhoPdf))
 				{
-					Attachment item = new Attachment(text13);
+					Attachment item = new Attachment(caminhoPdf);
 					mailMessage.Attachments.Add(item);
 				}
-				if (File.Exists(text14))
+				if (File.Exists(caminhoXml))
 				{
-					Attachment item2 = new Attachment(text14);
+					Attachment item2 = new Attachment(caminhoXml);
 					mailMessage.Attachments.Add(item2);
 				}
 				// Send failures are written to the status file only. The receipt is not affected.
