@@ -547,7 +547,7 @@ namespace AssinaXML
 			};
 			xmlDocument.LoadXml(consulta);
 			XmlNode xmlNode = xmlDocument.DocumentElement;
-			addlogs(string.Concat(consulta));
+			addlogs(consulta);
 			AssinaXML.NFeRetAutorizacao4.NFeRetAutorizacao4 nFeRetAutorizacao = new AssinaXML.NFeRetAutorizacao4.NFeRetAutorizacao4();
 			AssinaXML.NFERetAutorizacao4SP.NFeRetAutorizacao4 nFeRetAutorizacao2 = new AssinaXML.NFERetAutorizacao4SP.NFeRetAutorizacao4();
 			string url = "";
@@ -617,7 +617,7 @@ namespace AssinaXML
 			{
 				if (Program.UFGLOBAL == "41")
 				{
-					url = (url = "https://nfe.sefa.pr.gov.br/nfe/NFeRetAutorizacao4?wsdl");
+					url = "https://nfe.sefa.pr.gov.br/nfe/NFeRetAutorizacao4?wsdl";
 				}
 				if (Program.UFGLOBAL == "51")
 				{
@@ -699,7 +699,7 @@ namespace AssinaXML
 			string retorno;
 			try
 			{
-				retorno = ((!(Program.UFGLOBAL == "35")) ? nFeRetAutorizacao.nfeRetAutorizacaoLote(xmlNode).OuterXml : nFeRetAutorizacao2.nfeRetAutorizacaoLote(xmlNode).OuterXml);
+				retorno = ((Program.UFGLOBAL != "35") ? nFeRetAutorizacao.nfeRetAutorizacaoLote(xmlNode).OuterXml : nFeRetAutorizacao2.nfeRetAutorizacaoLote(xmlNode).OuterXml);
 			}
 			catch (Exception ex)
 			{
@@ -1431,8 +1431,7 @@ namespace AssinaXML
 			byte[] bytes = new ASCIIEncoding().GetBytes(strAssinatura);
 			bytes = sha1.ComputeHash(bytes);
 			StringBuilder stringBuilder = new StringBuilder();
-			byte[] array = bytes;
-			foreach (byte b in array)
+			foreach (byte b in bytes)
 			{
 				stringBuilder.Append(b.ToString("x2"));
 			}
@@ -2402,8 +2401,7 @@ namespace AssinaXML
 			string[] pedacos = conteudo.Split('\r');
 			int totalLinhas = 0;
 			string[] linhas = new string[300000];
-			string[] array3 = pedacos;
-			foreach (string pedaco in array3)
+			foreach (string pedaco in pedacos)
 			{
 				string linha = pedaco;
 				linha = linha.Replace("\r", "");
@@ -2695,7 +2693,7 @@ namespace AssinaXML
 					}
 				}
 			}
-			if (!(text3 == "Epson"))
+			if (text3 != "Epson")
 			{
 				return;
 			}
@@ -3455,8 +3453,7 @@ namespace AssinaXML
 			}
 			createdanfe();
 			string conteudo = "";
-			DateTime now = DateTime.Now;
-			string dia = now.ToString("dd");
+			string dia = DateTime.Now.ToString("dd");
 			string idToken = Program.globaltokenid;
 			// Leading zeros are removed: "000001" becomes "1" and "000010" becomes "10". An id
 			// made only of zeros becomes empty and falls back to "1".
@@ -3561,7 +3558,7 @@ namespace AssinaXML
 				PreserveWhitespace = true
 			};
 			xmlDocument.LoadXml(consulta);
-			addlogs(string.Concat(consulta));
+			addlogs(consulta);
 			AssinaXML.NFeRetAutorizacao4.NFeRetAutorizacao4 nFeRetAutorizacao = new AssinaXML.NFeRetAutorizacao4.NFeRetAutorizacao4();
 			AssinaXML.NFERetAutorizacao4SP.NFeRetAutorizacao4 nFeRetAutorizacao2 = new AssinaXML.NFERetAutorizacao4SP.NFeRetAutorizacao4();
 			string url = "";
@@ -3627,7 +3624,7 @@ namespace AssinaXML
 			{
 				if (Program.UFGLOBAL == "41")
 				{
-					url = (url = "https://nfe.sefa.pr.gov.br/nfe/NFeRetAutorizacao4?wsdl");
+					url = "https://nfe.sefa.pr.gov.br/nfe/NFeRetAutorizacao4?wsdl";
 				}
 				if (Program.UFGLOBAL == "51")
 				{
