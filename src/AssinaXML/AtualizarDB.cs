@@ -816,7 +816,6 @@ namespace AssinaXML
 					}
 				}
 				addlogs("try obrovo");
-				string text10 = motivo;
 				if (status != "")
 				{
 					addlogs("stat:[" + status + "]");
@@ -829,7 +828,7 @@ namespace AssinaXML
 						StreamWriter streamWriter3 = new StreamWriter("c:\\Dordavio Smartoffice\\assinaxml.txt");
 						streamWriter3.WriteLine("LOTE EM PROCESSAMENTO");
 						streamWriter3.Close();
-						MessageBox.Show(status + " -> " + text10);
+						MessageBox.Show(status + " -> " + motivo);
 						return "LOTE EM PROCESSAMENTO";
 					}
 					// From here a second cStat is required. A reply with only one throws, and the
@@ -934,9 +933,7 @@ namespace AssinaXML
 			{
 				addlogs(ex2.Message);
 				MessageBox.Show(ex2.Message);
-				string nfestatus = status;
-				string nfemotivo = motivo;
-				ATUALIZAR2(NUMERONF, nfestatus, nfemotivo);
+				ATUALIZAR2(NUMERONF, status, motivo);
 				textBox1.Text = "ERRO!  TENTE NOVAMENTE 2\r\n";
 				textBox1.Text += retorno;
 				// num is always 0 in this method, so the waiting message is never shown.
@@ -3775,8 +3772,7 @@ namespace AssinaXML
 			}
 			// A successful reply is Base64 of the UTF-8 XML. Anything else throws here, outside
 			// the try, and propagates to the caller.
-			byte[] inArray = Convert.FromBase64String(retorno);
-			retorno = Encoding.UTF8.GetString(inArray);
+			retorno = Encoding.UTF8.GetString(Convert.FromBase64String(retorno));
 			string retornoXml = retorno;
 			addlogs("tls contem algo00:" + retornoXml);
 			string vazio = "";
@@ -3857,7 +3853,6 @@ namespace AssinaXML
 					}
 				}
 				addlogs("try obrovo");
-				string text14 = motivo;
 				if (status != "")
 				{
 					addlogs("stat:[" + status + "]");
@@ -3867,7 +3862,7 @@ namespace AssinaXML
 						StreamWriter streamWriter5 = new StreamWriter("c:\\Dordavio Smartoffice\\assinaxml.txt");
 						streamWriter5.WriteLine("LOTE EM PROCESSAMENTO");
 						streamWriter5.Close();
-						MessageBox.Show(status + " -> " + text14);
+						MessageBox.Show(status + " -> " + motivo);
 						return "LOTE EM PROCESSAMENTO";
 					}
 					addlogs("cStat[1].InnerText.ToString():" + cStat[1].InnerText.ToString());
@@ -3956,9 +3951,7 @@ namespace AssinaXML
 			{
 				addlogs(ex3.Message);
 				MessageBox.Show(ex3.Message);
-				string nfestatus = status;
-				string nfemotivo = motivo;
-				ATUALIZAR2(NUMERONF, nfestatus, nfemotivo);
+				ATUALIZAR2(NUMERONF, status, motivo);
 				textBox1.Text = "ERRO!  TENTE NOVAMENTE 2\r\n";
 				textBox1.Text += retorno;
 				if (num == 255)
