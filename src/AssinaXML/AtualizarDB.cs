@@ -1212,8 +1212,6 @@ namespace AssinaXML
 			retorno = Jalmevia.WebServiceCaller.WebServiceCaller.Call(url, "ConsultarLoteRps", consulta, "", 0, false, "", "", "", x509Certificate, modoTrabalhar);
 			string situacao = "Processada";
 			string status = "";
-			string value = retorno;
-			string text10 = NUMERONF;
 			if (retorno.IndexOf("<Correcao>") != -1)
 			{
 				XmlDocument xmlDocument = new XmlDocument
@@ -1240,10 +1238,10 @@ namespace AssinaXML
 				xmlDocument2.LoadXml(retorno);
 				codigoVerificacao = xmlDocument2.GetElementsByTagName("InfNfse")[0]["CodigoVerificacao"].InnerText;
 				StreamWriter streamWriter = File.CreateText("C:\\Repositorio NFSe\\Aceitas\\" + Program.DATAFOLDER + NUMERONF + ".xml");
-				streamWriter.Write(value);
+				streamWriter.Write(retorno);
 				streamWriter.Close();
 				StreamWriter streamWriter2 = File.CreateText("C:\\inetpub\\wwwroot\\joox\\userimages2\\Aceitas\\" + Program.DATAFOLDER + NUMERONF + ".xml");
-				streamWriter2.Write(value);
+				streamWriter2.Write(retorno);
 				streamWriter2.Close();
 			}
 			string dsn = Program.DEFAULTDSN;
@@ -1270,9 +1268,9 @@ namespace AssinaXML
 				odbcCommand.CommandText = sql;
 				odbcCommand.Parameters.AddWithValue("nfe5", codigoVerificacao ?? "");
 				odbcCommand.Parameters.AddWithValue("nfe4", status ?? "");
-				odbcCommand.Parameters.AddWithValue("xml", value ?? "");
+				odbcCommand.Parameters.AddWithValue("xml", retorno ?? "");
 				odbcCommand.Parameters.AddWithValue("j8", situacao ?? "");
-				odbcCommand.Parameters.AddWithValue("a1", text10 ?? "");
+				odbcCommand.Parameters.AddWithValue("a1", NUMERONF ?? "");
 				odbcCommand.ExecuteReader().Close();
 				odbcCommand.Dispose();
 				odbcConnection.Close();
