@@ -1301,7 +1301,7 @@ namespace AssinaXML
 			string dsn = Program.DEFAULTDSN;
 			string cmdText = "SELECT nfe6,a26,b12,b2,dhEmi,xmlsync FROM NF where  a1=? and TipoNFE=3";
 			OdbcConnection odbcConnection = new OdbcConnection(dsn);
-			string text = "";
+			string xml = "";
 			try
 			{
 				odbcConnection.Open();
@@ -1343,7 +1343,7 @@ namespace AssinaXML
 					}
 					if (!odbcDataReader.IsDBNull(5))
 					{
-						text = odbcDataReader.GetString(5);
+						xml = odbcDataReader.GetString(5);
 					}
 				}
 				odbcDataReader.Close();
@@ -1366,7 +1366,6 @@ namespace AssinaXML
 				}
 				hex = hex.ToLower();
 				dhEmi = hex;
-				string xml = text;
 				// If no synced XML is stored, the digest value falls back to column j7 of the note
 				// in Program.GLOBALNAME, not the one passed in as numeronota.
 				if (string.IsNullOrEmpty(xml))
