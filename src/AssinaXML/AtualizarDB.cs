@@ -2382,8 +2382,6 @@ namespace AssinaXML
 				return;
 			}
 			addlogs("IMPRIMIRAGORANEGA :" + path);
-			string text3 = fabricante;
-			string text4 = portaImpressora;
 			string conteudo = ReadFile(path);
 			if (conteudo == "LOCKED")
 			{
@@ -2410,20 +2408,20 @@ namespace AssinaXML
 			totalLinhas++;
 			linhas[totalLinhas] = "\r\n";
 			totalLinhas++;
-			if (string.IsNullOrEmpty(text3))
+			if (string.IsNullOrEmpty(fabricante))
 			{
 				return;
 			}
 			addlogs("IMPRIMIRAGORANEGA 4");
-			addlogs(text3);
-			if (text3 == "Bematech")
+			addlogs(fabricante);
+			if (fabricante == "Bematech")
 			{
 				linhas[totalLinhas] = "\r\n";
 				totalLinhas++;
 				linhas[totalLinhas] = "\r\n";
 				totalLinhas++;
-				text4 = text4.Replace("Bematech_", "");
-				int retorno = Exemplo_MP2032_NãoFiscal.MP2032.IniciaPorta(text4);
+				portaImpressora = portaImpressora.Replace("Bematech_", "");
+				int retorno = Exemplo_MP2032_NãoFiscal.MP2032.IniciaPorta(portaImpressora);
 				if (retorno <= 0)
 				{
 					MessageBox.Show("Erro ao abrir a porta, verifique impressora.");
@@ -2557,7 +2555,7 @@ namespace AssinaXML
 				}
 				Exemplo_MP2032_NãoFiscal.MP2032.FechaPorta();
 			}
-			if (text3 == "Daruma")
+			if (fabricante == "Daruma")
 			{
 				string textoDaruma = "";
 				for (int j = 1; j < totalLinhas; j++)
@@ -2608,12 +2606,11 @@ namespace AssinaXML
 					return;
 				}
 			}
-			if (text3 == "Elgin")
+			if (fabricante == "Elgin")
 			{
 				TesteI9.EscPos escPos = new TesteI9.EscPos();
 				int imprimiuQrCode = 0;
 				int imprimiuTexto = 0;
-				string text10 = fabricante;
 				for (int k = 1; k < totalLinhas; k++)
 				{
 					Refresh();
@@ -2645,36 +2642,36 @@ namespace AssinaXML
 					{
 						linha = linha.Replace("<qrcode>", "");
 						linha = linha.Replace("</qrcode>", "");
-						escPos.SelectJustification(text10, 1);
-						escPos.printQrcode(linha, text10);
+						escPos.SelectJustification(fabricante, 1);
+						escPos.printQrcode(linha, fabricante);
 						imprimiuQrCode = 255;
 					}
 					if (linha.IndexOf("<g>") != -1)
 					{
 						linha = linha.Replace("<g>", "");
-						escPos.CutPaper(text10);
+						escPos.CutPaper(fabricante);
 					}
 					else if (linha.IndexOf("<gav>") != -1)
 					{
 						linha = linha.Replace("<gav>", "");
-						escPos.drawerKick(text10);
+						escPos.drawerKick(fabricante);
 					}
 					else if (imprimiuQrCode == 0)
 					{
 						if (sublinhado == 1)
 						{
-							escPos.UnderlineModeText(text10);
+							escPos.UnderlineModeText(fabricante);
 						}
 						if (expandido == 1)
 						{
-							escPos.doubleHeightText(text10);
+							escPos.doubleHeightText(fabricante);
 						}
 						if (enfatizado == 1)
 						{
-							escPos.emphasizedModeText(text10);
+							escPos.emphasizedModeText(fabricante);
 						}
-						escPos.printText(text10, linha + "\r\n");
-						escPos.normalModeText(text10);
+						escPos.printText(fabricante, linha + "\r\n");
+						escPos.normalModeText(fabricante);
 						imprimiuTexto = 1;
 					}
 					// The QR flag is cleared on every line. If no line has printed text,
@@ -2687,12 +2684,12 @@ namespace AssinaXML
 					}
 				}
 			}
-			if (text3 != "Epson")
+			if (fabricante != "Epson")
 			{
 				return;
 			}
 			int imprimiuQrCodeEpson = 0;
-			int retornoEpson = Exemplo_Epson_NaoFiscal.InterfaceEpsonNF.IniciaPorta(text4);
+			int retornoEpson = Exemplo_Epson_NaoFiscal.InterfaceEpsonNF.IniciaPorta(portaImpressora);
 			if (retornoEpson <= 0)
 			{
 				MessageBox.Show("Erro ao abrir a porta, verifique impressora." + retornoEpson);
