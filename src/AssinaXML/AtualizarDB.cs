@@ -1830,14 +1830,11 @@ namespace AssinaXML
 			graphics.DrawString(inNF, font3, Brushes.Black, new RectangleF(0f, y, 270f, 30f), stringFormat2);
 			if (inNF.Length > 0)
 			{
-				string text5 = inNF;
 				// Splits the spaced key into a 30-character line and the rest. For a 54-character
 				// key that gives 30 and 24, which is 7.5 groups and then 6 groups. Right throws if
 				// the key is shorter than 30 characters.
-				string param = Left(text5, 30);
-				string param2 = Right(text5, text5.Length - 30);
-				addlinesprinterc(param);
-				addlinesprinterc(param2);
+				addlinesprinterc(Left(inNF, 30));
+				addlinesprinterc(Right(inNF, inNF.Length - 30));
 			}
 			y += 26;
 			graphics.DrawLine(pen, 0, y, 270, y);
@@ -3152,11 +3149,8 @@ namespace AssinaXML
 			e.Graphics.DrawString(inNF, font4, Brushes.Black, new RectangleF(0f, y, 270f, 30f), stringFormat2);
 			if (inNF.Length > 0)
 			{
-				string text11 = inNF;
-				string param = Left(text11, 30);
-				string param2 = Right(text11, text11.Length - 30);
-				addlinesprinterc(param);
-				addlinesprinterc(param2);
+				addlinesprinterc(Left(inNF, 30));
+				addlinesprinterc(Right(inNF, inNF.Length - 30));
 			}
 			y += 26;
 			e.Graphics.DrawLine(pen, 0, y, 270, y);
@@ -3202,12 +3196,11 @@ namespace AssinaXML
 			qrCodeEncoder.QRCodeVersion = 16;
 			qrCodeEncoder.QRCodeScale = 6;
 			y += 22;
-			string qRCODEURL = Program.QRCODEURL;
 			// This bitmap is replaced by the encoder's output on the next line, so its size and
 			// resolution have no effect. The QR image is drawn scaled into 150x150.
 			Bitmap qrCode = new Bitmap(2048, 2048);
 			qrCode.SetResolution(2048f, 2048f);
-			qrCode = qrCodeEncoder.Encode(qRCODEURL);
+			qrCode = qrCodeEncoder.Encode(Program.QRCODEURL);
 			e.Graphics.DrawImage(qrCode, 70, y, 150, 150);
 			y += 70;
 			if (infeprotocolo.Length > 0)
