@@ -180,44 +180,44 @@ namespace AssinaXML
 		public void GOICEMAN()
 		{
 			addlogs("GOICEMAN 2020");
-			string bk = Program.DEFAULTDSN;
-			string text = "";
+			string dsn = Program.DEFAULTDSN;
+			string sql = "";
 			// Selects the note named in Program.GLOBALNAME. With an empty name, it selects every
 			// note still marked 'Enviada' or with status 104. MODONFE 0 or 2 switches the type
 			// filter from 3 to 0 by text replacement, so the clause text must stay exactly
 			// "TipoNFE=3".
-			text = "SELECT * FROM NF where a1=? and TipoNFE=3";
+			sql = "SELECT * FROM NF where a1=? and TipoNFE=3";
 			if (Program.TIPOTRATAMENTO == 0)
 			{
-				text += " and a3='Entrada'";
+				sql += " and a3='Entrada'";
 			}
 			if (Program.TIPOTRATAMENTO == 1)
 			{
-				text += " and a3='Saida'";
+				sql += " and a3='Saida'";
 			}
 			if (Program.GLOBALNAME == "")
 			{
-				text = "SELECT * FROM NF where (j8='Enviada' OR nfe4='104') and TipoNFE=3";
+				sql = "SELECT * FROM NF where (j8='Enviada' OR nfe4='104') and TipoNFE=3";
 				if (Program.TIPOTRATAMENTO == 0)
 				{
-					text += " and a3='Entrada'";
+					sql += " and a3='Entrada'";
 				}
 				if (Program.TIPOTRATAMENTO == 1)
 				{
-					text += " and a3='Saida'";
+					sql += " and a3='Saida'";
 				}
 			}
 			if (Program.MODONFE == 2 || Program.MODONFE == 0)
 			{
-				text = text.Replace("TipoNFE=3", "TipoNFE=0");
+				sql = sql.Replace("TipoNFE=3", "TipoNFE=0");
 			}
-			addlogs(text);
-			OdbcConnection odbcConnection = new OdbcConnection(bk);
+			addlogs(sql);
+			OdbcConnection odbcConnection = new OdbcConnection(dsn);
 			try
 			{
 				odbcConnection.Open();
 				OdbcCommand odbcCommand = odbcConnection.CreateCommand();
-				odbcCommand.CommandText = text;
+				odbcCommand.CommandText = sql;
 				if (Program.GLOBALNAME != "")
 				{
 					// The parameter is added only when the query has a '?', meaning only when a
@@ -238,11 +238,11 @@ namespace AssinaXML
 					odbcCommand.Dispose();
 					odbcConnection.Close();
 					Program.TIPOTRATAMENTO = 0;
-					text = text.Replace("'Saida'", "'Entrada'");
-					addlogs(text);
+					sql = sql.Replace("'Saida'", "'Entrada'");
+					addlogs(sql);
 					odbcConnection.Open();
 					odbcCommand = odbcConnection.CreateCommand();
-					odbcCommand.CommandText = text;
+					odbcCommand.CommandText = sql;
 					if (Program.GLOBALNAME != "")
 					{
 						odbcCommand.Parameters.AddWithValue("a1", Program.GLOBALNAME ?? "");
@@ -251,53 +251,53 @@ namespace AssinaXML
 				}
 				while (odbcDataReader.Read())
 				{
-					string text2 = odbcDataReader.GetString(1);
-					string text3 = "";
+					string numeroNota = odbcDataReader.GetString(1);
+					string recibo = "";
 					// Column 141 of NF is read as the receipt number, so this depends on the
 					// table's column order from SELECT *.
 					if (!odbcDataReader.IsDBNull(141))
 					{
-						text3 = odbcDataReader.GetString(141).ToString();
+						recibo = odbcDataReader.GetString(141).ToString();
 					}
-					ADDLOG("Requisitando informação sobre nota [" + text2 + "] Recibo Número:[" + text3 + "]");
-					addlogs("Requisitando informação sobre nota [" + text2 + "] Recibo Número:[" + text3 + "]");
-					text3 = text3.Trim();
+					ADDLOG("Requisitando informação sobre nota [" + numeroNota + "] Recibo Número:[" + recibo + "]");
+					addlogs("Requisitando informação sobre nota [" + numeroNota + "] Recibo Número:[" + recibo + "]");
+					recibo = recibo.Trim();
 					// A note without a receipt is put back to 'Enviada' with a marker in xml, so
 					// the next poll picks it up again.
-					if (string.IsNullOrEmpty(text3))
+					if (string.IsNullOrEmpty(recibo))
 					{
-						ADDLOG("NOTA [" + text2 + "] SEM RECIBO!!");
-						addlogs("NOTA [" + text2 + "] SEM RECIBO!!");
-						string b = "UPDATE NF SET a25='0',j8='Enviada',xml='NOTA SEM RECIBO' where a1=?";
+						ADDLOG("NOTA [" + numeroNota + "] SEM RECIBO!!");
+						addlogs("NOTA [" + numeroNota + "] SEM RECIBO!!");
+						string sqlSemRecibo = "UPDATE NF SET a25='0',j8='Enviada',xml='NOTA SEM RECIBO' where a1=?";
 						if (Program.TIPOTRATAMENTO == 0)
 						{
-							b += " and a3='Entrada'";
+							sqlSemRecibo += " and a3='Entrada'";
 						}
 						if (Program.TIPOTRATAMENTO == 1)
 						{
-							b += " and a3='Saida'";
+							sqlSemRecibo += " and a3='Saida'";
 						}
-						b = b.Replace("TipoNFE=2", "TipoNFE=0");
-						UPDATEXMLSYNC(b, text2);
+						sqlSemRecibo = sqlSemRecibo.Replace("TipoNFE=2", "TipoNFE=0");
+						UPDATEXMLSYNC(sqlSemRecibo, numeroNota);
 					}
 					else
 					{
-						string text4 = GETINFO(text3, text2);
-						addlogs("GETINFORESPOSTA:" + text4);
-						if (text4.IndexOf("Autorizado o uso") != -1)
+						string resposta = GETINFO(recibo, numeroNota);
+						addlogs("GETINFORESPOSTA:" + resposta);
+						if (resposta.IndexOf("Autorizado o uso") != -1)
 						{
-							text4 = text4.Replace("ERRO:", "");
+							resposta = resposta.Replace("ERRO:", "");
 						}
 						// In the poll-all mode the answer text is blanked, so "ERRO" never stops
 						// the loop and the answer is not shown.
 						if (Program.GLOBALNAME == "")
 						{
-							text4 = "";
+							resposta = "";
 						}
 						// Only the exact "ERRO" return means the web service call failed. By then
 						// GETINFO has already disposed the form, so everything is closed and the
 						// method returns.
-						if (text4 == "ERRO")
+						if (resposta == "ERRO")
 						{
 							odbcDataReader.Close();
 							odbcCommand.Dispose();
@@ -309,17 +309,17 @@ namespace AssinaXML
 							return;
 						}
 						StreamWriter streamWriter = new StreamWriter("c:\\dordavio smartoffice\\assinaxml.txt");
-						streamWriter.WriteLine(text4);
+						streamWriter.WriteLine(resposta);
 						streamWriter.Close();
 						// An authorised NFC-e prints at once, or after a yes/no prompt when the
 						// PERGUNTAI setting is "1". The timers are stopped first so the form is
 						// not disposed while printing.
-						if (Program.MODONFE == 3 && text4.IndexOf("Autorizado") >= 0)
+						if (Program.MODONFE == 3 && resposta.IndexOf("Autorizado") >= 0)
 						{
-							string text5 = (string)Registry.CurrentUser.CreateSubKey("Software\\Microsoft").GetValue("PERGUNTAI");
+							string perguntarImpressao = (string)Registry.CurrentUser.CreateSubKey("Software\\Microsoft").GetValue("PERGUNTAI");
 							timer1.Enabled = false;
 							timer2.Enabled = false;
-							if (text5 == "1")
+							if (perguntarImpressao == "1")
 							{
 								if (MessageBox.Show(new Form
 								{
@@ -346,17 +346,17 @@ namespace AssinaXML
 					streamWriter2.WriteLine("VERIFIQUE VALIDACAO(1)");
 					streamWriter2.Close();
 					addlogs("VERIFIQUE VALIDACAO(2)");
-					string b2 = "UPDATE NF SET a25='0',j8='Enviada',xml='NOTA SEM RECIBO' where a1=?";
+					string sqlSemReciboNovamente = "UPDATE NF SET a25='0',j8='Enviada',xml='NOTA SEM RECIBO' where a1=?";
 					if (Program.TIPOTRATAMENTO == 0)
 					{
-						b2 += " and a3='Entrada'";
+						sqlSemReciboNovamente += " and a3='Entrada'";
 					}
 					if (Program.TIPOTRATAMENTO == 1)
 					{
-						b2 += " and a3='Saida'";
+						sqlSemReciboNovamente += " and a3='Saida'";
 					}
-					b2 = b2.Replace("TipoNFE=2", "TipoNFE=0");
-					UPDATEXMLSYNC(b2, text2);
+					sqlSemReciboNovamente = sqlSemReciboNovamente.Replace("TipoNFE=2", "TipoNFE=0");
+					UPDATEXMLSYNC(sqlSemReciboNovamente, numeroNota);
 				}
 				odbcDataReader.Close();
 				odbcCommand.Dispose();
@@ -365,18 +365,18 @@ namespace AssinaXML
 			catch (OdbcException ex)
 			{
 				odbcConnection.Close();
-				string text6 = "Error:" + ex.Errors[0].Message;
-				addlogs(text6);
+				string erro = "Error:" + ex.Errors[0].Message;
+				addlogs(erro);
 				StreamWriter streamWriter3 = new StreamWriter("c:\\dordavio smartoffice\\assinaxml.txt");
-				streamWriter3.WriteLine(text6);
+				streamWriter3.WriteLine(erro);
 				streamWriter3.Close();
 			}
 			// Posts message 661 to the window of class "JalleNia", if one is open, after every
 			// run.
-			int num = FindWindow("JalleNia", null);
-			if (num != 0)
+			int janela = FindWindow("JalleNia", null);
+			if (janela != 0)
 			{
-				PostMessage((IntPtr)num, 661, 0, 0);
+				PostMessage((IntPtr)janela, 661, 0, 0);
 			}
 			ADDLOG("Processo completo, aguarde...");
 			// timer2 then disposes the form on its first tick.
@@ -514,21 +514,21 @@ namespace AssinaXML
 			}
 			addlogs("GETINFO:" + NUMERONF);
 			RegistryKey registryKey = Registry.CurrentUser.CreateSubKey("Software\\DordaVio\\DordaVio JalleNia");
-			string text = (string)registryKey.GetValue("CER1");
-			string text2 = (string)registryKey.GetValue("CER2");
-			string text3 = (string)registryKey.GetValue("CERPATH");
-			string text4 = (string)registryKey.GetValue("CERPASS");
+			string cer1 = (string)registryKey.GetValue("CER1");
+			string modoCertificado = (string)registryKey.GetValue("CER2");
+			string caminhoCertificado = (string)registryKey.GetValue("CERPATH");
+			string senhaCertificado = (string)registryKey.GetValue("CERPASS");
 			if (Program.MODOOBROVOOBLADOR == 255)
 			{
-				Program.GETCERT(ref text, ref text2, ref text3, ref text4);
+				Program.GETCERT(ref cer1, ref modoCertificado, ref caminhoCertificado, ref senhaCertificado);
 			}
-			addlogs("GET INFO CERTIFICADO MODO:" + text2);
+			addlogs("GET INFO CERTIFICADO MODO:" + modoCertificado);
 			X509Certificate2 x509Certificate;
 			// "1" loads the certificate from a PFX file with its password into the machine key
 			// store. Anything else takes it from the certificate store through Certificado.
-			if (text2 == "1")
+			if (modoCertificado == "1")
 			{
-				x509Certificate = new X509Certificate2(text3, text4, X509KeyStorageFlags.MachineKeySet);
+				x509Certificate = new X509Certificate2(caminhoCertificado, senhaCertificado, X509KeyStorageFlags.MachineKeySet);
 			}
 			else
 			{
@@ -536,18 +536,18 @@ namespace AssinaXML
 				Certificado certificado = new Certificado();
 				x509Certificate = certificado.BuscaNome("");
 			}
-			string arg = "";
-			arg += "<consReciNFe xmlns=\"http://www.portalfiscal.inf.br/nfe\" versao=\"4.00\">";
-			arg = arg + "<tpAmb>" + Program.AMBIENTENFE + "</tpAmb>";
-			arg = arg + "<nRec>" + RECIBONUMERO + "</nRec>";
-			arg += "</consReciNFe>";
+			string consulta = "";
+			consulta += "<consReciNFe xmlns=\"http://www.portalfiscal.inf.br/nfe\" versao=\"4.00\">";
+			consulta = consulta + "<tpAmb>" + Program.AMBIENTENFE + "</tpAmb>";
+			consulta = consulta + "<nRec>" + RECIBONUMERO + "</nRec>";
+			consulta += "</consReciNFe>";
 			XmlDocument xmlDocument = new XmlDocument
 			{
 				PreserveWhitespace = true
 			};
-			xmlDocument.LoadXml(arg);
+			xmlDocument.LoadXml(consulta);
 			XmlNode xmlNode = xmlDocument.DocumentElement;
-			addlogs(string.Concat(arg));
+			addlogs(consulta);
 			AssinaXML.NFeRetAutorizacao4.NFeRetAutorizacao4 nFeRetAutorizacao = new AssinaXML.NFeRetAutorizacao4.NFeRetAutorizacao4();
 			AssinaXML.NFERetAutorizacao4SP.NFeRetAutorizacao4 nFeRetAutorizacao2 = new AssinaXML.NFERetAutorizacao4SP.NFeRetAutorizacao4();
 			string url = "";
@@ -617,7 +617,7 @@ namespace AssinaXML
 			{
 				if (Program.UFGLOBAL == "41")
 				{
-					url = (url = "https://nfe.sefa.pr.gov.br/nfe/NFeRetAutorizacao4?wsdl");
+					url = "https://nfe.sefa.pr.gov.br/nfe/NFeRetAutorizacao4?wsdl";
 				}
 				if (Program.UFGLOBAL == "51")
 				{
@@ -696,18 +696,18 @@ namespace AssinaXML
 				nFeRetAutorizacao2.ClientCertificates.Add(x509Certificate);
 				nFeRetAutorizacao2.SoapVersion = System.Web.Services.Protocols.SoapProtocolVersion.Soap12;
 			}
-			string text5;
+			string retorno;
 			try
 			{
-				text5 = ((!(Program.UFGLOBAL == "35")) ? nFeRetAutorizacao.nfeRetAutorizacaoLote(xmlNode).OuterXml : nFeRetAutorizacao2.nfeRetAutorizacaoLote(xmlNode).OuterXml);
+				retorno = ((Program.UFGLOBAL != "35") ? nFeRetAutorizacao.nfeRetAutorizacaoLote(xmlNode).OuterXml : nFeRetAutorizacao2.nfeRetAutorizacaoLote(xmlNode).OuterXml);
 			}
 			catch (Exception ex)
 			{
-				string text6 = "ERRO AO USAR O WEBSERVICE: " + ex.Message;
-				addlogs(text6);
-				MessageBox.Show(text6);
+				string erro = "ERRO AO USAR O WEBSERVICE: " + ex.Message;
+				addlogs(erro);
+				MessageBox.Show(erro);
 				StreamWriter streamWriter = new StreamWriter("c:\\dordavio smartoffice\\assinaxml.txt");
-				streamWriter.WriteLine(text6);
+				streamWriter.WriteLine(erro);
 				streamWriter.Close();
 				Close();
 				Dispose();
@@ -719,94 +719,94 @@ namespace AssinaXML
 			{
 				addlogs("ATENCAO_OBROVO_INSTRUCAO_NOVA");
 				Program.JAFOIAUTORIZADO = 0;
-				text5 = Program.JAFOIAUTORIZADOXML;
+				retorno = Program.JAFOIAUTORIZADOXML;
 			}
 			addlogs("RETORNOUx1:");
-			addlogs(text5);
-			string text7 = text5;
-			addlogs("tls contem algo00:" + text7);
-			string result = "";
+			addlogs(retorno);
+			string retornoXml = retorno;
+			addlogs("tls contem algo00:" + retornoXml);
+			string vazio = "";
 			int num = 0;
 			// Single quotes are turned into '|' only in the copy written to xmlsync and later used
 			// for the file. The parse below still reads the original reply.
-			text7 = text7.Replace("'", "|");
-			string result2 = "";
-			string empty = "";
+			retornoXml = retornoXml.Replace("'", "|");
+			string status = "";
+			string motivo = "";
 			try
 			{
 				XmlDocument xmlDocument2 = new XmlDocument
 				{
 					XmlResolver = null
 				};
-				xmlDocument2.LoadXml(text5);
-				XmlNodeList elementsByTagName = xmlDocument2.GetElementsByTagName("chNFe");
-				XmlNodeList elementsByTagName2 = xmlDocument2.GetElementsByTagName("cStat");
-				XmlNodeList elementsByTagName3 = xmlDocument2.GetElementsByTagName("xMotivo");
-				XmlNodeList elementsByTagName4 = xmlDocument2.GetElementsByTagName("nProt");
+				xmlDocument2.LoadXml(retorno);
+				XmlNodeList chNFe = xmlDocument2.GetElementsByTagName("chNFe");
+				XmlNodeList cStat = xmlDocument2.GetElementsByTagName("cStat");
+				XmlNodeList xMotivo = xmlDocument2.GetElementsByTagName("xMotivo");
+				XmlNodeList nProt = xmlDocument2.GetElementsByTagName("nProt");
 				// Index 0 of cStat/xMotivo is taken as the batch result and index 1 as the note's
 				// own result. When the note result is present it is added to the text, and an
 				// authorised note forces the status to "100".
-				if (elementsByTagName2 != null && elementsByTagName2.Count > 0)
+				if (cStat != null && cStat.Count > 0)
 				{
-					result2 = elementsByTagName2[0].InnerText;
+					status = cStat[0].InnerText;
 				}
-				if (elementsByTagName3 != null && elementsByTagName3.Count > 0)
+				if (xMotivo != null && xMotivo.Count > 0)
 				{
-					empty = elementsByTagName3[0].InnerText;
+					motivo = xMotivo[0].InnerText;
 				}
-				string text8 = "";
-				if (elementsByTagName2 != null && elementsByTagName2.Count > 1)
+				string statusNota = "";
+				if (cStat != null && cStat.Count > 1)
 				{
-					text8 = elementsByTagName2[1].InnerText;
+					statusNota = cStat[1].InnerText;
 				}
-				string text9 = "";
-				if (elementsByTagName3 != null && elementsByTagName3.Count > 1)
+				string motivoNota = "";
+				if (xMotivo != null && xMotivo.Count > 1)
 				{
-					text9 = elementsByTagName3[1].InnerText;
+					motivoNota = xMotivo[1].InnerText;
 				}
-				addlogs("stat2:" + text8);
-				addlogs("xMotivo:" + text9);
-				if (text8 != "")
+				addlogs("stat2:" + statusNota);
+				addlogs("xMotivo:" + motivoNota);
+				if (statusNota != "")
 				{
-					empty = empty + " " + text8 + " " + text9;
-					if (text9 == "Autorizado o uso da NF-e")
+					motivo = motivo + " " + statusNota + " " + motivoNota;
+					if (motivoNota == "Autorizado o uso da NF-e")
 					{
-						empty = text9;
-						text8 = "100";
-						result2 = "100";
+						motivo = motivoNota;
+						statusNota = "100";
+						status = "100";
 					}
 				}
-				addlogs("motivor12:" + empty);
-				string b = "UPDATE NF SET contingencia='0',nfe4=?, nfe5=?, xmlsync=? where a1=?";
+				addlogs("motivor12:" + motivo);
+				string sql = "UPDATE NF SET contingencia='0',nfe4=?, nfe5=?, xmlsync=? where a1=?";
 				if (Program.FORCARNFE55 == 255)
 				{
-					b = b + " and TipoNFE=" + Program.MODONFE + " ";
+					sql = sql + " and TipoNFE=" + Program.MODONFE + " ";
 				}
 				if (Program.TIPOTRATAMENTO == 0)
 				{
-					b += " and a3='Entrada'";
+					sql += " and a3='Entrada'";
 				}
 				if (Program.TIPOTRATAMENTO == 1)
 				{
-					b += " and a3='Saida'";
+					sql += " and a3='Saida'";
 				}
-				b = b.Replace("TipoNFE=2", "TipoNFE=0");
-				addlogs(b);
-				UPDATEXMLSYNC(b, result2, empty, text7, NUMERONF);
+				sql = sql.Replace("TipoNFE=2", "TipoNFE=0");
+				addlogs(sql);
+				UPDATEXMLSYNC(sql, status, motivo, retornoXml, NUMERONF);
 				addlogs("Voltou UPDATETEXMLSYNC");
-				if (text7.Contains("Autorizado o uso da NF-e"))
+				if (retornoXml.Contains("Autorizado o uso da NF-e"))
 				{
 					addlogs("SIM CONTEM AUTORIZADO USO NFE");
-					result2 = "100";
-					text7 = text7.Replace("ERRO:", "");
+					status = "100";
+					retornoXml = retornoXml.Replace("ERRO:", "");
 				}
 				else
 				{
-					addlogs("tls contem algo:" + text7);
+					addlogs("tls contem algo:" + retornoXml);
 					// Any of these fragments anywhere in the reply is treated as a transient
 					// failure, and the method returns before ATUALIZAR. The check for "999"
 					// matches the digits anywhere, including inside keys, protocols or dates.
-					if (text7.IndexOf("999") != -1 || text7.IndexOf("Paralisado") != -1 || text7.IndexOf("underlying connection was closed") != -1 || text7.IndexOf("ERRO AO USAR O WEBSERVICE") != -1 || text7.IndexOf("UndeclaredThrowableException") != -1 || text7.IndexOf("Unable to connect to the remote server") != -1)
+					if (retornoXml.IndexOf("999") != -1 || retornoXml.IndexOf("Paralisado") != -1 || retornoXml.IndexOf("underlying connection was closed") != -1 || retornoXml.IndexOf("ERRO AO USAR O WEBSERVICE") != -1 || retornoXml.IndexOf("UndeclaredThrowableException") != -1 || retornoXml.IndexOf("Unable to connect to the remote server") != -1)
 					{
 						StreamWriter streamWriter2 = new StreamWriter("c:\\Dordavio Smartoffice\\assinaxml.txt");
 						streamWriter2.WriteLine("ERRO 999 NAO CATALOGADO1");
@@ -816,26 +816,25 @@ namespace AssinaXML
 					}
 				}
 				addlogs("try obrovo");
-				string text10 = empty;
-				if (result2 != "")
+				if (status != "")
 				{
-					addlogs("stat:[" + result2 + "]");
+					addlogs("stat:[" + status + "]");
 					// 103 and 105 mean the batch is still being processed. The method returns
 					// before any cStat[1] access, so the database keeps the status saved above and
 					// the note stays eligible for the next poll.
-					if (result2 == "103" || result2 == "105")
+					if (status == "103" || status == "105")
 					{
 						addlogs("achou 105 bye bye");
 						StreamWriter streamWriter3 = new StreamWriter("c:\\Dordavio Smartoffice\\assinaxml.txt");
 						streamWriter3.WriteLine("LOTE EM PROCESSAMENTO");
 						streamWriter3.Close();
-						MessageBox.Show(result2 + " -> " + text10);
+						MessageBox.Show(status + " -> " + motivo);
 						return "LOTE EM PROCESSAMENTO";
 					}
 					// From here a second cStat is required. A reply with only one throws, and the
 					// catch below marks the note "Processada".
-					addlogs("cStat[1].InnerText.ToString():" + elementsByTagName2[1].InnerText.ToString());
-					if (elementsByTagName2[1].InnerText.ToString() == "999")
+					addlogs("cStat[1].InnerText.ToString():" + cStat[1].InnerText.ToString());
+					if (cStat[1].InnerText.ToString() == "999")
 					{
 						StreamWriter streamWriter4 = new StreamWriter("c:\\Dordavio Smartoffice\\assinaxml.txt");
 						streamWriter4.WriteLine("ERRO 999 NAO CATALOGADO31");
@@ -843,7 +842,7 @@ namespace AssinaXML
 						addlogs("ERRO 999 NAO CATALOGAD4");
 						return "ERRO 999 NAO CATALOGADO5";
 					}
-					if (elementsByTagName2[1].InnerText.ToString() == "108")
+					if (cStat[1].InnerText.ToString() == "108")
 					{
 						StreamWriter streamWriter5 = new StreamWriter("c:\\Dordavio Smartoffice\\assinaxml.txt");
 						streamWriter5.WriteLine("SERVICO PARALISADO");
@@ -851,69 +850,69 @@ namespace AssinaXML
 						addlogs("SERVICO PARALISADO");
 						return "SERVICO PARALISADO";
 					}
-					if (elementsByTagName2[1].InnerText.ToString() == "204")
+					if (cStat[1].InnerText.ToString() == "204")
 					{
 						StreamWriter streamWriter6 = new StreamWriter("c:\\Dordavio Smartoffice\\assinaxml.txt");
 						streamWriter6.WriteLine("Duplicidade de NF-e  204");
 						streamWriter6.Close();
 						return "Duplicidade de NF-e  204";
 					}
-					string text11 = "";
+					string protocolo = "";
 					// The access key is read from the first chNFe and the protocol from the first
 					// nProt. A missing element throws into the catch.
-					string text12 = elementsByTagName[0].InnerText.ToString();
-					if (result2 == "100")
+					string chave = chNFe[0].InnerText.ToString();
+					if (status == "100")
 					{
-						text11 = elementsByTagName4[0].InnerText.ToString();
+						protocolo = nProt[0].InnerText.ToString();
 					}
 					addlogs("VE");
-					ATUALIZAR(NUMERONF, result2, empty, text11, text12);
-					if (result2 == "100")
+					ATUALIZAR(NUMERONF, status, motivo, protocolo, chave);
+					if (status == "100")
 					{
 						addlogs("STATI=100");
-						string text13 = Program.DEFAULTNEWPATH + "Aceitas\\" + Program.DATAFOLDER + NUMERONF + "_assinado.xml";
-						string text14 = Program.DEFAULTNEWPATH + NUMERONF + "_assinado.xml";
-						if (File.Exists(text14))
+						string caminhoAceitas = Program.DEFAULTNEWPATH + "Aceitas\\" + Program.DATAFOLDER + NUMERONF + "_assinado.xml";
+						string caminhoAssinado = Program.DEFAULTNEWPATH + NUMERONF + "_assinado.xml";
+						if (File.Exists(caminhoAssinado))
 						{
 							addlogs("Fileexists?=true");
 							// The copy in Aceitas is replaced each time, so a repeated query
 							// rewrites both the signed and the authorised files.
-							if (File.Exists(text13))
+							if (File.Exists(caminhoAceitas))
 							{
-								File.Delete(text13);
+								File.Delete(caminhoAceitas);
 							}
-							File.Copy(text14, text13);
-							StreamReader streamReader = new StreamReader(text13);
-							string text15 = streamReader.ReadToEnd();
+							File.Copy(caminhoAssinado, caminhoAceitas);
+							StreamReader streamReader = new StreamReader(caminhoAceitas);
+							string conteudoXml = streamReader.ReadToEnd();
 							streamReader.Close();
 							// Opening the nfeProc wrapper depends on the signed file starting with
 							// exactly this declaration, in this case and spacing. Otherwise no
 							// wrapper is opened but one is still closed.
-							text15 = text15.Replace("<?xml version=\"1.0\" encoding=\"UTF-8\"?>", "<?xml version=\"1.0\" encoding=\"utf-8\" ?><nfeProc xmlns=\"http://www.portalfiscal.inf.br/nfe\" versao=\"4.00\">");
+							conteudoXml = conteudoXml.Replace("<?xml version=\"1.0\" encoding=\"UTF-8\"?>", "<?xml version=\"1.0\" encoding=\"utf-8\" ?><nfeProc xmlns=\"http://www.portalfiscal.inf.br/nfe\" versao=\"4.00\">");
 							// Keeps the part of the reply after "</cUF>" (6 characters), drops the
 							// "</dhRecbto>" prefix (11 characters), and appends the rest to the
 							// signed note so that one nfeProc document results. If "</cUF>" is
 							// missing, the index is -1 and Right keeps the whole reply after its
 							// first 5 characters.
-							int num2 = text7.IndexOf("</cUF>");
-							text7 = Right(text7, text7.Length - num2 - 6);
-							text7 = text7.Replace("xmlns=\"http://www.portalfiscal.inf.br/nfe\"", "");
-							text7 = text7.Replace("</retConsReciNFe>", "</nfeProc>");
-							int num3 = text7.IndexOf("</dhRecbto>");
-							if (num3 != -1)
+							int posicaoCUF = retornoXml.IndexOf("</cUF>");
+							retornoXml = Right(retornoXml, retornoXml.Length - posicaoCUF - 6);
+							retornoXml = retornoXml.Replace("xmlns=\"http://www.portalfiscal.inf.br/nfe\"", "");
+							retornoXml = retornoXml.Replace("</retConsReciNFe>", "</nfeProc>");
+							int posicaoDhRecbto = retornoXml.IndexOf("</dhRecbto>");
+							if (posicaoDhRecbto != -1)
 							{
-								text7 = Right(text7, text7.Length - num3 - 11);
+								retornoXml = Right(retornoXml, retornoXml.Length - posicaoDhRecbto - 11);
 							}
-							text15 += text7;
+							conteudoXml += retornoXml;
 							// The signed file is expected to end with a retEnviNFe close tag.
 							// Replacing it here turns it into the nfeProc close.
-							text15 = text15.Replace("</retEnviNFe>", "</nfeProc>");
-							StreamWriter streamWriter2 = new StreamWriter(text13.Replace("_assinado", "_autorizado"));
-							streamWriter2.WriteLine(text15);
+							conteudoXml = conteudoXml.Replace("</retEnviNFe>", "</nfeProc>");
+							StreamWriter streamWriter2 = new StreamWriter(caminhoAceitas.Replace("_assinado", "_autorizado"));
+							streamWriter2.WriteLine(conteudoXml);
 							streamWriter2.Close();
 							Program.ENVIOUSUCESSO = 333;
 							StreamWriter streamWriter3 = new StreamWriter("c:\\Dordavio Smartoffice\\assinaxml.txt");
-							streamWriter3.WriteLine(result);
+							streamWriter3.WriteLine(vazio);
 							streamWriter3.Close();
 							addlogs("ENVIOUSUCEO=333");
 						}
@@ -921,34 +920,32 @@ namespace AssinaXML
 					else
 					{
 						StreamWriter streamWriter2 = new StreamWriter("c:\\dordavio smartoffice\\assinaxml.txt");
-						streamWriter2.WriteLine(result);
+						streamWriter2.WriteLine(vazio);
 						streamWriter2.Close();
-						addlogs(result);
-						return "ERRO:" + empty;
+						addlogs(vazio);
+						return "ERRO:" + motivo;
 					}
 				}
-				addlogs("BYE:" + empty);
-				return empty;
+				addlogs("BYE:" + motivo);
+				return motivo;
 			}
 			catch (Exception ex2)
 			{
 				addlogs(ex2.Message);
 				MessageBox.Show(ex2.Message);
-				string nfestatus = result2;
-				string nfemotivo = empty;
-				ATUALIZAR2(NUMERONF, nfestatus, nfemotivo);
+				ATUALIZAR2(NUMERONF, status, motivo);
 				textBox1.Text = "ERRO!  TENTE NOVAMENTE 2\r\n";
-				textBox1.Text += text5;
+				textBox1.Text += retorno;
 				// num is always 0 in this method, so the waiting message is never shown.
 				if (num == 255)
 				{
 					textBox1.Text = "Aguardando liberação da receita, tente sincronizar em 1 minuto...";
 				}
-				string text16 = "ERRO: " + ex2.Message;
+				string erro = "ERRO: " + ex2.Message;
 				StreamWriter streamWriter3 = new StreamWriter("c:\\dordavio smartoffice\\assinaxml.txt");
-				streamWriter3.WriteLine(text16);
+				streamWriter3.WriteLine(erro);
 				streamWriter3.Close();
-				return text16;
+				return erro;
 			}
 		}
 
@@ -966,7 +963,7 @@ namespace AssinaXML
 		/// </summary>
 		public void ATUALIZAR2(string nfenumero, string status, string motivo)
 		{
-			string dSN = Program.DEFAULTDSN;
+			string dsn = Program.DEFAULTDSN;
 			if (motivo.IndexOf("Duplicidade de NF-e") != -1)
 			{
 				StreamWriter streamWriter = new StreamWriter("c:\\dordavio smartoffice\\assinaxml.txt");
@@ -974,21 +971,21 @@ namespace AssinaXML
 				streamWriter.Close();
 				return;
 			}
-			string text = "UPDATE NF SET nfe4=?,nfe5=?,j8='Processada'  where a1=?";
+			string sql = "UPDATE NF SET nfe4=?,nfe5=?,j8='Processada'  where a1=?";
 			if (Program.TIPOTRATAMENTO == 0)
 			{
-				text += " and a3='Entrada'";
+				sql += " and a3='Entrada'";
 			}
 			if (Program.TIPOTRATAMENTO == 1)
 			{
-				text += " and a3='Saida'";
+				sql += " and a3='Saida'";
 			}
-			OdbcConnection odbcConnection = new OdbcConnection(dSN);
+			OdbcConnection odbcConnection = new OdbcConnection(dsn);
 			try
 			{
 				odbcConnection.Open();
 				OdbcCommand odbcCommand = odbcConnection.CreateCommand();
-				odbcCommand.CommandText = text;
+				odbcCommand.CommandText = sql;
 				odbcCommand.Parameters.AddWithValue("nfe4", status ?? "");
 				odbcCommand.Parameters.AddWithValue("nfe5", motivo ?? "");
 				odbcCommand.Parameters.AddWithValue("a1", nfenumero ?? "");
@@ -998,15 +995,15 @@ namespace AssinaXML
 			}
 			catch (OdbcException ex)
 			{
-				string text2 = "Error:" + ex.Errors[0].Message;
+				string erro = "Error:" + ex.Errors[0].Message;
 				StreamWriter streamWriter2 = new StreamWriter("c:\\dordavio smartoffice\\assinaxml.txt");
-				streamWriter2.WriteLine(text2);
+				streamWriter2.WriteLine(erro);
 				streamWriter2.Close();
 			}
-			int num = FindWindow("JalleNia", null);
-			if (num != 0)
+			int janela = FindWindow("JalleNia", null);
+			if (janela != 0)
 			{
-				PostMessage((IntPtr)num, 661, 0, 0);
+				PostMessage((IntPtr)janela, 661, 0, 0);
 			}
 		}
 
@@ -1021,10 +1018,10 @@ namespace AssinaXML
 		/// </summary>
 		public void UPDATEXMLSYNC(string sqlstring, params string[] valores)
 		{
-			string text = Program.DEFAULTDSN;
-			addlogs("UPDATEXMLSYNC:" + text);
+			string dsn = Program.DEFAULTDSN;
+			addlogs("UPDATEXMLSYNC:" + dsn);
 			addlogs("UPDATEXMLSYNC:" + sqlstring);
-			OdbcConnection odbcConnection = new OdbcConnection(text);
+			OdbcConnection odbcConnection = new OdbcConnection(dsn);
 			try
 			{
 				odbcConnection.Open();
@@ -1040,12 +1037,12 @@ namespace AssinaXML
 			}
 			catch (OdbcException ex)
 			{
-				string text2 = "ERRO UPDATEXML SYNC:" + ex.Errors[0].Message;
-				MessageBox.Show(text2);
+				string erro = "ERRO UPDATEXML SYNC:" + ex.Errors[0].Message;
+				MessageBox.Show(erro);
 				StreamWriter streamWriter = new StreamWriter("c:\\dordavio smartoffice\\assinaxml.txt");
-				streamWriter.WriteLine(text2);
+				streamWriter.WriteLine(erro);
 				streamWriter.Close();
-				addlogs("UUPDATEXML:" + text2);
+				addlogs("UUPDATEXML:" + erro);
 			}
 		}
 
@@ -1055,14 +1052,14 @@ namespace AssinaXML
 		/// </summary>
 		public void ATUALIZAR(string nfenumero, string status, string motivo, string nprot, string chave)
 		{
-			string dSN = Program.DEFAULTDSN;
-			string text = "UPDATE NF SET nfe4=?,nfe5=?,j8='Processada',nfe7protocolo=?,nfe6=? where a1=?";
-			OdbcConnection odbcConnection = new OdbcConnection(dSN);
+			string dsn = Program.DEFAULTDSN;
+			string sql = "UPDATE NF SET nfe4=?,nfe5=?,j8='Processada',nfe7protocolo=?,nfe6=? where a1=?";
+			OdbcConnection odbcConnection = new OdbcConnection(dsn);
 			try
 			{
 				odbcConnection.Open();
 				OdbcCommand odbcCommand = odbcConnection.CreateCommand();
-				odbcCommand.CommandText = text;
+				odbcCommand.CommandText = sql;
 				odbcCommand.Parameters.AddWithValue("nfe4", status ?? "");
 				odbcCommand.Parameters.AddWithValue("nfe5", motivo ?? "");
 				odbcCommand.Parameters.AddWithValue("nfe7protocolo", nprot ?? "");
@@ -1074,9 +1071,9 @@ namespace AssinaXML
 			}
 			catch (OdbcException ex)
 			{
-				string text2 = "Error:" + ex.Errors[0].Message;
+				string erro = "Error:" + ex.Errors[0].Message;
 				StreamWriter streamWriter2 = new StreamWriter("c:\\dordavio smartoffice\\assinaxml.txt");
-				streamWriter2.WriteLine(text2);
+				streamWriter2.WriteLine(erro);
 				streamWriter2.Close();
 			}
 		}
@@ -1105,9 +1102,9 @@ namespace AssinaXML
 
 		public void GOICEMANNFS()
 		{
-			string dSN = Program.DEFAULTDSN;
+			string dsn = Program.DEFAULTDSN;
 			string cmdText = "SELECT * FROM NFS where j8='Enviada' OR nfe4='104'";
-			OdbcConnection odbcConnection = new OdbcConnection(dSN);
+			OdbcConnection odbcConnection = new OdbcConnection(dsn);
 			try
 			{
 				odbcConnection.Open();
@@ -1116,19 +1113,19 @@ namespace AssinaXML
 				OdbcDataReader odbcDataReader = odbcCommand.ExecuteReader();
 				while (odbcDataReader.Read())
 				{
-					string text = odbcDataReader.GetString(1);
-					string text2 = "";
+					string numeroNota = odbcDataReader.GetString(1);
+					string recibo = "";
 					if (!odbcDataReader.IsDBNull(141))
 					{
-						text2 = odbcDataReader.GetString(141).ToString();
+						recibo = odbcDataReader.GetString(141).ToString();
 					}
-					ADDLOG("Requisitando informação sobre nota [" + text + "] Recibo Número:{" + text2 + "}");
-					if (text2 == "")
+					ADDLOG("Requisitando informação sobre nota [" + numeroNota + "] Recibo Número:{" + recibo + "}");
+					if (recibo == "")
 					{
-						ADDLOG("NOTA [" + text + "] SEM RECIBO!!");
+						ADDLOG("NOTA [" + numeroNota + "] SEM RECIBO!!");
 						addlogs("NOTA SEM RECIBO(2)");
 					}
-					else if (GETINFONFS(text2, text) == "ERRO")
+					else if (GETINFONFS(recibo, numeroNota) == "ERRO")
 					{
 						odbcDataReader.Close();
 						odbcCommand.Dispose();
@@ -1144,15 +1141,15 @@ namespace AssinaXML
 			}
 			catch (OdbcException ex)
 			{
-				string text3 = "Error:" + ex.Errors[0].Message;
+				string erro = "Error:" + ex.Errors[0].Message;
 				StreamWriter streamWriter2 = new StreamWriter("c:\\dordavio smartoffice\\assinaxml.txt");
-				streamWriter2.WriteLine(text3);
+				streamWriter2.WriteLine(erro);
 				streamWriter2.Close();
 			}
-			int num = FindWindow("JalleNia", null);
-			if (num != 0)
+			int janela = FindWindow("JalleNia", null);
+			if (janela != 0)
 			{
-				PostMessage((IntPtr)num, 661, 0, 0);
+				PostMessage((IntPtr)janela, 661, 0, 0);
 			}
 			ADDLOG("Processo completo, aguarde...");
 			timer2.Enabled = true;
@@ -1165,18 +1162,18 @@ namespace AssinaXML
 		public string GETINFONFS(string RECIBONUMERO, string NUMERONF)
 		{
 			RegistryKey registryKey = Registry.CurrentUser.CreateSubKey("Software\\DordaVio\\DordaVio JalleNia");
-			string text = (string)registryKey.GetValue("CER1");
-			string text2 = (string)registryKey.GetValue("CER2");
-			string text3 = (string)registryKey.GetValue("CERPATH");
-			string text4 = (string)registryKey.GetValue("CERPASS");
+			string cer1 = (string)registryKey.GetValue("CER1");
+			string modoCertificado = (string)registryKey.GetValue("CER2");
+			string caminhoCertificado = (string)registryKey.GetValue("CERPATH");
+			string senhaCertificado = (string)registryKey.GetValue("CERPASS");
 			if (Program.MODOOBROVOOBLADOR == 255)
 			{
-				Program.GETCERT(ref text, ref text2, ref text3, ref text4);
+				Program.GETCERT(ref cer1, ref modoCertificado, ref caminhoCertificado, ref senhaCertificado);
 			}
 			X509Certificate2 x509Certificate;
-			if (text2 == "1")
+			if (modoCertificado == "1")
 			{
-				x509Certificate = new X509Certificate2(text3, text4, X509KeyStorageFlags.MachineKeySet);
+				x509Certificate = new X509Certificate2(caminhoCertificado, senhaCertificado, X509KeyStorageFlags.MachineKeySet);
 			}
 			else
 			{
@@ -1184,107 +1181,105 @@ namespace AssinaXML
 				Certificado certificado = new Certificado();
 				x509Certificate = certificado.BuscaNome("");
 			}
-			string text5 = "<?xml version=\"1.0\"?>";
-			int num = 0;
+			string consulta = "<?xml version=\"1.0\"?>";
+			int modoTrabalhar = 0;
 			if (Program.MUNICIPIOGLOBAL == "Curitiba")
 			{
-				text5 += "<ConsultarLoteRpsEnvio xmlns=\"http://isscuritiba.curitiba.pr.gov.br/iss/nfse.xsd\" xmlns:xsi=\"http://www.w3.org/2001/XMLSchema-instance\" xsi:schemaLocation=\"http://isscuritiba.curitiba.pr.gov.br/iss/nfse.xsd\">";
+				consulta += "<ConsultarLoteRpsEnvio xmlns=\"http://isscuritiba.curitiba.pr.gov.br/iss/nfse.xsd\" xmlns:xsi=\"http://www.w3.org/2001/XMLSchema-instance\" xsi:schemaLocation=\"http://isscuritiba.curitiba.pr.gov.br/iss/nfse.xsd\">";
 			}
 			else
 			{
-				num = 255;
-				text5 += "<ConsultarLoteRpsEnvio xmlns:xsi=\"http://www.w3.org/2001/XMLSchema-instance\" xmlns:ns1=\"http://www.abrasf.org.br/ABRASF/arquivos/nfse.xsd\" xsi:schemaLocation=\"http://www.abrasf.org.br/ABRASF/arquivos/nfse.xsd nfse.xsd\">";
+				modoTrabalhar = 255;
+				consulta += "<ConsultarLoteRpsEnvio xmlns:xsi=\"http://www.w3.org/2001/XMLSchema-instance\" xmlns:ns1=\"http://www.abrasf.org.br/ABRASF/arquivos/nfse.xsd\" xsi:schemaLocation=\"http://www.abrasf.org.br/ABRASF/arquivos/nfse.xsd nfse.xsd\">";
 			}
-			text5 += "<Prestador>";
-			text5 = text5 + "<Cnpj>" + Program.CNPJGLOBAL + "</Cnpj>";
-			text5 = text5 + "<InscricaoMunicipal>" + Program.INSCRICAOMUNICIPALGLOBAL + "</InscricaoMunicipal>";
-			text5 += "</Prestador>";
-			text5 = text5 + "<Protocolo>" + RECIBONUMERO + "</Protocolo>";
-			text5 += "</ConsultarLoteRpsEnvio>";
-			string text6 = "";
+			consulta += "<Prestador>";
+			consulta = consulta + "<Cnpj>" + Program.CNPJGLOBAL + "</Cnpj>";
+			consulta = consulta + "<InscricaoMunicipal>" + Program.INSCRICAOMUNICIPALGLOBAL + "</InscricaoMunicipal>";
+			consulta += "</Prestador>";
+			consulta = consulta + "<Protocolo>" + RECIBONUMERO + "</Protocolo>";
+			consulta += "</ConsultarLoteRpsEnvio>";
+			string url = "";
 			// An endpoint is set only for state code 41. Other states call with an empty URL.
 			if (Program.AMBIENTENFE == 2 && Program.UFGLOBAL == "41")
 			{
-				text6 = "https://200.189.192.82/pilotonota_webservice/nfsews.asmx";
+				url = "https://200.189.192.82/pilotonota_webservice/nfsews.asmx";
 			}
 			if (Program.AMBIENTENFE == 1 && Program.UFGLOBAL == "41")
 			{
-				text6 = "https://isscuritiba.curitiba.pr.gov.br/Iss.NfseWebService/Nfsews.asmx";
+				url = "https://isscuritiba.curitiba.pr.gov.br/Iss.NfseWebService/Nfsews.asmx";
 			}
-			string text7 = "";
-			text7 = Jalmevia.WebServiceCaller.WebServiceCaller.Call(text6, "ConsultarLoteRps", text5, "", 0, false, "", "", "", x509Certificate, num);
-			string text8 = "Processada";
-			string text9 = "";
-			string value = text7;
-			string text10 = NUMERONF;
-			if (text7.IndexOf("<Correcao>") != -1)
+			string retorno = "";
+			retorno = Jalmevia.WebServiceCaller.WebServiceCaller.Call(url, "ConsultarLoteRps", consulta, "", 0, false, "", "", "", x509Certificate, modoTrabalhar);
+			string situacao = "Processada";
+			string status = "";
+			if (retorno.IndexOf("<Correcao>") != -1)
 			{
 				XmlDocument xmlDocument = new XmlDocument
 				{
 					XmlResolver = null
 				};
-				xmlDocument.LoadXml(text7);
-				text9 = "Erro visualize XML para conferencia";
+				xmlDocument.LoadXml(retorno);
+				status = "Erro visualize XML para conferencia";
 				string innerText = xmlDocument.GetElementsByTagName("MensagemRetorno")[0]["Correcao"].InnerText;
-				text8 = "Processada";
+				situacao = "Processada";
 			}
-			string text11 = "";
+			string codigoVerificacao = "";
 			// Only a reply with a verification code counts as accepted. It is saved to both
 			// repositories and written to NFS. Without one, nothing is stored and the form closes
 			// through timer2.
-			if (text7.IndexOf("<CodigoVerificacao>") != -1)
+			if (retorno.IndexOf("<CodigoVerificacao>") != -1)
 			{
-				text8 = "Processada";
-				text9 = "100";
+				situacao = "Processada";
+				status = "100";
 				XmlDocument xmlDocument2 = new XmlDocument
 				{
 					XmlResolver = null
 				};
-				xmlDocument2.LoadXml(text7);
-				text11 = xmlDocument2.GetElementsByTagName("InfNfse")[0]["CodigoVerificacao"].InnerText;
+				xmlDocument2.LoadXml(retorno);
+				codigoVerificacao = xmlDocument2.GetElementsByTagName("InfNfse")[0]["CodigoVerificacao"].InnerText;
 				StreamWriter streamWriter = File.CreateText("C:\\Repositorio NFSe\\Aceitas\\" + Program.DATAFOLDER + NUMERONF + ".xml");
-				streamWriter.Write(value);
+				streamWriter.Write(retorno);
 				streamWriter.Close();
 				StreamWriter streamWriter2 = File.CreateText("C:\\inetpub\\wwwroot\\joox\\userimages2\\Aceitas\\" + Program.DATAFOLDER + NUMERONF + ".xml");
-				streamWriter2.Write(value);
+				streamWriter2.Write(retorno);
 				streamWriter2.Close();
 			}
-			string dSN = Program.DEFAULTDSN;
-			if (text11 == "")
+			string dsn = Program.DEFAULTDSN;
+			if (codigoVerificacao == "")
 			{
 				ADDLOG("Sem codigo de verificacao,Fechando janela em 2 segundos...");
 				timer2.Enabled = true;
 				return "";
 			}
-			string text12 = "UPDATE NFS SET nfe5=?,nfe4=?,xml=?,j8=? WHERE a1=?";
+			string sql = "UPDATE NFS SET nfe5=?,nfe4=?,xml=?,j8=? WHERE a1=?";
 			if (Program.TIPOTRATAMENTO == 0)
 			{
-				text12 += " and a3='Entrada'";
+				sql += " and a3='Entrada'";
 			}
 			if (Program.TIPOTRATAMENTO == 1)
 			{
-				text12 += " and a3='Saida'";
+				sql += " and a3='Saida'";
 			}
-			OdbcConnection odbcConnection = new OdbcConnection(dSN);
+			OdbcConnection odbcConnection = new OdbcConnection(dsn);
 			try
 			{
 				odbcConnection.Open();
 				OdbcCommand odbcCommand = odbcConnection.CreateCommand();
-				odbcCommand.CommandText = text12;
-				odbcCommand.Parameters.AddWithValue("nfe5", text11 ?? "");
-				odbcCommand.Parameters.AddWithValue("nfe4", text9 ?? "");
-				odbcCommand.Parameters.AddWithValue("xml", value ?? "");
-				odbcCommand.Parameters.AddWithValue("j8", text8 ?? "");
-				odbcCommand.Parameters.AddWithValue("a1", text10 ?? "");
+				odbcCommand.CommandText = sql;
+				odbcCommand.Parameters.AddWithValue("nfe5", codigoVerificacao ?? "");
+				odbcCommand.Parameters.AddWithValue("nfe4", status ?? "");
+				odbcCommand.Parameters.AddWithValue("xml", retorno ?? "");
+				odbcCommand.Parameters.AddWithValue("j8", situacao ?? "");
+				odbcCommand.Parameters.AddWithValue("a1", NUMERONF ?? "");
 				odbcCommand.ExecuteReader().Close();
 				odbcCommand.Dispose();
 				odbcConnection.Close();
 			}
 			catch (OdbcException ex)
 			{
-				string text13 = "Error:" + ex.Errors[0].Message;
+				string erro = "Error:" + ex.Errors[0].Message;
 				StreamWriter streamWriter3 = new StreamWriter("c:\\dordavio smartoffice\\assinaxml.txt");
-				streamWriter3.WriteLine(text13);
+				streamWriter3.WriteLine(erro);
 				streamWriter3.Close();
 			}
 			ADDLOG("Fechando janela em 2 segundos...");
@@ -1303,10 +1298,10 @@ namespace AssinaXML
 		/// </summary>
 		public void GetChaveAcesso(string numeronota, ref string chNFe, ref string cDest, ref string vNF, ref string vICMS, ref string dhEmi, ref string digVal)
 		{
-			string dSN = Program.DEFAULTDSN;
+			string dsn = Program.DEFAULTDSN;
 			string cmdText = "SELECT nfe6,a26,b12,b2,dhEmi,xmlsync FROM NF where  a1=? and TipoNFE=3";
-			OdbcConnection odbcConnection = new OdbcConnection(dSN);
-			string text = "";
+			OdbcConnection odbcConnection = new OdbcConnection(dsn);
+			string xml = "";
 			try
 			{
 				odbcConnection.Open();
@@ -1348,7 +1343,7 @@ namespace AssinaXML
 					}
 					if (!odbcDataReader.IsDBNull(5))
 					{
-						text = odbcDataReader.GetString(5);
+						xml = odbcDataReader.GetString(5);
 					}
 				}
 				odbcDataReader.Close();
@@ -1358,7 +1353,7 @@ namespace AssinaXML
 				// Thousands dots are removed first, so the comma becomes the only decimal mark.
 				vNF = vNF.Replace(".", "");
 				vNF = vNF.Replace(",", ".");
-				string text2 = "";
+				string hex = "";
 				// Each character of the emission date is written as its code in hex and then
 				// lowercased. For example, "2024-01" becomes "323032342d3031", which doubles the
 				// length. Characters above 0xFF give 3 or 4 hex digits and break that pairing.
@@ -1367,26 +1362,25 @@ namespace AssinaXML
 				{
 					int num = Convert.ToInt32(c);
 					string text3 = $"{num:X}";
-					text2 += text3;
+					hex += text3;
 				}
-				text2 = text2.ToLower();
-				dhEmi = text2;
-				string xml = text;
+				hex = hex.ToLower();
+				dhEmi = hex;
 				// If no synced XML is stored, the digest value falls back to column j7 of the note
 				// in Program.GLOBALNAME, not the one passed in as numeronota.
 				if (string.IsNullOrEmpty(xml))
 				{
 					digVal = LOADGIVAL();
-					text2 = "";
+					hex = "";
 					array = digVal.ToCharArray();
 					foreach (char c2 in array)
 					{
 						int num2 = Convert.ToInt32(c2);
 						string text4 = $"{num2:X}";
-						text2 += text4;
+						hex += text4;
 					}
-					text2 = text2.ToLower();
-					digVal = text2;
+					hex = hex.ToLower();
+					digVal = hex;
 				}
 				else
 				{
@@ -1399,24 +1393,24 @@ namespace AssinaXML
 						xmlReader.MoveToFirstAttribute();
 						xmlReader.ReadToFollowing("digVal");
 						digVal = xmlReader.ReadElementContentAsString();
-						text2 = "";
+						hex = "";
 						char[] array2 = digVal.ToCharArray();
 						foreach (char c3 in array2)
 						{
 							int num3 = Convert.ToInt32(c3);
 							string text5 = $"{num3:X}";
-							text2 += text5;
+							hex += text5;
 						}
-						text2 = text2.ToLower();
-						digVal = text2;
+						hex = hex.ToLower();
+						digVal = hex;
 					}
 				}
 			}
 			catch (OdbcException ex)
 			{
-				string text6 = "Error:" + ex.Errors[0].Message;
+				string erro = "Error:" + ex.Errors[0].Message;
 				StreamWriter streamWriter2 = new StreamWriter("c:\\dordavio smartoffice\\assinaxml.txt");
-				streamWriter2.WriteLine(text6);
+				streamWriter2.WriteLine(erro);
 				streamWriter2.Close();
 			}
 		}
@@ -1427,12 +1421,11 @@ namespace AssinaXML
 		/// </summary>
 		public static string generateHasg(string strAssinatura)
 		{
-			SHA1 sHA = SHA1.Create();
+			SHA1 sha1 = SHA1.Create();
 			byte[] bytes = new ASCIIEncoding().GetBytes(strAssinatura);
-			bytes = sHA.ComputeHash(bytes);
+			bytes = sha1.ComputeHash(bytes);
 			StringBuilder stringBuilder = new StringBuilder();
-			byte[] array = bytes;
-			foreach (byte b in array)
+			foreach (byte b in bytes)
 			{
 				stringBuilder.Append(b.ToString("x2"));
 			}
@@ -1449,9 +1442,9 @@ namespace AssinaXML
 		/// </summary>
 		public void createdanfe()
 		{
-			string dSN = Program.DEFAULTDSN;
+			string dsn = Program.DEFAULTDSN;
 			string cmdText = "SELECT * FROM NF where a1=? and TipoNFE=3";
-			OdbcConnection odbcConnection = new OdbcConnection(dSN);
+			OdbcConnection odbcConnection = new OdbcConnection(dsn);
 			try
 			{
 				odbcConnection.Open();
@@ -1500,9 +1493,9 @@ namespace AssinaXML
 			}
 			catch (OdbcException ex)
 			{
-				string text = "Error:" + ex.Errors[0].Message;
+				string erro = "Error:" + ex.Errors[0].Message;
 				StreamWriter streamWriter2 = new StreamWriter("c:\\dordavio smartoffice\\assinaxml.txt");
-				streamWriter2.WriteLine(text);
+				streamWriter2.WriteLine(erro);
 				streamWriter2.Close();
 			}
 		}
@@ -1532,22 +1525,22 @@ namespace AssinaXML
 			// "DINHEIRO;10,00;CARTAO;5,00" gives two forms. A trailing unpaired form is stored
 			// without its value and is not counted in totalformas. The arrays hold at most 20
 			// pairs; a 21st pair throws IndexOutOfRangeException.
-			string[] array = iformapagamento.Split(';');
+			string[] partes = iformapagamento.Split(';');
 			IFORMA = new string[20];
 			IVALOR = new string[20];
 			totalformas = 0;
-			int num = 0;
-			foreach (string text in array)
+			int lerValor = 0;
+			foreach (string parte in partes)
 			{
-				if (num == 0)
+				if (lerValor == 0)
 				{
-					IFORMA[totalformas] = text;
-					num = 1;
+					IFORMA[totalformas] = parte;
+					lerValor = 1;
 				}
 				else
 				{
-					num = 0;
-					IVALOR[totalformas] = text;
+					lerValor = 0;
+					IVALOR[totalformas] = parte;
 					totalformas++;
 				}
 			}
@@ -1559,24 +1552,24 @@ namespace AssinaXML
 		/// </summary>
 		public void loaddadosempresa()
 		{
-			string text = Program.DEFAULTDSN;
-			if (text == "")
+			string dsn = Program.DEFAULTDSN;
+			if (dsn == "")
 			{
-				text = "DSN=JALLENIA;";
+				dsn = "DSN=JALLENIA;";
 			}
 			if (Program.MODOSQLSERVER == 255)
 			{
-				string pWD = "sa";
-				string pWD2 = "<SQL_PASSWORD>";
-				text = "DSN=JALLENIA;uid=" + pWD + ";pwd=" + pWD2 + ";";
+				string usuario = "sa";
+				string senha = "<SQL_PASSWORD>";
+				dsn = "DSN=JALLENIA;uid=" + usuario + ";pwd=" + senha + ";";
 			}
-			string text2 = "SELECT * FROM empresa";
-			OdbcConnection odbcConnection = new OdbcConnection(text);
+			string sql = "SELECT * FROM empresa";
+			OdbcConnection odbcConnection = new OdbcConnection(dsn);
 			try
 			{
 				odbcConnection.Open();
 				OdbcCommand odbcCommand = odbcConnection.CreateCommand();
-				odbcCommand.CommandText = text2;
+				odbcCommand.CommandText = sql;
 				OdbcDataReader odbcDataReader = odbcCommand.ExecuteReader();
 				while (odbcDataReader.Read())
 				{
@@ -1599,9 +1592,9 @@ namespace AssinaXML
 			}
 			catch (OdbcException ex)
 			{
-				string text3 = "Error:" + ex.Errors[0].Message;
+				string erro = "Error:" + ex.Errors[0].Message;
 				StreamWriter streamWriter2 = new StreamWriter("c:\\dordavio smartoffice\\assinaxml.txt");
-				streamWriter2.WriteLine(text3);
+				streamWriter2.WriteLine(erro);
 				streamWriter2.Close();
 			}
 		}
@@ -1725,73 +1718,73 @@ namespace AssinaXML
 			addlinesprinterc("<b>Não permite aproveitamento de credito de ICMS</b>");
 			graphics.DrawLine(pen, 0, 147, 270, 147);
 			addlinesprinter("linha");
-			int num = 153;
+			int y = 153;
 			addlinesprinter("Codigo|Descricao     |Qtde|Un| Vl Unit| Vl Total");
-			num = LOADPRODUTOS(graphics, num);
+			y = LOADPRODUTOS(graphics, y);
 			addlinesprinter("linha");
 			StringFormat stringFormat = new StringFormat(StringFormatFlags.DirectionRightToLeft);
-			graphics.DrawString("QTD. TOTAL DE ITENS", font, Brushes.Black, new RectangleF(0f, num, 445f, 30f));
+			graphics.DrawString("QTD. TOTAL DE ITENS", font, Brushes.Black, new RectangleF(0f, y, 445f, 30f));
 			addlinesprinter("QTD. TOTAL DE ITENS", iqtdetotalitens);
-			graphics.DrawString(iqtdetotalitens, font, Brushes.Black, new RectangleF(0f, num, 270f, 30f), stringFormat);
+			graphics.DrawString(iqtdetotalitens, font, Brushes.Black, new RectangleF(0f, y, 270f, 30f), stringFormat);
 			if (ivalortotaldesconto != "0,00")
 			{
-				num += 15;
-				graphics.DrawString("VALOR DESCONTO R$", font, Brushes.Black, new RectangleF(0f, num, 445f, 30f));
+				y += 15;
+				graphics.DrawString("VALOR DESCONTO R$", font, Brushes.Black, new RectangleF(0f, y, 445f, 30f));
 				addlinesprinter("VALOR DESCONTO R$", ivalortotaldesconto);
-				graphics.DrawString(ivalortotaldesconto, font, Brushes.Black, new RectangleF(0f, num, 270f, 30f), stringFormat);
+				graphics.DrawString(ivalortotaldesconto, font, Brushes.Black, new RectangleF(0f, y, 270f, 30f), stringFormat);
 			}
-			num += 15;
-			graphics.DrawString("VALOR TOTAL R$", font, Brushes.Black, new RectangleF(0f, num, 445f, 30f));
+			y += 15;
+			graphics.DrawString("VALOR TOTAL R$", font, Brushes.Black, new RectangleF(0f, y, 445f, 30f));
 			addlinesprinter("VALOR TOTAL R$", ivalortotalprodutos);
-			graphics.DrawString(ivalortotalprodutos, font, Brushes.Black, new RectangleF(0f, num, 270f, 30f), stringFormat);
-			num += 15;
-			graphics.DrawString("FORMA DE PAGAMENTO", font, Brushes.Black, new RectangleF(0f, num, 445f, 30f));
+			graphics.DrawString(ivalortotalprodutos, font, Brushes.Black, new RectangleF(0f, y, 270f, 30f), stringFormat);
+			y += 15;
+			graphics.DrawString("FORMA DE PAGAMENTO", font, Brushes.Black, new RectangleF(0f, y, 445f, 30f));
 			addlinesprinter("FORMA DE PAGAMENTO", "Valor Pago");
-			graphics.DrawString("Valor Pago", font, Brushes.Black, new RectangleF(0f, num, 270f, 30f), stringFormat);
+			graphics.DrawString("Valor Pago", font, Brushes.Black, new RectangleF(0f, y, 270f, 30f), stringFormat);
 			for (int i = 0; i < totalformas; i++)
 			{
-				num += 15;
-				graphics.DrawString(IFORMA[i], font, Brushes.Black, new RectangleF(0f, num, 445f, 30f));
-				graphics.DrawString(IVALOR[i], font, Brushes.Black, new RectangleF(0f, num, 270f, 30f), stringFormat);
+				y += 15;
+				graphics.DrawString(IFORMA[i], font, Brushes.Black, new RectangleF(0f, y, 445f, 30f));
+				graphics.DrawString(IVALOR[i], font, Brushes.Black, new RectangleF(0f, y, 270f, 30f), stringFormat);
 				addlinesprinter(IFORMA[i], IVALOR[i]);
 			}
-			num += 18;
-			graphics.DrawLine(pen, 0, num, 270, num);
+			y += 18;
+			graphics.DrawLine(pen, 0, y, 270, y);
 			addlinesprinter("linha");
-			num += 5;
-			graphics.DrawString("Inf dos Trib. Totais(Lei Federal 12.741/2012)", font3, Brushes.Black, new RectangleF(0f, num, 445f, 30f));
-			graphics.DrawString(itributos, font, Brushes.Black, new RectangleF(0f, num, 270f, 30f), stringFormat);
+			y += 5;
+			graphics.DrawString("Inf dos Trib. Totais(Lei Federal 12.741/2012)", font3, Brushes.Black, new RectangleF(0f, y, 445f, 30f));
+			graphics.DrawString(itributos, font, Brushes.Black, new RectangleF(0f, y, 270f, 30f), stringFormat);
 			addlinesprinter("Informacao dos Tributos Totais", itributos);
 			addlinesprinter("Incidentes (Lei Federal 12.741/2012)", "");
-			num += 18;
-			graphics.DrawLine(pen, 0, num, 270, num);
+			y += 18;
+			graphics.DrawLine(pen, 0, y, 270, y);
 			addlinesprinter("linha");
 			StringFormat stringFormat2 = new StringFormat();
 			stringFormat2.LineAlignment = StringAlignment.Center;
 			stringFormat2.Alignment = StringAlignment.Center;
 			if (Program.AMBIENTENFE == 2)
 			{
-				graphics.DrawString("EMITIDA EM AMBIENTE DE HOMOLOGACAO", font, Brushes.Black, new RectangleF(0f, num, 270f, 30f), stringFormat2);
-				num += 15;
+				graphics.DrawString("EMITIDA EM AMBIENTE DE HOMOLOGACAO", font, Brushes.Black, new RectangleF(0f, y, 270f, 30f), stringFormat2);
+				y += 15;
 				addlinesprinterc("EMITIDA EM AMBIENTE DE HOMOLOGACAO");
 				addlinesprinterc("SEM VALOR FISCAL");
 			}
 			if (contingencia == "1")
 			{
-				graphics.DrawString("EMITIDA EM CONTINGENCIA", font, Brushes.Black, new RectangleF(0f, num, 270f, 30f), stringFormat2);
-				num += 15;
+				graphics.DrawString("EMITIDA EM CONTINGENCIA", font, Brushes.Black, new RectangleF(0f, y, 270f, 30f), stringFormat2);
+				y += 15;
 				addlinesprinterc("EMITIDA EM CONTINGENCIA");
 			}
 			// Number and series are rewritten in place as 9 and 3 digits, for example "123"
 			// becomes "000000123". Both must be numeric, or long.Parse throws. The next call
 			// parses the padded value back without change.
-			long num2 = long.Parse(inumeronf);
-			inumeronf = $"{num2:000000000}";
-			num2 = long.Parse(iserie);
-			iserie = $"{num2:000}";
-			num += 3;
-			string text2 = "";
-			text2 = "Numero:" + inumeronf + " Serie:" + iserie + " Emissao:" + idhEmi;
+			long numero = long.Parse(inumeronf);
+			inumeronf = $"{numero:000000000}";
+			numero = long.Parse(iserie);
+			iserie = $"{numero:000}";
+			y += 3;
+			string texto = "";
+			texto = "Numero:" + inumeronf + " Serie:" + iserie + " Emissao:" + idhEmi;
 			addlinesprinterc("<b>Num:" + inumeronf + " Serie:" + iserie + "</b>");
 			addlinesprinterc("<b>Emissao:" + idhEmi + "</b>");
 			if (modo == 0)
@@ -1803,20 +1796,20 @@ namespace AssinaXML
 				addlinesprinterc("<b>Via Estabelecimento</b>");
 			}
 			addlinesprinter("   ");
-			graphics.DrawString(text2, font3, Brushes.Black, new RectangleF(0f, num, 270f, 30f), stringFormat2);
-			num += 25;
-			text2 = "Consulte pela Chave de Acesso em " + url;
-			graphics.DrawString(text2, font3, Brushes.Black, new RectangleF(0f, num, 270f, 30f), stringFormat2);
+			graphics.DrawString(texto, font3, Brushes.Black, new RectangleF(0f, y, 270f, 30f), stringFormat2);
+			y += 25;
+			texto = "Consulte pela Chave de Acesso em " + url;
+			graphics.DrawString(texto, font3, Brushes.Black, new RectangleF(0f, y, 270f, 30f), stringFormat2);
 			addlinesprinterc("Consulte pela Chave de Acesso em ");
 			string text3 = url;
 			text3 = text3.Replace("http://", "");
 			addlinesprinterc(text3);
 			addlinesprinterc(" ");
-			num += 20;
-			text2 = "CHAVE DE ACESSO";
+			y += 20;
+			texto = "CHAVE DE ACESSO";
 			addlinesprinterc("<b>CHAVE DE ACESSO</b>");
-			graphics.DrawString(text2, font2, Brushes.Black, new RectangleF(0f, num, 270f, 30f), stringFormat2);
-			num += 20;
+			graphics.DrawString(texto, font2, Brushes.Black, new RectangleF(0f, y, 270f, 30f), stringFormat2);
+			y += 20;
 			if (inNF.Length > 0)
 			{
 				// Inserting a space at 4, 9, 14 and so on, each index counting the spaces already
@@ -1834,66 +1827,63 @@ namespace AssinaXML
 				inNF = inNF.Insert(44, " ");
 				inNF = inNF.Insert(49, " ");
 			}
-			graphics.DrawString(inNF, font3, Brushes.Black, new RectangleF(0f, num, 270f, 30f), stringFormat2);
+			graphics.DrawString(inNF, font3, Brushes.Black, new RectangleF(0f, y, 270f, 30f), stringFormat2);
 			if (inNF.Length > 0)
 			{
-				string text5 = inNF;
 				// Splits the spaced key into a 30-character line and the rest. For a 54-character
 				// key that gives 30 and 24, which is 7.5 groups and then 6 groups. Right throws if
 				// the key is shorter than 30 characters.
-				string param = Left(text5, 30);
-				string param2 = Right(text5, text5.Length - 30);
-				addlinesprinterc(param);
-				addlinesprinterc(param2);
+				addlinesprinterc(Left(inNF, 30));
+				addlinesprinterc(Right(inNF, inNF.Length - 30));
 			}
-			num += 26;
-			graphics.DrawLine(pen, 0, num, 270, num);
+			y += 26;
+			graphics.DrawLine(pen, 0, y, 270, y);
 			addlinesprinter("linha");
 			if (!string.IsNullOrEmpty(icpfcliente))
 			{
-				num -= 3;
-				graphics.DrawString("CONSUMIDOR", font2, Brushes.Black, new RectangleF(0f, num, 270f, 30f), stringFormat2);
+				y -= 3;
+				graphics.DrawString("CONSUMIDOR", font2, Brushes.Black, new RectangleF(0f, y, 270f, 30f), stringFormat2);
 				addlinesprinterc("<b>CONSUMIDOR</b>");
-				num += 15;
-				text2 = "CPF/CNPJ: " + icpfcliente + " " + inomecliente;
-				graphics.DrawString(text2, font3, Brushes.Black, new RectangleF(0f, num, 270f, 30f), stringFormat2);
-				addlinesprinterc(text2);
+				y += 15;
+				texto = "CPF/CNPJ: " + icpfcliente + " " + inomecliente;
+				graphics.DrawString(texto, font3, Brushes.Black, new RectangleF(0f, y, 270f, 30f), stringFormat2);
+				addlinesprinterc(texto);
 				if (!string.IsNullOrEmpty(iendereco))
 				{
-					num += 15;
-					text2 = iendereco + "," + iendereconum + " " + icidade + "/" + iestado + " " + ibairro;
-					graphics.DrawString(text2, font3, Brushes.Black, new RectangleF(0f, num, 270f, 30f), stringFormat2);
+					y += 15;
+					texto = iendereco + "," + iendereconum + " " + icidade + "/" + iestado + " " + ibairro;
+					graphics.DrawString(texto, font3, Brushes.Black, new RectangleF(0f, y, 270f, 30f), stringFormat2);
 				}
-				num += 22;
-				graphics.DrawLine(pen, 0, num, 270, num);
+				y += 22;
+				graphics.DrawLine(pen, 0, y, 270, y);
 			}
 			else
 			{
-				num -= 3;
-				graphics.DrawString("CONSUMIDOR NAO IDENTIFICADO", font2, Brushes.Black, new RectangleF(0f, num, 270f, 30f), stringFormat2);
+				y -= 3;
+				graphics.DrawString("CONSUMIDOR NAO IDENTIFICADO", font2, Brushes.Black, new RectangleF(0f, y, 270f, 30f), stringFormat2);
 				addlinesprinterc("CONSUMIDOR NAO IDENTIFICADO");
-				num += 22;
-				graphics.DrawLine(pen, 0, num, 270, num);
+				y += 22;
+				graphics.DrawLine(pen, 0, y, 270, y);
 			}
 			addlinesprinter("linha");
-			string text6 = GETNUMERO("SENHA");
-			graphics.DrawString("Consulta via leitor de QR Code", font, Brushes.Black, new RectangleF(0f, num, 270f, 20f), stringFormat2);
-			num += 22;
-			if (text6 != "")
+			string senha = GETNUMERO("SENHA");
+			graphics.DrawString("Consulta via leitor de QR Code", font, Brushes.Black, new RectangleF(0f, y, 270f, 20f), stringFormat2);
+			y += 22;
+			if (senha != "")
 			{
-				graphics.DrawString("SENHA:" + text6, font, Brushes.Black, new RectangleF(0f, num, 270f, 20f), stringFormat2);
+				graphics.DrawString("SENHA:" + senha, font, Brushes.Black, new RectangleF(0f, y, 270f, 20f), stringFormat2);
 			}
 			addlinesprinter(" ");
 			addlinesprinter("<qrcode>" + Program.QRCODEURL + "</qrcode>");
 			if (infeprotocolo.Length > 0)
 			{
-				num += 78;
-				addlinesprinterc("SENHA:" + text6 + "\r\n");
-				text2 = "Prot de Aut.:" + infeprotocolo + " " + infedataautorizacao + " SENHA:" + text6;
+				y += 78;
+				addlinesprinterc("SENHA:" + senha + "\r\n");
+				texto = "Prot de Aut.:" + infeprotocolo + " " + infedataautorizacao + " SENHA:" + senha;
 				addlinesprinter(" ");
 				addlinesprinterc("Protocolo de Autorizacao:" + infeprotocolo);
 				addlinesprinterc(infedataautorizacao + "\r\n");
-				graphics.DrawString(text2, font3, Brushes.Black, new RectangleF(0f, num, 270f, 30f), stringFormat2);
+				graphics.DrawString(texto, font3, Brushes.Black, new RectangleF(0f, y, 270f, 30f), stringFormat2);
 			}
 			button2.Visible = true;
 			button1.Focus();
@@ -1915,9 +1905,9 @@ namespace AssinaXML
 
 		private static void LOADSMTPSERVER()
 		{
-			string dSN = Program.DEFAULTDSN;
+			string dsn = Program.DEFAULTDSN;
 			string sqlstring = "SELECT * FROM NF2";
-			OdbcConnection odbcConnection = new OdbcConnection(dSN);
+			OdbcConnection odbcConnection = new OdbcConnection(dsn);
 			DataSet dataSet = new DataSet();
 			try
 			{
@@ -2008,7 +1998,7 @@ namespace AssinaXML
 		/// </summary>
 		public int LOADPRODUTOS(Graphics G, int lasty)
 		{
-			string dSN = Program.DEFAULTDSN;
+			string dsn = Program.DEFAULTDSN;
 			Font font = new Font("Terminal", 8f);
 			Pen pen = new Pen(Color.FromArgb(255, 0, 0, 0), 1f);
 			string cmdText = "SELECT endereco,bairro,cep,telefone,fax,cpf FROM clientes where cartao=?";
@@ -2016,7 +2006,7 @@ namespace AssinaXML
 			G.DrawString(text, font, Brushes.Black, new RectangleF(0f, lasty, 270f, 30f));
 			G.DrawLine(pen, 0, 147, 270, 147);
 			lasty += 15;
-			OdbcConnection odbcConnection = new OdbcConnection(dSN);
+			OdbcConnection odbcConnection = new OdbcConnection(dsn);
 			try
 			{
 				odbcConnection.Open();
@@ -2026,76 +2016,76 @@ namespace AssinaXML
 				OdbcDataReader odbcDataReader = odbcCommand.ExecuteReader();
 				while (odbcDataReader.Read())
 				{
-					string text2 = "";
-					string text3 = "";
-					string text4 = "";
-					string text5 = "";
-					string text6 = "";
-					string text7 = "";
+					string codigo = "";
+					string descricao = "";
+					string quantidade = "";
+					string unidade = "";
+					string valorUnitario = "";
+					string valorTotal = "";
 					if (!odbcDataReader.IsDBNull(0))
 					{
-						text2 = odbcDataReader.GetString(0).ToString();
+						codigo = odbcDataReader.GetString(0).ToString();
 					}
 					if (!odbcDataReader.IsDBNull(1))
 					{
-						text3 = odbcDataReader.GetString(1).ToString();
+						descricao = odbcDataReader.GetString(1).ToString();
 					}
 					if (!odbcDataReader.IsDBNull(2))
 					{
-						text5 = odbcDataReader.GetString(2).ToString();
+						unidade = odbcDataReader.GetString(2).ToString();
 					}
 					if (!odbcDataReader.IsDBNull(3))
 					{
-						text4 = odbcDataReader.GetString(3).ToString();
+						quantidade = odbcDataReader.GetString(3).ToString();
 					}
 					if (!odbcDataReader.IsDBNull(4))
 					{
-						text6 = odbcDataReader.GetString(4);
+						valorUnitario = odbcDataReader.GetString(4);
 					}
 					if (!odbcDataReader.IsDBNull(5))
 					{
-						text7 = odbcDataReader.GetString(5);
+						valorTotal = odbcDataReader.GetString(5);
 					}
 					// Each column is cut to its width before padding, so the row stays aligned
 					// with the header "Codigo|Descricao     |Qtde|Un| Vl Unit| Vl Total".
 					// Description is cut to 13 and padded to 14.
-					if (text2.Length > 6)
+					if (codigo.Length > 6)
 					{
-						text2 = Left(text2, 6);
+						codigo = Left(codigo, 6);
 					}
-					if (text3.Length > 13)
+					if (descricao.Length > 13)
 					{
-						text3 = Left(text3, 13);
+						descricao = Left(descricao, 13);
 					}
-					if (text5.Length > 2)
+					if (unidade.Length > 2)
 					{
-						text5 = Left(text5, 2);
+						unidade = Left(unidade, 2);
 					}
-					if (text4.Length > 4)
+					if (quantidade.Length > 4)
 					{
-						text4 = Left(text4, 4);
+						quantidade = Left(quantidade, 4);
 					}
-					if (text6.Length > 8)
+					if (valorUnitario.Length > 8)
 					{
-						text6 = Left(text6, 8);
+						valorUnitario = Left(valorUnitario, 8);
 					}
-					if (text7.Length > 9)
+					if (valorTotal.Length > 9)
 					{
-						text7 = Left(text7, 9);
+						valorTotal = Left(valorTotal, 9);
 					}
 					// "R$ " is removed after the cut to 8 and 9. A prefixed value therefore loses
 					// up to three digits to truncation before the prefix is stripped.
-					text6 = text6.Replace("R$ ", "");
-					text7 = text7.Replace("R$ ", "");
-					text2 = PREENCHER(text2, 6, 0);
-					text3 = PREENCHER(text3, 14, 0);
-					text5 = PREENCHER(text5, 2, 0);
-					text4 = PREENCHER(text4, 4, 1);
-					text6 = PREENCHER(text6, 8, 1);
-					text7 = PREENCHER(text7, 9, 1);
-					string text8 = text2 + "|" + text3 + "|" + text4 + "|" + text5 + "|" + text6 + "|" + text7;
-					addlinesprinter(text8);
-					G.DrawString(text8, font, Brushes.Black, new RectangleF(0f, lasty, 270f, 30f));
+					valorUnitario = valorUnitario.Replace("R$ ", "");
+					valorTotal = valorTotal.Replace("R$ ", "");
+					codigo = PREENCHER(codigo, 6, 0);
+					descricao = PREENCHER(descricao, 14, 0);
+					unidade = PREENCHER(unidade, 2, 0);
+					quantidade = PREENCHER(quantidade, 4, 1);
+					valorUnitario = PREENCHER(valorUnitario, 8, 1);
+					valorTotal = PREENCHER(valorTotal, 9, 1);
+					string linha = codigo + "|" + descricao + "|" + quantidade + "|" + unidade + "|" + valorUnitario + "|" + valorTotal;
+					addlinesprinter(linha);
+					G.DrawString(linha, font, Brushes.Black, new RectangleF(0f, lasty, 270f, 30f));
 					G.DrawLine(pen, 0, 147, 270, 147);
 					lasty += 15;
 				}
@@ -2107,9 +2097,9 @@ namespace AssinaXML
 			}
 			catch (OdbcException ex)
 			{
-				string text9 = "Error:" + ex.Errors[0].Message;
+				string erro = "Error:" + ex.Errors[0].Message;
 				StreamWriter streamWriter2 = new StreamWriter("c:\\dordavio smartoffice\\assinaxml.txt");
-				streamWriter2.WriteLine(text9);
+				streamWriter2.WriteLine(erro);
 				streamWriter2.Close();
 			}
 			return lasty;
@@ -2122,24 +2112,24 @@ namespace AssinaXML
 		/// </summary>
 		public string PREENCHER(string param, int length, int modo)
 		{
-			int length2 = param.Length;
-			int num = ((length <= length2) ? (length2 - length) : (length - length2));
+			int tamanhoAtual = param.Length;
+			int espacos = ((length <= tamanhoAtual) ? (tamanhoAtual - length) : (length - tamanhoAtual));
 			if (modo == 0)
 			{
-				for (int i = 0; i < num; i++)
+				for (int i = 0; i < espacos; i++)
 				{
 					param += " ";
 				}
 			}
 			else
 			{
-				string text = "";
-				for (int j = 0; j < num; j++)
+				string espacosEsquerda = "";
+				for (int j = 0; j < espacos; j++)
 				{
-					text += " ";
+					espacosEsquerda += " ";
 				}
-				text += param;
-				param = text;
+				espacosEsquerda += param;
+				param = espacosEsquerda;
 			}
 			return param;
 		}
@@ -2147,9 +2137,9 @@ namespace AssinaXML
 		public string LOADGIVAL()
 		{
 			string result = "";
-			string dSN = Program.DEFAULTDSN;
+			string dsn = Program.DEFAULTDSN;
 			string cmdText = "SELECT j7 FROM NF where a1=? and TipoNFE=3";
-			OdbcConnection odbcConnection = new OdbcConnection(dSN);
+			OdbcConnection odbcConnection = new OdbcConnection(dsn);
 			try
 			{
 				odbcConnection.Open();
@@ -2171,9 +2161,9 @@ namespace AssinaXML
 			}
 			catch (OdbcException ex)
 			{
-				string text = "Error:" + ex.Errors[0].Message;
+				string erro = "Error:" + ex.Errors[0].Message;
 				StreamWriter streamWriter2 = new StreamWriter("c:\\dordavio smartoffice\\assinaxml.txt");
-				streamWriter2.WriteLine(text);
+				streamWriter2.WriteLine(erro);
 				streamWriter2.Close();
 			}
 			return "";
@@ -2216,12 +2206,12 @@ namespace AssinaXML
 				}
 				// After the test text, this command is sent to the Bematech printer before closing
 				// the port.
-				int num = 27;
-				int num2 = 109;
-				char value = Convert.ToChar(num);
-				char value2 = Convert.ToChar(num2);
-				string text = value.ToString() + value2;
-				Exemplo_MP2032_NãoFiscal.MP2032.ComandoTX(text, text.Length);
+				int esc = 27;
+				int corteParcial = 109;
+				char value = Convert.ToChar(esc);
+				char value2 = Convert.ToChar(corteParcial);
+				string comando = value.ToString() + value2;
+				Exemplo_MP2032_NãoFiscal.MP2032.ComandoTX(comando, comando.Length);
 				Exemplo_MP2032_NãoFiscal.MP2032.FechaPorta();
 			}
 			if (fabricante == "Daruma")
@@ -2240,9 +2230,9 @@ namespace AssinaXML
 			{
 				TesteI9.EscPos escPos = new TesteI9.EscPos();
 				impressora = fabricante;
-				string text2 = "\r\nESTE E UM TESTE\r\nDE IMPRESSRAO\r\nVINDA DO PRINTER ROUTER\r\n\r\n\r\n\r\n";
+				string textoTeste = "\r\nESTE E UM TESTE\r\nDE IMPRESSRAO\r\nVINDA DO PRINTER ROUTER\r\n\r\n\r\n\r\n";
 				escPos.SelectJustification(impressora, 1);
-				escPos.printText(impressora, text2);
+				escPos.printText(impressora, textoTeste);
 				escPos.printQrcode("http://www.dordavio.example", impressora);
 				escPos.lineFeed(impressora, 3);
 				escPos.CutPaper(impressora);
@@ -2267,18 +2257,18 @@ namespace AssinaXML
 			}
 			else if (fabricante == "Diebold")
 			{
-				int num3 = 0;
+				int retorno = 0;
 				Directory.SetCurrentDirectory("C:\\Dordavio Smartoffice\\DLL\\");
-				num3 = Exemplo_DIEBOLD.Declaracao_Func_DIEBOLD.MEGENCOM32_AbrirDispositivo(porta, 0, 0, 0, 0, 0);
-				if (num3 != 0)
+				retorno = Exemplo_DIEBOLD.Declaracao_Func_DIEBOLD.MEGENCOM32_AbrirDispositivo(porta, 0, 0, 0, 0, 0);
+				if (retorno != 0)
 				{
-					MessageBox.Show("NAO CONSEGUI COMUNICAR COM DIEBOLD RETORNO:" + num3);
+					MessageBox.Show("NAO CONSEGUI COMUNICAR COM DIEBOLD RETORNO:" + retorno);
 					return;
 				}
-				int num4 = 0;
-				string msg = "\r\nESTE E UM TESTE\r\nDE IMPRESSRAO\r\nVINDA DO PRINTER ROUTER\r\n\r\n\r\n\r\n";
-				num3 = Exemplo_DIEBOLD.Declaracao_Func_DIEBOLD.MEGENCOM32_EscrevernoDispositivo(porta, msg, msg.Length, ref num4);
-				num3 = Exemplo_DIEBOLD.Declaracao_Func_DIEBOLD.MEGENCOM32_FecharDispositivo(porta);
+				int bytesEscritos = 0;
+				string textoTeste = "\r\nESTE E UM TESTE\r\nDE IMPRESSRAO\r\nVINDA DO PRINTER ROUTER\r\n\r\n\r\n\r\n";
+				retorno = Exemplo_DIEBOLD.Declaracao_Func_DIEBOLD.MEGENCOM32_EscrevernoDispositivo(porta, textoTeste, textoTeste.Length, ref bytesEscritos);
+				retorno = Exemplo_DIEBOLD.Declaracao_Func_DIEBOLD.MEGENCOM32_FecharDispositivo(porta);
 			}
 			else
 			{
@@ -2288,9 +2278,9 @@ namespace AssinaXML
 				{
 					return;
 				}
-				string text3 = "Este e um teste\r\nde impressao\r\n\r\n\r\n\r\n.";
+				string textoTeste = "Este e um teste\r\nde impressao\r\n\r\n\r\n\r\n.";
 				StreamWriter streamWriter2 = new StreamWriter("c:\\dordavio smartoffice\\impressao\\teste.txt");
-				streamWriter2.WriteLine(text3);
+				streamWriter2.WriteLine(textoTeste);
 				streamWriter2.Close();
 				// Points the page handler at the test file in production mode, so
 				// printDocument1_PrintPage prints it as plain lines. Both values stay set after
@@ -2353,22 +2343,22 @@ namespace AssinaXML
 			{
 				return "NOTFOUND2";
 			}
-			byte[] array = null;
+			byte[] bytes = null;
 			using (FileStream fileStream = new FileStream(filePath, FileMode.Open, FileAccess.Read, FileShare.None))
 			{
-				int num = (int)fileStream.Length;
-				array = new byte[num];
-				int num2;
-				int num3 = 0;
+				int tamanho = (int)fileStream.Length;
+				bytes = new byte[tamanho];
+				int lidos;
+				int total = 0;
 				// Read may return fewer bytes than asked, so it is called until it returns 0. The
 				// offset accumulates the bytes read so far.
-				while ((num2 = fileStream.Read(array, num3, num - num3)) > 0)
+				while ((lidos = fileStream.Read(bytes, total, tamanho - total)) > 0)
 				{
-					num3 += num2;
+					total += lidos;
 				}
 				fileStream.Close();
 			}
-			return Encoding.UTF8.GetString(array);
+			return Encoding.UTF8.GetString(bytes);
 		}
 
 		/// <summary>
@@ -2381,182 +2371,179 @@ namespace AssinaXML
 		{
 			addlogs("IMPRIMIRAGORANEGA 1");
 			RegistryKey registryKey = Registry.CurrentUser.CreateSubKey("Software\\Microsoft");
-			string text = (string)registryKey.GetValue("PRINTER");
-			string text2 = (string)registryKey.GetValue("PORTAIMPRESSORA");
+			string fabricante = (string)registryKey.GetValue("PRINTER");
+			string portaImpressora = (string)registryKey.GetValue("PORTAIMPRESSORA");
 			addlogs("IMPRIMIRAGORANEGA 1:" + path);
 			if (!File.Exists(path))
 			{
 				return;
 			}
 			addlogs("IMPRIMIRAGORANEGA :" + path);
-			string text3 = text;
-			string text4 = text2;
-			string text5 = ReadFile(path);
-			if (text5 == "LOCKED")
+			string conteudo = ReadFile(path);
+			if (conteudo == "LOCKED")
 			{
 				MessageBox.Show("Erro arquivo TRAVADO");
 				return;
 			}
 			// Splitting on '\r' leaves the '\n' of each CRLF at the start of the next piece, which
 			// is why each piece also has '\n' removed.
-			string[] array = text5.Split('\r');
-			int num = 0;
-			string[] array2 = new string[300000];
-			string[] array3 = array;
-			foreach (string text6 in array3)
+			string[] pedacos = conteudo.Split('\r');
+			int totalLinhas = 0;
+			string[] linhas = new string[300000];
+			foreach (string pedaco in pedacos)
 			{
-				string empty = text6;
-				empty = empty.Replace("\r", "");
-				empty = empty.Replace("\n", "");
-				array2[num] = empty;
-				num++;
+				string linha = pedaco;
+				linha = linha.Replace("\r", "");
+				linha = linha.Replace("\n", "");
+				linhas[totalLinhas] = linha;
+				totalLinhas++;
 			}
 			addlogs("IMPRIMIRAGORANEGA 3");
 			// Two blank entries are appended so the paper is fed past the last line. The loops
-			// below run to num, so these entries are printed.
-			array2[num] = "\r\n";
-			num++;
-			array2[num] = "\r\n";
-			num++;
-			if (string.IsNullOrEmpty(text3))
+			// below run to totalLinhas, so these entries are printed.
+			linhas[totalLinhas] = "\r\n";
+			totalLinhas++;
+			linhas[totalLinhas] = "\r\n";
+			totalLinhas++;
+			if (string.IsNullOrEmpty(fabricante))
 			{
 				return;
 			}
 			addlogs("IMPRIMIRAGORANEGA 4");
-			addlogs(text3);
-			if (text3 == "Bematech")
+			addlogs(fabricante);
+			if (fabricante == "Bematech")
 			{
-				array2[num] = "\r\n";
-				num++;
-				array2[num] = "\r\n";
-				num++;
-				text4 = text4.Replace("Bematech_", "");
-				int num2 = Exemplo_MP2032_NãoFiscal.MP2032.IniciaPorta(text4);
-				if (num2 <= 0)
+				linhas[totalLinhas] = "\r\n";
+				totalLinhas++;
+				linhas[totalLinhas] = "\r\n";
+				totalLinhas++;
+				portaImpressora = portaImpressora.Replace("Bematech_", "");
+				int retorno = Exemplo_MP2032_NãoFiscal.MP2032.IniciaPorta(portaImpressora);
+				if (retorno <= 0)
 				{
 					MessageBox.Show("Erro ao abrir a porta, verifique impressora.");
 					Exemplo_MP2032_NãoFiscal.MP2032.FechaPorta();
 					return;
 				}
-				int num3 = 0;
+				int imprimiuQrCode = 0;
 				// Starts at index 1, so the first line of the file is never printed. The receipt
 				// files begin with a "50;<number>" header line.
-				for (int j = 1; j < num; j++)
+				for (int j = 1; j < totalLinhas; j++)
 				{
-					num3 = 0;
+					imprimiuQrCode = 0;
 					Refresh();
-					int num4 = 0;
-					int num5 = 0;
-					int num6 = 0;
-					int num7 = 0;
-					int num8 = 2;
-					string text7 = array2[j];
-					text7 = text7.Replace("</b>", "");
-					text7 = text7.Replace("</e>", "");
-					text7 = text7.Replace("</eb>", "");
-					text7 = text7.Replace("</qrcode>", "");
+					int italico = 0;
+					int sublinhado = 0;
+					int expandido = 0;
+					int enfatizado = 0;
+					int tipoLetra = 2;
+					string linha = linhas[j];
+					linha = linha.Replace("</b>", "");
+					linha = linha.Replace("</e>", "");
+					linha = linha.Replace("</eb>", "");
+					linha = linha.Replace("</qrcode>", "");
 					// Formatting flags are set from the opening tag, and both tags are stripped
 					// before the text goes to the printer. Closing tags were already removed
 					// above.
-					if (text7.IndexOf("<e>") != -1)
+					if (linha.IndexOf("<e>") != -1)
 					{
-						num6 = 1;
-						text7 = text7.Replace("<e>", "");
-						text7 = text7.Replace("</e>", "");
+						expandido = 1;
+						linha = linha.Replace("<e>", "");
+						linha = linha.Replace("</e>", "");
 					}
-					if (text7.IndexOf("<b>") != -1)
+					if (linha.IndexOf("<b>") != -1)
 					{
-						num7 = 1;
-						text7 = text7.Replace("<b>", "");
-						text7 = text7.Replace("</b>", "");
+						enfatizado = 1;
+						linha = linha.Replace("<b>", "");
+						linha = linha.Replace("</b>", "");
 					}
-					if (text7.IndexOf("<eb>") != -1)
+					if (linha.IndexOf("<eb>") != -1)
 					{
-						num7 = 1;
-						num6 = 1;
-						text7 = text7.Replace("<eb>", "");
-						text7 = text7.Replace("</eb>", "");
+						enfatizado = 1;
+						expandido = 1;
+						linha = linha.Replace("<eb>", "");
+						linha = linha.Replace("</eb>", "");
 					}
-					if (text7.IndexOf("<qrcode>") != -1)
+					if (linha.IndexOf("<qrcode>") != -1)
 					{
-						text7 = text7.Replace("<qrcode>", "");
-						text7 = text7.Replace("</qrcode>", "");
-						string value = text7;
+						linha = linha.Replace("<qrcode>", "");
+						linha = linha.Replace("</qrcode>", "");
+						string dadosQrCode = linha;
 						// The text is re-read as UTF-8 from its Default-codepage bytes before
 						// sending. For pure ASCII URLs this round trip leaves the text unchanged.
-						byte[] bytes = Encoding.Default.GetBytes(value);
-						value = Encoding.UTF8.GetString(bytes);
-						int num9 = 27;
+						byte[] bytes = Encoding.Default.GetBytes(dadosQrCode);
+						dadosQrCode = Encoding.UTF8.GetString(bytes);
+						int esc = 27;
 						int num10 = 97;
 						int num11 = 1;
-						int num12 = 29;
+						int gs = 29;
 						int num13 = 107;
 						int num14 = 81;
 						int num15 = 3;
 						int num16 = 8;
 						int num17 = 8;
 						int num18 = 1;
-						int num19 = 0;
-						int num20 = 0;
+						int tamanhoBaixo = 0;
+						int tamanhoAlto = 0;
 						// The QR data length is sent as two bytes, low and high. A length of 300
 						// gives 300 % 256 = 44 and 300 / 256 = 1. For 255 or less the high byte is
 						// 0, which is the same result as the general formula.
-						if (value.Length > 255)
+						if (dadosQrCode.Length > 255)
 						{
-							num19 = value.Length % 256;
-							num20 = value.Length / 256;
+							tamanhoBaixo = dadosQrCode.Length % 256;
+							tamanhoAlto = dadosQrCode.Length / 256;
 						}
 						else
 						{
-							num19 = value.Length;
-							num20 = 0;
+							tamanhoBaixo = dadosQrCode.Length;
+							tamanhoAlto = 0;
 						}
-						char value2 = Convert.ToChar(num9);
+						char value2 = Convert.ToChar(esc);
 						char value3 = Convert.ToChar(num10);
 						char value4 = Convert.ToChar(num11);
-						char value5 = Convert.ToChar(num12);
+						char value5 = Convert.ToChar(gs);
 						char value6 = Convert.ToChar(num13);
 						char value7 = Convert.ToChar(num14);
 						char value8 = Convert.ToChar(num15);
 						char value9 = Convert.ToChar(num16);
 						char value10 = Convert.ToChar(num17);
 						char value11 = Convert.ToChar(num18);
-						char value12 = Convert.ToChar(num19);
-						char value13 = Convert.ToChar(num20);
-						string cmd = value2.ToString() + value3.ToString() + value4.ToString() + value5.ToString() + value6.ToString() + value7.ToString() + value8.ToString() + value9.ToString() + value10.ToString() + value11.ToString() + value12.ToString() + value13.ToString() + value;
-						num2 = Exemplo_MP2032_NãoFiscal.MP2032.ComandoTX(cmd, cmd.Length);
+						char value12 = Convert.ToChar(tamanhoBaixo);
+						char value13 = Convert.ToChar(tamanhoAlto);
+						string cmd = value2.ToString() + value3.ToString() + value4.ToString() + value5.ToString() + value6.ToString() + value7.ToString() + value8.ToString() + value9.ToString() + value10.ToString() + value11.ToString() + value12.ToString() + value13.ToString() + dadosQrCode;
+						retorno = Exemplo_MP2032_NãoFiscal.MP2032.ComandoTX(cmd, cmd.Length);
 						// Marks the line as a QR code so it is not also printed as plain text by
 						// FormataTX.
-						num3 = 255;
+						imprimiuQrCode = 255;
 					}
-					if (text7.IndexOf("<g>") != -1)
+					if (linha.IndexOf("<g>") != -1)
 					{
-						text7 = text7.Replace("<g>", "");
-						int num21 = 27;
-						int num22 = 109;
-						char value14 = Convert.ToChar(num21);
-						char value15 = Convert.ToChar(num22);
+						linha = linha.Replace("<g>", "");
+						int esc = 27;
+						int corteParcial = 109;
+						char value14 = Convert.ToChar(esc);
+						char value15 = Convert.ToChar(corteParcial);
 						string cmd2 = value14.ToString() + value15.ToString();
-						num2 = Exemplo_MP2032_NãoFiscal.MP2032.ComandoTX(cmd2, cmd2.Length);
+						retorno = Exemplo_MP2032_NãoFiscal.MP2032.ComandoTX(cmd2, cmd2.Length);
 					}
-					else if (text7.IndexOf("<gav>") != -1)
+					else if (linha.IndexOf("<gav>") != -1)
 					{
-						text7 = text7.Replace("<gav>", "");
+						linha = linha.Replace("<gav>", "");
 						char value16 = Convert.ToChar(27);
 						char value17 = Convert.ToChar(118);
 						char value18 = Convert.ToChar(140);
 						string cmd3 = value16.ToString() + value17.ToString() + value18.ToString();
-						num2 = Exemplo_MP2032_NãoFiscal.MP2032.ComandoTX(cmd3, cmd3.Length);
+						retorno = Exemplo_MP2032_NãoFiscal.MP2032.ComandoTX(cmd3, cmd3.Length);
 						Exemplo_MP2032_NãoFiscal.MP2032.FechaPorta();
 						return;
 					}
-					else if (num3 == 0)
+					else if (imprimiuQrCode == 0)
 					{
-						num2 = Exemplo_MP2032_NãoFiscal.MP2032.FormataTX(text7 + "\r\n", num8, num4, num5, num6, num7);
+						retorno = Exemplo_MP2032_NãoFiscal.MP2032.FormataTX(linha + "\r\n", tipoLetra, italico, sublinhado, expandido, enfatizado);
 					}
 					// Any non-1 return from the printer call stops the job and closes the port.
 					// This includes the return of the QR and cut commands.
-					if (num2 != 1)
+					if (retorno != 1)
 					{
 						Exemplo_MP2032_NãoFiscal.MP2032.FechaPorta();
 						MessageBox.Show("Erro na impressão");
@@ -2565,49 +2552,49 @@ namespace AssinaXML
 				}
 				Exemplo_MP2032_NãoFiscal.MP2032.FechaPorta();
 			}
-			if (text3 == "Daruma")
+			if (fabricante == "Daruma")
 			{
-				string text8 = "";
-				for (int j = 1; j < num; j++)
+				string textoDaruma = "";
+				for (int j = 1; j < totalLinhas; j++)
 				{
 					Refresh();
-					string text9 = array2[j];
-					text9 = text9.Replace("<qrcode>", "<ce><qrcode><correcao>H</correcao><lmodulo>3</lmodulo>");
-					text9 = text9.Replace("</qrcode>", "</qrcode></ce>");
-					text9 = text9.Replace("\r", "");
-					text9 = text9.Replace("\n", "");
-					if (text9.IndexOf("<e>") != -1)
+					string linha = linhas[j];
+					linha = linha.Replace("<qrcode>", "<ce><qrcode><correcao>H</correcao><lmodulo>3</lmodulo>");
+					linha = linha.Replace("</qrcode>", "</qrcode></ce>");
+					linha = linha.Replace("\r", "");
+					linha = linha.Replace("\n", "");
+					if (linha.IndexOf("<e>") != -1)
 					{
-						text9 += "</e>";
+						linha += "</e>";
 					}
-					if (text9.IndexOf("<b>") != -1)
+					if (linha.IndexOf("<b>") != -1)
 					{
-						text9 += "</b>";
+						linha += "</b>";
 					}
-					if (text9.IndexOf("<eb>") != -1)
+					if (linha.IndexOf("<eb>") != -1)
 					{
-						text9 = text9.Replace("<eb>", "<b><e>");
-						text9 += "</b></e>";
+						linha = linha.Replace("<eb>", "<b><e>");
+						linha += "</b></e>";
 					}
-					if (text9.IndexOf("<g>") != -1)
+					if (linha.IndexOf("<g>") != -1)
 					{
-						text9 = text9.Replace("<g>", "<gui>");
-						text9 += "</gui>";
-						text9 = text9.Replace("<gui></gui>", "<sl>01</sl><gui></gui>");
+						linha = linha.Replace("<g>", "<gui>");
+						linha += "</gui>";
+						linha = linha.Replace("<gui></gui>", "<sl>01</sl><gui></gui>");
 					}
-					text9 += "\r\n";
-					text8 += text9;
+					linha += "\r\n";
+					textoDaruma += linha;
 				}
 				// Each Daruma line is wrapped into its tag language and the whole receipt is sent
 				// in one call. The "<cespl>50</cespl>" prefix goes ahead of everything.
-				text8 = text8.Replace("<gav>", "<g></g>");
-				string msg = "<cespl>50</cespl>" + text8;
-				// Trimming text8 after "</gui>" happens after msg has already been built, so it
-				// does not change what is printed.
-				int num23 = text8.IndexOf("</gui>");
-				if (num23 != -1)
+				textoDaruma = textoDaruma.Replace("<gav>", "<g></g>");
+				string msg = "<cespl>50</cespl>" + textoDaruma;
+				// Trimming textoDaruma after "</gui>" happens after msg has already been built, so
+				// it does not change what is printed.
+				int posicaoGui = textoDaruma.IndexOf("</gui>");
+				if (posicaoGui != -1)
 				{
-					text8 = Left(text8, num23 + 6);
+					textoDaruma = Left(textoDaruma, posicaoGui + 6);
 				}
 				DFW.Declaracoes.iRetorno = DFW.Declaracoes.iImprimirTexto_DUAL_DarumaFramework(msg, 0);
 				if (DFW.Declaracoes.iRetorno != 1)
@@ -2616,159 +2603,159 @@ namespace AssinaXML
 					return;
 				}
 			}
-			if (text3 == "Elgin")
+			if (fabricante == "Elgin")
 			{
 				TesteI9.EscPos escPos = new TesteI9.EscPos();
-				int num24 = 0;
-				int num25 = 0;
-				string text10 = text;
-				for (int k = 1; k < num; k++)
+				int imprimiuQrCode = 0;
+				int imprimiuTexto = 0;
+				for (int k = 1; k < totalLinhas; k++)
 				{
 					Refresh();
-					int num26 = 0;
-					int num27 = 0;
-					int num28 = 0;
-					string text11 = array2[k];
-					text11 = text11.Replace("</b>", "");
-					text11 = text11.Replace("</e>", "");
-					text11 = text11.Replace("</eb>", "");
-					text11 = text11.Replace("</qrcode>", "");
-					if (text11.IndexOf("<e>") != -1)
+					int sublinhado = 0;
+					int expandido = 0;
+					int enfatizado = 0;
+					string linha = linhas[k];
+					linha = linha.Replace("</b>", "");
+					linha = linha.Replace("</e>", "");
+					linha = linha.Replace("</eb>", "");
+					linha = linha.Replace("</qrcode>", "");
+					if (linha.IndexOf("<e>") != -1)
 					{
-						num27 = 1;
-						text11 = text11.Replace("<e>", "");
+						expandido = 1;
+						linha = linha.Replace("<e>", "");
 					}
-					if (text11.IndexOf("<b>") != -1)
+					if (linha.IndexOf("<b>") != -1)
 					{
-						num28 = 1;
-						text11 = text11.Replace("<b>", "");
+						enfatizado = 1;
+						linha = linha.Replace("<b>", "");
 					}
-					if (text11.IndexOf("<eb>") != -1)
+					if (linha.IndexOf("<eb>") != -1)
 					{
-						num28 = 1;
-						num27 = 1;
-						text11 = text11.Replace("<eb>", "");
+						enfatizado = 1;
+						expandido = 1;
+						linha = linha.Replace("<eb>", "");
 					}
-					if (text11.IndexOf("<qrcode>") != -1)
+					if (linha.IndexOf("<qrcode>") != -1)
 					{
-						text11 = text11.Replace("<qrcode>", "");
-						text11 = text11.Replace("</qrcode>", "");
-						escPos.SelectJustification(text10, 1);
-						escPos.printQrcode(text11, text10);
-						num24 = 255;
+						linha = linha.Replace("<qrcode>", "");
+						linha = linha.Replace("</qrcode>", "");
+						escPos.SelectJustification(fabricante, 1);
+						escPos.printQrcode(linha, fabricante);
+						imprimiuQrCode = 255;
 					}
-					if (text11.IndexOf("<g>") != -1)
+					if (linha.IndexOf("<g>") != -1)
 					{
-						text11 = text11.Replace("<g>", "");
-						escPos.CutPaper(text10);
+						linha = linha.Replace("<g>", "");
+						escPos.CutPaper(fabricante);
 					}
-					else if (text11.IndexOf("<gav>") != -1)
+					else if (linha.IndexOf("<gav>") != -1)
 					{
-						text11 = text11.Replace("<gav>", "");
-						escPos.drawerKick(text10);
+						linha = linha.Replace("<gav>", "");
+						escPos.drawerKick(fabricante);
 					}
-					else if (num24 == 0)
+					else if (imprimiuQrCode == 0)
 					{
-						if (num26 == 1)
+						if (sublinhado == 1)
 						{
-							escPos.UnderlineModeText(text10);
+							escPos.UnderlineModeText(fabricante);
 						}
-						if (num27 == 1)
+						if (expandido == 1)
 						{
-							escPos.doubleHeightText(text10);
+							escPos.doubleHeightText(fabricante);
 						}
-						if (num28 == 1)
+						if (enfatizado == 1)
 						{
-							escPos.emphasizedModeText(text10);
+							escPos.emphasizedModeText(fabricante);
 						}
-						escPos.printText(text10, text11 + "\r\n");
-						escPos.normalModeText(text10);
-						num25 = 1;
+						escPos.printText(fabricante, linha + "\r\n");
+						escPos.normalModeText(fabricante);
+						imprimiuTexto = 1;
 					}
-					// The QR flag is cleared on every line. If no line has printed text, num25 is
-					// still 0, so the first line without printable text ends the Elgin job early.
-					num24 = 0;
-					if (num25 != 1)
+					// The QR flag is cleared on every line. If no line has printed text,
+					// imprimiuTexto is still 0, so the first line without printable text ends the
+					// Elgin job early.
+					imprimiuQrCode = 0;
+					if (imprimiuTexto != 1)
 					{
 						return;
 					}
 				}
 			}
-			if (!(text3 == "Epson"))
+			if (fabricante != "Epson")
 			{
 				return;
 			}
-			int num29 = 0;
-			int num30 = Exemplo_Epson_NaoFiscal.InterfaceEpsonNF.IniciaPorta(text4);
-			if (num30 <= 0)
+			int imprimiuQrCodeEpson = 0;
+			int retornoEpson = Exemplo_Epson_NaoFiscal.InterfaceEpsonNF.IniciaPorta(portaImpressora);
+			if (retornoEpson <= 0)
 			{
-				MessageBox.Show("Erro ao abrir a porta, verifique impressora." + num30);
+				MessageBox.Show("Erro ao abrir a porta, verifique impressora." + retornoEpson);
 				Exemplo_Epson_NaoFiscal.InterfaceEpsonNF.FechaPorta();
 				return;
 			}
-			for (int l = 1; l < num; l++)
+			for (int l = 1; l < totalLinhas; l++)
 			{
 				Refresh();
 				Thread.Sleep(50);
-				int num31 = 0;
-				int num32 = 0;
-				int num33 = 0;
-				int num34 = 0;
-				int num35 = 3;
-				string text12 = array2[l];
-				text12 = text12.Replace("</b>", "");
-				text12 = text12.Replace("</e>", "");
-				text12 = text12.Replace("</eb>", "");
-				text12 = text12.Replace("</qrcode>", "");
-				if (text12.IndexOf("<e>") != -1)
+				int italico = 0;
+				int sublinhado = 0;
+				int expandido = 0;
+				int enfatizado = 0;
+				int tipoLetra = 3;
+				string linha = linhas[l];
+				linha = linha.Replace("</b>", "");
+				linha = linha.Replace("</e>", "");
+				linha = linha.Replace("</eb>", "");
+				linha = linha.Replace("</qrcode>", "");
+				if (linha.IndexOf("<e>") != -1)
 				{
-					num33 = 1;
-					text12 = text12.Replace("<e>", "");
+					expandido = 1;
+					linha = linha.Replace("<e>", "");
 				}
-				if (text12.IndexOf("<b>") != -1)
+				if (linha.IndexOf("<b>") != -1)
 				{
-					num34 = 1;
-					text12 = text12.Replace("<b>", "");
+					enfatizado = 1;
+					linha = linha.Replace("<b>", "");
 				}
-				if (text12.IndexOf("<eb>") != -1)
+				if (linha.IndexOf("<eb>") != -1)
 				{
-					num34 = 1;
-					num33 = 1;
-					text12 = text12.Replace("<eb>", "");
+					enfatizado = 1;
+					expandido = 1;
+					linha = linha.Replace("<eb>", "");
 				}
-				if (text12.IndexOf("<qrcode>") != -1)
+				if (linha.IndexOf("<qrcode>") != -1)
 				{
-					text12 = text12.Replace("<qrcode>", "");
-					text12 = text12.Replace("</qrcode>", "");
+					linha = linha.Replace("<qrcode>", "");
+					linha = linha.Replace("</qrcode>", "");
 					// Waits before the QR commands. Each line also sleeps 50 ms, so a long receipt
 					// prints at about 20 lines per second at most.
 					Thread.Sleep(2000);
-					num30 = Exemplo_Epson_NaoFiscal.InterfaceEpsonNF.ConfiguraCodigoBarras(650, 650, 2, 1, 0);
-					num30 = Exemplo_Epson_NaoFiscal.InterfaceEpsonNF.ImprimeCodigoQRCODE(3, 3, 1, 1, 1, text12);
-					num29 = 255;
+					retornoEpson = Exemplo_Epson_NaoFiscal.InterfaceEpsonNF.ConfiguraCodigoBarras(650, 650, 2, 1, 0);
+					retornoEpson = Exemplo_Epson_NaoFiscal.InterfaceEpsonNF.ImprimeCodigoQRCODE(3, 3, 1, 1, 1, linha);
+					imprimiuQrCodeEpson = 255;
 				}
-				if (text12.IndexOf("<g>") != -1)
+				if (linha.IndexOf("<g>") != -1)
 				{
-					text12 = text12.Replace("<g>", "");
-					num30 = Exemplo_Epson_NaoFiscal.InterfaceEpsonNF.AcionaGuilhotina(1);
+					linha = linha.Replace("<g>", "");
+					retornoEpson = Exemplo_Epson_NaoFiscal.InterfaceEpsonNF.AcionaGuilhotina(1);
 				}
-				else if (text12.IndexOf("<gav>") != -1)
+				else if (linha.IndexOf("<gav>") != -1)
 				{
-					text12 = text12.Replace("<gav>", "");
+					linha = linha.Replace("<gav>", "");
 					char value19 = Convert.ToChar(27);
 					char value20 = Convert.ToChar(112);
 					char value21 = Convert.ToChar(0);
 					char value22 = Convert.ToChar(50);
 					char value23 = Convert.ToChar(200);
 					string cmd4 = value19.ToString() + value20.ToString() + value21.ToString() + value22.ToString() + value23.ToString();
-					num30 = Exemplo_Epson_NaoFiscal.InterfaceEpsonNF.ComandoTX(cmd4, cmd4.Length);
+					retornoEpson = Exemplo_Epson_NaoFiscal.InterfaceEpsonNF.ComandoTX(cmd4, cmd4.Length);
 				}
-				else if (num29 == 0)
+				else if (imprimiuQrCodeEpson == 0)
 				{
-					num30 = Exemplo_Epson_NaoFiscal.InterfaceEpsonNF.FormataTX(text12 + "\r\n", num35, num31, num32, num33, num34);
+					retornoEpson = Exemplo_Epson_NaoFiscal.InterfaceEpsonNF.FormataTX(linha + "\r\n", tipoLetra, italico, sublinhado, expandido, enfatizado);
 				}
-				num29 = 0;
-				if (num30 != 1)
+				imprimiuQrCodeEpson = 0;
+				if (retornoEpson != 1)
 				{
 					MessageBox.Show("Erro na impressão");
 					Exemplo_Epson_NaoFiscal.InterfaceEpsonNF.FechaPorta();
@@ -2781,93 +2768,93 @@ namespace AssinaXML
 		private void printDocument1_PrintPage(object sender, PrintPageEventArgs e)
 		{
 			addlogs("printDocument1_PrintPage");
-			int rMODO = RMODO;
-			string text = "";
+			int modo = RMODO;
+			string url = "";
 			Pen pen = new Pen(Color.FromArgb(255, 0, 0, 0), 1f);
 			if (Program.UFGLOBAL == "41")
 			{
-				text = "http://www.fazenda.pr.gov.br";
+				url = "http://www.fazenda.pr.gov.br";
 			}
 			if (Program.UFGLOBAL == "51")
 			{
-				text = "http://www.sefaz.mt.gov.br/nfce/consultanfce";
+				url = "http://www.sefaz.mt.gov.br/nfce/consultanfce";
 			}
 			if (Program.UFGLOBAL == "13")
 			{
-				text = "http://sistemas.sefaz.am.gov.br/nfceweb/formConsulta.do";
+				url = "http://sistemas.sefaz.am.gov.br/nfceweb/formConsulta.do";
 			}
 			if (Program.UFGLOBAL == "42")
 			{
-				text = "https://www.sefaz.rs.gov.br/NFE/NFE-COM.aspx";
+				url = "https://www.sefaz.rs.gov.br/NFE/NFE-COM.aspx";
 			}
 			if (Program.UFGLOBAL == "43")
 			{
-				text = "https://www.sefaz.rs.gov.br/NFCE/NFCE-COM.aspx";
+				url = "https://www.sefaz.rs.gov.br/NFCE/NFCE-COM.aspx";
 			}
 			if (Program.UFGLOBAL == "50")
 			{
-				text = "http://www.dfe.ms.gov.br/nfce/qrcode?";
+				url = "http://www.dfe.ms.gov.br/nfce/qrcode?";
 			}
 			if (Program.UFGLOBAL == "26")
 			{
-				text = "http://nfce.sefaz.pe.gov.br/nfce-web/consultarNFCe";
+				url = "http://nfce.sefaz.pe.gov.br/nfce-web/consultarNFCe";
 			}
 			if (Program.UFGLOBAL == "24")
 			{
-				text = "http://nfce.set.rn.gov.br/consultarNFCe.aspx";
+				url = "http://nfce.set.rn.gov.br/consultarNFCe.aspx";
 			}
 			if (Program.UFGLOBAL == "29")
 			{
-				text = "http://nfe.sefaz.ba.gov.br/servicos/nfce/qrcode.aspx";
+				url = "http://nfe.sefaz.ba.gov.br/servicos/nfce/qrcode.aspx";
 			}
 			Font font = null;
 			Font font2 = null;
 			Font font3 = null;
 			Font font4 = null;
-			string text2 = (string)Registry.CurrentUser.CreateSubKey("Software\\Microsoft").GetValue("FONTEGRANDE");
-			int num = 0;
+			string fonteGrande = (string)Registry.CurrentUser.CreateSubKey("Software\\Microsoft").GetValue("FONTEGRANDE");
+			int relatorio = 0;
 			// If the file names one of these document types, the large-font registry setting is
 			// overridden to 0. It also sets the single-row mode for each line.
 			if (File.Exists(Program.GLOBALNAME))
 			{
-				string text3 = File.ReadAllText(Program.GLOBALNAME);
-				if (text3.Contains("DANFE"))
+				string conteudo = File.ReadAllText(Program.GLOBALNAME);
+				if (conteudo.Contains("DANFE"))
 				{
-					text2 = "0";
-					num = 255;
+					fonteGrande = "0";
+					relatorio = 255;
 				}
-				if (text3.Contains("SAT"))
+				if (conteudo.Contains("SAT"))
 				{
-					text2 = "0";
-					num = 255;
+					fonteGrande = "0";
+					relatorio = 255;
 				}
-				if (text3.Contains("NFC-e"))
+				if (conteudo.Contains("NFC-e"))
 				{
-					text2 = "0";
-					num = 255;
+					fonteGrande = "0";
+					relatorio = 255;
 				}
-				if (text3.Contains("FECHAMENTO DE CAIXA"))
+				if (conteudo.Contains("FECHAMENTO DE CAIXA"))
 				{
-					text2 = "0";
-					num = 255;
+					fonteGrande = "0";
+					relatorio = 255;
 				}
-				if (text3.Contains("RELATORIO DE VENDAS"))
+				if (conteudo.Contains("RELATORIO DE VENDAS"))
 				{
-					text2 = "0";
-					num = 255;
+					fonteGrande = "0";
+					relatorio = 255;
 				}
-				if (text3.Contains("RELATORIO DE VENDAS"))
+				if (conteudo.Contains("RELATORIO DE VENDAS"))
 				{
-					text2 = "0";
-					num = 255;
+					fonteGrande = "0";
+					relatorio = 255;
 				}
-				if (text3.Contains("VENDA"))
+				if (conteudo.Contains("VENDA"))
 				{
-					text2 = "0";
-					num = 255;
+					fonteGrande = "0";
+					relatorio = 255;
 				}
 			}
-			if (text2 == "1")
+			if (fonteGrande == "1")
 			{
 				font = new Font("Terminal", 12f);
 				font2 = new Font("Terminal", 13f);
@@ -2887,137 +2874,137 @@ namespace AssinaXML
 			// line, with the logo on top. The receipt layout below it is not drawn.
 			if (Program.MODOMIMPRESSAOPRODUCAO == 255 || Program.MODOMIMPRESSAOPRODUCAO == 2551)
 			{
-				int num2 = 0;
+				int yProducao = 0;
 				if (File.Exists(LOGOTIPOPATH))
 				{
 					Image image = Image.FromFile(LOGOTIPOPATH);
-					e.Graphics.DrawImage(image, 70, num2, 100, 100);
+					e.Graphics.DrawImage(image, 70, yProducao, 100, 100);
 					image.Dispose();
-					num2 = 100;
+					yProducao = 100;
 				}
-				int num3 = 0;
+				int linhasImpressas = 0;
 				if (!File.Exists(Program.GLOBALNAME))
 				{
 					return;
 				}
 				StreamReader streamReader = new StreamReader(Program.GLOBALNAME);
-				string text4;
-				while ((text4 = streamReader.ReadLine()) != null)
+				string linha;
+				while ((linha = streamReader.ReadLine()) != null)
 				{
 					// Lines over 48 characters are printed in 48-character pieces. A piece judged
 					// longer than 25 is drawn on two rows, split at character 24.
-					if (text4.Length > 48)
+					if (linha.Length > 48)
 					{
-						foreach (string text5 in Split(text4, 48, false))
+						foreach (string pedaco in Split(linha, 48, false))
 						{
-							Console.WriteLine(">>" + text5 + "<<");
-							int num4 = text5.Length;
+							Console.WriteLine(">>" + pedaco + "<<");
+							int tamanho = pedaco.Length;
 							// When the file is a known report type, each line's length is set to
 							// 3. That keeps every line on one row, with no split at 24.
-							if (num == 255)
+							if (relatorio == 255)
 							{
-								num4 = 3;
+								tamanho = 3;
 							}
-							if (text5.Contains("Impressao") || text4.Contains("-----------------") || text5.Contains("MESA"))
+							if (pedaco.Contains("Impressao") || linha.Contains("-----------------") || pedaco.Contains("MESA"))
 							{
-								num4 = 10;
+								tamanho = 10;
 							}
 							// Lines containing both '/' and ':' are treated as dates or times and
 							// kept on one row.
-							if (text5.Contains("/") && text5.Contains(":"))
+							if (pedaco.Contains("/") && pedaco.Contains(":"))
 							{
-								num4 = 10;
+								tamanho = 10;
 							}
-							if (num4 > 25)
+							if (tamanho > 25)
 							{
-								string s = text5.Substring(0, 24);
+								string primeiraParte = pedaco.Substring(0, 24);
 								// The second row holds the rest of the piece.
-								string text6 = text5.Substring(24, text5.Length - 24);
-								e.Graphics.DrawString(s, font, Brushes.Black, new RectangleF(0f, num2, 445f, 30f));
-								if (text2 == "1")
+								string segundaParte = pedaco.Substring(24, pedaco.Length - 24);
+								e.Graphics.DrawString(primeiraParte, font, Brushes.Black, new RectangleF(0f, yProducao, 445f, 30f));
+								if (fonteGrande == "1")
 								{
-									num2 += 25;
+									yProducao += 25;
 								}
 								else
 								{
-									num2 += 15;
+									yProducao += 15;
 								}
-								e.Graphics.DrawString(text6, font, Brushes.Black, new RectangleF(0f, num2, 445f, 30f));
+								e.Graphics.DrawString(segundaParte, font, Brushes.Black, new RectangleF(0f, yProducao, 445f, 30f));
 							}
 							else
 							{
-								e.Graphics.DrawString(text5, font, Brushes.Black, new RectangleF(0f, num2, 445f, 30f));
+								e.Graphics.DrawString(pedaco, font, Brushes.Black, new RectangleF(0f, yProducao, 445f, 30f));
 							}
-							if (text2 == "1")
+							if (fonteGrande == "1")
 							{
-								num2 += 25;
+								yProducao += 25;
 							}
 							else
 							{
-								num2 += 15;
+								yProducao += 15;
 							}
-							Console.WriteLine(text4);
-							num3++;
+							Console.WriteLine(linha);
+							linhasImpressas++;
 						}
 					}
 					else
 					{
-						int num5 = text4.Length;
-						if (num == 255)
+						int tamanho = linha.Length;
+						if (relatorio == 255)
 						{
-							num5 = 3;
+							tamanho = 3;
 						}
-						if (text4.Contains("Impressao") || text4.Contains("-----------------") || text4.Contains("MESA"))
+						if (linha.Contains("Impressao") || linha.Contains("-----------------") || linha.Contains("MESA"))
 						{
-							num5 = 10;
-							text4 = text4.Trim();
+							tamanho = 10;
+							linha = linha.Trim();
 						}
-						if (text4.Contains("/") && text4.Contains(":"))
+						if (linha.Contains("/") && linha.Contains(":"))
 						{
-							num5 = 10;
-							text4 = text4.Trim();
+							tamanho = 10;
+							linha = linha.Trim();
 						}
-						if (num5 > 25)
+						if (tamanho > 25)
 						{
-							string s2 = text4.Substring(0, 24);
-							string s3 = text4.Substring(24, text4.Length - 24);
-							e.Graphics.DrawString(s2, font, Brushes.Black, new RectangleF(0f, num2, 445f, 30f));
-							if (text2 == "1")
+							string primeiraParte = linha.Substring(0, 24);
+							string segundaParte = linha.Substring(24, linha.Length - 24);
+							e.Graphics.DrawString(primeiraParte, font, Brushes.Black, new RectangleF(0f, yProducao, 445f, 30f));
+							if (fonteGrande == "1")
 							{
-								num2 += 25;
+								yProducao += 25;
 							}
 							else
 							{
-								num2 += 15;
+								yProducao += 15;
 							}
-							e.Graphics.DrawString(s3, font2, Brushes.Black, new RectangleF(0f, num2, 445f, 30f));
-							if (text2 == "1")
+							e.Graphics.DrawString(segundaParte, font2, Brushes.Black, new RectangleF(0f, yProducao, 445f, 30f));
+							if (fonteGrande == "1")
 							{
-								num2 += 25;
+								yProducao += 25;
 							}
 							else
 							{
-								num2 += 15;
+								yProducao += 15;
 							}
 						}
 						else
 						{
-							e.Graphics.DrawString(text4, font2, Brushes.Black, new RectangleF(0f, num2, 445f, 30f));
-							if (text2 == "1")
+							e.Graphics.DrawString(linha, font2, Brushes.Black, new RectangleF(0f, yProducao, 445f, 30f));
+							if (fonteGrande == "1")
 							{
-								num2 += 25;
+								yProducao += 25;
 							}
 							else
 							{
-								num2 += 15;
+								yProducao += 15;
 							}
 						}
-						Console.WriteLine(text4);
-						num3++;
+						Console.WriteLine(linha);
+						linhasImpressas++;
 					}
 					// A cash payment line on the printed page flags the drawer. abrirgaveta is set
 					// here but is not read by any code shown.
-					if (text4.Contains("DINHEIRO") || text4.Contains("Dinheiro") || text4.Contains("dinheiro"))
+					if (linha.Contains("DINHEIRO") || linha.Contains("Dinheiro") || linha.Contains("dinheiro"))
 					{
 						abrirgaveta = 255;
 					}
@@ -3042,12 +3029,12 @@ namespace AssinaXML
 			e.Graphics.DrawString("DANFE NFC-e-Doc. Aux da Nota Fiscal Eletronica", font3, Brushes.Black, new RectangleF(0f, 98f, 270f, 30f));
 			addlinesprinterc("<b>DANFE NFC-e - Documento Auxiliar</b>");
 			addlinesprinterc("<b>da Nota Fiscal Eletronica</b>");
-			if (rMODO == 0)
+			if (modo == 0)
 			{
 				e.Graphics.DrawString("para Consumidor Final - Via Consumidor", font3, Brushes.Black, new RectangleF(30f, 113f, 445f, 30f));
 				addlinesprinterc("<b>para Consumidor Final</b>");
 			}
-			if (rMODO == 1)
+			if (modo == 1)
 			{
 				e.Graphics.DrawString("para Consumidor Final - Via Estabelecimento", font3, Brushes.Black, new RectangleF(30f, 113f, 445f, 30f));
 				addlinesprinterc("<b>para Estabelecimento</b>");
@@ -3056,96 +3043,96 @@ namespace AssinaXML
 			addlinesprinterc("<b>Não permite aproveitamento de credito de ICMS</b>");
 			e.Graphics.DrawLine(pen, 0, 147, 270, 147);
 			addlinesprinter("linha");
-			int num6 = 153;
+			int y = 153;
 			addlinesprinter("Codigo|Descricao     |Qtde|Un| Vl Unit| Vl Total");
-			num6 = LOADPRODUTOS(e.Graphics, num6);
+			y = LOADPRODUTOS(e.Graphics, y);
 			addlinesprinter("linha");
-			e.Graphics.DrawString("QTD. TOTAL DE ITENS", font2, Brushes.Black, new RectangleF(0f, num6, 445f, 30f));
+			e.Graphics.DrawString("QTD. TOTAL DE ITENS", font2, Brushes.Black, new RectangleF(0f, y, 445f, 30f));
 			addlinesprinter("QTD. TOTAL DE ITENS", iqtdetotalitens);
-			e.Graphics.DrawString(iqtdetotalitens, font2, Brushes.Black, new RectangleF(0f, num6, 270f, 30f), stringFormat);
+			e.Graphics.DrawString(iqtdetotalitens, font2, Brushes.Black, new RectangleF(0f, y, 270f, 30f), stringFormat);
 			if (ivalortotaldesconto != "0,00")
 			{
-				num6 += 15;
-				e.Graphics.DrawString("VALOR DESCONTO R$", font2, Brushes.Black, new RectangleF(0f, num6, 445f, 30f));
+				y += 15;
+				e.Graphics.DrawString("VALOR DESCONTO R$", font2, Brushes.Black, new RectangleF(0f, y, 445f, 30f));
 				addlinesprinter("VALOR DESCONTO R$", ivalortotaldesconto);
-				e.Graphics.DrawString(ivalortotaldesconto, font2, Brushes.Black, new RectangleF(0f, num6, 270f, 30f), stringFormat);
+				e.Graphics.DrawString(ivalortotaldesconto, font2, Brushes.Black, new RectangleF(0f, y, 270f, 30f), stringFormat);
 			}
-			num6 += 15;
-			e.Graphics.DrawString("VALOR TOTAL R$", font2, Brushes.Black, new RectangleF(0f, num6, 445f, 30f));
+			y += 15;
+			e.Graphics.DrawString("VALOR TOTAL R$", font2, Brushes.Black, new RectangleF(0f, y, 445f, 30f));
 			addlinesprinter("VALOR TOTAL R$", ivalortotalprodutos);
-			e.Graphics.DrawString(ivalortotalprodutos, font2, Brushes.Black, new RectangleF(0f, num6, 270f, 30f), stringFormat);
-			num6 += 15;
-			e.Graphics.DrawString("FORMA DE PAGAMENTO", font2, Brushes.Black, new RectangleF(0f, num6, 445f, 30f));
+			e.Graphics.DrawString(ivalortotalprodutos, font2, Brushes.Black, new RectangleF(0f, y, 270f, 30f), stringFormat);
+			y += 15;
+			e.Graphics.DrawString("FORMA DE PAGAMENTO", font2, Brushes.Black, new RectangleF(0f, y, 445f, 30f));
 			addlinesprinter("FORMA DE PAGAMENTO", "Valor Pago");
-			e.Graphics.DrawString("Valor Pago", font2, Brushes.Black, new RectangleF(0f, num6, 270f, 30f), stringFormat);
+			e.Graphics.DrawString("Valor Pago", font2, Brushes.Black, new RectangleF(0f, y, 270f, 30f), stringFormat);
 			for (int j = 0; j < totalformas; j++)
 			{
-				num6 += 15;
-				e.Graphics.DrawString(IFORMA[j], font2, Brushes.Black, new RectangleF(0f, num6, 445f, 30f));
-				e.Graphics.DrawString(IVALOR[j], font2, Brushes.Black, new RectangleF(0f, num6, 270f, 30f), stringFormat);
+				y += 15;
+				e.Graphics.DrawString(IFORMA[j], font2, Brushes.Black, new RectangleF(0f, y, 445f, 30f));
+				e.Graphics.DrawString(IVALOR[j], font2, Brushes.Black, new RectangleF(0f, y, 270f, 30f), stringFormat);
 				addlinesprinter(IFORMA[j], IVALOR[j]);
 			}
-			num6 += 18;
-			e.Graphics.DrawLine(pen, 0, num6, 270, num6);
+			y += 18;
+			e.Graphics.DrawLine(pen, 0, y, 270, y);
 			addlinesprinter("linha");
-			num6 += 5;
-			e.Graphics.DrawString("Inf dos Trib. Totais(Lei Federal 12.741/2012)", font4, Brushes.Black, new RectangleF(0f, num6, 445f, 30f));
-			e.Graphics.DrawString(itributos, font2, Brushes.Black, new RectangleF(0f, num6, 270f, 30f), stringFormat);
+			y += 5;
+			e.Graphics.DrawString("Inf dos Trib. Totais(Lei Federal 12.741/2012)", font4, Brushes.Black, new RectangleF(0f, y, 445f, 30f));
+			e.Graphics.DrawString(itributos, font2, Brushes.Black, new RectangleF(0f, y, 270f, 30f), stringFormat);
 			addlinesprinter("Informacao dos Tributos Totais", itributos);
 			addlinesprinter("Incidentes (Lei Federal 12.741/2012)", "");
-			num6 += 18;
-			e.Graphics.DrawLine(pen, 0, num6, 270, num6);
+			y += 18;
+			e.Graphics.DrawLine(pen, 0, y, 270, y);
 			addlinesprinter("linha");
 			StringFormat stringFormat2 = new StringFormat();
 			stringFormat2.LineAlignment = StringAlignment.Center;
 			stringFormat2.Alignment = StringAlignment.Center;
 			if (Program.AMBIENTENFE == 2)
 			{
-				e.Graphics.DrawString("EMITIDA EM AMBIENTE DE HOMOLOGACAO", font2, Brushes.Black, new RectangleF(0f, num6, 270f, 30f), stringFormat2);
-				num6 += 15;
+				e.Graphics.DrawString("EMITIDA EM AMBIENTE DE HOMOLOGACAO", font2, Brushes.Black, new RectangleF(0f, y, 270f, 30f), stringFormat2);
+				y += 15;
 				addlinesprinterc("EMITIDA EM AMBIENTE DE HOMOLOGACAO");
 				addlinesprinterc("SEM VALOR FISCAL");
 			}
 			if (contingencia == "1")
 			{
-				e.Graphics.DrawString("EMITIDA EM CONTINGENCIA", font2, Brushes.Black, new RectangleF(0f, num6, 270f, 30f), stringFormat2);
-				num6 += 15;
+				e.Graphics.DrawString("EMITIDA EM CONTINGENCIA", font2, Brushes.Black, new RectangleF(0f, y, 270f, 30f), stringFormat2);
+				y += 15;
 				addlinesprinterc("EMITIDA EM CONTINGENCIA");
 			}
-			string text7 = inumeronf;
-			long num7 = long.Parse(inumeronf);
-			inumeronf = $"{num7:000000000}";
-			num7 = long.Parse(iserie);
-			iserie = $"{num7:000}";
-			num6 += 3;
-			string text8 = "";
-			text8 = "Numero:" + inumeronf + " Serie:" + iserie + " Emissao:" + idhEmi;
+			string numeroSemZeros = inumeronf;
+			long numero = long.Parse(inumeronf);
+			inumeronf = $"{numero:000000000}";
+			numero = long.Parse(iserie);
+			iserie = $"{numero:000}";
+			y += 3;
+			string texto = "";
+			texto = "Numero:" + inumeronf + " Serie:" + iserie + " Emissao:" + idhEmi;
 			addlinesprinterc("<b>Num:" + inumeronf + " Serie:" + iserie + "</b>");
 			addlinesprinterc("<b>Emissao:" + idhEmi + "</b>");
-			if (rMODO == 0)
+			if (modo == 0)
 			{
 				addlinesprinterc("<b>Via Consumidor</b>");
 			}
-			if (rMODO == 1)
+			if (modo == 1)
 			{
 				addlinesprinterc("<b>Via Estabelecimento</b>");
 			}
 			addlinesprinter("   ");
-			e.Graphics.DrawString(text8, font4, Brushes.Black, new RectangleF(0f, num6, 270f, 30f), stringFormat2);
-			num6 += 25;
-			text8 = "Consulte pela Chave de Acesso em " + text;
-			e.Graphics.DrawString(text8, font4, Brushes.Black, new RectangleF(0f, num6, 270f, 30f), stringFormat2);
+			e.Graphics.DrawString(texto, font4, Brushes.Black, new RectangleF(0f, y, 270f, 30f), stringFormat2);
+			y += 25;
+			texto = "Consulte pela Chave de Acesso em " + url;
+			e.Graphics.DrawString(texto, font4, Brushes.Black, new RectangleF(0f, y, 270f, 30f), stringFormat2);
 			addlinesprinterc("Consulte pela Chave de Acesso em ");
-			string text9 = text;
+			string text9 = url;
 			text9 = text9.Replace("http://", "");
 			addlinesprinterc(text9);
 			addlinesprinterc(" ");
-			num6 += 20;
-			text8 = "CHAVE DE ACESSO";
+			y += 20;
+			texto = "CHAVE DE ACESSO";
 			addlinesprinterc("<b>CHAVE DE ACESSO</b>");
-			e.Graphics.DrawString(text8, font3, Brushes.Black, new RectangleF(0f, num6, 270f, 30f), stringFormat2);
-			num6 += 20;
-			string text10 = inNF;
+			e.Graphics.DrawString(texto, font3, Brushes.Black, new RectangleF(0f, y, 270f, 30f), stringFormat2);
+			y += 20;
+			string chaveAcesso = inNF;
 			if (inNF.Length > 0)
 			{
 				inNF = inNF.Insert(4, " ");
@@ -3159,76 +3146,72 @@ namespace AssinaXML
 				inNF = inNF.Insert(44, " ");
 				inNF = inNF.Insert(49, " ");
 			}
-			e.Graphics.DrawString(inNF, font4, Brushes.Black, new RectangleF(0f, num6, 270f, 30f), stringFormat2);
+			e.Graphics.DrawString(inNF, font4, Brushes.Black, new RectangleF(0f, y, 270f, 30f), stringFormat2);
 			if (inNF.Length > 0)
 			{
-				string text11 = inNF;
-				string param = Left(text11, 30);
-				string param2 = Right(text11, text11.Length - 30);
-				addlinesprinterc(param);
-				addlinesprinterc(param2);
+				addlinesprinterc(Left(inNF, 30));
+				addlinesprinterc(Right(inNF, inNF.Length - 30));
 			}
-			num6 += 26;
-			e.Graphics.DrawLine(pen, 0, num6, 270, num6);
+			y += 26;
+			e.Graphics.DrawLine(pen, 0, y, 270, y);
 			addlinesprinter("linha");
 			if (!string.IsNullOrEmpty(icpfcliente))
 			{
-				num6 -= 3;
-				e.Graphics.DrawString("CONSUMIDOR", font3, Brushes.Black, new RectangleF(0f, num6, 270f, 30f), stringFormat2);
+				y -= 3;
+				e.Graphics.DrawString("CONSUMIDOR", font3, Brushes.Black, new RectangleF(0f, y, 270f, 30f), stringFormat2);
 				addlinesprinterc("<b>CONSUMIDOR</b>");
-				num6 += 15;
-				text8 = "CPF/CNPJ: " + icpfcliente + " " + inomecliente;
-				e.Graphics.DrawString(text8, font4, Brushes.Black, new RectangleF(0f, num6, 270f, 30f), stringFormat2);
-				addlinesprinterc(text8);
+				y += 15;
+				texto = "CPF/CNPJ: " + icpfcliente + " " + inomecliente;
+				e.Graphics.DrawString(texto, font4, Brushes.Black, new RectangleF(0f, y, 270f, 30f), stringFormat2);
+				addlinesprinterc(texto);
 				if (!string.IsNullOrEmpty(iendereco))
 				{
-					num6 += 15;
-					text8 = iendereco + "," + iendereconum + " " + icidade + "/" + iestado + " " + ibairro;
-					e.Graphics.DrawString(text8, font4, Brushes.Black, new RectangleF(0f, num6, 270f, 30f), stringFormat2);
+					y += 15;
+					texto = iendereco + "," + iendereconum + " " + icidade + "/" + iestado + " " + ibairro;
+					e.Graphics.DrawString(texto, font4, Brushes.Black, new RectangleF(0f, y, 270f, 30f), stringFormat2);
 				}
-				num6 += 22;
-				e.Graphics.DrawLine(pen, 0, num6, 270, num6);
+				y += 22;
+				e.Graphics.DrawLine(pen, 0, y, 270, y);
 			}
 			else
 			{
-				num6 -= 3;
-				e.Graphics.DrawString("CONSUMIDOR NAO IDENTIFICADO", font3, Brushes.Black, new RectangleF(0f, num6, 270f, 30f), stringFormat2);
+				y -= 3;
+				e.Graphics.DrawString("CONSUMIDOR NAO IDENTIFICADO", font3, Brushes.Black, new RectangleF(0f, y, 270f, 30f), stringFormat2);
 				addlinesprinterc("CONSUMIDOR NAO IDENTIFICADO");
-				num6 += 22;
-				e.Graphics.DrawLine(pen, 0, num6, 270, num6);
+				y += 22;
+				e.Graphics.DrawLine(pen, 0, y, 270, y);
 			}
 			addlinesprinter("linha");
-			string text12 = GETNUMERO("SENHA");
-			e.Graphics.DrawString("Consulta via leitor de QR Code", font2, Brushes.Black, new RectangleF(0f, num6, 270f, 20f), stringFormat2);
-			num6 += 22;
-			if (text12 != "")
+			string senha = GETNUMERO("SENHA");
+			e.Graphics.DrawString("Consulta via leitor de QR Code", font2, Brushes.Black, new RectangleF(0f, y, 270f, 20f), stringFormat2);
+			y += 22;
+			if (senha != "")
 			{
-				e.Graphics.DrawString("SENHA CLIENTE:" + text12, font2, Brushes.Black, new RectangleF(0f, num6, 270f, 20f), stringFormat2);
+				e.Graphics.DrawString("SENHA CLIENTE:" + senha, font2, Brushes.Black, new RectangleF(0f, y, 270f, 20f), stringFormat2);
 			}
 			addlinesprinter(" ");
 			addlinesprinter("<qrcode>" + Program.QRCODEURL + "</qrcode>");
-			QRCodeEncoder qRCodeEncoder = new QRCodeEncoder();
-			qRCodeEncoder.QRCodeEncodeMode = QRCodeEncoder.ENCODE_MODE.BYTE;
-			qRCodeEncoder.QRCodeVersion = 16;
-			qRCodeEncoder.QRCodeScale = 6;
-			num6 += 22;
-			string qRCODEURL = Program.QRCODEURL;
+			QRCodeEncoder qrCodeEncoder = new QRCodeEncoder();
+			qrCodeEncoder.QRCodeEncodeMode = QRCodeEncoder.ENCODE_MODE.BYTE;
+			qrCodeEncoder.QRCodeVersion = 16;
+			qrCodeEncoder.QRCodeScale = 6;
+			y += 22;
 			// This bitmap is replaced by the encoder's output on the next line, so its size and
 			// resolution have no effect. The QR image is drawn scaled into 150x150.
-			Bitmap image2 = new Bitmap(2048, 2048);
-			image2.SetResolution(2048f, 2048f);
-			image2 = qRCodeEncoder.Encode(qRCODEURL);
-			e.Graphics.DrawImage(image2, 70, num6, 150, 150);
-			num6 += 70;
+			Bitmap qrCode = new Bitmap(2048, 2048);
+			qrCode.SetResolution(2048f, 2048f);
+			qrCode = qrCodeEncoder.Encode(Program.QRCODEURL);
+			e.Graphics.DrawImage(qrCode, 70, y, 150, 150);
+			y += 70;
 			if (infeprotocolo.Length > 0)
 			{
-				num6 += 78;
-				text8 = "Prot de Aut.:" + infeprotocolo + " " + infedataautorizacao + " SENHA:" + text12;
+				y += 78;
+				texto = "Prot de Aut.:" + infeprotocolo + " " + infedataautorizacao + " SENHA:" + senha;
 				addlinesprinter(" ");
 				addlinesprinterc("Protocolo de Autorizacao:" + infeprotocolo);
 				addlinesprinterc(infedataautorizacao + "\r\n");
-				addlinesprinterc("SENHA:" + text12 + "\r\n");
-				e.Graphics.DrawString(text8, font4, Brushes.Black, new RectangleF(0f, num6, 270f, 30f), stringFormat2);
+				addlinesprinterc("SENHA:" + senha + "\r\n");
+				e.Graphics.DrawString(texto, font4, Brushes.Black, new RectangleF(0f, y, 270f, 30f), stringFormat2);
 			}
 			button2.Visible = true;
 			button1.Focus();
@@ -3257,37 +3240,37 @@ namespace AssinaXML
 				MemoryStream imagem = new MemoryStream();
 				bitmap.Save(imagem, System.Drawing.Imaging.ImageFormat.Png);
 				xGraphics.DrawImage(XImage.FromStream(imagem), 0.0, 0.0);
-				string text13 = Program.DEFAULTNEWPATH + inumeronf + ".pdf";
-				// text7 holds inumeronf before it was zero-padded, so the attached XML name uses
-				// the same unpadded number as the saved "_autorizado.xml".
-				string text14 = Program.DEFAULTNEWPATH + "Aceitas\\" + Program.DATAFOLDER + text7 + "_autorizado.xml";
-				pdfDocument.Save(text13);
+				string caminhoPdf = Program.DEFAULTNEWPATH + inumeronf + ".pdf";
+				// numeroSemZeros holds inumeronf before it was zero-padded, so the attached XML
+				// name uses the same unpadded number as the saved "_autorizado.xml".
+				string caminhoXml = Program.DEFAULTNEWPATH + "Aceitas\\" + Program.DATAFOLDER + numeroSemZeros + "_autorizado.xml";
+				pdfDocument.Save(caminhoPdf);
 				LOADSMTPSERVER();
-				string text15 = "";
+				string corpo = "";
 				if (!string.IsNullOrEmpty(icpfcliente))
 				{
-					text15 += inomecliente;
-					text15 += "\r\n";
+					corpo += inomecliente;
+					corpo += "\r\n";
 				}
 				else
 				{
-					text15 += "Prezado Cliente,\r\n";
+					corpo += "Prezado Cliente,\r\n";
 				}
-				text15 += "\r\n";
-				text15 = text15 + "Segue em anexo arquivo XML e o DANFE referente a NFC-e:" + text7;
-				text15 += "\r\n";
-				text15 += "\r\n";
-				text15 = text15 + "Empresa: " + empresarazao;
-				text15 += "\r\n";
-				text15 = text15 + "CNPJ: " + empresacnpj;
-				text15 += "\r\n";
-				text15 += "\r\n";
-				text15 = text15 + "Chave de Acesso: " + text10;
-				text15 += "\r\n";
-				text15 = text15 + "Protocolo de Autorização: " + infeprotocolo;
-				text15 += "\r\n";
-				text15 += "\r\n";
-				text15 += "\r\n";
+				corpo += "\r\n";
+				corpo = corpo + "Segue em anexo arquivo XML e o DANFE referente a NFC-e:" + numeroSemZeros;
+				corpo += "\r\n";
+				corpo += "\r\n";
+				corpo = corpo + "Empresa: " + empresarazao;
+				corpo += "\r\n";
+				corpo = corpo + "CNPJ: " + empresacnpj;
+				corpo += "\r\n";
+				corpo += "\r\n";
+				corpo = corpo + "Chave de Acesso: " + chaveAcesso;
+				corpo += "\r\n";
+				corpo = corpo + "Protocolo de Autorização: " + infeprotocolo;
+				corpo += "\r\n";
+				corpo += "\r\n";
+				corpo += "\r\n";
 				// port, security and authentication come from table NF2 as text. An empty or
 				// non-numeric value makes int.Parse throw before sending.
 				SmtpClient smtpClient = new SmtpClient(smtpserver, int.Parse(porta));
@@ -3301,16 +3284,16 @@ namespace AssinaXML
 					smtpClient.UseDefaultCredentials = false;
 					smtpClient.Credentials = credentials;
 				}
-				mailMessage.Subject = "Nota Fiscal NFC-E nº " + text7;
-				mailMessage.Body = text15;
-				if (File.Exists(text13))
+				mailMessage.Subject = "Nota Fiscal NFC-E nº " + numeroSemZeros;
+				mailMessage.Body = corpo;
+				if (File.Exists(caminhoPdf))
 				{
-					Attachment item = new Attachment(text13);
+					Attachment item = new Attachment(caminhoPdf);
 					mailMessage.Attachments.Add(item);
 				}
-				if (File.Exists(text14))
+				if (File.Exists(caminhoXml))
 				{
-					Attachment item2 = new Attachment(text14);
+					Attachment item2 = new Attachment(caminhoXml);
 					mailMessage.Attachments.Add(item2);
 				}
 				// Send failures are written to the status file only. The receipt is not affected.
@@ -3377,18 +3360,18 @@ namespace AssinaXML
 		{
 			addlogs("DESENHAR E IMPRIMIR PRODUCAO");
 			RegistryKey registryKey = Registry.CurrentUser.CreateSubKey("Software\\Microsoft");
-			string text = (string)registryKey.GetValue("PRINTERPRODUCAO");
+			string impressora = (string)registryKey.GetValue("PRINTERPRODUCAO");
 			if (Program.DIRECTPRINTER == 255)
 			{
-				text = (string)registryKey.GetValue("PRINTER");
+				impressora = (string)registryKey.GetValue("PRINTER");
 			}
-			else if (text == "" || text == "Desativado")
+			else if (impressora == "" || impressora == "Desativado")
 			{
 				return;
 			}
-			if (text == "Não Imprimir")
+			if (impressora == "Não Imprimir")
 			{
-				text = "Impressora Local Padrão";
+				impressora = "Impressora Local Padrão";
 			}
 			PrintDocument printDocument = new PrintDocument();
 			// The later PaperSize assignment replaces this one, so the page ends up 8.5 by 600
@@ -3399,9 +3382,9 @@ namespace AssinaXML
 			printDocument.DefaultPageSettings.Landscape = false;
 			printDocument.PrintPage += printDocument1_PrintPage;
 			printDocument.DefaultPageSettings.PaperSize = new PaperSize("MyPaper", 850, 60000);
-			if (text != "Impressora Local Padrão")
+			if (impressora != "Impressora Local Padrão")
 			{
-				printDocument.PrinterSettings.PrinterName = text;
+				printDocument.PrinterSettings.PrinterName = impressora;
 			}
 			printDocument.Print();
 		}
@@ -3409,8 +3392,8 @@ namespace AssinaXML
 		public void DESENHAREIMPRIMIR2()
 		{
 			addlogs("DESENHARIMPRIMIR2");
-			string text = (string)Registry.CurrentUser.CreateSubKey("Software\\Microsoft").GetValue("PRINTERPRODUCAO2");
-			if (text == "" || text == "Desativado")
+			string impressora = (string)Registry.CurrentUser.CreateSubKey("Software\\Microsoft").GetValue("PRINTERPRODUCAO2");
+			if (impressora == "" || impressora == "Desativado")
 			{
 				return;
 			}
@@ -3419,9 +3402,9 @@ namespace AssinaXML
 			printDocument.DefaultPageSettings.PaperSize = new PaperSize("MyPaper", 850, 60000);
 			PrintDialog printDialog = new PrintDialog();
 			printDialog.Document = printDocument;
-			if (text != "Impressora Local Padrão")
+			if (impressora != "Impressora Local Padrão")
 			{
-				printDialog.PrinterSettings.PrinterName = text;
+				printDialog.PrinterSettings.PrinterName = impressora;
 			}
 			printDocument.Print();
 		}
@@ -3435,7 +3418,7 @@ namespace AssinaXML
 			string dhEmi = "";
 			string digVal = "";
 			GetChaveAcesso(Program.GLOBALNAME, ref chNFe, ref cDest, ref vNF, ref vICMS, ref dhEmi, ref digVal);
-			string text = Program.globaltoken;
+			string token = Program.globaltoken;
 			if (Program.AMBIENTENFE == 2)
 			{
 				// In the test environment the recipient is replaced with a fixed document number.
@@ -3445,7 +3428,7 @@ namespace AssinaXML
 			}
 			// With no token no QR URL can be hashed, so nothing is printed. The reason is left
 			// only in the status file.
-			if (text == "")
+			if (token == "")
 			{
 				StreamWriter streamWriter = new StreamWriter("c:\\dordavio smartoffice\\assinaxml.txt");
 				streamWriter.WriteLine("Sem token de producao!");
@@ -3453,68 +3436,67 @@ namespace AssinaXML
 				return;
 			}
 			createdanfe();
-			string text2 = "";
-			DateTime now = DateTime.Now;
-			string text3 = now.ToString("dd");
-			string text4 = Program.globaltokenid;
+			string conteudo = "";
+			string dia = DateTime.Now.ToString("dd");
+			string idToken = Program.globaltokenid;
 			// Leading zeros are removed: "000001" becomes "1" and "000010" becomes "10". An id
 			// made only of zeros becomes empty and falls back to "1".
-			text4 = text4.TrimStart('0');
-			if (string.IsNullOrEmpty(text4))
+			idToken = idToken.TrimStart('0');
+			if (string.IsNullOrEmpty(idToken))
 			{
-				text4 = "1";
+				idToken = "1";
 			}
 			// The contingency payload also carries the day of the month, the total and the
 			// hex-encoded digest value between the environment and the id. The online payload goes
 			// straight from environment to id.
 			if (contingencia == "1")
 			{
-				text2 += chNFe;
-				text2 += "|";
-				text2 += "2|";
+				conteudo += chNFe;
+				conteudo += "|";
+				conteudo += "2|";
 				if (Program.AMBIENTENFE == 2)
 				{
-					text2 += "2|";
+					conteudo += "2|";
 				}
 				if (Program.AMBIENTENFE == 1)
 				{
-					text2 += "1|";
+					conteudo += "1|";
 				}
-				text2 += text3;
-				text2 += "|";
-				text2 += vNF;
-				text2 += "|";
-				text2 += digVal;
-				text2 += "|";
-				text2 += text4;
-				text2 += text;
+				conteudo += dia;
+				conteudo += "|";
+				conteudo += vNF;
+				conteudo += "|";
+				conteudo += digVal;
+				conteudo += "|";
+				conteudo += idToken;
+				conteudo += token;
 			}
 			else
 			{
-				text2 += chNFe;
-				text2 += "|";
-				text2 += "2|";
+				conteudo += chNFe;
+				conteudo += "|";
+				conteudo += "2|";
 				if (Program.AMBIENTENFE == 2)
 				{
-					text2 += "2|";
+					conteudo += "2|";
 				}
 				if (Program.AMBIENTENFE == 1)
 				{
-					text2 += "1|";
+					conteudo += "1|";
 				}
-				text2 += text4;
-				text2 += text;
+				conteudo += idToken;
+				conteudo += token;
 			}
 			// The SHA-1 is taken over the payload with the token appended, then the token is
 			// stripped out, so the printed URL carries only the hash and never the token. For
 			// example, "KEY|2|1|1" + token gives "KEY|2|1|1|<40 hex uppercase>".
-			string text5 = generateHasg(text2);
-			text5 = text5.ToUpper();
-			text2 = text2.Replace(text, "");
-			text2 += "|";
-			text2 += text5;
+			string hash = generateHasg(conteudo);
+			hash = hash.ToUpper();
+			conteudo = conteudo.Replace(token, "");
+			conteudo += "|";
+			conteudo += hash;
 			string text6 = "p=";
-			text6 += text2;
+			text6 += conteudo;
 			Program.QRCODEURL = text6;
 			loaddadosempresa();
 			// The receipt text starts with a header line "50;<number>". IMPRIMIRAGORANEGA starts
@@ -3535,14 +3517,14 @@ namespace AssinaXML
 		{
 			addlogs("GETINFO2019:" + NUMERONF);
 			RegistryKey registryKey = Registry.CurrentUser.CreateSubKey("Software\\DordaVio\\DordaVio JalleNia");
-			string text = (string)registryKey.GetValue("CER2");
-			string text2 = (string)registryKey.GetValue("CERPATH");
-			string text3 = (string)registryKey.GetValue("CERPASS");
-			addlogs("GET INFO CERTIFICADO MODO:" + text);
+			string modoCertificado = (string)registryKey.GetValue("CER2");
+			string caminhoCertificado = (string)registryKey.GetValue("CERPATH");
+			string senhaCertificado = (string)registryKey.GetValue("CERPASS");
+			addlogs("GET INFO CERTIFICADO MODO:" + modoCertificado);
 			X509Certificate2 x509Certificate;
-			if (text == "1")
+			if (modoCertificado == "1")
 			{
-				x509Certificate = new X509Certificate2(text2, text3, X509KeyStorageFlags.MachineKeySet);
+				x509Certificate = new X509Certificate2(caminhoCertificado, senhaCertificado, X509KeyStorageFlags.MachineKeySet);
 			}
 			else
 			{
@@ -3550,17 +3532,17 @@ namespace AssinaXML
 				Certificado certificado = new Certificado();
 				x509Certificate = certificado.BuscaNome("");
 			}
-			string arg = "";
-			arg += "<consReciNFe xmlns=\"http://www.portalfiscal.inf.br/nfe\" versao=\"4.00\">";
-			arg = arg + "<tpAmb>" + Program.AMBIENTENFE + "</tpAmb>";
-			arg = arg + "<nRec>" + RECIBONUMERO + "</nRec>";
-			arg += "</consReciNFe>";
+			string consulta = "";
+			consulta += "<consReciNFe xmlns=\"http://www.portalfiscal.inf.br/nfe\" versao=\"4.00\">";
+			consulta = consulta + "<tpAmb>" + Program.AMBIENTENFE + "</tpAmb>";
+			consulta = consulta + "<nRec>" + RECIBONUMERO + "</nRec>";
+			consulta += "</consReciNFe>";
 			XmlDocument xmlDocument = new XmlDocument
 			{
 				PreserveWhitespace = true
 			};
-			xmlDocument.LoadXml(arg);
-			addlogs(string.Concat(arg));
+			xmlDocument.LoadXml(consulta);
+			addlogs(consulta);
 			AssinaXML.NFeRetAutorizacao4.NFeRetAutorizacao4 nFeRetAutorizacao = new AssinaXML.NFeRetAutorizacao4.NFeRetAutorizacao4();
 			AssinaXML.NFERetAutorizacao4SP.NFeRetAutorizacao4 nFeRetAutorizacao2 = new AssinaXML.NFERetAutorizacao4SP.NFeRetAutorizacao4();
 			string url = "";
@@ -3626,7 +3608,7 @@ namespace AssinaXML
 			{
 				if (Program.UFGLOBAL == "41")
 				{
-					url = (url = "https://nfe.sefa.pr.gov.br/nfe/NFeRetAutorizacao4?wsdl");
+					url = "https://nfe.sefa.pr.gov.br/nfe/NFeRetAutorizacao4?wsdl";
 				}
 				if (Program.UFGLOBAL == "51")
 				{
@@ -3698,26 +3680,26 @@ namespace AssinaXML
 				nFeRetAutorizacao2.ClientCertificates.Add(x509Certificate);
 				nFeRetAutorizacao2.SoapVersion = System.Web.Services.Protocols.SoapProtocolVersion.Soap12;
 			}
-			string text4 = "https://www.raldara.example/smartofficeapi/sendnfe41.aspx";
-			ADDLOG(text4);
-			string text5 = xmlDocument.OuterXml;
-			text5 = Convert.ToBase64String(Encoding.UTF8.GetBytes(text5));
-			addlogs(text5);
-			string text6 = "";
+			string urlRelay = "https://www.raldara.example/smartofficeapi/sendnfe41.aspx";
+			ADDLOG(urlRelay);
+			string xmlBase64 = xmlDocument.OuterXml;
+			xmlBase64 = Convert.ToBase64String(Encoding.UTF8.GetBytes(xmlBase64));
+			addlogs(xmlBase64);
+			string retorno = "";
 			try
 			{
 				// The query XML is sent Base64-encoded as a form field, together with the
 				// certificate password. The log line masks the password.
-				string text7 = "xml=" + text5;
-				text7 = text7 + "&cnpj=" + Program.CNPJGLOBAL;
-				text7 += "&metodo=CONSULTAR";
-				text7 = text7 + "&nfnumber=" + NUMERONF;
-				text7 = text7 + "&senhapfx2=" + text3;
-				text7 = text7 + "&ambiente=" + Program.AMBIENTENFE;
-				text7 = text7 + "&recibo=" + RECIBONUMERO;
-				addlogs(text7.Replace("&senhapfx2=" + text3, "&senhapfx2=***"));
-				byte[] bytes = Encoding.UTF8.GetBytes(text7);
-				HttpWebRequest httpWebRequest = WebRequest.CreateHttp(text4);
+				string formulario = "xml=" + xmlBase64;
+				formulario = formulario + "&cnpj=" + Program.CNPJGLOBAL;
+				formulario += "&metodo=CONSULTAR";
+				formulario = formulario + "&nfnumber=" + NUMERONF;
+				formulario = formulario + "&senhapfx2=" + senhaCertificado;
+				formulario = formulario + "&ambiente=" + Program.AMBIENTENFE;
+				formulario = formulario + "&recibo=" + RECIBONUMERO;
+				addlogs(formulario.Replace("&senhapfx2=" + senhaCertificado, "&senhapfx2=***"));
+				byte[] bytes = Encoding.UTF8.GetBytes(formulario);
+				HttpWebRequest httpWebRequest = WebRequest.CreateHttp(urlRelay);
 				httpWebRequest.Method = "POST";
 				httpWebRequest.ContentType = "application/x-www-form-urlencoded";
 				httpWebRequest.ContentLength = bytes.Length;
@@ -3730,46 +3712,46 @@ namespace AssinaXML
 				using (WebResponse webResponse = httpWebRequest.GetResponse())
 				{
 					Stream responseStream = webResponse.GetResponseStream();
-					text6 = new StreamReader(responseStream).ReadToEnd().ToString();
+					retorno = new StreamReader(responseStream).ReadToEnd().ToString();
 					responseStream.Close();
 					webResponse.Close();
 				}
 			}
 			catch (Exception ex2)
 			{
-				string text8 = "ERRO AO USAR O WEBSERVICE: " + ex2.Message;
-				addlogs(text8);
-				MessageBox.Show(text8);
+				string erro = "ERRO AO USAR O WEBSERVICE: " + ex2.Message;
+				addlogs(erro);
+				MessageBox.Show(erro);
 				StreamWriter streamWriter = new StreamWriter("c:\\dordavio smartoffice\\assinaxml.txt");
-				streamWriter.WriteLine(text8);
+				streamWriter.WriteLine(erro);
 				streamWriter.Close();
 				Close();
 				Dispose();
 				return "ERRO";
 			}
 			addlogs("RETORNOUx1:");
-			addlogs(text6);
+			addlogs(retorno);
 			// These two checks catch error text and HTML pages in the reply, which would otherwise
 			// fail in the Base64 decode below.
-			if (text6.IndexOf("de objeto") != -1)
+			if (retorno.IndexOf("de objeto") != -1)
 			{
-				string text9 = "ERRO AO USAR O WEBSERVICE: " + text6;
-				addlogs(text9);
-				MessageBox.Show(text9);
+				string erro = "ERRO AO USAR O WEBSERVICE: " + retorno;
+				addlogs(erro);
+				MessageBox.Show(erro);
 				StreamWriter streamWriter2 = new StreamWriter("c:\\dordavio smartoffice\\assinaxml.txt");
-				streamWriter2.WriteLine(text9);
+				streamWriter2.WriteLine(erro);
 				streamWriter2.Close();
 				Close();
 				Dispose();
 				return "ERRO";
 			}
-			if (text6.IndexOf("DOCTYPE") != -1)
+			if (retorno.IndexOf("DOCTYPE") != -1)
 			{
-				string text10 = "ERRO AO USAR O WEBSERVICE2: " + text6;
-				addlogs(text10);
-				MessageBox.Show(text10);
+				string erro = "ERRO AO USAR O WEBSERVICE2: " + retorno;
+				addlogs(erro);
+				MessageBox.Show(erro);
 				StreamWriter streamWriter3 = new StreamWriter("c:\\dordavio smartoffice\\assinaxml.txt");
-				streamWriter3.WriteLine(text10);
+				streamWriter3.WriteLine(erro);
 				streamWriter3.Close();
 				Close();
 				Dispose();
@@ -3777,79 +3759,78 @@ namespace AssinaXML
 			}
 			// A successful reply is Base64 of the UTF-8 XML. Anything else throws here, outside
 			// the try, and propagates to the caller.
-			byte[] inArray = Convert.FromBase64String(text6);
-			text6 = Encoding.UTF8.GetString(inArray);
-			string text11 = text6;
-			addlogs("tls contem algo00:" + text11);
-			string result = "";
+			retorno = Encoding.UTF8.GetString(Convert.FromBase64String(retorno));
+			string retornoXml = retorno;
+			addlogs("tls contem algo00:" + retornoXml);
+			string vazio = "";
 			int num = 0;
-			text11 = text11.Replace("'", "|");
-			string result2 = "";
-			string empty = "";
+			retornoXml = retornoXml.Replace("'", "|");
+			string status = "";
+			string motivo = "";
 			try
 			{
 				XmlDocument xmlDocument2 = new XmlDocument
 				{
 					XmlResolver = null
 				};
-				xmlDocument2.LoadXml(text6);
-				XmlNodeList elementsByTagName = xmlDocument2.GetElementsByTagName("chNFe");
-				XmlNodeList elementsByTagName2 = xmlDocument2.GetElementsByTagName("cStat");
-				XmlNodeList elementsByTagName3 = xmlDocument2.GetElementsByTagName("xMotivo");
-				XmlNodeList elementsByTagName4 = xmlDocument2.GetElementsByTagName("nProt");
-				if (elementsByTagName2 != null && elementsByTagName2.Count > 0)
+				xmlDocument2.LoadXml(retorno);
+				XmlNodeList chNFe = xmlDocument2.GetElementsByTagName("chNFe");
+				XmlNodeList cStat = xmlDocument2.GetElementsByTagName("cStat");
+				XmlNodeList xMotivo = xmlDocument2.GetElementsByTagName("xMotivo");
+				XmlNodeList nProt = xmlDocument2.GetElementsByTagName("nProt");
+				if (cStat != null && cStat.Count > 0)
 				{
-					result2 = elementsByTagName2[0].InnerText;
+					status = cStat[0].InnerText;
 				}
-				if (elementsByTagName3 != null && elementsByTagName3.Count > 0)
+				if (xMotivo != null && xMotivo.Count > 0)
 				{
-					empty = elementsByTagName3[0].InnerText;
+					motivo = xMotivo[0].InnerText;
 				}
-				string text12 = "";
-				if (elementsByTagName2 != null && elementsByTagName2.Count > 1)
+				string statusNota = "";
+				if (cStat != null && cStat.Count > 1)
 				{
-					text12 = elementsByTagName2[1].InnerText;
+					statusNota = cStat[1].InnerText;
 				}
-				string text13 = "";
-				if (elementsByTagName3 != null && elementsByTagName3.Count > 1)
+				string motivoNota = "";
+				if (xMotivo != null && xMotivo.Count > 1)
 				{
-					text13 = elementsByTagName3[1].InnerText;
+					motivoNota = xMotivo[1].InnerText;
 				}
-				if (text12 != "")
+				if (statusNota != "")
 				{
-					empty = empty + " " + text12 + " " + text13;
-					if (text13 == "Autorizado o uso da NF-e")
+					motivo = motivo + " " + statusNota + " " + motivoNota;
+					if (motivoNota == "Autorizado o uso da NF-e")
 					{
-						empty = text13;
-						text12 = "100";
-						result2 = "100";
+						motivo = motivoNota;
+						statusNota = "100";
+						status = "100";
 					}
 				}
-				addlogs("motivor12:" + empty);
+				addlogs("motivor12:" + motivo);
 				// Unlike GETINFO, this update has no TipoNFE filter even when FORCARNFE55 is set.
-				string b = "UPDATE NF SET contingencia='0',nfe4=?, nfe5=?, xmlsync=? where a1=?";
+				string sql = "UPDATE NF SET contingencia='0',nfe4=?, nfe5=?, xmlsync=? where a1=?";
 				if (Program.TIPOTRATAMENTO == 0)
 				{
-					b += " and a3='Entrada'";
+					sql += " and a3='Entrada'";
 				}
 				if (Program.TIPOTRATAMENTO == 1)
 				{
-					b += " and a3='Saida'";
+					sql += " and a3='Saida'";
 				}
-				b = b.Replace("TipoNFE=2", "TipoNFE=0");
-				addlogs(b);
-				UPDATEXMLSYNC(b, result2, empty, text11, NUMERONF);
+				sql = sql.Replace("TipoNFE=2", "TipoNFE=0");
+				addlogs(sql);
+				UPDATEXMLSYNC(sql, status, motivo, retornoXml, NUMERONF);
 				addlogs("Voltou UPDATETEXMLSYNC");
-				if (text11.Contains("Autorizado o uso da NF-e"))
+				if (retornoXml.Contains("Autorizado o uso da NF-e"))
 				{
 					addlogs("SIM CONTEM AUTORIZADO USO NFE");
-					result2 = "100";
-					text11 = text11.Replace("ERRO:", "");
+					status = "100";
+					retornoXml = retornoXml.Replace("ERRO:", "");
 				}
 				else
 				{
-					addlogs("tls contem algo:" + text11);
-					if (text11.IndexOf("999") != -1 || text11.IndexOf("Paralisado") != -1 || text11.IndexOf("underlying connection was closed") != -1 || text11.IndexOf("ERRO AO USAR O WEBSERVICE") != -1 || text11.IndexOf("UndeclaredThrowableException") != -1 || text11.IndexOf("Unable to connect to the remote server") != -1)
+					addlogs("tls contem algo:" + retornoXml);
+					if (retornoXml.IndexOf("999") != -1 || retornoXml.IndexOf("Paralisado") != -1 || retornoXml.IndexOf("underlying connection was closed") != -1 || retornoXml.IndexOf("ERRO AO USAR O WEBSERVICE") != -1 || retornoXml.IndexOf("UndeclaredThrowableException") != -1 || retornoXml.IndexOf("Unable to connect to the remote server") != -1)
 					{
 						StreamWriter streamWriter4 = new StreamWriter("c:\\Dordavio Smartoffice\\assinaxml.txt");
 						streamWriter4.WriteLine("ERRO 999 NAO CATALOGADO1");
@@ -3859,21 +3840,20 @@ namespace AssinaXML
 					}
 				}
 				addlogs("try obrovo");
-				string text14 = empty;
-				if (result2 != "")
+				if (status != "")
 				{
-					addlogs("stat:[" + result2 + "]");
-					if (result2 == "103" || result2 == "105")
+					addlogs("stat:[" + status + "]");
+					if (status == "103" || status == "105")
 					{
 						addlogs("achou 105 bye bye");
 						StreamWriter streamWriter5 = new StreamWriter("c:\\Dordavio Smartoffice\\assinaxml.txt");
 						streamWriter5.WriteLine("LOTE EM PROCESSAMENTO");
 						streamWriter5.Close();
-						MessageBox.Show(result2 + " -> " + text14);
+						MessageBox.Show(status + " -> " + motivo);
 						return "LOTE EM PROCESSAMENTO";
 					}
-					addlogs("cStat[1].InnerText.ToString():" + elementsByTagName2[1].InnerText.ToString());
-					if (elementsByTagName2[1].InnerText.ToString() == "999")
+					addlogs("cStat[1].InnerText.ToString():" + cStat[1].InnerText.ToString());
+					if (cStat[1].InnerText.ToString() == "999")
 					{
 						StreamWriter streamWriter6 = new StreamWriter("c:\\Dordavio Smartoffice\\assinaxml.txt");
 						streamWriter6.WriteLine("ERRO 999 NAO CATALOGADO31");
@@ -3881,7 +3861,7 @@ namespace AssinaXML
 						addlogs("ERRO 999 NAO CATALOGAD4");
 						return "ERRO 999 NAO CATALOGADO5";
 					}
-					if (elementsByTagName2[1].InnerText.ToString() == "108")
+					if (cStat[1].InnerText.ToString() == "108")
 					{
 						StreamWriter streamWriter7 = new StreamWriter("c:\\Dordavio Smartoffice\\assinaxml.txt");
 						streamWriter7.WriteLine("SERVICO PARALISADO");
@@ -3889,55 +3869,55 @@ namespace AssinaXML
 						addlogs("SERVICO PARALISADO");
 						return "SERVICO PARALISADO";
 					}
-					if (elementsByTagName2[1].InnerText.ToString() == "204")
+					if (cStat[1].InnerText.ToString() == "204")
 					{
 						StreamWriter streamWriter8 = new StreamWriter("c:\\Dordavio Smartoffice\\assinaxml.txt");
 						streamWriter8.WriteLine("Duplicidade de NF-e  204");
 						streamWriter8.Close();
 						return "Duplicidade de NF-e  204";
 					}
-					string text15 = "";
-					string text16 = elementsByTagName[0].InnerText.ToString();
-					if (result2 == "100")
+					string protocolo = "";
+					string chave = chNFe[0].InnerText.ToString();
+					if (status == "100")
 					{
-						text15 = elementsByTagName4[0].InnerText.ToString();
+						protocolo = nProt[0].InnerText.ToString();
 					}
 					addlogs("VE");
-					ATUALIZAR(NUMERONF, result2, empty, text15, text16);
-					if (result2 == "100")
+					ATUALIZAR(NUMERONF, status, motivo, protocolo, chave);
+					if (status == "100")
 					{
 						addlogs("STATI=100");
-						string text17 = Program.DEFAULTNEWPATH + "Aceitas\\" + Program.DATAFOLDER + NUMERONF + "_assinado.xml";
-						string text18 = Program.DEFAULTNEWPATH + NUMERONF + "_assinado.xml";
-						if (File.Exists(text18))
+						string caminhoAceitas = Program.DEFAULTNEWPATH + "Aceitas\\" + Program.DATAFOLDER + NUMERONF + "_assinado.xml";
+						string caminhoAssinado = Program.DEFAULTNEWPATH + NUMERONF + "_assinado.xml";
+						if (File.Exists(caminhoAssinado))
 						{
 							addlogs("Fileexists?=true");
-							if (File.Exists(text17))
+							if (File.Exists(caminhoAceitas))
 							{
-								File.Delete(text17);
+								File.Delete(caminhoAceitas);
 							}
-							File.Copy(text18, text17);
-							StreamReader streamReader = new StreamReader(text17);
-							string text19 = streamReader.ReadToEnd();
+							File.Copy(caminhoAssinado, caminhoAceitas);
+							StreamReader streamReader = new StreamReader(caminhoAceitas);
+							string conteudoXml = streamReader.ReadToEnd();
 							streamReader.Close();
-							text19 = text19.Replace("<?xml version=\"1.0\" encoding=\"UTF-8\"?>", "<?xml version=\"1.0\" encoding=\"utf-8\" ?><nfeProc xmlns=\"http://www.portalfiscal.inf.br/nfe\" versao=\"4.00\">");
-							int num2 = text11.IndexOf("</cUF>");
-							text11 = Right(text11, text11.Length - num2 - 6);
-							text11 = text11.Replace("xmlns=\"http://www.portalfiscal.inf.br/nfe\"", "");
-							text11 = text11.Replace("</retConsReciNFe>", "</nfeProc>");
-							int num3 = text11.IndexOf("</dhRecbto>");
-							if (num3 != -1)
+							conteudoXml = conteudoXml.Replace("<?xml version=\"1.0\" encoding=\"UTF-8\"?>", "<?xml version=\"1.0\" encoding=\"utf-8\" ?><nfeProc xmlns=\"http://www.portalfiscal.inf.br/nfe\" versao=\"4.00\">");
+							int posicaoCUF = retornoXml.IndexOf("</cUF>");
+							retornoXml = Right(retornoXml, retornoXml.Length - posicaoCUF - 6);
+							retornoXml = retornoXml.Replace("xmlns=\"http://www.portalfiscal.inf.br/nfe\"", "");
+							retornoXml = retornoXml.Replace("</retConsReciNFe>", "</nfeProc>");
+							int posicaoDhRecbto = retornoXml.IndexOf("</dhRecbto>");
+							if (posicaoDhRecbto != -1)
 							{
-								text11 = Right(text11, text11.Length - num3 - 11);
+								retornoXml = Right(retornoXml, retornoXml.Length - posicaoDhRecbto - 11);
 							}
-							text19 += text11;
-							text19 = text19.Replace("</retEnviNFe>", "</nfeProc>");
-							StreamWriter streamWriter2 = new StreamWriter(text17.Replace("_assinado", "_autorizado"));
-							streamWriter2.WriteLine(text19);
+							conteudoXml += retornoXml;
+							conteudoXml = conteudoXml.Replace("</retEnviNFe>", "</nfeProc>");
+							StreamWriter streamWriter2 = new StreamWriter(caminhoAceitas.Replace("_assinado", "_autorizado"));
+							streamWriter2.WriteLine(conteudoXml);
 							streamWriter2.Close();
 							Program.ENVIOUSUCESSO = 333;
 							StreamWriter streamWriter3 = new StreamWriter("c:\\Dordavio Smartoffice\\assinaxml.txt");
-							streamWriter3.WriteLine(result);
+							streamWriter3.WriteLine(vazio);
 							streamWriter3.Close();
 							addlogs("ENVIOUSUCEO=333");
 						}
@@ -3945,33 +3925,31 @@ namespace AssinaXML
 					else
 					{
 						StreamWriter streamWriter2 = new StreamWriter("c:\\dordavio smartoffice\\assinaxml.txt");
-						streamWriter2.WriteLine(result);
+						streamWriter2.WriteLine(vazio);
 						streamWriter2.Close();
-						addlogs(result);
-						return "ERRO:" + empty;
+						addlogs(vazio);
+						return "ERRO:" + motivo;
 					}
 				}
-				addlogs("BYE:" + empty);
-				return empty;
+				addlogs("BYE:" + motivo);
+				return motivo;
 			}
 			catch (Exception ex3)
 			{
 				addlogs(ex3.Message);
 				MessageBox.Show(ex3.Message);
-				string nfestatus = result2;
-				string nfemotivo = empty;
-				ATUALIZAR2(NUMERONF, nfestatus, nfemotivo);
+				ATUALIZAR2(NUMERONF, status, motivo);
 				textBox1.Text = "ERRO!  TENTE NOVAMENTE 2\r\n";
-				textBox1.Text += text6;
+				textBox1.Text += retorno;
 				if (num == 255)
 				{
 					textBox1.Text = "Aguardando liberação da receita, tente sincronizar em 1 minuto...";
 				}
-				string text20 = "ERRO: " + ex3.Message;
+				string erro = "ERRO: " + ex3.Message;
 				StreamWriter streamWriter4 = new StreamWriter("c:\\dordavio smartoffice\\assinaxml.txt");
-				streamWriter4.WriteLine(text20);
+				streamWriter4.WriteLine(erro);
 				streamWriter4.Close();
-				return text20;
+				return erro;
 			}
 		}
 
@@ -3983,12 +3961,12 @@ namespace AssinaXML
 		{
 			try
 			{
-				string text = (string)Registry.CurrentUser.CreateSubKey("Software\\Microsoft").GetValue("GAVETAPRINTER");
-				if (text == "Desativado" || text == "")
+				string impressora = (string)Registry.CurrentUser.CreateSubKey("Software\\Microsoft").GetValue("GAVETAPRINTER");
+				if (impressora == "Desativado" || impressora == "")
 				{
 					return;
 				}
-				new TesteI9.EscPos().drawerKick(text);
+				new TesteI9.EscPos().drawerKick(impressora);
 			}
 			catch (Exception)
 			{
