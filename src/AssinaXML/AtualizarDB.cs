@@ -2768,93 +2768,93 @@ namespace AssinaXML
 		private void printDocument1_PrintPage(object sender, PrintPageEventArgs e)
 		{
 			addlogs("printDocument1_PrintPage");
-			int modo = RMODO;
-			string url = "";
+			int rMODO = RMODO;
+			string text = "";
 			Pen pen = new Pen(Color.FromArgb(255, 0, 0, 0), 1f);
 			if (Program.UFGLOBAL == "41")
 			{
-				url = "http://www.fazenda.pr.gov.br";
+				text = "http://www.fazenda.pr.gov.br";
 			}
 			if (Program.UFGLOBAL == "51")
 			{
-				url = "http://www.sefaz.mt.gov.br/nfce/consultanfce";
+				text = "http://www.sefaz.mt.gov.br/nfce/consultanfce";
 			}
 			if (Program.UFGLOBAL == "13")
 			{
-				url = "http://sistemas.sefaz.am.gov.br/nfceweb/formConsulta.do";
+				text = "http://sistemas.sefaz.am.gov.br/nfceweb/formConsulta.do";
 			}
 			if (Program.UFGLOBAL == "42")
 			{
-				url = "https://www.sefaz.rs.gov.br/NFE/NFE-COM.aspx";
+				text = "https://www.sefaz.rs.gov.br/NFE/NFE-COM.aspx";
 			}
 			if (Program.UFGLOBAL == "43")
 			{
-				url = "https://www.sefaz.rs.gov.br/NFCE/NFCE-COM.aspx";
+				text = "https://www.sefaz.rs.gov.br/NFCE/NFCE-COM.aspx";
 			}
 			if (Program.UFGLOBAL == "50")
 			{
-				url = "http://www.dfe.ms.gov.br/nfce/qrcode?";
+				text = "http://www.dfe.ms.gov.br/nfce/qrcode?";
 			}
 			if (Program.UFGLOBAL == "26")
 			{
-				url = "http://nfce.sefaz.pe.gov.br/nfce-web/consultarNFCe";
+				text = "http://nfce.sefaz.pe.gov.br/nfce-web/consultarNFCe";
 			}
 			if (Program.UFGLOBAL == "24")
 			{
-				url = "http://nfce.set.rn.gov.br/consultarNFCe.aspx";
+				text = "http://nfce.set.rn.gov.br/consultarNFCe.aspx";
 			}
 			if (Program.UFGLOBAL == "29")
 			{
-				url = "http://nfe.sefaz.ba.gov.br/servicos/nfce/qrcode.aspx";
+				text = "http://nfe.sefaz.ba.gov.br/servicos/nfce/qrcode.aspx";
 			}
 			Font font = null;
 			Font font2 = null;
 			Font font3 = null;
 			Font font4 = null;
-			string fonteGrande = (string)Registry.CurrentUser.CreateSubKey("Software\\Microsoft").GetValue("FONTEGRANDE");
-			int relatorio = 0;
+			string text2 = (string)Registry.CurrentUser.CreateSubKey("Software\\Microsoft").GetValue("FONTEGRANDE");
+			int num = 0;
 			// If the file names one of these document types, the large-font registry setting is
 			// overridden to 0. It also sets the single-row mode for each line.
 			if (File.Exists(Program.GLOBALNAME))
 			{
-				string conteudo = File.ReadAllText(Program.GLOBALNAME);
-				if (conteudo.Contains("DANFE"))
+				string text3 = File.ReadAllText(Program.GLOBALNAME);
+				if (text3.Contains("DANFE"))
 				{
-					fonteGrande = "0";
-					relatorio = 255;
+					text2 = "0";
+					num = 255;
 				}
-				if (conteudo.Contains("SAT"))
+				if (text3.Contains("SAT"))
 				{
-					fonteGrande = "0";
-					relatorio = 255;
+					text2 = "0";
+					num = 255;
 				}
-				if (conteudo.Contains("NFC-e"))
+				if (text3.Contains("NFC-e"))
 				{
-					fonteGrande = "0";
-					relatorio = 255;
+					text2 = "0";
+					num = 255;
 				}
-				if (conteudo.Contains("FECHAMENTO DE CAIXA"))
+				if (text3.Contains("FECHAMENTO DE CAIXA"))
 				{
-					fonteGrande = "0";
-					relatorio = 255;
+					text2 = "0";
+					num = 255;
 				}
-				if (conteudo.Contains("RELATORIO DE VENDAS"))
+				if (text3.Contains("RELATORIO DE VENDAS"))
 				{
-					fonteGrande = "0";
-					relatorio = 255;
+					text2 = "0";
+					num = 255;
 				}
-				if (conteudo.Contains("RELATORIO DE VENDAS"))
+				if (text3.Contains("RELATORIO DE VENDAS"))
 				{
-					fonteGrande = "0";
-					relatorio = 255;
+					text2 = "0";
+					num = 255;
 				}
-				if (conteudo.Contains("VENDA"))
+				if (text3.Contains("VENDA"))
 				{
-					fonteGrande = "0";
-					relatorio = 255;
+					text2 = "0";
+					num = 255;
 				}
 			}
-			if (fonteGrande == "1")
+			if (text2 == "1")
 			{
 				font = new Font("Terminal", 12f);
 				font2 = new Font("Terminal", 13f);
@@ -2874,137 +2874,137 @@ namespace AssinaXML
 			// line, with the logo on top. The receipt layout below it is not drawn.
 			if (Program.MODOMIMPRESSAOPRODUCAO == 255 || Program.MODOMIMPRESSAOPRODUCAO == 2551)
 			{
-				int yProducao = 0;
+				int num2 = 0;
 				if (File.Exists(LOGOTIPOPATH))
 				{
 					Image image = Image.FromFile(LOGOTIPOPATH);
-					e.Graphics.DrawImage(image, 70, yProducao, 100, 100);
+					e.Graphics.DrawImage(image, 70, num2, 100, 100);
 					image.Dispose();
-					yProducao = 100;
+					num2 = 100;
 				}
-				int linhasImpressas = 0;
+				int num3 = 0;
 				if (!File.Exists(Program.GLOBALNAME))
 				{
 					return;
 				}
 				StreamReader streamReader = new StreamReader(Program.GLOBALNAME);
-				string linha;
-				while ((linha = streamReader.ReadLine()) != null)
+				string text4;
+				while ((text4 = streamReader.ReadLine()) != null)
 				{
 					// Lines over 48 characters are printed in 48-character pieces. A piece judged
 					// longer than 25 is drawn on two rows, split at character 24.
-					if (linha.Length > 48)
+					if (text4.Length > 48)
 					{
-						foreach (string pedaco in Split(linha, 48, false))
+						foreach (string text5 in Split(text4, 48, false))
 						{
-							Console.WriteLine(">>" + pedaco + "<<");
-							int tamanho = pedaco.Length;
+							Console.WriteLine(">>" + text5 + "<<");
+							int num4 = text5.Length;
 							// When the file is a known report type, each line's length is set to
 							// 3. That keeps every line on one row, with no split at 24.
-							if (relatorio == 255)
+							if (num == 255)
 							{
-								tamanho = 3;
+								num4 = 3;
 							}
-							if (pedaco.Contains("Impressao") || linha.Contains("-----------------") || pedaco.Contains("MESA"))
+							if (text5.Contains("Impressao") || text4.Contains("-----------------") || text5.Contains("MESA"))
 							{
-								tamanho = 10;
+								num4 = 10;
 							}
 							// Lines containing both '/' and ':' are treated as dates or times and
 							// kept on one row.
-							if (pedaco.Contains("/") && pedaco.Contains(":"))
+							if (text5.Contains("/") && text5.Contains(":"))
 							{
-								tamanho = 10;
+								num4 = 10;
 							}
-							if (tamanho > 25)
+							if (num4 > 25)
 							{
-								string primeiraParte = pedaco.Substring(0, 24);
+								string s = text5.Substring(0, 24);
 								// The second row holds the rest of the piece.
-								string segundaParte = pedaco.Substring(24, pedaco.Length - 24);
-								e.Graphics.DrawString(primeiraParte, font, Brushes.Black, new RectangleF(0f, yProducao, 445f, 30f));
-								if (fonteGrande == "1")
+								string text6 = text5.Substring(24, text5.Length - 24);
+								e.Graphics.DrawString(s, font, Brushes.Black, new RectangleF(0f, num2, 445f, 30f));
+								if (text2 == "1")
 								{
-									yProducao += 25;
+									num2 += 25;
 								}
 								else
 								{
-									yProducao += 15;
+									num2 += 15;
 								}
-								e.Graphics.DrawString(segundaParte, font, Brushes.Black, new RectangleF(0f, yProducao, 445f, 30f));
+								e.Graphics.DrawString(text6, font, Brushes.Black, new RectangleF(0f, num2, 445f, 30f));
 							}
 							else
 							{
-								e.Graphics.DrawString(pedaco, font, Brushes.Black, new RectangleF(0f, yProducao, 445f, 30f));
+								e.Graphics.DrawString(text5, font, Brushes.Black, new RectangleF(0f, num2, 445f, 30f));
 							}
-							if (fonteGrande == "1")
+							if (text2 == "1")
 							{
-								yProducao += 25;
+								num2 += 25;
 							}
 							else
 							{
-								yProducao += 15;
+								num2 += 15;
 							}
-							Console.WriteLine(linha);
-							linhasImpressas++;
+							Console.WriteLine(text4);
+							num3++;
 						}
 					}
 					else
 					{
-						int tamanho = linha.Length;
-						if (relatorio == 255)
+						int num5 = text4.Length;
+						if (num == 255)
 						{
-							tamanho = 3;
+							num5 = 3;
 						}
-						if (linha.Contains("Impressao") || linha.Contains("-----------------") || linha.Contains("MESA"))
+						if (text4.Contains("Impressao") || text4.Contains("-----------------") || text4.Contains("MESA"))
 						{
-							tamanho = 10;
-							linha = linha.Trim();
+							num5 = 10;
+							text4 = text4.Trim();
 						}
-						if (linha.Contains("/") && linha.Contains(":"))
+						if (text4.Contains("/") && text4.Contains(":"))
 						{
-							tamanho = 10;
-							linha = linha.Trim();
+							num5 = 10;
+							text4 = text4.Trim();
 						}
-						if (tamanho > 25)
+						if (num5 > 25)
 						{
-							string primeiraParte = linha.Substring(0, 24);
-							string segundaParte = linha.Substring(24, linha.Length - 24);
-							e.Graphics.DrawString(primeiraParte, font, Brushes.Black, new RectangleF(0f, yProducao, 445f, 30f));
-							if (fonteGrande == "1")
+							string s2 = text4.Substring(0, 24);
+							string s3 = text4.Substring(24, text4.Length - 24);
+							e.Graphics.DrawString(s2, font, Brushes.Black, new RectangleF(0f, num2, 445f, 30f));
+							if (text2 == "1")
 							{
-								yProducao += 25;
+								num2 += 25;
 							}
 							else
 							{
-								yProducao += 15;
+								num2 += 15;
 							}
-							e.Graphics.DrawString(segundaParte, font2, Brushes.Black, new RectangleF(0f, yProducao, 445f, 30f));
-							if (fonteGrande == "1")
+							e.Graphics.DrawString(s3, font2, Brushes.Black, new RectangleF(0f, num2, 445f, 30f));
+							if (text2 == "1")
 							{
-								yProducao += 25;
+								num2 += 25;
 							}
 							else
 							{
-								yProducao += 15;
+								num2 += 15;
 							}
 						}
 						else
 						{
-							e.Graphics.DrawString(linha, font2, Brushes.Black, new RectangleF(0f, yProducao, 445f, 30f));
-							if (fonteGrande == "1")
+							e.Graphics.DrawString(text4, font2, Brushes.Black, new RectangleF(0f, num2, 445f, 30f));
+							if (text2 == "1")
 							{
-								yProducao += 25;
+								num2 += 25;
 							}
 							else
 							{
-								yProducao += 15;
+								num2 += 15;
 							}
 						}
-						Console.WriteLine(linha);
-						linhasImpressas++;
+						Console.WriteLine(text4);
+						num3++;
 					}
 					// A cash payment line on the printed page flags the drawer. abrirgaveta is set
 					// here but is not read by any code shown.
-					if (linha.Contains("DINHEIRO") || linha.Contains("Dinheiro") || linha.Contains("dinheiro"))
+					if (text4.Contains("DINHEIRO") || text4.Contains("Dinheiro") || text4.Contains("dinheiro"))
 					{
 						abrirgaveta = 255;
 					}
@@ -3029,12 +3029,12 @@ namespace AssinaXML
 			e.Graphics.DrawString("DANFE NFC-e-Doc. Aux da Nota Fiscal Eletronica", font3, Brushes.Black, new RectangleF(0f, 98f, 270f, 30f));
 			addlinesprinterc("<b>DANFE NFC-e - Documento Auxiliar</b>");
 			addlinesprinterc("<b>da Nota Fiscal Eletronica</b>");
-			if (modo == 0)
+			if (rMODO == 0)
 			{
 				e.Graphics.DrawString("para Consumidor Final - Via Consumidor", font3, Brushes.Black, new RectangleF(30f, 113f, 445f, 30f));
 				addlinesprinterc("<b>para Consumidor Final</b>");
 			}
-			if (modo == 1)
+			if (rMODO == 1)
 			{
 				e.Graphics.DrawString("para Consumidor Final - Via Estabelecimento", font3, Brushes.Black, new RectangleF(30f, 113f, 445f, 30f));
 				addlinesprinterc("<b>para Estabelecimento</b>");
@@ -3043,96 +3043,96 @@ namespace AssinaXML
 			addlinesprinterc("<b>Não permite aproveitamento de credito de ICMS</b>");
 			e.Graphics.DrawLine(pen, 0, 147, 270, 147);
 			addlinesprinter("linha");
-			int y = 153;
+			int num6 = 153;
 			addlinesprinter("Codigo|Descricao     |Qtde|Un| Vl Unit| Vl Total");
-			y = LOADPRODUTOS(e.Graphics, y);
+			num6 = LOADPRODUTOS(e.Graphics, num6);
 			addlinesprinter("linha");
-			e.Graphics.DrawString("QTD. TOTAL DE ITENS", font2, Brushes.Black, new RectangleF(0f, y, 445f, 30f));
+			e.Graphics.DrawString("QTD. TOTAL DE ITENS", font2, Brushes.Black, new RectangleF(0f, num6, 445f, 30f));
 			addlinesprinter("QTD. TOTAL DE ITENS", iqtdetotalitens);
-			e.Graphics.DrawString(iqtdetotalitens, font2, Brushes.Black, new RectangleF(0f, y, 270f, 30f), stringFormat);
+			e.Graphics.DrawString(iqtdetotalitens, font2, Brushes.Black, new RectangleF(0f, num6, 270f, 30f), stringFormat);
 			if (ivalortotaldesconto != "0,00")
 			{
-				y += 15;
-				e.Graphics.DrawString("VALOR DESCONTO R$", font2, Brushes.Black, new RectangleF(0f, y, 445f, 30f));
+				num6 += 15;
+				e.Graphics.DrawString("VALOR DESCONTO R$", font2, Brushes.Black, new RectangleF(0f, num6, 445f, 30f));
 				addlinesprinter("VALOR DESCONTO R$", ivalortotaldesconto);
-				e.Graphics.DrawString(ivalortotaldesconto, font2, Brushes.Black, new RectangleF(0f, y, 270f, 30f), stringFormat);
+				e.Graphics.DrawString(ivalortotaldesconto, font2, Brushes.Black, new RectangleF(0f, num6, 270f, 30f), stringFormat);
 			}
-			y += 15;
-			e.Graphics.DrawString("VALOR TOTAL R$", font2, Brushes.Black, new RectangleF(0f, y, 445f, 30f));
+			num6 += 15;
+			e.Graphics.DrawString("VALOR TOTAL R$", font2, Brushes.Black, new RectangleF(0f, num6, 445f, 30f));
 			addlinesprinter("VALOR TOTAL R$", ivalortotalprodutos);
-			e.Graphics.DrawString(ivalortotalprodutos, font2, Brushes.Black, new RectangleF(0f, y, 270f, 30f), stringFormat);
-			y += 15;
-			e.Graphics.DrawString("FORMA DE PAGAMENTO", font2, Brushes.Black, new RectangleF(0f, y, 445f, 30f));
+			e.Graphics.DrawString(ivalortotalprodutos, font2, Brushes.Black, new RectangleF(0f, num6, 270f, 30f), stringFormat);
+			num6 += 15;
+			e.Graphics.DrawString("FORMA DE PAGAMENTO", font2, Brushes.Black, new RectangleF(0f, num6, 445f, 30f));
 			addlinesprinter("FORMA DE PAGAMENTO", "Valor Pago");
-			e.Graphics.DrawString("Valor Pago", font2, Brushes.Black, new RectangleF(0f, y, 270f, 30f), stringFormat);
+			e.Graphics.DrawString("Valor Pago", font2, Brushes.Black, new RectangleF(0f, num6, 270f, 30f), stringFormat);
 			for (int j = 0; j < totalformas; j++)
 			{
-				y += 15;
-				e.Graphics.DrawString(IFORMA[j], font2, Brushes.Black, new RectangleF(0f, y, 445f, 30f));
-				e.Graphics.DrawString(IVALOR[j], font2, Brushes.Black, new RectangleF(0f, y, 270f, 30f), stringFormat);
+				num6 += 15;
+				e.Graphics.DrawString(IFORMA[j], font2, Brushes.Black, new RectangleF(0f, num6, 445f, 30f));
+				e.Graphics.DrawString(IVALOR[j], font2, Brushes.Black, new RectangleF(0f, num6, 270f, 30f), stringFormat);
 				addlinesprinter(IFORMA[j], IVALOR[j]);
 			}
-			y += 18;
-			e.Graphics.DrawLine(pen, 0, y, 270, y);
+			num6 += 18;
+			e.Graphics.DrawLine(pen, 0, num6, 270, num6);
 			addlinesprinter("linha");
-			y += 5;
-			e.Graphics.DrawString("Inf dos Trib. Totais(Lei Federal 12.741/2012)", font4, Brushes.Black, new RectangleF(0f, y, 445f, 30f));
-			e.Graphics.DrawString(itributos, font2, Brushes.Black, new RectangleF(0f, y, 270f, 30f), stringFormat);
+			num6 += 5;
+			e.Graphics.DrawString("Inf dos Trib. Totais(Lei Federal 12.741/2012)", font4, Brushes.Black, new RectangleF(0f, num6, 445f, 30f));
+			e.Graphics.DrawString(itributos, font2, Brushes.Black, new RectangleF(0f, num6, 270f, 30f), stringFormat);
 			addlinesprinter("Informacao dos Tributos Totais", itributos);
 			addlinesprinter("Incidentes (Lei Federal 12.741/2012)", "");
-			y += 18;
-			e.Graphics.DrawLine(pen, 0, y, 270, y);
+			num6 += 18;
+			e.Graphics.DrawLine(pen, 0, num6, 270, num6);
 			addlinesprinter("linha");
 			StringFormat stringFormat2 = new StringFormat();
 			stringFormat2.LineAlignment = StringAlignment.Center;
 			stringFormat2.Alignment = StringAlignment.Center;
 			if (Program.AMBIENTENFE == 2)
 			{
-				e.Graphics.DrawString("EMITIDA EM AMBIENTE DE HOMOLOGACAO", font2, Brushes.Black, new RectangleF(0f, y, 270f, 30f), stringFormat2);
-				y += 15;
+				e.Graphics.DrawString("EMITIDA EM AMBIENTE DE HOMOLOGACAO", font2, Brushes.Black, new RectangleF(0f, num6, 270f, 30f), stringFormat2);
+				num6 += 15;
 				addlinesprinterc("EMITIDA EM AMBIENTE DE HOMOLOGACAO");
 				addlinesprinterc("SEM VALOR FISCAL");
 			}
 			if (contingencia == "1")
 			{
-				e.Graphics.DrawString("EMITIDA EM CONTINGENCIA", font2, Brushes.Black, new RectangleF(0f, y, 270f, 30f), stringFormat2);
-				y += 15;
+				e.Graphics.DrawString("EMITIDA EM CONTINGENCIA", font2, Brushes.Black, new RectangleF(0f, num6, 270f, 30f), stringFormat2);
+				num6 += 15;
 				addlinesprinterc("EMITIDA EM CONTINGENCIA");
 			}
-			string numeroSemZeros = inumeronf;
-			long numero = long.Parse(inumeronf);
-			inumeronf = $"{numero:000000000}";
-			numero = long.Parse(iserie);
-			iserie = $"{numero:000}";
-			y += 3;
-			string texto = "";
-			texto = "Numero:" + inumeronf + " Serie:" + iserie + " Emissao:" + idhEmi;
+			string text7 = inumeronf;
+			long num7 = long.Parse(inumeronf);
+			inumeronf = $"{num7:000000000}";
+			num7 = long.Parse(iserie);
+			iserie = $"{num7:000}";
+			num6 += 3;
+			string text8 = "";
+			text8 = "Numero:" + inumeronf + " Serie:" + iserie + " Emissao:" + idhEmi;
 			addlinesprinterc("<b>Num:" + inumeronf + " Serie:" + iserie + "</b>");
 			addlinesprinterc("<b>Emissao:" + idhEmi + "</b>");
-			if (modo == 0)
+			if (rMODO == 0)
 			{
 				addlinesprinterc("<b>Via Consumidor</b>");
 			}
-			if (modo == 1)
+			if (rMODO == 1)
 			{
 				addlinesprinterc("<b>Via Estabelecimento</b>");
 			}
 			addlinesprinter("   ");
-			e.Graphics.DrawString(texto, font4, Brushes.Black, new RectangleF(0f, y, 270f, 30f), stringFormat2);
-			y += 25;
-			texto = "Consulte pela Chave de Acesso em " + url;
-			e.Graphics.DrawString(texto, font4, Brushes.Black, new RectangleF(0f, y, 270f, 30f), stringFormat2);
+			e.Graphics.DrawString(text8, font4, Brushes.Black, new RectangleF(0f, num6, 270f, 30f), stringFormat2);
+			num6 += 25;
+			text8 = "Consulte pela Chave de Acesso em " + text;
+			e.Graphics.DrawString(text8, font4, Brushes.Black, new RectangleF(0f, num6, 270f, 30f), stringFormat2);
 			addlinesprinterc("Consulte pela Chave de Acesso em ");
-			string text9 = url;
+			string text9 = text;
 			text9 = text9.Replace("http://", "");
 			addlinesprinterc(text9);
 			addlinesprinterc(" ");
-			y += 20;
-			texto = "CHAVE DE ACESSO";
+			num6 += 20;
+			text8 = "CHAVE DE ACESSO";
 			addlinesprinterc("<b>CHAVE DE ACESSO</b>");
-			e.Graphics.DrawString(texto, font3, Brushes.Black, new RectangleF(0f, y, 270f, 30f), stringFormat2);
-			y += 20;
-			string chaveAcesso = inNF;
+			e.Graphics.DrawString(text8, font3, Brushes.Black, new RectangleF(0f, num6, 270f, 30f), stringFormat2);
+			num6 += 20;
+			string text10 = inNF;
 			if (inNF.Length > 0)
 			{
 				inNF = inNF.Insert(4, " ");
@@ -3146,72 +3146,72 @@ namespace AssinaXML
 				inNF = inNF.Insert(44, " ");
 				inNF = inNF.Insert(49, " ");
 			}
-			e.Graphics.DrawString(inNF, font4, Brushes.Black, new RectangleF(0f, y, 270f, 30f), stringFormat2);
+			e.Graphics.DrawString(inNF, font4, Brushes.Black, new RectangleF(0f, num6, 270f, 30f), stringFormat2);
 			if (inNF.Length > 0)
 			{
 				addlinesprinterc(Left(inNF, 30));
 				addlinesprinterc(Right(inNF, inNF.Length - 30));
 			}
-			y += 26;
-			e.Graphics.DrawLine(pen, 0, y, 270, y);
+			num6 += 26;
+			e.Graphics.DrawLine(pen, 0, num6, 270, num6);
 			addlinesprinter("linha");
 			if (!string.IsNullOrEmpty(icpfcliente))
 			{
-				y -= 3;
-				e.Graphics.DrawString("CONSUMIDOR", font3, Brushes.Black, new RectangleF(0f, y, 270f, 30f), stringFormat2);
+				num6 -= 3;
+				e.Graphics.DrawString("CONSUMIDOR", font3, Brushes.Black, new RectangleF(0f, num6, 270f, 30f), stringFormat2);
 				addlinesprinterc("<b>CONSUMIDOR</b>");
-				y += 15;
-				texto = "CPF/CNPJ: " + icpfcliente + " " + inomecliente;
-				e.Graphics.DrawString(texto, font4, Brushes.Black, new RectangleF(0f, y, 270f, 30f), stringFormat2);
-				addlinesprinterc(texto);
+				num6 += 15;
+				text8 = "CPF/CNPJ: " + icpfcliente + " " + inomecliente;
+				e.Graphics.DrawString(text8, font4, Brushes.Black, new RectangleF(0f, num6, 270f, 30f), stringFormat2);
+				addlinesprinterc(text8);
 				if (!string.IsNullOrEmpty(iendereco))
 				{
-					y += 15;
-					texto = iendereco + "," + iendereconum + " " + icidade + "/" + iestado + " " + ibairro;
-					e.Graphics.DrawString(texto, font4, Brushes.Black, new RectangleF(0f, y, 270f, 30f), stringFormat2);
+					num6 += 15;
+					text8 = iendereco + "," + iendereconum + " " + icidade + "/" + iestado + " " + ibairro;
+					e.Graphics.DrawString(text8, font4, Brushes.Black, new RectangleF(0f, num6, 270f, 30f), stringFormat2);
 				}
-				y += 22;
-				e.Graphics.DrawLine(pen, 0, y, 270, y);
+				num6 += 22;
+				e.Graphics.DrawLine(pen, 0, num6, 270, num6);
 			}
 			else
 			{
-				y -= 3;
-				e.Graphics.DrawString("CONSUMIDOR NAO IDENTIFICADO", font3, Brushes.Black, new RectangleF(0f, y, 270f, 30f), stringFormat2);
+				num6 -= 3;
+				e.Graphics.DrawString("CONSUMIDOR NAO IDENTIFICADO", font3, Brushes.Black, new RectangleF(0f, num6, 270f, 30f), stringFormat2);
 				addlinesprinterc("CONSUMIDOR NAO IDENTIFICADO");
-				y += 22;
-				e.Graphics.DrawLine(pen, 0, y, 270, y);
+				num6 += 22;
+				e.Graphics.DrawLine(pen, 0, num6, 270, num6);
 			}
 			addlinesprinter("linha");
-			string senha = GETNUMERO("SENHA");
-			e.Graphics.DrawString("Consulta via leitor de QR Code", font2, Brushes.Black, new RectangleF(0f, y, 270f, 20f), stringFormat2);
-			y += 22;
-			if (senha != "")
+			string text12 = GETNUMERO("SENHA");
+			e.Graphics.DrawString("Consulta via leitor de QR Code", font2, Brushes.Black, new RectangleF(0f, num6, 270f, 20f), stringFormat2);
+			num6 += 22;
+			if (text12 != "")
 			{
-				e.Graphics.DrawString("SENHA CLIENTE:" + senha, font2, Brushes.Black, new RectangleF(0f, y, 270f, 20f), stringFormat2);
+				e.Graphics.DrawString("SENHA CLIENTE:" + text12, font2, Brushes.Black, new RectangleF(0f, num6, 270f, 20f), stringFormat2);
 			}
 			addlinesprinter(" ");
 			addlinesprinter("<qrcode>" + Program.QRCODEURL + "</qrcode>");
-			QRCodeEncoder qrCodeEncoder = new QRCodeEncoder();
-			qrCodeEncoder.QRCodeEncodeMode = QRCodeEncoder.ENCODE_MODE.BYTE;
-			qrCodeEncoder.QRCodeVersion = 16;
-			qrCodeEncoder.QRCodeScale = 6;
-			y += 22;
+			QRCodeEncoder qRCodeEncoder = new QRCodeEncoder();
+			qRCodeEncoder.QRCodeEncodeMode = QRCodeEncoder.ENCODE_MODE.BYTE;
+			qRCodeEncoder.QRCodeVersion = 16;
+			qRCodeEncoder.QRCodeScale = 6;
+			num6 += 22;
 			// This bitmap is replaced by the encoder's output on the next line, so its size and
 			// resolution have no effect. The QR image is drawn scaled into 150x150.
-			Bitmap qrCode = new Bitmap(2048, 2048);
-			qrCode.SetResolution(2048f, 2048f);
-			qrCode = qrCodeEncoder.Encode(Program.QRCODEURL);
-			e.Graphics.DrawImage(qrCode, 70, y, 150, 150);
-			y += 70;
+			Bitmap image2 = new Bitmap(2048, 2048);
+			image2.SetResolution(2048f, 2048f);
+			image2 = qRCodeEncoder.Encode(Program.QRCODEURL);
+			e.Graphics.DrawImage(image2, 70, num6, 150, 150);
+			num6 += 70;
 			if (infeprotocolo.Length > 0)
 			{
-				y += 78;
-				texto = "Prot de Aut.:" + infeprotocolo + " " + infedataautorizacao + " SENHA:" + senha;
+				num6 += 78;
+				text8 = "Prot de Aut.:" + infeprotocolo + " " + infedataautorizacao + " SENHA:" + text12;
 				addlinesprinter(" ");
 				addlinesprinterc("Protocolo de Autorizacao:" + infeprotocolo);
 				addlinesprinterc(infedataautorizacao + "\r\n");
-				addlinesprinterc("SENHA:" + senha + "\r\n");
-				e.Graphics.DrawString(texto, font4, Brushes.Black, new RectangleF(0f, y, 270f, 30f), stringFormat2);
+				addlinesprinterc("SENHA:" + text12 + "\r\n");
+				e.Graphics.DrawString(text8, font4, Brushes.Black, new RectangleF(0f, num6, 270f, 30f), stringFormat2);
 			}
 			button2.Visible = true;
 			button1.Focus();
@@ -3240,37 +3240,37 @@ namespace AssinaXML
 				MemoryStream imagem = new MemoryStream();
 				bitmap.Save(imagem, System.Drawing.Imaging.ImageFormat.Png);
 				xGraphics.DrawImage(XImage.FromStream(imagem), 0.0, 0.0);
-				string caminhoPdf = Program.DEFAULTNEWPATH + inumeronf + ".pdf";
-				// numeroSemZeros holds inumeronf before it was zero-padded, so the attached XML
-				// name uses the same unpadded number as the saved "_autorizado.xml".
-				string caminhoXml = Program.DEFAULTNEWPATH + "Aceitas\\" + Program.DATAFOLDER + numeroSemZeros + "_autorizado.xml";
-				pdfDocument.Save(caminhoPdf);
+				string text13 = Program.DEFAULTNEWPATH + inumeronf + ".pdf";
+				// text7 holds inumeronf before it was zero-padded, so the attached XML name uses
+				// the same unpadded number as the saved "_autorizado.xml".
+				string text14 = Program.DEFAULTNEWPATH + "Aceitas\\" + Program.DATAFOLDER + text7 + "_autorizado.xml";
+				pdfDocument.Save(text13);
 				LOADSMTPSERVER();
-				string corpo = "";
+				string text15 = "";
 				if (!string.IsNullOrEmpty(icpfcliente))
 				{
-					corpo += inomecliente;
-					corpo += "\r\n";
+					text15 += inomecliente;
+					text15 += "\r\n";
 				}
 				else
 				{
-					corpo += "Prezado Cliente,\r\n";
+					text15 += "Prezado Cliente,\r\n";
 				}
-				corpo += "\r\n";
-				corpo = corpo + "Segue em anexo arquivo XML e o DANFE referente a NFC-e:" + numeroSemZeros;
-				corpo += "\r\n";
-				corpo += "\r\n";
-				corpo = corpo + "Empresa: " + empresarazao;
-				corpo += "\r\n";
-				corpo = corpo + "CNPJ: " + empresacnpj;
-				corpo += "\r\n";
-				corpo += "\r\n";
-				corpo = corpo + "Chave de Acesso: " + chaveAcesso;
-				corpo += "\r\n";
-				corpo = corpo + "Protocolo de Autorização: " + infeprotocolo;
-				corpo += "\r\n";
-				corpo += "\r\n";
-				corpo += "\r\n";
+				text15 += "\r\n";
+				text15 = text15 + "Segue em anexo arquivo XML e o DANFE referente a NFC-e:" + text7;
+				text15 += "\r\n";
+				text15 += "\r\n";
+				text15 = text15 + "Empresa: " + empresarazao;
+				text15 += "\r\n";
+				text15 = text15 + "CNPJ: " + empresacnpj;
+				text15 += "\r\n";
+				text15 += "\r\n";
+				text15 = text15 + "Chave de Acesso: " + text10;
+				text15 += "\r\n";
+				text15 = text15 + "Protocolo de Autorização: " + infeprotocolo;
+				text15 += "\r\n";
+				text15 += "\r\n";
+				text15 += "\r\n";
 				// port, security and authentication come from table NF2 as text. An empty or
 				// non-numeric value makes int.Parse throw before sending.
 				SmtpClient smtpClient = new SmtpClient(smtpserver, int.Parse(porta));
@@ -3284,16 +3284,16 @@ namespace AssinaXML
 					smtpClient.UseDefaultCredentials = false;
 					smtpClient.Credentials = credentials;
 				}
-				mailMessage.Subject = "Nota Fiscal NFC-E nº " + numeroSemZeros;
-				mailMessage.Body = corpo;
-				if (File.Exists(caminhoPdf))
+				mailMessage.Subject = "Nota Fiscal NFC-E nº " + text7;
+				mailMessage.Body = text15;
+				if (File.Exists(text13))
 				{
-					Attachment item = new Attachment(caminhoPdf);
+					Attachment item = new Attachment(text13);
 					mailMessage.Attachments.Add(item);
 				}
-				if (File.Exists(caminhoXml))
+				if (File.Exists(text14))
 				{
-					Attachment item2 = new Attachment(caminhoXml);
+					Attachment item2 = new Attachment(text14);
 					mailMessage.Attachments.Add(item2);
 				}
 				// Send failures are written to the status file only. The receipt is not affected.
