@@ -180,7 +180,7 @@ namespace AssinaXML
 		public void GOICEMAN()
 		{
 			addlogs("GOICEMAN 2020");
-			string dsn = Program.DEFAULTDSN;
+			string dSN = Program.DEFAULTDSN;
 			string sql = "";
 			// Selects the note named in Program.GLOBALNAME. With an empty name, it selects every
 			// note still marked 'Enviada' or with status 104. MODONFE 0 or 2 switches the type
@@ -212,7 +212,7 @@ namespace AssinaXML
 				sql = sql.Replace("TipoNFE=3", "TipoNFE=0");
 			}
 			addlogs(sql);
-			OdbcConnection odbcConnection = new OdbcConnection(dsn);
+			OdbcConnection odbcConnection = new OdbcConnection(dSN);
 			try
 			{
 				odbcConnection.Open();
@@ -963,7 +963,7 @@ namespace AssinaXML
 		/// </summary>
 		public void ATUALIZAR2(string nfenumero, string status, string motivo)
 		{
-			string dsn = Program.DEFAULTDSN;
+			string dSN = Program.DEFAULTDSN;
 			if (motivo.IndexOf("Duplicidade de NF-e") != -1)
 			{
 				StreamWriter streamWriter = new StreamWriter("c:\\dordavio smartoffice\\assinaxml.txt");
@@ -980,7 +980,7 @@ namespace AssinaXML
 			{
 				sql += " and a3='Saida'";
 			}
-			OdbcConnection odbcConnection = new OdbcConnection(dsn);
+			OdbcConnection odbcConnection = new OdbcConnection(dSN);
 			try
 			{
 				odbcConnection.Open();
@@ -1018,10 +1018,10 @@ namespace AssinaXML
 		/// </summary>
 		public void UPDATEXMLSYNC(string sqlstring, params string[] valores)
 		{
-			string dsn = Program.DEFAULTDSN;
-			addlogs("UPDATEXMLSYNC:" + dsn);
+			string dSN = Program.DEFAULTDSN;
+			addlogs("UPDATEXMLSYNC:" + dSN);
 			addlogs("UPDATEXMLSYNC:" + sqlstring);
-			OdbcConnection odbcConnection = new OdbcConnection(dsn);
+			OdbcConnection odbcConnection = new OdbcConnection(dSN);
 			try
 			{
 				odbcConnection.Open();
@@ -1052,9 +1052,9 @@ namespace AssinaXML
 		/// </summary>
 		public void ATUALIZAR(string nfenumero, string status, string motivo, string nprot, string chave)
 		{
-			string dsn = Program.DEFAULTDSN;
+			string dSN = Program.DEFAULTDSN;
 			string sql = "UPDATE NF SET nfe4=?,nfe5=?,j8='Processada',nfe7protocolo=?,nfe6=? where a1=?";
-			OdbcConnection odbcConnection = new OdbcConnection(dsn);
+			OdbcConnection odbcConnection = new OdbcConnection(dSN);
 			try
 			{
 				odbcConnection.Open();
@@ -1102,9 +1102,9 @@ namespace AssinaXML
 
 		public void GOICEMANNFS()
 		{
-			string dsn = Program.DEFAULTDSN;
+			string dSN = Program.DEFAULTDSN;
 			string cmdText = "SELECT * FROM NFS where j8='Enviada' OR nfe4='104'";
-			OdbcConnection odbcConnection = new OdbcConnection(dsn);
+			OdbcConnection odbcConnection = new OdbcConnection(dSN);
 			try
 			{
 				odbcConnection.Open();
@@ -1244,7 +1244,7 @@ namespace AssinaXML
 				streamWriter2.Write(retorno);
 				streamWriter2.Close();
 			}
-			string dsn = Program.DEFAULTDSN;
+			string dSN = Program.DEFAULTDSN;
 			if (codigoVerificacao == "")
 			{
 				ADDLOG("Sem codigo de verificacao,Fechando janela em 2 segundos...");
@@ -1260,7 +1260,7 @@ namespace AssinaXML
 			{
 				sql += " and a3='Saida'";
 			}
-			OdbcConnection odbcConnection = new OdbcConnection(dsn);
+			OdbcConnection odbcConnection = new OdbcConnection(dSN);
 			try
 			{
 				odbcConnection.Open();
@@ -1298,9 +1298,9 @@ namespace AssinaXML
 		/// </summary>
 		public void GetChaveAcesso(string numeronota, ref string chNFe, ref string cDest, ref string vNF, ref string vICMS, ref string dhEmi, ref string digVal)
 		{
-			string dsn = Program.DEFAULTDSN;
+			string dSN = Program.DEFAULTDSN;
 			string cmdText = "SELECT nfe6,a26,b12,b2,dhEmi,xmlsync FROM NF where  a1=? and TipoNFE=3";
-			OdbcConnection odbcConnection = new OdbcConnection(dsn);
+			OdbcConnection odbcConnection = new OdbcConnection(dSN);
 			string xml = "";
 			try
 			{
@@ -1442,9 +1442,9 @@ namespace AssinaXML
 		/// </summary>
 		public void createdanfe()
 		{
-			string dsn = Program.DEFAULTDSN;
+			string dSN = Program.DEFAULTDSN;
 			string cmdText = "SELECT * FROM NF where a1=? and TipoNFE=3";
-			OdbcConnection odbcConnection = new OdbcConnection(dsn);
+			OdbcConnection odbcConnection = new OdbcConnection(dSN);
 			try
 			{
 				odbcConnection.Open();
@@ -1552,19 +1552,19 @@ namespace AssinaXML
 		/// </summary>
 		public void loaddadosempresa()
 		{
-			string dsn = Program.DEFAULTDSN;
-			if (dsn == "")
+			string dSN = Program.DEFAULTDSN;
+			if (dSN == "")
 			{
-				dsn = "DSN=JALLENIA;";
+				dSN = "DSN=JALLENIA;";
 			}
 			if (Program.MODOSQLSERVER == 255)
 			{
 				string usuario = "sa";
 				string senha = "<SQL_PASSWORD>";
-				dsn = "DSN=JALLENIA;uid=" + usuario + ";pwd=" + senha + ";";
+				dSN = "DSN=JALLENIA;uid=" + usuario + ";pwd=" + senha + ";";
 			}
 			string sql = "SELECT * FROM empresa";
-			OdbcConnection odbcConnection = new OdbcConnection(dsn);
+			OdbcConnection odbcConnection = new OdbcConnection(dSN);
 			try
 			{
 				odbcConnection.Open();
@@ -1718,73 +1718,73 @@ namespace AssinaXML
 			addlinesprinterc("<b>Não permite aproveitamento de credito de ICMS</b>");
 			graphics.DrawLine(pen, 0, 147, 270, 147);
 			addlinesprinter("linha");
-			int y = 153;
+			int num = 153;
 			addlinesprinter("Codigo|Descricao     |Qtde|Un| Vl Unit| Vl Total");
-			y = LOADPRODUTOS(graphics, y);
+			num = LOADPRODUTOS(graphics, num);
 			addlinesprinter("linha");
 			StringFormat stringFormat = new StringFormat(StringFormatFlags.DirectionRightToLeft);
-			graphics.DrawString("QTD. TOTAL DE ITENS", font, Brushes.Black, new RectangleF(0f, y, 445f, 30f));
+			graphics.DrawString("QTD. TOTAL DE ITENS", font, Brushes.Black, new RectangleF(0f, num, 445f, 30f));
 			addlinesprinter("QTD. TOTAL DE ITENS", iqtdetotalitens);
-			graphics.DrawString(iqtdetotalitens, font, Brushes.Black, new RectangleF(0f, y, 270f, 30f), stringFormat);
+			graphics.DrawString(iqtdetotalitens, font, Brushes.Black, new RectangleF(0f, num, 270f, 30f), stringFormat);
 			if (ivalortotaldesconto != "0,00")
 			{
-				y += 15;
-				graphics.DrawString("VALOR DESCONTO R$", font, Brushes.Black, new RectangleF(0f, y, 445f, 30f));
+				num += 15;
+				graphics.DrawString("VALOR DESCONTO R$", font, Brushes.Black, new RectangleF(0f, num, 445f, 30f));
 				addlinesprinter("VALOR DESCONTO R$", ivalortotaldesconto);
-				graphics.DrawString(ivalortotaldesconto, font, Brushes.Black, new RectangleF(0f, y, 270f, 30f), stringFormat);
+				graphics.DrawString(ivalortotaldesconto, font, Brushes.Black, new RectangleF(0f, num, 270f, 30f), stringFormat);
 			}
-			y += 15;
-			graphics.DrawString("VALOR TOTAL R$", font, Brushes.Black, new RectangleF(0f, y, 445f, 30f));
+			num += 15;
+			graphics.DrawString("VALOR TOTAL R$", font, Brushes.Black, new RectangleF(0f, num, 445f, 30f));
 			addlinesprinter("VALOR TOTAL R$", ivalortotalprodutos);
-			graphics.DrawString(ivalortotalprodutos, font, Brushes.Black, new RectangleF(0f, y, 270f, 30f), stringFormat);
-			y += 15;
-			graphics.DrawString("FORMA DE PAGAMENTO", font, Brushes.Black, new RectangleF(0f, y, 445f, 30f));
+			graphics.DrawString(ivalortotalprodutos, font, Brushes.Black, new RectangleF(0f, num, 270f, 30f), stringFormat);
+			num += 15;
+			graphics.DrawString("FORMA DE PAGAMENTO", font, Brushes.Black, new RectangleF(0f, num, 445f, 30f));
 			addlinesprinter("FORMA DE PAGAMENTO", "Valor Pago");
-			graphics.DrawString("Valor Pago", font, Brushes.Black, new RectangleF(0f, y, 270f, 30f), stringFormat);
+			graphics.DrawString("Valor Pago", font, Brushes.Black, new RectangleF(0f, num, 270f, 30f), stringFormat);
 			for (int i = 0; i < totalformas; i++)
 			{
-				y += 15;
-				graphics.DrawString(IFORMA[i], font, Brushes.Black, new RectangleF(0f, y, 445f, 30f));
-				graphics.DrawString(IVALOR[i], font, Brushes.Black, new RectangleF(0f, y, 270f, 30f), stringFormat);
+				num += 15;
+				graphics.DrawString(IFORMA[i], font, Brushes.Black, new RectangleF(0f, num, 445f, 30f));
+				graphics.DrawString(IVALOR[i], font, Brushes.Black, new RectangleF(0f, num, 270f, 30f), stringFormat);
 				addlinesprinter(IFORMA[i], IVALOR[i]);
 			}
-			y += 18;
-			graphics.DrawLine(pen, 0, y, 270, y);
+			num += 18;
+			graphics.DrawLine(pen, 0, num, 270, num);
 			addlinesprinter("linha");
-			y += 5;
-			graphics.DrawString("Inf dos Trib. Totais(Lei Federal 12.741/2012)", font3, Brushes.Black, new RectangleF(0f, y, 445f, 30f));
-			graphics.DrawString(itributos, font, Brushes.Black, new RectangleF(0f, y, 270f, 30f), stringFormat);
+			num += 5;
+			graphics.DrawString("Inf dos Trib. Totais(Lei Federal 12.741/2012)", font3, Brushes.Black, new RectangleF(0f, num, 445f, 30f));
+			graphics.DrawString(itributos, font, Brushes.Black, new RectangleF(0f, num, 270f, 30f), stringFormat);
 			addlinesprinter("Informacao dos Tributos Totais", itributos);
 			addlinesprinter("Incidentes (Lei Federal 12.741/2012)", "");
-			y += 18;
-			graphics.DrawLine(pen, 0, y, 270, y);
+			num += 18;
+			graphics.DrawLine(pen, 0, num, 270, num);
 			addlinesprinter("linha");
 			StringFormat stringFormat2 = new StringFormat();
 			stringFormat2.LineAlignment = StringAlignment.Center;
 			stringFormat2.Alignment = StringAlignment.Center;
 			if (Program.AMBIENTENFE == 2)
 			{
-				graphics.DrawString("EMITIDA EM AMBIENTE DE HOMOLOGACAO", font, Brushes.Black, new RectangleF(0f, y, 270f, 30f), stringFormat2);
-				y += 15;
+				graphics.DrawString("EMITIDA EM AMBIENTE DE HOMOLOGACAO", font, Brushes.Black, new RectangleF(0f, num, 270f, 30f), stringFormat2);
+				num += 15;
 				addlinesprinterc("EMITIDA EM AMBIENTE DE HOMOLOGACAO");
 				addlinesprinterc("SEM VALOR FISCAL");
 			}
 			if (contingencia == "1")
 			{
-				graphics.DrawString("EMITIDA EM CONTINGENCIA", font, Brushes.Black, new RectangleF(0f, y, 270f, 30f), stringFormat2);
-				y += 15;
+				graphics.DrawString("EMITIDA EM CONTINGENCIA", font, Brushes.Black, new RectangleF(0f, num, 270f, 30f), stringFormat2);
+				num += 15;
 				addlinesprinterc("EMITIDA EM CONTINGENCIA");
 			}
 			// Number and series are rewritten in place as 9 and 3 digits, for example "123"
 			// becomes "000000123". Both must be numeric, or long.Parse throws. The next call
 			// parses the padded value back without change.
-			long numero = long.Parse(inumeronf);
-			inumeronf = $"{numero:000000000}";
-			numero = long.Parse(iserie);
-			iserie = $"{numero:000}";
-			y += 3;
-			string texto = "";
-			texto = "Numero:" + inumeronf + " Serie:" + iserie + " Emissao:" + idhEmi;
+			long num2 = long.Parse(inumeronf);
+			inumeronf = $"{num2:000000000}";
+			num2 = long.Parse(iserie);
+			iserie = $"{num2:000}";
+			num += 3;
+			string text2 = "";
+			text2 = "Numero:" + inumeronf + " Serie:" + iserie + " Emissao:" + idhEmi;
 			addlinesprinterc("<b>Num:" + inumeronf + " Serie:" + iserie + "</b>");
 			addlinesprinterc("<b>Emissao:" + idhEmi + "</b>");
 			if (modo == 0)
@@ -1796,20 +1796,20 @@ namespace AssinaXML
 				addlinesprinterc("<b>Via Estabelecimento</b>");
 			}
 			addlinesprinter("   ");
-			graphics.DrawString(texto, font3, Brushes.Black, new RectangleF(0f, y, 270f, 30f), stringFormat2);
-			y += 25;
-			texto = "Consulte pela Chave de Acesso em " + url;
-			graphics.DrawString(texto, font3, Brushes.Black, new RectangleF(0f, y, 270f, 30f), stringFormat2);
+			graphics.DrawString(text2, font3, Brushes.Black, new RectangleF(0f, num, 270f, 30f), stringFormat2);
+			num += 25;
+			text2 = "Consulte pela Chave de Acesso em " + url;
+			graphics.DrawString(text2, font3, Brushes.Black, new RectangleF(0f, num, 270f, 30f), stringFormat2);
 			addlinesprinterc("Consulte pela Chave de Acesso em ");
 			string text3 = url;
 			text3 = text3.Replace("http://", "");
 			addlinesprinterc(text3);
 			addlinesprinterc(" ");
-			y += 20;
-			texto = "CHAVE DE ACESSO";
+			num += 20;
+			text2 = "CHAVE DE ACESSO";
 			addlinesprinterc("<b>CHAVE DE ACESSO</b>");
-			graphics.DrawString(texto, font2, Brushes.Black, new RectangleF(0f, y, 270f, 30f), stringFormat2);
-			y += 20;
+			graphics.DrawString(text2, font2, Brushes.Black, new RectangleF(0f, num, 270f, 30f), stringFormat2);
+			num += 20;
 			if (inNF.Length > 0)
 			{
 				// Inserting a space at 4, 9, 14 and so on, each index counting the spaces already
@@ -1827,7 +1827,7 @@ namespace AssinaXML
 				inNF = inNF.Insert(44, " ");
 				inNF = inNF.Insert(49, " ");
 			}
-			graphics.DrawString(inNF, font3, Brushes.Black, new RectangleF(0f, y, 270f, 30f), stringFormat2);
+			graphics.DrawString(inNF, font3, Brushes.Black, new RectangleF(0f, num, 270f, 30f), stringFormat2);
 			if (inNF.Length > 0)
 			{
 				// Splits the spaced key into a 30-character line and the rest. For a 54-character
@@ -1836,54 +1836,54 @@ namespace AssinaXML
 				addlinesprinterc(Left(inNF, 30));
 				addlinesprinterc(Right(inNF, inNF.Length - 30));
 			}
-			y += 26;
-			graphics.DrawLine(pen, 0, y, 270, y);
+			num += 26;
+			graphics.DrawLine(pen, 0, num, 270, num);
 			addlinesprinter("linha");
 			if (!string.IsNullOrEmpty(icpfcliente))
 			{
-				y -= 3;
-				graphics.DrawString("CONSUMIDOR", font2, Brushes.Black, new RectangleF(0f, y, 270f, 30f), stringFormat2);
+				num -= 3;
+				graphics.DrawString("CONSUMIDOR", font2, Brushes.Black, new RectangleF(0f, num, 270f, 30f), stringFormat2);
 				addlinesprinterc("<b>CONSUMIDOR</b>");
-				y += 15;
-				texto = "CPF/CNPJ: " + icpfcliente + " " + inomecliente;
-				graphics.DrawString(texto, font3, Brushes.Black, new RectangleF(0f, y, 270f, 30f), stringFormat2);
-				addlinesprinterc(texto);
+				num += 15;
+				text2 = "CPF/CNPJ: " + icpfcliente + " " + inomecliente;
+				graphics.DrawString(text2, font3, Brushes.Black, new RectangleF(0f, num, 270f, 30f), stringFormat2);
+				addlinesprinterc(text2);
 				if (!string.IsNullOrEmpty(iendereco))
 				{
-					y += 15;
-					texto = iendereco + "," + iendereconum + " " + icidade + "/" + iestado + " " + ibairro;
-					graphics.DrawString(texto, font3, Brushes.Black, new RectangleF(0f, y, 270f, 30f), stringFormat2);
+					num += 15;
+					text2 = iendereco + "," + iendereconum + " " + icidade + "/" + iestado + " " + ibairro;
+					graphics.DrawString(text2, font3, Brushes.Black, new RectangleF(0f, num, 270f, 30f), stringFormat2);
 				}
-				y += 22;
-				graphics.DrawLine(pen, 0, y, 270, y);
+				num += 22;
+				graphics.DrawLine(pen, 0, num, 270, num);
 			}
 			else
 			{
-				y -= 3;
-				graphics.DrawString("CONSUMIDOR NAO IDENTIFICADO", font2, Brushes.Black, new RectangleF(0f, y, 270f, 30f), stringFormat2);
+				num -= 3;
+				graphics.DrawString("CONSUMIDOR NAO IDENTIFICADO", font2, Brushes.Black, new RectangleF(0f, num, 270f, 30f), stringFormat2);
 				addlinesprinterc("CONSUMIDOR NAO IDENTIFICADO");
-				y += 22;
-				graphics.DrawLine(pen, 0, y, 270, y);
+				num += 22;
+				graphics.DrawLine(pen, 0, num, 270, num);
 			}
 			addlinesprinter("linha");
-			string senha = GETNUMERO("SENHA");
-			graphics.DrawString("Consulta via leitor de QR Code", font, Brushes.Black, new RectangleF(0f, y, 270f, 20f), stringFormat2);
-			y += 22;
-			if (senha != "")
+			string text6 = GETNUMERO("SENHA");
+			graphics.DrawString("Consulta via leitor de QR Code", font, Brushes.Black, new RectangleF(0f, num, 270f, 20f), stringFormat2);
+			num += 22;
+			if (text6 != "")
 			{
-				graphics.DrawString("SENHA:" + senha, font, Brushes.Black, new RectangleF(0f, y, 270f, 20f), stringFormat2);
+				graphics.DrawString("SENHA:" + text6, font, Brushes.Black, new RectangleF(0f, num, 270f, 20f), stringFormat2);
 			}
 			addlinesprinter(" ");
 			addlinesprinter("<qrcode>" + Program.QRCODEURL + "</qrcode>");
 			if (infeprotocolo.Length > 0)
 			{
-				y += 78;
-				addlinesprinterc("SENHA:" + senha + "\r\n");
-				texto = "Prot de Aut.:" + infeprotocolo + " " + infedataautorizacao + " SENHA:" + senha;
+				num += 78;
+				addlinesprinterc("SENHA:" + text6 + "\r\n");
+				text2 = "Prot de Aut.:" + infeprotocolo + " " + infedataautorizacao + " SENHA:" + text6;
 				addlinesprinter(" ");
 				addlinesprinterc("Protocolo de Autorizacao:" + infeprotocolo);
 				addlinesprinterc(infedataautorizacao + "\r\n");
-				graphics.DrawString(texto, font3, Brushes.Black, new RectangleF(0f, y, 270f, 30f), stringFormat2);
+				graphics.DrawString(text2, font3, Brushes.Black, new RectangleF(0f, num, 270f, 30f), stringFormat2);
 			}
 			button2.Visible = true;
 			button1.Focus();
@@ -1905,9 +1905,9 @@ namespace AssinaXML
 
 		private static void LOADSMTPSERVER()
 		{
-			string dsn = Program.DEFAULTDSN;
+			string dSN = Program.DEFAULTDSN;
 			string sqlstring = "SELECT * FROM NF2";
-			OdbcConnection odbcConnection = new OdbcConnection(dsn);
+			OdbcConnection odbcConnection = new OdbcConnection(dSN);
 			DataSet dataSet = new DataSet();
 			try
 			{
@@ -1998,7 +1998,7 @@ namespace AssinaXML
 		/// </summary>
 		public int LOADPRODUTOS(Graphics G, int lasty)
 		{
-			string dsn = Program.DEFAULTDSN;
+			string dSN = Program.DEFAULTDSN;
 			Font font = new Font("Terminal", 8f);
 			Pen pen = new Pen(Color.FromArgb(255, 0, 0, 0), 1f);
 			string cmdText = "SELECT endereco,bairro,cep,telefone,fax,cpf FROM clientes where cartao=?";
@@ -2006,7 +2006,7 @@ namespace AssinaXML
 			G.DrawString(text, font, Brushes.Black, new RectangleF(0f, lasty, 270f, 30f));
 			G.DrawLine(pen, 0, 147, 270, 147);
 			lasty += 15;
-			OdbcConnection odbcConnection = new OdbcConnection(dsn);
+			OdbcConnection odbcConnection = new OdbcConnection(dSN);
 			try
 			{
 				odbcConnection.Open();
@@ -2137,9 +2137,9 @@ namespace AssinaXML
 		public string LOADGIVAL()
 		{
 			string result = "";
-			string dsn = Program.DEFAULTDSN;
+			string dSN = Program.DEFAULTDSN;
 			string cmdText = "SELECT j7 FROM NF where a1=? and TipoNFE=3";
-			OdbcConnection odbcConnection = new OdbcConnection(dsn);
+			OdbcConnection odbcConnection = new OdbcConnection(dSN);
 			try
 			{
 				odbcConnection.Open();
@@ -2206,12 +2206,12 @@ namespace AssinaXML
 				}
 				// After the test text, this command is sent to the Bematech printer before closing
 				// the port.
-				int esc = 27;
-				int corteParcial = 109;
-				char value = Convert.ToChar(esc);
-				char value2 = Convert.ToChar(corteParcial);
-				string comando = value.ToString() + value2;
-				Exemplo_MP2032_NãoFiscal.MP2032.ComandoTX(comando, comando.Length);
+				int num = 27;
+				int num2 = 109;
+				char value = Convert.ToChar(num);
+				char value2 = Convert.ToChar(num2);
+				string text = value.ToString() + value2;
+				Exemplo_MP2032_NãoFiscal.MP2032.ComandoTX(text, text.Length);
 				Exemplo_MP2032_NãoFiscal.MP2032.FechaPorta();
 			}
 			if (fabricante == "Daruma")
@@ -2230,9 +2230,9 @@ namespace AssinaXML
 			{
 				TesteI9.EscPos escPos = new TesteI9.EscPos();
 				impressora = fabricante;
-				string textoTeste = "\r\nESTE E UM TESTE\r\nDE IMPRESSRAO\r\nVINDA DO PRINTER ROUTER\r\n\r\n\r\n\r\n";
+				string text2 = "\r\nESTE E UM TESTE\r\nDE IMPRESSRAO\r\nVINDA DO PRINTER ROUTER\r\n\r\n\r\n\r\n";
 				escPos.SelectJustification(impressora, 1);
-				escPos.printText(impressora, textoTeste);
+				escPos.printText(impressora, text2);
 				escPos.printQrcode("http://www.dordavio.example", impressora);
 				escPos.lineFeed(impressora, 3);
 				escPos.CutPaper(impressora);
@@ -2257,18 +2257,18 @@ namespace AssinaXML
 			}
 			else if (fabricante == "Diebold")
 			{
-				int retorno = 0;
+				int num3 = 0;
 				Directory.SetCurrentDirectory("C:\\Dordavio Smartoffice\\DLL\\");
-				retorno = Exemplo_DIEBOLD.Declaracao_Func_DIEBOLD.MEGENCOM32_AbrirDispositivo(porta, 0, 0, 0, 0, 0);
-				if (retorno != 0)
+				num3 = Exemplo_DIEBOLD.Declaracao_Func_DIEBOLD.MEGENCOM32_AbrirDispositivo(porta, 0, 0, 0, 0, 0);
+				if (num3 != 0)
 				{
-					MessageBox.Show("NAO CONSEGUI COMUNICAR COM DIEBOLD RETORNO:" + retorno);
+					MessageBox.Show("NAO CONSEGUI COMUNICAR COM DIEBOLD RETORNO:" + num3);
 					return;
 				}
-				int bytesEscritos = 0;
-				string textoTeste = "\r\nESTE E UM TESTE\r\nDE IMPRESSRAO\r\nVINDA DO PRINTER ROUTER\r\n\r\n\r\n\r\n";
-				retorno = Exemplo_DIEBOLD.Declaracao_Func_DIEBOLD.MEGENCOM32_EscrevernoDispositivo(porta, textoTeste, textoTeste.Length, ref bytesEscritos);
-				retorno = Exemplo_DIEBOLD.Declaracao_Func_DIEBOLD.MEGENCOM32_FecharDispositivo(porta);
+				int num4 = 0;
+				string msg = "\r\nESTE E UM TESTE\r\nDE IMPRESSRAO\r\nVINDA DO PRINTER ROUTER\r\n\r\n\r\n\r\n";
+				num3 = Exemplo_DIEBOLD.Declaracao_Func_DIEBOLD.MEGENCOM32_EscrevernoDispositivo(porta, msg, msg.Length, ref num4);
+				num3 = Exemplo_DIEBOLD.Declaracao_Func_DIEBOLD.MEGENCOM32_FecharDispositivo(porta);
 			}
 			else
 			{
@@ -2278,9 +2278,9 @@ namespace AssinaXML
 				{
 					return;
 				}
-				string textoTeste = "Este e um teste\r\nde impressao\r\n\r\n\r\n\r\n.";
+				string text3 = "Este e um teste\r\nde impressao\r\n\r\n\r\n\r\n.";
 				StreamWriter streamWriter2 = new StreamWriter("c:\\dordavio smartoffice\\impressao\\teste.txt");
-				streamWriter2.WriteLine(textoTeste);
+				streamWriter2.WriteLine(text3);
 				streamWriter2.Close();
 				// Points the page handler at the test file in production mode, so
 				// printDocument1_PrintPage prints it as plain lines. Both values stay set after
