@@ -3495,9 +3495,9 @@ namespace AssinaXML
 			conteudo = conteudo.Replace(token, "");
 			conteudo += "|";
 			conteudo += hash;
-			string text6 = "p=";
-			text6 += conteudo;
-			Program.QRCODEURL = text6;
+			string dadosQrCode = "p=";
+			dadosQrCode += conteudo;
+			Program.QRCODEURL = dadosQrCode;
 			loaddadosempresa();
 			// The receipt text starts with a header line "50;<number>". IMPRIMIRAGORANEGA starts
 			// its loops at line 1, so this header is never sent to the printer.
